@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LightInitialValueData : MonoBehaviour
+{
+    [Header("ボリュームライト")]
+    public bool m_volumetric;
+}

@@ -1,0 +1,15 @@
+public class EventCommand_EndEvent : EventCommand
+{
+    //***************************************************************************
+    //*
+    //***************************************************************************
+    public override System.Collections.IEnumerator ExecuteEventCommand()
+    {
+        if(parentCommand != null)
+        {
+            parentCommand.ForceEnd();
+        }
+
+        yield break;
+    }
+}
