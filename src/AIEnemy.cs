@@ -15,7 +15,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 // プレイヤー側
                 TemporaryData.Instance.m_playerControl.BeginExternalThrowHold(m_throwPlayerHeadTransform, m_throwEnemyHeadTransform, false);
                 TemporaryData.Instance.m_playerControl.PlayHoldVoice();
@@ -43,12 +43,12 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 float deltaTime = fsmEvent.GetDeltaTime;
                 _UpdateBreath(deltaTime, false, 1.0f);
                 m_throwHoldRadialBlur.radius.value = 0.85f + Mathf.Sin(Time.timeSinceLevelLoad * 8.0f) * 0.15f;
@@ -83,7 +83,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 if (PlayerData.Instance.m_switches[PLAYER_HIDE_SWITCH_ID] == true)
                 {
                     PlayerData.Instance.m_switches[PLAYER_HIDE_SWITCH_ID] = false;
@@ -107,12 +107,12 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("ThrowToIdleBattle"))
                 {
                     ChangeState(m_states[HEIGHT_DIFFERENCE_VARIABLE_ID]);
@@ -135,7 +135,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic, false);
                 m_animator.CrossFadeInFixedTime("Roar", 0.25f);
@@ -144,25 +144,25 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
                 {
-                    ChangeState(m_states[27]);
+                    ChangeState(m_states[(int)EState.WALK_FRONT]);
                 }
                 break;
 
-            case AISignal.PLAYER_FOUND:
-                ChangeState(m_states[30]);  // プレイヤー発見
+            case (int)EventId.VOMIT_START:
+                ChangeState(m_states[(int)EState.VOMIT]);  // プレイヤー発見
                 break;
 
             // シグナルを無視
-            case TinyFsmEventId.CollideJoint:
-            case TinyFsmEventId.CollideJointMove:
+            case (int)EventId.COLLIDE_JOINT:
+            case (int)EventId.COLLIDE_JOINT_MOVE:
             default:
                 break;
         }
@@ -179,7 +179,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 // 処理
                 m_animator.applyRootMotion = true;
                 m_animator.CrossFadeInFixedTime("ThrowFinish", 0.5f);
@@ -198,13 +198,13 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_controller.enabled = true;
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 float deltaTime = fsmEvent.GetDeltaTime;
                 Vector3 toPlayerDir = m_playerTransform.position - m_transform.position;
                 toPlayerDir.y = 0.0f;
@@ -236,12 +236,12 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
                 m_animator.applyRootMotion = true;
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine, false);
-                if(m_prevState == m_states[49])
+                if(m_prevState == m_states[(int)EState.PEEK_DOWN])
                 {
                     m_animator.CrossFadeInFixedTime("TurnL", 0.7f);
                 }
@@ -252,13 +252,13 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_animator.applyRootMotion = false;
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 float deltaTime = fsmEvent.GetDeltaTime;
                 _UpdateBreath(deltaTime, false, 1.0f);
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("TurnToIdleBattle"))
@@ -267,35 +267,35 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         if (Random.value < 0.5f)
                         {
-                            ChangeState(m_states[16]);
+                            ChangeState(m_states[(int)EState.CHASE_JUMP]);
                         }
                         else
                         {
-                            ChangeState(m_states[15]);
+                            ChangeState(m_states[(int)EState.CHASE_RUN]);
                         }
                     }
                     else if (Random.value < 0.25f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                     {
-                        ChangeState(m_states[29]); // 対峙(歩きF)
+                        ChangeState(m_states[(int)EState.ROAR]); // 対峙(歩きF)
                     }
                     else if (Random.value < 0.75f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                     {
-                        ChangeState(m_states[27]);
+                        ChangeState(m_states[(int)EState.WALK_FRONT]);
                     }
                     else
                     {
-                        ChangeState(m_states[28]);
+                        ChangeState(m_states[(int)EState.BACK_STEP]);
                     }
                 }
                 break;
 
-            case AISignal.PLAYER_FIND:
-                ChangeState(m_states[31]);  // 見つかる
+            case (int)EventId.AVOID_LIGHT_REQUEST:
+                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // 見つかる
                 break;
 
             // シグナルを無視
-            case TinyFsmEventId.CollideJoint:
-            case TinyFsmEventId.CollideJointMove:
+            case (int)EventId.COLLIDE_JOINT:
+            case (int)EventId.COLLIDE_JOINT_MOVE:
             default:
                 break;
         }
@@ -312,12 +312,12 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
                 m_animator.applyRootMotion = true;
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine, false);
-                if (m_prevState == m_states[49])
+                if (m_prevState == m_states[(int)EState.PEEK_DOWN])
                 {
                     m_animator.CrossFadeInFixedTime("TurnR", 0.7f);
                 }
@@ -328,13 +328,13 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_animator.applyRootMotion = false;
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 float deltaTime = fsmEvent.GetDeltaTime;
                 _UpdateBreath(deltaTime, false, 1.0f);
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("TurnToIdleBattle"))
@@ -343,35 +343,35 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         if (Random.value < 0.5f)
                         {
-                            ChangeState(m_states[16]);
+                            ChangeState(m_states[(int)EState.CHASE_JUMP]);
                         }
                         else
                         {
-                            ChangeState(m_states[15]);
+                            ChangeState(m_states[(int)EState.CHASE_RUN]);
                         }
                     }
                     else if (Random.value < 0.25f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                     {
-                        ChangeState(m_states[29]); // 対峙(歩きF)
+                        ChangeState(m_states[(int)EState.ROAR]); // 対峙(歩きF)
                     }
                     else if (Random.value < 0.75f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                     {
-                        ChangeState(m_states[27]);
+                        ChangeState(m_states[(int)EState.WALK_FRONT]);
                     }
                     else
                     {
-                        ChangeState(m_states[28]);
+                        ChangeState(m_states[(int)EState.BACK_STEP]);
                     }
                 }
                 break;
 
-            case AISignal.PLAYER_FIND:
-                ChangeState(m_states[31]);  // 見つかる
+            case (int)EventId.AVOID_LIGHT_REQUEST:
+                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // 見つかる
                 break;
 
             // シグナルを無視
-            case TinyFsmEventId.CollideJoint:
-            case TinyFsmEventId.CollideJointMove:
+            case (int)EventId.COLLIDE_JOINT:
+            case (int)EventId.COLLIDE_JOINT_MOVE:
             default:
                 break;
         }
@@ -388,7 +388,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.1f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
@@ -420,13 +420,13 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
 
                 // NavMeshに移動先が登録されてるけど経路が障害物に阻まれてる時の対策
                 if(m_navMeshStuckFlag)
@@ -438,7 +438,7 @@ public partial class AIEnemy : MonoBehaviour
                 // 内部で移動してるのに変わらない時は機能を停止してidlingに遷移
                 else if (_CheckStuck(fsmEvent.GetDeltaTime))
                 {
-                    ChangeState(m_states[4]);
+                    ChangeState(m_states[(int)EState.LOOK_AROUND]);
                 }
 
                 // 内部で移動してるとき
@@ -465,11 +465,11 @@ public partial class AIEnemy : MonoBehaviour
                         {
                             if (Random.value < 0.1f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                             {
-                                ChangeState(m_states[20]);  // ひっかき(その場)
+                                ChangeState(m_states[(int)EState.THROW_ATTACK]);  // ひっかき(その場)
                             }
                             else
                             {
-                                ChangeState(m_states[18]);  // ひっかき(追跡)
+                                ChangeState(m_states[(int)EState.ATTACK]);  // ひっかき(追跡)
                             }
                             break;
                         }
@@ -483,27 +483,27 @@ public partial class AIEnemy : MonoBehaviour
                         // 遠いひっかき攻撃
                         if (foundSignal && _CheckAttackHeight() && Vector3.Distance(m_playerTransform.position, m_transform.position) < m_jumpAttackDist && Random.value < 0.3f && !PlayerData.Instance.m_switches[DENY_JUMP_ATTACK_SWITCH_ID])
                         {
-                            ChangeState(m_states[19]);
+                            ChangeState(m_states[(int)EState.JUMP_ATTACK]);
                         }
                         else
                         {
                             // 一定確率で対峙行動に遷移
                             float rnd = Random.value;
-                            if(rnd < 0.2f && m_prevState != m_states[23])
+                            if(rnd < 0.2f && m_prevState != m_states[(int)EState.THROW_ROAR])
                             {
-                                ChangeState(m_states[29]);  // 対峙(歩き前進)ステート
+                                ChangeState(m_states[(int)EState.ROAR]);  // 対峙(歩き前進)ステート
                             }
                             else if (rnd < 0.525f)
                             {
-                                ChangeState(m_states[16]);  // 対峙(立ち)ステート
+                                ChangeState(m_states[(int)EState.CHASE_JUMP]);  // 対峙(立ち)ステート
                             }
                             else if(rnd < 0.85f)
                             {
-                                ChangeState(m_states[15]);  // 対峙(屈み)ステート
+                                ChangeState(m_states[(int)EState.CHASE_RUN]);  // 対峙(屈み)ステート
                             }
                             else
                             {
-                                ChangeState(m_states[17]);  // 対峙(隠れ)ステート
+                                ChangeState(m_states[(int)EState.DASH_JUMP]);  // 対峙(隠れ)ステート
                             }
                         }
                     }
@@ -551,54 +551,54 @@ public partial class AIEnemy : MonoBehaviour
                         // 意味のないIdlingは停止
                         else
                         {
-                            ChangeState(m_states[4]);
+                            ChangeState(m_states[(int)EState.LOOK_AROUND]);
                         }
                     }
                 }
                 break;
 
             // シグナルに部屋を感知した場合
-            case AISignal.HOUSE_SCHOOL_CONNECT:
-                ChangeState(m_states[33]);  // ドアを開けて追跡
+            case (int)EventId.CLOSET_KNOW_REQUEST:
+                ChangeState(m_states[(int)EState.HIDE_RESEARCH]);  // ドアを開けて追跡
                 break;
 
             // シグナルにプレイヤー隠れ作業中を感知した場合
-            case AISignal.PLAYER_HIDE_START:
+            case (int)EventId.BED_KNOW_REQUEST:
                 if(_CheckHideFoundSurprise())
                 {
                     if(m_hideObjType == 0)
                     {
-                        ChangeState(m_states[36]);  // 隠れ場所コロー見つける
+                        ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);  // 隠れ場所コロー見つける
                     }
                     else
                     {
-                        ChangeState(m_states[37]);  // 隠れ場所カーテン見つける
+                        ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CABINET]);  // 隠れ場所カーテン見つける
                     }
                 }
                 else
                 {
-                    ChangeState(m_states[35]);  // 隠れ場所ドア開いて隠れ確認
+                    ChangeState(m_states[(int)EState.HIDE_FOUND]);  // 隠れ場所ドア開いて隠れ確認
                 }
                 break;
 
             // シグナルにプレイヤー発見を感知した場合
-            case AISignal.PLAYER_FOUND:
-                ChangeState(m_states[30]);  // シグナルにプレイヤー発見を感知した場合
+            case (int)EventId.VOMIT_START:
+                ChangeState(m_states[(int)EState.VOMIT]);  // シグナルにプレイヤー発見を感知した場合
                 break;
 
             // シグナルにプレイヤー見つかっちゃう感知した場合
-            case AISignal.PLAYER_FIND:
-                ChangeState(m_states[31]);  // 見つかっちゃう
+            case (int)EventId.AVOID_LIGHT_REQUEST:
+                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // 見つかっちゃう
                 break;
 
             // 追跡(Idling)
-            case AISignal.IDLING_START:
-                ChangeState(m_states[4]);
+            case (int)EventId.PLAYER_DEAD_EVENT:
+                ChangeState(m_states[(int)EState.LOOK_AROUND]);
                 break;
 
             // シグナルを無視
-            case TinyFsmEventId.CollideJoint:
-            case TinyFsmEventId.CollideJointMove:
+            case (int)EventId.COLLIDE_JOINT:
+            case (int)EventId.COLLIDE_JOINT_MOVE:
             default:
                 break;
         }
@@ -615,7 +615,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 PlayVoice((int)AfterSnapVoiceId.BACK_STEP);
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
@@ -626,14 +626,14 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 m_animator.applyRootMotion = false;
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -651,7 +651,7 @@ public partial class AIEnemy : MonoBehaviour
                             {
                                 if (Random.value < 0.1f)
                                 {
-                                    ChangeState(m_states[17]);  // 対峙_隠れステート
+                                    ChangeState(m_states[(int)EState.DASH_JUMP]);  // 対峙_隠れステート
                                 }
                                 else
                                 {
@@ -664,11 +664,11 @@ public partial class AIEnemy : MonoBehaviour
                             {
                                 if (Random.value < 0.7f - GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                                 {
-                                    ChangeState(m_states[27]);
+                                    ChangeState(m_states[(int)EState.WALK_FRONT]);
                                 }
                                 else
                                 {
-                                    ChangeState(m_states[15]);
+                                    ChangeState(m_states[(int)EState.CHASE_RUN]);
                                 }
                             }
                             break;
@@ -677,9 +677,9 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // シグナルを無視
-            case AISignal.PLAYER_FOUND:
-            case TinyFsmEventId.CollideJoint:
-            case TinyFsmEventId.CollideJointMove:
+            case (int)EventId.VOMIT_START:
+            case (int)EventId.COLLIDE_JOINT:
+            case (int)EventId.COLLIDE_JOINT_MOVE:
             default:
                 break;
         }
@@ -696,7 +696,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic, false);
                 m_npcUtil.DeleteLookAtTarget(0.25f);
@@ -706,29 +706,29 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
                 {
-                    ChangeState(m_states[16]);
+                    ChangeState(m_states[(int)EState.CHASE_JUMP]);
                 }
                 break;
 
-            case AISignal.PLAYER_FOUND:
-                ChangeState(m_states[30]);  // プレイヤー発見
+            case (int)EventId.VOMIT_START:
+                ChangeState(m_states[(int)EState.VOMIT]);  // プレイヤー発見
                 break;
 
-            case AISignal.PLAYER_FIND:
-                ChangeState(m_states[31]);  // プレイヤー見つかっちゃう
+            case (int)EventId.AVOID_LIGHT_REQUEST:
+                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // プレイヤー見つかっちゃう
                 break;
 
             // シグナルを無視
-            case TinyFsmEventId.CollideJoint:
-            case TinyFsmEventId.CollideJointMove:
+            case (int)EventId.COLLIDE_JOINT:
+            case (int)EventId.COLLIDE_JOINT_MOVE:
             default:
                 break;
         }
@@ -745,7 +745,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_animator.applyRootMotion = true;
                 m_animator.CrossFadeInFixedTime("Vomit", 0.5f);
@@ -754,31 +754,31 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("VomitToIdle"))
                 {
                     if(PlayerData.Instance.m_switches[1])
                     {
-                        ChangeState(m_states[15]);  // 対峙(屈み)ステート
+                        ChangeState(m_states[(int)EState.CHASE_RUN]);  // 対峙(屈み)ステート
                     }
                     else
                     {
-                        ChangeState(m_states[3]);   // 歩きステート
+                        ChangeState(m_states[(int)EState.IDLE]);   // 歩きステート
                     }
                 }
                 break;
 
             // シグナルを無視
-            case AISignal.PLAYER_FOUND:
-            case AISignal.PLAYER_FIND:
-            case TinyFsmEventId.CollideJoint:
-            case TinyFsmEventId.CollideJointMove:
+            case (int)EventId.VOMIT_START:
+            case (int)EventId.AVOID_LIGHT_REQUEST:
+            case (int)EventId.COLLIDE_JOINT:
+            case (int)EventId.COLLIDE_JOINT_MOVE:
             default:
                 break;
         }
@@ -795,7 +795,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.TurnToPointByTime(m_avoidLightEventObj.transform.position, 1.2f, Ease.OutCubic, false);
                 m_npcUtil.DeleteLookAtTarget(0.25f);
@@ -805,17 +805,17 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 float deltaTime = fsmEvent.GetDeltaTime;
                 _UpdateBreath(deltaTime, false, 1.0f);
                 if(!m_avoidLightReserveFlag)
                 {
-                    ChangeState(m_states[41]);  // お札嫌がり
+                    ChangeState(m_states[(int)EState.EXIT_RUN]);  // お札嫌がり
                 }
                 break;
         }
@@ -832,7 +832,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             // 開始処理
-            case TinyFsmEventId.Enter:
+            case TinyFsmSignal.ENTER:
                 PlayVoice((int)AfterSnapVoiceId.AVOID_LIGHT);
                 m_npcUtil.StopNpc();
                 m_animator.CrossFadeInFixedTime("AvoidLightBegin", 0.1f);
@@ -841,14 +841,14 @@ public partial class AIEnemy : MonoBehaviour
                 break;
 
             // 終了処理
-            case TinyFsmEventId.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 m_animator.applyRootMotion = false;
                 break;
 
             // 更新処理
-            case TinyFsmEventId.Update:
+            case TinyFsmSignal.UPDATE:
                 switch(m_stateId)
                 {
                     case 0: // AvoidLight移動
@@ -881,7 +881,7 @@ public partial class AIEnemy : MonoBehaviour
                             {
                                 PlayerData.Instance.m_switches[ESCAPE_SUCCESS_ONCE_SWITCH_ID] = true;
                             }
-                            ChangeState(m_states[41]);
+                            ChangeState(m_states[(int)EState.EXIT_RUN]);
                         }
                         break;
                 }

@@ -29,6 +29,20 @@ public class EventCommand_ConditionalBranches : EventCommand
     // イベントコマンドの実行内容
     public override IEnumerator ExecuteEventCommand()
     {
+        // 条件を満たしていれば以下のコマンドを実行する
+        if (IsMatched(condition, playerTransform, ownerEvent))
+        {
+            IEnumerator eventCoroutine = base.ExecuteEventCommand();
+            while (eventCoroutine.MoveNext())
+            {
+                yield return eventCoroutine.Current;
+            }
+        }
+    }
+
+    // 条件を満たしているかどうか（NS_Eventのページ条件でも使用）
+    public static bool IsMatched(Conditions condition, Transform playerTransform, NS_Event ownerEvent)
+    {
         bool isMatched = false;     // 条件を満たしているかどうか
 
         // 条件をチェックする
@@ -234,19 +248,11 @@ public class EventCommand_ConditionalBranches : EventCommand
                 break;
         }
 
-        // 条件を満たしていれば以下のコマンドを実行する
-        if (isMatched)
-        {
-            IEnumerator eventCoroutine = base.ExecuteEventCommand();
-            while (eventCoroutine.MoveNext())
-            {
-                yield return eventCoroutine.Current;
-            }
-        }
+        return isMatched;
     }
 
     // 数値比較
-    private bool CheckComparison(int num1, int num2, ComparisonType type)
+    private static bool CheckComparison(int num1, int num2, ComparisonType type)
     {
         switch(type)
         {
@@ -292,7 +298,7 @@ public class EventCommand_ConditionalBranches : EventCommand
     }
 
     // 数値比較（float）
-    private bool CheckComparison(float num1, float num2, ComparisonType type)
+    private static bool CheckComparison(float num1, float num2, ComparisonType type)
     {
         switch (type)
         {

@@ -350,7 +350,7 @@ public class UITitle : MonoBehaviour
                         m_latestSaveId,
                         Ease.Linear,
                         m_continueFadeTime,
-                        Color.black
+                        Color.black, true, false
                     );
                 }
                 break;

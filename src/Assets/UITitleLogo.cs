@@ -82,7 +82,7 @@ public class UITitleLogo : MonoBehaviour
             logo.SetActive(false);
         }
         if (SingletonMonoBehaviour<OptionData>.Instance.m_textLanguage ==
-                OptionData.TextLanguage.JAPAN
+                OptionData.Languages.JAPANESE
             )
         {
             m_logoObjs[0].SetActive(true);
@@ -93,7 +93,7 @@ public class UITitleLogo : MonoBehaviour
         }
 
         if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() ==
-        UserInputKind.KEYBOARD
+        NsInputManager.ControllerKind.MOUSE_KEYBOARD
         )
         {
             m_textObjs[0].SetActive(true);
@@ -112,7 +112,7 @@ public class UITitleLogo : MonoBehaviour
     void Update()
     {
         if(SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() ==
-            UserInputKind.KEYBOARD
+            NsInputManager.ControllerKind.MOUSE_KEYBOARD
             )
         {
             m_textObjs[0].SetActive(true);

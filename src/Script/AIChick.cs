@@ -34,6 +34,16 @@ public class AIChick : MonoBehaviour
 		SLEEP,
 	}
 
+	// ユーザーイベント(ステートマシンのシグナルと重ならないよう100から)
+	public enum UserEvent
+	{
+		SLEEP = 100,
+		// 以下は送られない
+		CATCH,
+		THROW,
+		HIT,
+	}
+
 	public TinyFsmBehavior m_fsmBehavior { get; private set; }
 	public TinyFsmState[] m_states { get; private set; }
 
@@ -145,7 +155,7 @@ public class AIChick : MonoBehaviour
 				m_sleepTimer += deltaTime;
 				if (m_sleepTimer >= m_sleepInterval)
 				{
-					TinyFsmEvent e = TinyFsmEvent.CreateUserEvent((int)CMN.SEQ_SIG.SLEEP);
+					TinyFsmEvent e = TinyFsmEvent.CreateUserEvent((int)UserEvent.SLEEP);
 					m_fsmBehavior.Dispatch(e);
 				}
 			}
@@ -216,7 +226,7 @@ public class AIChick : MonoBehaviour
 		int sig = fsmEvent.Signal;
 		switch (sig)
 		{
-			case (int)CMN.SEQ_SIG.UPDATE:
+			case (int)TinyFsmSignal.UPDATE:
 				{
 					//持ち主の状態で処理を分岐
 					switch(SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID])
@@ -252,13 +262,13 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmEvent.UserEvent.ENTER:
+			case (int)TinyFsmSignal.ENTER:
 				break;
-			case (int)TinyFsmEvent.UserEvent.EXIT:
+			case (int)TinyFsmSignal.EXIT:
 				break;
-			case (int)TinyFsmEvent.UserEvent.CATCH:
+			case (int)UserEvent.CATCH:
 				break;
-			case (int)TinyFsmEvent.UserEvent.THROW:
+			case (int)UserEvent.THROW:
 				break;
 		}
 
@@ -269,11 +279,11 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmEvent.UserEvent.ENTER:
+			case (int)TinyFsmSignal.ENTER:
 				//見た目を不可視化
 				m_graphicObj.SetActive(false);
 				break;
-			case (int)CMN.SEQ_SIG.UPDATE:
+			case (int)TinyFsmSignal.UPDATE:
 				//卵を持っていたら
 				if (SingletonMonoBehaviour<PlayerData>.Instance.HaveItem(EGG_ITEM_ID))
 				{
@@ -308,7 +318,7 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmEvent.UserEvent.EXIT:
+			case (int)TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -318,16 +328,16 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmEvent.UserEvent.ENTER:
+			case (int)TinyFsmSignal.ENTER:
 				//見た目を不可視化
 				m_graphicObj.SetActive(false);
 
 				break;
-			case (int)TinyFsmEvent.UserEvent.UPDATE:
-			case (int)TinyFsmEvent.UserEvent.CATCH:
-			case (int)TinyFsmEvent.UserEvent.THROW:
-			case (int)TinyFsmEvent.UserEvent.HIT:
-			case (int)TinyFsmEvent.UserEvent.EXIT:
+			case (int)TinyFsmSignal.UPDATE:
+			case (int)UserEvent.CATCH:
+			case (int)UserEvent.THROW:
+			case (int)UserEvent.HIT:
+			case (int)TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -338,7 +348,7 @@ public class AIChick : MonoBehaviour
 		int sig = fsmEvent.Signal;
 		switch (sig)
 		{
-			case (int)TinyFsmEvent.UserEvent.ENTER:
+			case (int)TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 					m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
@@ -351,7 +361,7 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)CMN.SEQ_SIG.UPDATE:
+			case (int)TinyFsmSignal.UPDATE:
 				{
 					float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -390,17 +400,17 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)CMN.SEQ_SIG.SLEEP:
+			case (int)UserEvent.SLEEP:
 				if (m_animator.GetCurrentAnimatorStateInfo(0).IsName("Idle") &&
 					!m_animator.IsInTransition(0))
 				{
 					ChangeState(m_states[(int)EState.SLEEP]);
 				}
 				break;
-			case (int)TinyFsmEvent.UserEvent.CATCH:
-			case (int)TinyFsmEvent.UserEvent.THROW:
-			case (int)TinyFsmEvent.UserEvent.HIT:
-			case (int)TinyFsmEvent.UserEvent.EXIT:
+			case (int)UserEvent.CATCH:
+			case (int)UserEvent.THROW:
+			case (int)UserEvent.HIT:
+			case (int)TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -410,7 +420,7 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmEvent.UserEvent.ENTER:
+			case (int)TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 					//プレイヤーが居る方を向く
@@ -418,7 +428,7 @@ public class AIChick : MonoBehaviour
 					m_animator.CrossFadeInFixedTime("Jump", 0.05f);
 				}
 				break;
-			case (int)CMN.SEQ_SIG.UPDATE:
+			case (int)TinyFsmSignal.UPDATE:
 				{
 					AnimatorStateInfo info = m_animator.GetCurrentAnimatorStateInfo(0);
 					if (!m_animator.IsInTransition(0) &&
@@ -431,10 +441,10 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmEvent.UserEvent.CATCH:
-			case (int)TinyFsmEvent.UserEvent.THROW:
-			case (int)TinyFsmEvent.UserEvent.HIT:
-			case (int)TinyFsmEvent.UserEvent.EXIT:
+			case (int)UserEvent.CATCH:
+			case (int)UserEvent.THROW:
+			case (int)UserEvent.HIT:
+			case (int)TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -445,7 +455,7 @@ public class AIChick : MonoBehaviour
 		int sig = fsmEvent.Signal;
 		switch (sig)
 		{
-			case (int)TinyFsmEvent.UserEvent.ENTER:
+			case (int)TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 					//プレイヤーが居る方を向く
@@ -453,7 +463,7 @@ public class AIChick : MonoBehaviour
 					m_animator.CrossFadeInFixedTime("Jump", 0.05f);
 				}
 				break;
-			case (int)CMN.SEQ_SIG.UPDATE:
+			case (int)TinyFsmSignal.UPDATE:
 				{
 					float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -481,10 +491,10 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmEvent.UserEvent.CATCH:
-			case (int)TinyFsmEvent.UserEvent.THROW:
-			case (int)TinyFsmEvent.UserEvent.HIT:
-			case (int)TinyFsmEvent.UserEvent.EXIT:
+			case (int)UserEvent.CATCH:
+			case (int)UserEvent.THROW:
+			case (int)UserEvent.HIT:
+			case (int)TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -494,7 +504,7 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmEvent.UserEvent.ENTER:
+			case (int)TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 
@@ -512,7 +522,7 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)CMN.SEQ_SIG.UPDATE:
+			case (int)TinyFsmSignal.UPDATE:
 				{
 					//ナビメッシュに乗れなかったらジャンプ
 					if (m_navMeshStuckFlag)
@@ -569,10 +579,10 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmEvent.UserEvent.CATCH:
-			case (int)TinyFsmEvent.UserEvent.THROW:
-			case (int)TinyFsmEvent.UserEvent.HIT:
-			case (int)TinyFsmEvent.UserEvent.EXIT:
+			case (int)UserEvent.CATCH:
+			case (int)UserEvent.THROW:
+			case (int)UserEvent.HIT:
+			case (int)TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -582,7 +592,7 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmEvent.UserEvent.ENTER:
+			case (int)TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 
@@ -600,7 +610,7 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)CMN.SEQ_SIG.UPDATE:
+			case (int)TinyFsmSignal.UPDATE:
 				{
 					//ナビメッシュに乗れなかったらジャンプ
 					if (m_navMeshStuckFlag)
@@ -653,10 +663,10 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmEvent.UserEvent.CATCH:
-			case (int)TinyFsmEvent.UserEvent.THROW:
-			case (int)TinyFsmEvent.UserEvent.HIT:
-			case (int)TinyFsmEvent.UserEvent.EXIT:
+			case (int)UserEvent.CATCH:
+			case (int)UserEvent.THROW:
+			case (int)UserEvent.HIT:
+			case (int)TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -667,7 +677,7 @@ public class AIChick : MonoBehaviour
 		int sig = fsmEvent.Signal;
 		switch (sig)
 		{
-			case (int)TinyFsmEvent.UserEvent.ENTER:
+			case (int)TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 					//プレイヤーを見つめるのを解除
@@ -677,11 +687,11 @@ public class AIChick : MonoBehaviour
 					m_animator.CrossFadeInFixedTime("SleepBegin", 0.2f);
 				}
 				break;
-			case (int)TinyFsmEvent.UserEvent.EXIT:
+			case (int)TinyFsmSignal.EXIT:
 				//睡眠サインを出した後に再度更新を始めるため、時間を０にして更新を始める
 				m_sleepTimer = 0;
 				break;
-			case (int)CMN.SEQ_SIG.UPDATE:
+			case (int)TinyFsmSignal.UPDATE:
 				{
 					switch (m_stateId)
 					{
@@ -702,9 +712,9 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmEvent.UserEvent.CATCH:
-			case (int)TinyFsmEvent.UserEvent.THROW:
-			case (int)TinyFsmEvent.UserEvent.HIT:
+			case (int)UserEvent.CATCH:
+			case (int)UserEvent.THROW:
+			case (int)UserEvent.HIT:
 				break;
 		}
 		return TinyFsmState.End();

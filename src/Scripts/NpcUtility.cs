@@ -292,7 +292,7 @@ public class NpcUtility : MonoBehaviour
     /// <param name="stopDistance">Distance at which to stop</param>
     /// <returns>Whether the NPC can move</returns>
     public bool MoveNpc(Vector3 position, float speed, float rotateSpeed, float acceleration,
-        bool useBrake, float brakeDistance, bool useGravity, bool updateAnimator, bool useStop = false, float stopDistance = 0.0f)
+        bool useBrake = true, float brakeDistance = 0.1f, bool useGravity = true, bool updateAnimator = false, bool useStop = false, float stopDistance = 0.0f)
     {
         // Sample the navigation mesh at the start and the destination.
         if (NavMesh.SamplePosition(m_transform.position, out m_hit, Mathf.Max(m_agent.radius, 0.1f), -1) &&
@@ -912,7 +912,7 @@ public class NpcUtility : MonoBehaviour
     /// <param name="time">Turn duration</param>
     /// <param name="easeType">Easing</param>
     /// <param name="updateAnimator">Whether to update the animator</param>
-    public void TurnToPointByTime(Vector3 point, float time, Ease easeType, bool updateAnimator)
+    public void TurnToPointByTime(Vector3 point, float time, Ease easeType, bool updateAnimator = false)
     {
         m_isTurning = true;
         m_frontPosition = point;

@@ -12,7 +12,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateContact(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)EventSignal.ENTRY: {
+			case (int)TinyFsmSignal.ENTER: {
 					SingletonMonoBehaviour<AudioManager>.Instance.StopAllBgmSe(2.0f);
 					if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1]) {
 						m_chaseDuration = 0.0f;
@@ -38,7 +38,7 @@ public partial class AIEnemy : MonoBehaviour {
 					m_animator.SetFloat("MoveAngle", angle);
 					break;
 				}
-			case (int)EventSignal.EXIT: {
+			case (int)TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					m_npcUtil.DeleteLookAtTarget(0.5f);
 					if (m_isShouting)
@@ -48,21 +48,21 @@ public partial class AIEnemy : MonoBehaviour {
 					}
 					break;
 				}
-			case (int)EventSignal.UPDATE: {
+			case (int)TinyFsmSignal.UPDATE: {
 					Vector3 cross = Vector3.Cross(m_transform.forward, m_playerTransform.position - m_transform.position);
 					float angle = Vector3.Angle(m_transform.forward, m_playerTransform.position - m_transform.position) * (cross.y < 0.0f ? -1 : 1) / 180.0f;
 					m_animator.SetFloat("MoveAngle", Mathf.Lerp(m_animator.GetFloat("MoveAngle"), angle, 4.0f * fsmEvent.GetDeltaTime));
 					if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ShoutToIdleBattle")) {
-						if (m_prevState == m_states[(int)PhaseOnBattle.CHASE_RUN]) {
-							ChangeState(m_states[(int)PhaseOnBattle.SURPRISE]);
+						if (m_prevState == m_states[(int)EState.CHASE_RUN]) {
+							ChangeState(m_states[(int)EState.WALK_FRONT]);
 						} else {
 							float random = UnityEngine.Random.value;
 							if (random < 0.1f) {
-								ChangeState(m_states[(int)PhaseOnBattle.TAUNT]);
+								ChangeState(m_states[(int)EState.BACK_STEP]);
 							} else if (random < 0.2f) {
 								ChangeState(m_states[PLAYER_HIDE_SWITCH_ID]);
 							} else {
-								ChangeState(m_states[(int)PhaseOnBattle.REST]);
+								ChangeState(m_states[(int)EState.CHASE_RUN]);
 							}
 						}
 					}
@@ -77,7 +77,7 @@ public partial class AIEnemy : MonoBehaviour {
 	/// </summary>
 	public TinyFsmState StateContactShort(TinyFsmEvent fsmEvent) {
 		switch (fsmEvent.Signal) {
-			case (int)EventSignal.ENTRY: {
+			case (int)TinyFsmSignal.ENTER: {
 					m_chaseDuration = 0.0f;
 					m_outSightTimer = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyOutSightTime;
 					SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1] = true;
@@ -95,7 +95,7 @@ public partial class AIEnemy : MonoBehaviour {
 					m_animator.Play("Empty", 3);
 					break;
 				}
-			case (int)EventSignal.EXIT: {
+			case (int)TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					m_npcUtil.DeleteLookAtTarget(0.5f);
 					if (m_isShouting)
@@ -105,12 +105,12 @@ public partial class AIEnemy : MonoBehaviour {
 					}
 					break;
 				}
-			case (int)EventSignal.UPDATE: {
+			case (int)TinyFsmSignal.UPDATE: {
 					if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ShoutToIdleBattle")) {
 						if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_BLOW_OFF_SWITCH_ID]) {
-							ChangeState(m_states[(int)PhaseOnBattle.SURPRISE]);
+							ChangeState(m_states[(int)EState.WALK_FRONT]);
 						} else {
-							ChangeState(m_states[(int)PhaseOnBattle.REST]);
+							ChangeState(m_states[(int)EState.CHASE_RUN]);
 						}
 					}
 					break;
@@ -125,7 +125,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateChaseRun(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)EventSignal.ENTRY: {
+			case (int)TinyFsmSignal.ENTER: {
 					//プレイヤーに注目.
 					m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
 					m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
@@ -147,17 +147,17 @@ public partial class AIEnemy : MonoBehaviour {
 					}
 					break;
 				}
-			case (int)EventSignal.EXIT: {
+			case (int)TinyFsmSignal.EXIT: {
 					m_npcUtil.DeleteLookAtTarget(0.5f);
 					m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
 					break;
 				}
-			case (int)EventSignal.UPDATE: {
+			case (int)TinyFsmSignal.UPDATE: {
 					if (m_navMeshStuckFlag) {
 						m_navMeshStuckFlag = false;
 						_StuckCommonAction();
 					} else if (_CheckStuck(fsmEvent.GetDeltaTime)) {
-						ChangeState(m_states[(int)PhaseOnBattle.LOST_SIGHT]);
+						ChangeState(m_states[(int)EState.LOOK_AROUND]);
 					} else {
 						float deltaTime = fsmEvent.GetDeltaTime;
 						_UpdateBreath(deltaTime, false, 1.0f);
@@ -171,7 +171,7 @@ public partial class AIEnemy : MonoBehaviour {
 							}
 							if ( distance < m_attackDist) {
 								if (UnityEngine.Random.value < 0.1f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
-									ChangeState(m_states[(int)PhaseOnBattle.CLAW]);
+									ChangeState(m_states[(int)EState.THROW_ATTACK]);
 								} else {
 									ChangeState(m_states[PLAYER_CHASE_HIDE_SWITCH_ID]);
 								}
@@ -181,9 +181,9 @@ public partial class AIEnemy : MonoBehaviour {
 						m_chaseTimer -= fsmEvent.GetDeltaTime;
 						if (m_chaseTimer < 0.0f) {
 							if (UnityEngine.Random.value < 0.25f) {
-								ChangeState(m_states[(int)PhaseOnBattle.REST]);
+								ChangeState(m_states[(int)EState.CHASE_RUN]);
 							} else if (UnityEngine.Random.value < 0.5f) {
-								ChangeState(m_states[(int)PhaseOnBattle.CHASE_JUMP]);
+								ChangeState(m_states[(int)EState.CHASE_JUMP]);
 							} else {
 								ChangeState(m_states[PLAYER_HIDE_SWITCH_ID]);
 							}
@@ -221,38 +221,38 @@ public partial class AIEnemy : MonoBehaviour {
 										true, 0.25f, true, false, false, 0.0f);
 								m_timer = 0.0f;
 							} else {
-								ChangeState(m_states[(int)PhaseOnBattle.LOST_SIGHT]);
+								ChangeState(m_states[(int)EState.LOOK_AROUND]);
 							}
 						}
 					}
 					break;
 				}
-			case (int)CustomSignal.HIDE_OUT: {
-					ChangeState(m_states[(int)PhaseOnBattle.FOUND_SURPRISE_CLOSET]);
+			case (int)EventId.CLOSET_KNOW_REQUEST: {
+					ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
 					break;
 				}
-			case (int)CustomSignal.HIDE_FOUND: {
+			case (int)EventId.BED_KNOW_REQUEST: {
 					if (_CheckHideFoundSurprise()) {
 						if (m_hideObjType == 0) {
-							ChangeState(m_states[(int)PhaseOnBattle.FORCE_OUT_CLOSET]);
+							ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);
 						} else {
-							ChangeState(m_states[(int)PhaseOnBattle.FORCE_OUT_UNDER]);
+							ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CABINET]);
 						}
 					} else {
-						ChangeState(m_states[(int)PhaseOnBattle.FOUND_SURPRISE]);
+						ChangeState(m_states[(int)EState.HIDE_FOUND]);
 					}
 					break;
 				}
-			case (int)CustomSignal.KICK_OPEN: {
-					ChangeState(m_states[(int)PhaseOnBattle.FALL]);
+			case (int)EventId.VOMIT_START: {
+					ChangeState(m_states[(int)EState.VOMIT]);
 					break;
 				}
-			case (int)CustomSignal.KICK_WEAK: {
-					ChangeState(m_states[(int)PhaseOnBattle.FALL_WEAK]);
+			case (int)EventId.AVOID_LIGHT_REQUEST: {
+					ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);
 					break;
 				}
-			case (int)CustomSignal.SHOUT: {
-					ChangeState(m_states[(int)PhaseOnBattle.LOST_SIGHT]);
+			case (int)EventId.PLAYER_DEAD_EVENT: {
+					ChangeState(m_states[(int)EState.LOOK_AROUND]);
 					break;
 				}
 		}
@@ -265,7 +265,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateChaseJump(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)EventSignal.ENTRY: {
+			case (int)TinyFsmSignal.ENTER: {
 					//プレイヤーに注目.
 					m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
 					m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
@@ -286,17 +286,17 @@ public partial class AIEnemy : MonoBehaviour {
 					}
 					break;
 				}
-			case (int)EventSignal.EXIT: {
+			case (int)TinyFsmSignal.EXIT: {
 					m_npcUtil.DeleteLookAtTarget(0.5f);
 					m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
 					break;
 				}
-			case (int)EventSignal.UPDATE: {
+			case (int)TinyFsmSignal.UPDATE: {
 					if (m_navMeshStuckFlag) {
 						m_navMeshStuckFlag = false;
 						_StuckCommonAction();
 					} else if (_CheckStuck(fsmEvent.GetDeltaTime)) {
-						ChangeState(m_states[(int)PhaseOnBattle.LOST_SIGHT]);
+						ChangeState(m_states[(int)EState.LOOK_AROUND]);
 					} else {
 						float deltaTime = fsmEvent.GetDeltaTime;
 						_UpdateBreath(deltaTime, false, 1.0f);
@@ -310,7 +310,7 @@ public partial class AIEnemy : MonoBehaviour {
 							}
 							if (distance < m_attackDist) {
 								if (UnityEngine.Random.value < 0.25f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
-									ChangeState(m_states[(int)PhaseOnBattle.CLAW]);
+									ChangeState(m_states[(int)EState.THROW_ATTACK]);
 								} else {
 									ChangeState(m_states[PLAYER_CHASE_HIDE_SWITCH_ID]);
 								}
@@ -357,37 +357,37 @@ public partial class AIEnemy : MonoBehaviour {
 									true, 0.25f, true, false, false, 0.0f);
 							m_timer = 0.0f;
 						} else {
-							ChangeState(m_states[(int)PhaseOnBattle.LOST_SIGHT]);
+							ChangeState(m_states[(int)EState.LOOK_AROUND]);
 						}
 					}
 					break;
 				}
-			case (int)CustomSignal.HIDE_OUT: {
-					ChangeState(m_states[(int)PhaseOnBattle.FOUND_SURPRISE_CLOSET]);
+			case (int)EventId.CLOSET_KNOW_REQUEST: {
+					ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
 					break;
 				}
-			case (int)CustomSignal.HIDE_FOUND: {
+			case (int)EventId.BED_KNOW_REQUEST: {
 					if (_CheckHideFoundSurprise()) {
 						if (m_hideObjType == 0) {
-							ChangeState(m_states[(int)PhaseOnBattle.FORCE_OUT_CLOSET]);
+							ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);
 						} else {
-							ChangeState(m_states[(int)PhaseOnBattle.FORCE_OUT_UNDER]);
+							ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CABINET]);
 						}
 					} else {
-						ChangeState(m_states[(int)PhaseOnBattle.FOUND_SURPRISE]);
+						ChangeState(m_states[(int)EState.HIDE_FOUND]);
 					}
 					break;
 				}
-			case (int)CustomSignal.KICK_OPEN: {
-					ChangeState(m_states[(int)PhaseOnBattle.FALL]);
+			case (int)EventId.VOMIT_START: {
+					ChangeState(m_states[(int)EState.VOMIT]);
 					break;
 				}
-			case (int)CustomSignal.KICK_WEAK: {
-					ChangeState(m_states[(int)PhaseOnBattle.FALL_WEAK]);
+			case (int)EventId.AVOID_LIGHT_REQUEST: {
+					ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);
 					break;
 				}
-			case (int)CustomSignal.SHOUT: {
-					ChangeState(m_states[(int)PhaseOnBattle.LOST_SIGHT]);
+			case (int)EventId.PLAYER_DEAD_EVENT: {
+					ChangeState(m_states[(int)EState.LOOK_AROUND]);
 					break;
 				}
 		}
@@ -400,9 +400,9 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateDashJump(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)EventSignal.ENTRY: {
-					if (m_prevState != m_states[(int)PhaseOnBattle.TAUNT]) {
-						PlayVoice((int)Voice.SHOUT);
+			case (int)TinyFsmSignal.ENTER: {
+					if (m_prevState != m_states[(int)EState.BACK_STEP]) {
+						PlayVoice((int)AfterSnapVoiceId.BACK_STEP);
 					}
 					m_npcUtil.StopNpc();
 					m_animator.applyRootMotion = true;
@@ -411,13 +411,13 @@ public partial class AIEnemy : MonoBehaviour {
 					m_stateId = 0;
 					break;
 				}
-			case (int)EventSignal.EXIT: {
+			case (int)TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					m_animator.SetBool("DashJumpAttack", false);
 					_DisableAllAttackTriggers();
 					break;
 				}
-			case (int)EventSignal.UPDATE: {
+			case (int)TinyFsmSignal.UPDATE: {
 					float deltaTime = fsmEvent.GetDeltaTime;
 					m_controller.Move(m_transform.forward * m_dashJumpSpeed * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
 					Vector3 direction = m_playerTransform.position - m_transform.position;
@@ -432,11 +432,11 @@ public partial class AIEnemy : MonoBehaviour {
 									} else if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("AttackToIdleBattle")) {
 										int result = _IsNeedTurn(45.0f, m_playerTransform.position);
 										if (result == 0) {
-											ChangeState(m_states[(int)PhaseOnBattle.TURN_LEFT]);
+											ChangeState(m_states[(int)EState.TURN_LEFT]);
 										} else if (result == 1) {
-											ChangeState(m_states[(int)PhaseOnBattle.TURN_RIGHT]);
+											ChangeState(m_states[(int)EState.TURN_RIGHT]);
 										} else {
-											ChangeState(m_states[(int)PhaseOnBattle.SURPRISE]);
+											ChangeState(m_states[(int)EState.WALK_FRONT]);
 										}
 									} else if (m_animator.GetCurrentAnimatorStateInfo(0).IsName("DashJump") && !m_animator.IsInTransition(0) &&
 										_IsNeedTurn(30.0f, m_playerTransform.position) >= 0) {
@@ -458,11 +458,11 @@ public partial class AIEnemy : MonoBehaviour {
 								if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("StandupToIdleBattle")) {
 									int result = _IsNeedTurn(45.0f, m_playerTransform.position);
 									if (result == 0) {
-										ChangeState(m_states[(int)PhaseOnBattle.TURN_LEFT]);
+										ChangeState(m_states[(int)EState.TURN_LEFT]);
 									} else if (result == 1) {
-										ChangeState(m_states[(int)PhaseOnBattle.TURN_RIGHT]);
+										ChangeState(m_states[(int)EState.TURN_RIGHT]);
 									} else {
-										ChangeState(m_states[(int)PhaseOnBattle.SURPRISE]);
+										ChangeState(m_states[(int)EState.WALK_FRONT]);
 									}
 								}
 								break;
@@ -480,7 +480,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateAttack(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)EventSignal.ENTRY: {
+			case (int)TinyFsmSignal.ENTER: {
 					m_animator.applyRootMotion = true;
 					m_npcUtil.StopNpc();
 					m_animator.CrossFadeInFixedTime("Attack", 0.1f);
@@ -490,12 +490,12 @@ public partial class AIEnemy : MonoBehaviour {
 					m_attackTriggers[1].SetAttackData(m_attackDataClaw);
 					break;
 				}
-			case (int)EventSignal.EXIT: {
+			case (int)TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					_DisableAllAttackTriggers();
 					break;
 				}
-			case (int)EventSignal.UPDATE: {
+			case (int)TinyFsmSignal.UPDATE: {
 					Vector3 direction = m_playerTransform.position - m_transform.position;
 					direction.y = 0.0f;
 					Quaternion rotation = Quaternion.LookRotation(direction);
@@ -504,9 +504,9 @@ public partial class AIEnemy : MonoBehaviour {
 						if (UnityEngine.Random.value < 0.25f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
 							ChangeState(m_states[EXIST_SWITCH_ID]);
 						} else if (UnityEngine.Random.value < 0.75f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
-							ChangeState(m_states[(int)PhaseOnBattle.SURPRISE]);
+							ChangeState(m_states[(int)EState.WALK_FRONT]);
 						} else {
-							ChangeState(m_states[(int)PhaseOnBattle.TAUNT]);
+							ChangeState(m_states[(int)EState.BACK_STEP]);
 						}
 					}
 					break;
@@ -521,8 +521,8 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateJumpAttack(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)EventSignal.ENTRY: {
-					PlayVoice((int)Voice.ATTACK);
+			case (int)TinyFsmSignal.ENTER: {
+					PlayVoice((int)AfterSnapVoiceId.ATTACK);
 					m_npcUtil.StopNpc();
 					m_animator.applyRootMotion = true;
 					m_animator.CrossFadeInFixedTime("JumpAttack", 0.1f);
@@ -533,12 +533,12 @@ public partial class AIEnemy : MonoBehaviour {
 					m_moveSpeedFix = Mathf.Clamp01(Mathf.Max(MathExtension.Percentile(distance, 0.0f, m_jumpAttackDist), 0.3f) + 0.1f);
 					break;
 				}
-			case (int)EventSignal.EXIT: {
+			case (int)TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					_DisableAllAttackTriggers();
 					break;
 				}
-			case (int)EventSignal.UPDATE: {
+			case (int)TinyFsmSignal.UPDATE: {
 					float deltaTime = fsmEvent.GetDeltaTime;
 					m_controller.Move(m_transform.forward * m_jumpAttackSpeed * m_moveSpeedFix * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
 					Vector3 direction = m_playerTransform.position - m_transform.position;
@@ -548,13 +548,13 @@ public partial class AIEnemy : MonoBehaviour {
 					if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("JumpAttackToIdleBattle")) {
 						int result = _IsNeedTurn(45.0f, m_playerTransform.position);
 						if (result == 0) {
-							ChangeState(m_states[(int)PhaseOnBattle.TURN_LEFT]);
+							ChangeState(m_states[(int)EState.TURN_LEFT]);
 						} else if (result == 1) {
-							ChangeState(m_states[(int)PhaseOnBattle.TURN_RIGHT]);
+							ChangeState(m_states[(int)EState.TURN_RIGHT]);
 						} else if (UnityEngine.Random.value < 0.75f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
-							ChangeState(m_states[(int)PhaseOnBattle.SURPRISE]);
+							ChangeState(m_states[(int)EState.WALK_FRONT]);
 						} else {
-							ChangeState(m_states[(int)PhaseOnBattle.TAUNT]);
+							ChangeState(m_states[(int)EState.BACK_STEP]);
 						}
 					}
 					break;
@@ -569,7 +569,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateThrowAttack(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)EventSignal.ENTRY: {
+			case (int)TinyFsmSignal.ENTER: {
 					m_animator.applyRootMotion = true;
 					m_npcUtil.StopNpc();
 					m_animator.CrossFadeInFixedTime("ThrowAttack", 0.25f);
@@ -581,12 +581,12 @@ public partial class AIEnemy : MonoBehaviour {
 					m_attackTriggers[1].SetAttackData(m_attackDataThrow);
 					break;
 				}
-			case (int)EventSignal.EXIT: {
+			case (int)TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					_DisableAllAttackTriggers();
 					break;
 				}
-			case (int)EventSignal.UPDATE: {
+			case (int)TinyFsmSignal.UPDATE: {
 					float deltaTime = fsmEvent.GetDeltaTime;
 					_UpdateBreath(deltaTime, false, 1.0f);
 					Vector3 direction = m_playerTransform.position - m_transform.position;
@@ -597,15 +597,15 @@ public partial class AIEnemy : MonoBehaviour {
 						if (UnityEngine.Random.value < 0.25f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
 							ChangeState(m_states[EXIST_SWITCH_ID]);
 						} else if (UnityEngine.Random.value < 0.75f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
-							ChangeState(m_states[(int)PhaseOnBattle.SURPRISE]);
+							ChangeState(m_states[(int)EState.WALK_FRONT]);
 						} else {
-							ChangeState(m_states[(int)PhaseOnBattle.TAUNT]);
+							ChangeState(m_states[(int)EState.BACK_STEP]);
 						}
 					}
 					break;
 				}
-			case (int)CustomSignal.KICK_WEAK: {
-					ChangeState(m_states[(int)PhaseOnBattle.FALL_WEAK]);
+			case (int)EventId.AVOID_LIGHT_REQUEST: {
+					ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);
 					break;
 				}
 		}

@@ -133,7 +133,7 @@ public class UIMap : SingletonMonoBehaviour<UIMap>
             {
                 float speed = 1.0f;
                 if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() ==
-                    NsInputManager.ControllerType.MOUSE_KEYBOARD)
+                    NsInputManager.ControllerKind.MOUSE_KEYBOARD)
                 {
                     speed = m_zoomSpeedMouse;
                 }

@@ -314,7 +314,7 @@ public class UIBonusContents : SingletonMonoBehaviour<UIBonusContents>
                 {
                     rotateValue = -1.0f;
                 }
-                else if(NsInputManager.Instance.GetControllerKind() !=  NsInputManager.ControllerKind.Keyboard)
+                else if(NsInputManager.Instance.GetControllerKind() !=  NsInputManager.ControllerKind.MOUSE_KEYBOARD)
                 {
                     rotateValue = NsInputManager.Instance.GetAxis("CameraHorizontal");
                 }
@@ -325,7 +325,7 @@ public class UIBonusContents : SingletonMonoBehaviour<UIBonusContents>
                 if (!Mathf.Approximately(zoomValue, 0.0f))
                 {
                     float zoomSpeed = 1.0f;
-                    if(NsInputManager.Instance.GetControllerKind() == NsInputManager.ControllerKind.Keyboard)
+                    if(NsInputManager.Instance.GetControllerKind() == NsInputManager.ControllerKind.MOUSE_KEYBOARD)
                     {
                         zoomSpeed = m_zoomSpeedMouse;
                     }

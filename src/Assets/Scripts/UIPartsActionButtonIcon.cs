@@ -74,7 +74,7 @@ public class UIPartsActionButtonIcon : MonoBehaviour
             bool flag = false;
             string identifierName = "";
 
-            if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == NsInputManager.ControllerKind.kKeyboardMouse)
+            if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == NsInputManager.ControllerKind.MOUSE_KEYBOARD)
             {
                 for (int i = 0; i < 2; ++i)
                 {

@@ -363,7 +363,7 @@ public class UIMenu : SingletonMonoBehaviour<UIMenu>
                         }
 
                         //File、Map画面を閉じる
-                        if (NsInputManager.Instance.GetControllerKind() == NsInputManager.ControllerKind.Keyboard)
+                        if (NsInputManager.Instance.GetControllerKind() == NsInputManager.ControllerKind.MOUSE_KEYBOARD)
                         {
                             if (m_state == MenuState.File && NsInputManager.Instance.GetButtonDown("File"))
                             {

@@ -11,7 +11,7 @@ public partial class AIEnemy : MonoBehaviour
 	{
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.TINY_FSM_ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
                     playerData.m_variables_int[EVENT_MODE_VARIABLE_ID] = (int)e_EventMode.StepInRoom;
@@ -26,7 +26,7 @@ public partial class AIEnemy : MonoBehaviour
                     if (!m_animator.GetCurrentAnimatorStateInfo(0).IsTag("Idle")) m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                     break;
                 }
-            case (int)TinyFsmSignal.TINY_FSM_EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     if (SingletonMonoBehaviour<PlayerData>.Instance)
                     {
@@ -36,11 +36,11 @@ public partial class AIEnemy : MonoBehaviour
                     m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                     break;
                 }
-            case (int)TinyFsmSignal.TINY_FSM_UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_INSIDE_SECRET_ROOM_SWITCH_ID]) _UpdateBreath(deltaTime);
-                    else _UpdateBreath(deltaTime, ignore_rate: 1);
+                    else _UpdateBreath(deltaTime, volumeFix: 1);
                     break;
                 }
         }
@@ -51,7 +51,7 @@ public partial class AIEnemy : MonoBehaviour
 	{
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.TINY_FSM_ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
                     playerData.m_variables_int[EVENT_MODE_VARIABLE_ID] = (int)e_EventMode.StepInRoom_CanNotice;
@@ -66,7 +66,7 @@ public partial class AIEnemy : MonoBehaviour
                     if (!m_animator.GetCurrentAnimatorStateInfo(0).IsTag("Idle")) m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                     break;
                 }
-            case (int)TinyFsmSignal.TINY_FSM_EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     if (SingletonMonoBehaviour<PlayerData>.Instance)
                     {
@@ -76,18 +76,18 @@ public partial class AIEnemy : MonoBehaviour
                     m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                     break;
                 }
-            case (int)TinyFsmSignal.TINY_FSM_UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_INSIDE_SECRET_ROOM_SWITCH_ID]) _UpdateBreath(deltaTime);
-                    else _UpdateBreath(deltaTime, ignore_rate: 1);
+                    else _UpdateBreath(deltaTime, volumeFix: 1);
                     break;
                 }
-            case (int)TinyFsmSignal.TINY_FSM_CROSS_RAY_HIT:
+            case (int)EventId.INSIGHT_START:
                 {
                     if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID])
                     {
-                        ChangeState(m_states[(int)e_EnemyState.Alert]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                     break;
                 }
@@ -99,7 +99,7 @@ public partial class AIEnemy : MonoBehaviour
 	{
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.TINY_FSM_ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
                     playerData.m_switches[1] = false;
@@ -113,16 +113,16 @@ public partial class AIEnemy : MonoBehaviour
                     if (!m_animator.GetCurrentAnimatorStateInfo(0).IsTag("Idle")) m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                     break;
                 }
-            case (int)TinyFsmSignal.TINY_FSM_EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     m_lookBackTimer = Random.Range(m_lookBackInterval.x, m_lookBackInterval.y);
                     m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                     break;
                 }
-            case (int)TinyFsmSignal.TINY_FSM_UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
-                    _UpdateBreath(deltaTime, ignore_rate: 1);
+                    _UpdateBreath(deltaTime, volumeFix: 1);
                     break;
                 }
         }
@@ -133,7 +133,7 @@ public partial class AIEnemy : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-		case (int)TinyFsmSignal.TINY_FSM_ENTER:
+		case (int)TinyFsmSignal.ENTER:
 		{
 			var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
 			playerData.m_switches[1] = false;
@@ -147,7 +147,7 @@ public partial class AIEnemy : MonoBehaviour
 			m_animator.CrossFadeInFixedTime("IdleBattle", 0.5f);
 			break;
 		}
-		case (int)TinyFsmSignal.TINY_FSM_EXIT:
+		case (int)TinyFsmSignal.EXIT:
 			m_lookBackTimer = Random.Range(m_lookBackInterval.x, m_lookBackInterval.y);
 			m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
 			break;
@@ -167,11 +167,11 @@ public partial class AIEnemy : MonoBehaviour
 
     public void ForceEnter()
     {
-        if (m_fsmBehavior.GetCurrentState() == m_states[(int)e_EnemyState.Invisible])
+        if (m_fsmBehavior.GetCurrentState() == m_states[(int)EState.HIDE])
         {
             SingletonMonoBehaviour<PlayerData>.Instance.m_switches[9] = true;
             SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[1] = -1f;
-            ChangeState(m_states[(int)e_EnemyState.InnerShadow]);
+            ChangeState(m_states[(int)EState.ENTER]);
         }
     }
 
@@ -179,7 +179,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID])
         {
-            ChangeState(m_states[(int)e_EnemyState.Exit]);
+            ChangeState(m_states[(int)EState.EXIT]);
         }
     }
 
@@ -188,7 +188,7 @@ public partial class AIEnemy : MonoBehaviour
         if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID])
         {
             m_chasePos = m_playerTransform.position;
-            ChangeState(m_states[(int)e_EnemyState.Alert]);
+            ChangeState(m_states[(int)EState.CONTACT]);
         }
     }
 
@@ -204,7 +204,7 @@ public partial class AIEnemy : MonoBehaviour
             m_patrolPointIdPrev = 0;
             m_lookBackTimer = Random.Range(m_lookBackInterval.x, m_lookBackInterval.y);
             m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
-            ChangeState(m_states[(int)e_EnemyState.Idle]);
+            ChangeState(m_states[(int)EState.IDLE]);
         }
         else
         {
@@ -214,7 +214,7 @@ public partial class AIEnemy : MonoBehaviour
             }
             SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1] = false;
             SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = false;
-            ChangeState(m_states[(int)e_EnemyState.Invisible]);
+            ChangeState(m_states[(int)EState.HIDE]);
         }
     }
 
@@ -234,18 +234,18 @@ public partial class AIEnemy : MonoBehaviour
                     m_patrolGroupIdPrev = 7;
                     m_patrolPointId = 1;
                     m_patrolPointIdPrev = 1;
-                    ChangeState(m_states[(int)e_EnemyState.InnerShadow_FromOther]);
+                    ChangeState(m_states[(int)EState.ENTER]);
                 }
                 break;
             case 1:
                 {
-                    ChangeState(m_states[(int)e_EnemyState.InnerShadow_FromWideCondition]);
+                    ChangeState(m_states[(int)EState.KURA_ENTER_READY]);
                 }
                 break;
             case 2:
                 {
                     m_lookBackTimer = Random.Range(m_lookBackInterval.x, m_lookBackInterval.y);
-                    ChangeState(m_states[(int)e_EnemyState.CautionOtherRoom]);
+                    ChangeState(m_states[(int)EState.PATROL]);
                 }
                 break;
             case 3:
@@ -264,18 +264,18 @@ public partial class AIEnemy : MonoBehaviour
                     }
                     m_lookBackTimer = Random.Range(m_lookBackInterval.x, m_lookBackInterval.y);
                     m_breathTimer = 1f;
-                    ChangeState(m_states[(int)e_EnemyState.OutOfRhobyrinth]);
+                    ChangeState(m_states[(int)EState.PATROL]);
                 }
                 break;
             case 4:
                 {
-                    ChangeState(m_states[(int)e_EnemyState.LookPenetrateDoor]);
+                    ChangeState(m_states[(int)EState.PEEK_DOWN]);
                 }
                 break;
             case 5:
                 {
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[9] = false;
-                    ChangeState(m_states[(int)e_EnemyState.Invisible_UseRoar]);
+                    ChangeState(m_states[(int)EState.HIDE]);
                 }
                 break;
             case 6:
@@ -284,22 +284,22 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         SingletonMonoBehaviour<AudioManager>.Instance.StopVoice(null, null, "Enemy", 0f);
                     }
-                    ChangeState(m_states[(int)e_EnemyState.KeepWatch]);
+                    ChangeState(m_states[(int)EState.EVENT_IDLE]);
                 }
                 break;
             case 7:
                 {
-                    ChangeState(m_states[(int)e_EnemyState.RadarDown]);
+                    ChangeState(m_states[(int)EState.EVENT_IDLE_CAN_NOTICE]);
                 }
                 break;
             case 8:
                 {
-                    ChangeState(m_states[(int)e_EnemyState.ErrorOccurred]);
+                    ChangeState(m_states[(int)EState.EVENT_IDLE_NO_SAVE]);
                 }
                 break;
             case 9:
                 {
-                    ChangeState(m_states[(int)e_EnemyState.Alert]);
+                    ChangeState(m_states[(int)EState.CONTACT]);
                 }
                 break;
             case 10:
@@ -312,12 +312,12 @@ public partial class AIEnemy : MonoBehaviour
                     m_patrolPointId = 1;
                     m_patrolPointIdPrev = 1;
                     _ResetSwitches();
-                    ChangeState(m_states[(int)e_EnemyState.InnerShadow_FromOther]);
+                    ChangeState(m_states[(int)EState.ENTER]);
                 }
                 break;
             case 11:
                 {
-                    ChangeState(m_states[(int)e_EnemyState.Idle]);
+                    ChangeState(m_states[(int)EState.IDLE]);
                 }
                 break;
             case 12:
@@ -334,7 +334,7 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         m_chickObj.SetActive(true);
                     }
-                    ChangeState(m_states[(int)e_EnemyState.SaveRoomLowRate]);
+                    ChangeState(m_states[(int)EState.EVENT_IDLE_BATTLE_NO_SAVE]);
                 }
                 break;
             case 13:
@@ -344,7 +344,7 @@ public partial class AIEnemy : MonoBehaviour
                         if (m_patrolGroupIdPrev == 12 && m_patrolPointIdPrev == 0 && m_patrolGroupId == 10 && m_patrolPointId == 4)
                         {
                             m_patrolReverseFlag = !m_patrolReverseFlag;
-                            if (m_fsmBehavior.GetCurrentState() == m_states[(int)e_EnemyState.CautionOtherRoom])
+                            if (m_fsmBehavior.GetCurrentState() == m_states[(int)EState.PATROL])
                             {
                                 m_npcUtil.StopNpc();
                             }
@@ -355,7 +355,7 @@ public partial class AIEnemy : MonoBehaviour
                         if (m_patrolGroupIdPrev == 28 && m_patrolPointIdPrev == 4 && m_patrolGroupId == 28 && m_patrolPointId == 5)
                         {
                             m_patrolReverseFlag = !m_patrolReverseFlag;
-                            if (m_fsmBehavior.GetCurrentState() == m_states[(int)e_EnemyState.CautionOtherRoom])
+                            if (m_fsmBehavior.GetCurrentState() == m_states[(int)EState.PATROL])
                             {
                                 m_npcUtil.StopNpc();
                             }
@@ -421,7 +421,7 @@ public partial class AIEnemy : MonoBehaviour
                 m_chickObj.SetActive(true);
             }
         }
-        else if (m_volumeRate < 0.75f || m_hideEndTimer > 0f || Random.value <= m_fastWalkProbability || m_prevState == m_states[(int)e_EnemyState.OuterShadow])
+        else if (m_volumeRate < 0.75f || m_hideEndTimer > 0f || Random.value <= m_fastWalkProbability || m_prevState == m_states[(int)EState.ENTER])
         {
             if (m_npcUtil.MoveNpc(vector, m_walkFrontParam.m_speed, m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration))
                 m_recoveryPos = m_transform.position;
@@ -645,12 +645,12 @@ public partial class AIEnemy : MonoBehaviour
         int num = _IsNeedTurn(45f, m_playerTransform.position);
         if (num == 0)
         {
-            ChangeState(m_states[(int)e_EnemyState.CautionPre_TurnLeft]);
+            ChangeState(m_states[(int)EState.TURN_LEFT]);
             return;
         }
         if (num == 1)
         {
-            ChangeState(m_states[(int)e_EnemyState.CautionPre_TurnRight]);
+            ChangeState(m_states[(int)EState.TURN_RIGHT]);
             return;
         }
         int num2 = CheckInsight();
@@ -661,10 +661,10 @@ public partial class AIEnemy : MonoBehaviour
             {
                 if (Random.value < 0.25f)
                 {
-                    ChangeState(m_states[(int)e_EnemyState.AttackPre_ArmSwing]);
+                    ChangeState(m_states[(int)EState.THROW_ATTACK]);
                     return;
                 }
-                ChangeState(m_states[(int)e_EnemyState.AttackPre]);
+                ChangeState(m_states[(int)EState.ATTACK]);
                 return;
             }
             if (num3 < m_jumpAttackDist && !SingletonMonoBehaviour<PlayerData>.Instance.m_switches[DENY_JUMP_ATTACK_SWITCH_ID])
@@ -673,18 +673,18 @@ public partial class AIEnemy : MonoBehaviour
                 to.y = 0f;
                 if (Vector3.Angle(m_transform.forward, to) <= m_jumpAttackAngle)
                 {
-                    ChangeState(m_states[(int)e_EnemyState.JumpAttackPre]);
+                    ChangeState(m_states[(int)EState.JUMP_ATTACK]);
                     return;
                 }
             }
         }
         if (Random.value < 0.5f)
         {
-            ChangeState(m_states[(int)e_EnemyState.CautionLook_Near]);
+            ChangeState(m_states[(int)EState.WALK_FRONT]);
         }
         else
         {
-            ChangeState(m_states[(int)e_EnemyState.CautionLook_Back]);
+            ChangeState(m_states[(int)EState.BACK_STEP]);
         }
     }
 

@@ -248,7 +248,7 @@ public class PlayerData : SingletonMonoBehaviour<PlayerData> {
             m_footstepId = _player.GetComponent<FootstepPlayer>().GetFootstepId();
         }
         //カメラの角度を取得
-        CameraControl _mainCameraControl = SingletonMonoBehaviour<TemporaryData>.Instance.m_mainCameraControl;
+        MainCameraControl _mainCameraControl = SingletonMonoBehaviour<TemporaryData>.Instance.m_mainCameraControl;
         if(_mainCameraControl){
             m_cameraRot = _mainCameraControl.GetCameraRot();
         }

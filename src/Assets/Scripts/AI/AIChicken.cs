@@ -158,7 +158,7 @@ public class AIChicken : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case BaseAIState.ESignal.UPDATE:                //!< アップデート
+            case TinyFsmSignal.UPDATE:                //!< アップデート
                 {
                     if (PlayerData.Instance.m_switches[m_deadSwitchId])
                     {// 今まで死んでいたらすぐに死んでいる姿勢になる
@@ -176,19 +176,19 @@ public class AIChicken : MonoBehaviour
 
                     break;
                 }
-            case BaseAIState.ESignal.ENTER:                 //!< エンター
+            case TinyFsmSignal.ENTER:                 //!< エンター
                 {
                     break;
                 }
-            case BaseAIState.ESignal.INITIALIZE:
+            case TinyFsmSignal.INITIALIZE:
                 {
                     break;
                 }
-            case BaseAIState.ESignal.FIXED_UPDATE:          //!< フィックスドアップデート
+            case TinyFsmSignal.FIXED_UPDATE:          //!< フィックスドアップデート
                 {
                     break;
                 }
-            case BaseAIState.ESignal.EXIT:                  //!< イグジット
+            case TinyFsmSignal.EXIT:                  //!< イグジット
                 {
                     break;
                 }
@@ -206,7 +206,7 @@ public class AIChicken : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case BaseAIState.ESignal.ENTER:                 //!< エンター
+            case TinyFsmSignal.ENTER:                 //!< エンター
                 {
                     m_stateTimer = Random.Range(m_idleTime.x, m_idleTime.y);
 
@@ -218,7 +218,7 @@ public class AIChicken : MonoBehaviour
 
                     break;
                 }
-            case BaseAIState.ESignal.UPDATE:                //!< アップデート
+            case TinyFsmSignal.UPDATE:                //!< アップデート
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -264,7 +264,7 @@ public class AIChicken : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case BaseAIState.ESignal.ENTER:                 //!< エンター
+            case TinyFsmSignal.ENTER:                 //!< エンター
                 {
                     m_stateTimer = Random.Range(m_walkTime.x, m_walkTime.y);
                     m_moveTimer = 0f;
@@ -277,7 +277,7 @@ public class AIChicken : MonoBehaviour
 
                     break;
                 }
-            case BaseAIState.ESignal.UPDATE:                //!< アップデート
+            case TinyFsmSignal.UPDATE:                //!< アップデート
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -314,7 +314,7 @@ public class AIChicken : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case BaseAIState.ESignal.ENTER:                 //!< エンター
+            case TinyFsmSignal.ENTER:                 //!< エンター
                 {
                     m_moveTimer = 0f;
                     m_animator.CrossFadeInFixedTime("Damage", 0.1f);
@@ -330,7 +330,7 @@ public class AIChicken : MonoBehaviour
                     AudioManager.Instance.PlaySe(m_kickFlipSound.clip, m_kickFlipSound.volume, m_kickFlipSound.pitch, m_transform, 2f, 8f);
                     break;
                 }
-            case BaseAIState.ESignal.UPDATE:                //!< アップデート
+            case TinyFsmSignal.UPDATE:                //!< アップデート
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     m_moveTimer += 2f * deltaTime;
@@ -366,7 +366,7 @@ public class AIChicken : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case BaseAIState.ESignal.ENTER:                 //!< エンター
+            case TinyFsmSignal.ENTER:                 //!< エンター
                 {
                     m_moveTimer = 0f;
                     m_animator.CrossFadeInFixedTime("Dead", 0.1f);
@@ -385,7 +385,7 @@ public class AIChicken : MonoBehaviour
                     AudioManager.Instance.PlaySe(m_kickFlipSound.clip, m_kickFlipSound.volume, m_kickFlipSound.pitch, m_transform, 2f, 8f);
                     break;
                 }
-            case BaseAIState.ESignal.UPDATE:                //!< アップデート
+            case TinyFsmSignal.UPDATE:                //!< アップデート
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     m_moveTimer += 2f * deltaTime;
@@ -421,7 +421,7 @@ public class AIChicken : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case BaseAIState.ESignal.ENTER:                 //!< エンター
+            case TinyFsmSignal.ENTER:                 //!< エンター
                 {
                     // 死亡フラグを立てて死亡座標姿勢を保存する
                     PlayerData.Instance.m_switches[m_deadSwitchId] = true;
@@ -436,15 +436,15 @@ public class AIChicken : MonoBehaviour
                     m_animator.Play("DeadEnd");
                     break;
                 }
-            case BaseAIState.ESignal.UPDATE:                //!< アップデート
+            case TinyFsmSignal.UPDATE:                //!< アップデート
                 {
                     break;
                 }
-            case BaseAIState.ESignal.FIXED_UPDATE:          //!< フィックスドアップデート
+            case TinyFsmSignal.FIXED_UPDATE:          //!< フィックスドアップデート
                 {
                     break;
                 }
-            case BaseAIState.ESignal.EXIT:                  //!< イグジット
+            case TinyFsmSignal.EXIT:                  //!< イグジット
                 {
                     break;
                 }

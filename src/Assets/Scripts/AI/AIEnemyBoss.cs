@@ -66,6 +66,22 @@ public class AIEnemyBoss : MonoBehaviour
         EVENT_IDLE_NO_SAVE
     }
 
+    // ユーザーイベント(ステートマシンのシグナルと重ならないよう100から)
+    public enum UserEvent
+    {
+        PLAYER_DEAD_START = 100,
+        HANG_ROPE,
+        PILE_COMPLETE,
+        IMPACT_ATTACK,
+        VOMIT,
+        ANI_JUMP_START,
+        // 以下は送られない
+        IDLE_EXTEND,
+        MOVE_EXTEND,
+        ATTACK_EXTEND,
+        SHOUT_EXTEND,
+    }
+
     [System.Serializable]
     public class MoveParam
     {
@@ -502,17 +518,17 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (!SingletonMonoBehaviour<TemporaryData>.Instance.m_isChangeSceneBlackOut)
                 {
                     m_vomitTimer = UnityEngine.Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                     ChangeState(m_states[(int)EState.HIDE]);
                 }
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 break;
             default:
                 break;
@@ -525,7 +541,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.GetNavMeshAgent().enabled = false;
                 m_controller.enabled = false;
@@ -534,7 +550,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_chickObj.SetActive(false);
                 m_bonusContentsManager.ResetBonusContents();
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.GetNavMeshAgent().enabled = true;
                 m_controller.enabled = true;
                 m_animator.enabled = true;
@@ -546,7 +562,7 @@ public class AIEnemyBoss : MonoBehaviour
                 }
                 m_bonusContentsManager.UpdateBonusContents();
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 break;
             default:
                 break;
@@ -559,7 +575,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                 m_npcUtil.StopNpc();
                 m_npcUtil.GetNavMeshAgent().enabled = false;
@@ -570,7 +586,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_chickObj.SetActive(false);
                 m_bonusContentsManager.ResetBonusContents();
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.GetNavMeshAgent().enabled = true;
                 m_controller.enabled = true;
                 m_animator.enabled = true;
@@ -583,7 +599,7 @@ public class AIEnemyBoss : MonoBehaviour
                 }
                 m_bonusContentsManager.UpdateBonusContents();
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[BATTLE_SWITCH_ID])
                 {
                     ChangeState(m_states[(int)EState.EVENT_IDLE_NO_SAVE]);
@@ -598,7 +614,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = true;
                 m_animator.applyRootMotion = false;
                 m_npcUtil.StopNpc();
@@ -608,7 +624,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.Play("F_Shout", FACIAL_LAYER_ID);
                 m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 if (m_isShouting)
@@ -617,7 +633,7 @@ public class AIEnemyBoss : MonoBehaviour
                     m_shoutTimer = 0.0f;
                 }
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ShoutToIdleBattle"))
                 {
                     ChangeState(m_states[(int)EState.IMPACT_ATTACK]);
@@ -632,7 +648,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
                 float enemyRunSpeedFixForEnter = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyRunSpeedFix;
@@ -652,11 +668,11 @@ public class AIEnemyBoss : MonoBehaviour
                     m_navMeshStuckFlag = true;
                 }
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (m_navMeshStuckFlag)
                 {
                     m_navMeshStuckFlag = false;
@@ -748,7 +764,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
                 float enemyRunSpeedFixForEnter = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyRunSpeedFix;
@@ -767,11 +783,11 @@ public class AIEnemyBoss : MonoBehaviour
                     m_navMeshStuckFlag = true;
                 }
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (m_navMeshStuckFlag)
                 {
                     m_navMeshStuckFlag = false;
@@ -856,7 +872,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 if (m_prevState != m_states[(int)EState.BACK_STEP])
                 {
                     PlayVoice(4);
@@ -867,12 +883,12 @@ public class AIEnemyBoss : MonoBehaviour
                 m_attackTriggers[0].SetAttackData(m_attackDataClaw);
                 m_stateId = 0;
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_animator.SetBool("DashJumpAttack", false);
                 _DisableAllAttackTriggers();
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     m_controller.Move(m_transform.forward * m_dashJumpSpeed * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
@@ -965,7 +981,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_animator.applyRootMotion = true;
                 m_npcUtil.StopNpc();
                 m_animator.CrossFadeInFixedTime("Attack", 0.1f);
@@ -974,11 +990,11 @@ public class AIEnemyBoss : MonoBehaviour
                 m_attackTriggers[0].SetAttackData(m_attackDataClaw);
                 m_attackTriggers[1].SetAttackData(m_attackDataClaw);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 _DisableAllAttackTriggers();
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     // 対象方向へ旋回
                     Vector3 dirToTarget = m_playerTransform.position - m_transform.position;
@@ -1011,7 +1027,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 PlayVoice(3);
                 m_npcUtil.StopNpc();
                 m_animator.applyRootMotion = true;
@@ -1022,11 +1038,11 @@ public class AIEnemyBoss : MonoBehaviour
                 float d = Vector3.Distance(m_playerTransform.position, m_transform.position);
                 m_moveSpeedFix = Mathf.Clamp01(Mathf.Max(MathExtension.Percentile(d, 0.0f, m_jumpAttackDist), 0.30f) + 0.1f);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 _DisableAllAttackTriggers();
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     m_controller.Move(m_transform.forward * m_jumpAttackSpeed * m_moveSpeedFix * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
@@ -1070,7 +1086,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 PlayVoice(6);
                 m_npcUtil.StopNpc();
                 m_animator.CrossFadeInFixedTime("AttackBreakBegin", 0.1f);
@@ -1086,7 +1102,7 @@ public class AIEnemyBoss : MonoBehaviour
                     m_pileTransform = null;
                 }
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 _DisableAllAttackTriggers();
                 m_pileFlag = false;
                 if (SingletonMonoBehaviour<PlayerData>.Instance)
@@ -1094,7 +1110,7 @@ public class AIEnemyBoss : MonoBehaviour
                     m_impactAttackTimer = UnityEngine.Random.Range(m_impactAttackInterval[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].x, m_impactAttackInterval[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].y);
                 }
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     m_controller.Move(m_transform.forward * m_impactAttackSpeed * m_moveSpeedFix * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
@@ -1145,7 +1161,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_animator.applyRootMotion = true;
                 m_npcUtil.StopNpc();
                 m_animator.CrossFadeInFixedTime("ThrowAttack", 0.25f);
@@ -1156,11 +1172,11 @@ public class AIEnemyBoss : MonoBehaviour
                 m_attackTriggers[0].SetAttackData(m_attackDataThrow);
                 m_attackTriggers[1].SetAttackData(m_attackDataThrow);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 _DisableAllAttackTriggers();
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -1204,7 +1220,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 SingletonMonoBehaviour<TemporaryData>.Instance.m_playerControl.BeginExternalThrowHold(m_throwPlayerHeadTransform, m_throwEnemyHeadTransform);
                 SingletonMonoBehaviour<TemporaryData>.Instance.m_playerControl.PlayHoldVoice();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 2.0f);
@@ -1217,10 +1233,10 @@ public class AIEnemyBoss : MonoBehaviour
                 DOTween.To(() => m_throwHoldVolume.weight, (x) => m_throwHoldVolume.weight = x, 1.0f, 3.0f).SetEase(Ease.InOutBounce);
                 m_timer = 4.0f;
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 float deltaTime = fsmEvent.GetDeltaTime;
                 _UpdateBreath(deltaTime);
                 m_throwHoldRadialBlur.radius.value = 0.85f + Mathf.Sin(Time.timeSinceLevelLoad * 8.0f) * 0.15f;
@@ -1247,7 +1263,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_animator.applyRootMotion = true;
                 m_animator.CrossFadeInFixedTime("Throw", 0.5f);
                 m_throwHoldVolume.weight = 1.0f;
@@ -1256,10 +1272,10 @@ public class AIEnemyBoss : MonoBehaviour
                     m_throwHoldVolume.gameObject.SetActive(false);
                 });
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ThrowToIdleBattle"))
                 {
                     ChangeState(m_states[(int)EState.THROW_ROAR]);
@@ -1274,7 +1290,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic);
                 // モーション変更
@@ -1282,10 +1298,10 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
                 m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
                 {
                     ChangeState(m_states[(int)EState.WALK_FRONT]);
@@ -1303,7 +1319,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_animator.applyRootMotion = true;
                 m_animator.CrossFadeInFixedTime("ThrowFinish", 0.5f);
                 m_throwHoldVolume.weight = 1.0f;
@@ -1312,11 +1328,11 @@ public class AIEnemyBoss : MonoBehaviour
                     m_throwHoldVolume.gameObject.SetActive(false);
                 });
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_controller.enabled = true;
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     Vector3 dir = m_playerTransform.position - m_transform.position;
@@ -1342,7 +1358,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
                 m_animator.applyRootMotion = true;
@@ -1350,11 +1366,11 @@ public class AIEnemyBoss : MonoBehaviour
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine);
                 m_animator.CrossFadeInFixedTime("TurnL", 0.25f);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_animator.applyRootMotion = false;
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -1380,7 +1396,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
                 m_animator.applyRootMotion = true;
@@ -1388,11 +1404,11 @@ public class AIEnemyBoss : MonoBehaviour
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine);
                 m_animator.CrossFadeInFixedTime("TurnR", 0.25f);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_animator.applyRootMotion = false;
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -1417,7 +1433,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.10f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
@@ -1445,11 +1461,11 @@ public class AIEnemyBoss : MonoBehaviour
                     m_navMeshStuckFlag = true;
                 }
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (m_navMeshStuckFlag)
                 {
                     m_navMeshStuckFlag = false;
@@ -1559,7 +1575,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 PlayVoice(4);
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
@@ -1568,12 +1584,12 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("BackStep", CHASE_SET_DESTINATION_INTERVAL);
                 m_stateId = 0;
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 m_animator.applyRootMotion = false;
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     // 対象方向へ旋回
@@ -1615,7 +1631,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic);
                 m_npcUtil.DeleteLookAtTarget(0.25f);
@@ -1624,10 +1640,10 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
                 m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
                 {
                     // 攻撃発動判定
@@ -1661,18 +1677,18 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_animator.applyRootMotion = true;
                 m_animator.CrossFadeInFixedTime("Vomit", 0.5f);
                 m_animator.Play("F_Vomit", FACIAL_LAYER_ID);
                 m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_vomitTimer = UnityEngine.Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("VomitToIdle"))
                 {
                     int needTurn = _IsNeedTurn(45.0f, m_playerTransform.position);
@@ -1699,7 +1715,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 // 戦闘終了処理
                 m_animator.SetBool("OnBattle", false);
                 m_npcUtil.StopNpc();
@@ -1708,9 +1724,9 @@ public class AIEnemyBoss : MonoBehaviour
                     m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                 }
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 break;
         }
 
@@ -1721,7 +1737,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
@@ -1729,14 +1745,14 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("BackStep", CHASE_SET_DESTINATION_INTERVAL);
                 m_audioPlayer.SetVolumeRate(0.0f);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 m_animator.applyRootMotion = false;
                 m_controller.enabled = true;
                 m_audioPlayer.SetVolumeRate(1.0f);
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     // 対象方向へ旋回
@@ -1770,7 +1786,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
@@ -1778,13 +1794,13 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("BackStep", CHASE_SET_DESTINATION_INTERVAL);
                 m_audioPlayer.SetVolumeRate(0.0f);
                 break;
-            case (int)Signal.EXIT:
+            case (int)TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 m_animator.applyRootMotion = false;
                 m_audioPlayer.SetVolumeRate(1.0f);
                 break;
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     // 対象方向へ旋回
@@ -1808,7 +1824,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.UPDATE:
+            case (int)TinyFsmSignal.UPDATE:
                 if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PILE_COMPLETE_END_SWITCH_ID])
                 {
                     int needTurn = _IsNeedTurn(45.0f, m_playerTransform.position);
@@ -1835,7 +1851,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.ENTER:
+            case (int)TinyFsmSignal.ENTER:
                 m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                 break;
         }
@@ -2188,8 +2204,8 @@ public class AIEnemyBoss : MonoBehaviour
             float p = MathExtension.Percentile(dist, m_impactAttackCameraShakeDistanceRange.x, m_impactAttackCameraShakeDistanceRange.y);
             float pos = Mathf.Lerp(m_impactAttackCameraShakePosRange.x, m_impactAttackCameraShakePosRange.y, p);
             float rot = Mathf.Lerp(m_impactAttackCameraShakeRotRange.x, m_impactAttackCameraShakeRotRange.y, p);
-            SingletonMonoBehaviour<TemporaryData>.Instance.m_mainCameraControl.ShakeCameraPosition(m_impactAttackCameraShakeDuration, pos, m_impactAttackCameraShakeVibrato);
-            SingletonMonoBehaviour<TemporaryData>.Instance.m_mainCameraControl.ShakeCameraRotation(m_impactAttackCameraShakeDuration, rot, m_impactAttackCameraShakeVibrato);
+            SingletonMonoBehaviour<TemporaryData>.Instance.m_mainCameraControl.ShakeCameraPosition(m_impactAttackCameraShakeDuration, pos, m_impactAttackCameraShakeVibrato, true);
+            SingletonMonoBehaviour<TemporaryData>.Instance.m_mainCameraControl.ShakeCameraRotation(m_impactAttackCameraShakeDuration, rot, m_impactAttackCameraShakeVibrato, true);
             SingletonMonoBehaviour<NsInputManager>.Instance.PlayVibration(p * 0.5f, 0.5f, NsInputManager.VibrationMotorType.BOTH);
         }
         m_hangRopeController.AttackShake();

@@ -463,7 +463,7 @@ public partial class AIEnemy : MonoBehaviour
     // アニメ関連：ジャンプ開始アニメの終了を受信
     public void AniJumpStart()
     {
-        TinyFsmEvent e = TinyFsmEvent.CreateUserEvent(106);
+        TinyFsmEvent e = TinyFsmEvent.CreateUserEvent((int)EventId.ANI_JUMP_START);
         m_fsmBehavior.Dispatch(e);
     }
 
@@ -709,13 +709,13 @@ public partial class AIEnemy : MonoBehaviour
         }
         else if (m_breathTimer < 0.0f)
         {
-            if (!m_animator.IsInTransition((int)ELayerType.VOICE))
+            if (!m_animator.IsInTransition(FACIAL_BREATH_LAYER_ID))
             {
-                if (m_animator.GetCurrentAnimatorStateInfo((int)ELayerType.VOICE).IsName("Empty"))
+                if (m_animator.GetCurrentAnimatorStateInfo(FACIAL_BREATH_LAYER_ID).IsName("Empty"))
                 {
-                    if (!m_animator.IsInTransition((int)ELayerType.FACE))
+                    if (!m_animator.IsInTransition(FACIAL_LAYER_ID))
                     {
-                        if (m_animator.GetCurrentAnimatorStateInfo((int)ELayerType.FACE).IsName("Empty"))
+                        if (m_animator.GetCurrentAnimatorStateInfo(FACIAL_LAYER_ID).IsName("Empty"))
                         {
                             m_breathTimer = Random.Range(m_voiceBreathIdleInterval.x, m_voiceBreathIdleInterval.y);
                             int voiceSet = SingletonMonoBehaviour<SystemData>.Instance.m_variables[VOICE_SYSTEM_VARIABLE_ID];
@@ -729,7 +729,7 @@ public partial class AIEnemy : MonoBehaviour
                                 false, "Enemy",
                                 AudioManager.AudioSourcePriorityType.Medium,
                                 false, true, 0, 0.0f);
-                            m_animator.CrossFadeInFixedTime("F_Breath", 0.5f, (int)ELayerType.VOICE);
+                            m_animator.CrossFadeInFixedTime("F_Breath", 0.5f, FACIAL_BREATH_LAYER_ID);
                         }
                     }
                 }
@@ -1050,5 +1050,54 @@ public partial class AIEnemy : MonoBehaviour
         EVENT_IDLE_CAN_NOTICE = 53,
         EVENT_IDLE_NO_SAVE = 54,
         EVENT_IDLE_BATTLE_NO_SAVE = 55,
+    }
+
+    // ユーザーイベント(ステートマシンのシグナルと重ならないよう100から)
+    public enum EventId
+    {
+        PLAYER_DEAD_EVENT = 100,
+        AVOID_LIGHT_REQUEST = 101,
+        INSIGHT_START = 102,
+        CLOSET_KNOW_REQUEST = 103,
+        BED_KNOW_REQUEST = 104,
+        VOMIT_START = 105,
+        ANI_JUMP_START = 106,
+        // 以下は送られない
+        SOUND = 107,
+        COUGH = 108,
+        CRY = 109,
+        THROUGH_HOLE = 110,
+        THROUGH_GLASS = 111,
+        COLLIDE_JOINT = 112,
+        COLLIDE_JOINT_MOVE = 113,
+    }
+
+    // イベントモード(EVENT_MODE_VARIABLE_IDの値)
+    public enum e_EventMode
+    {
+        None = 0,
+        StepInRoom = 1,
+        StepInRoom_CanNotice = 2,
+    }
+
+    // ボイスID(PlayVoiceの引数)
+    public enum AfterSnapVoiceId
+    {
+        ATTACK = 3,
+        BACK_STEP = 4,
+        CONFUSION = 8,
+        AVOID_LIGHT = 9,
+    }
+
+    // ボイスの優先度
+    public enum VoicePriority
+    {
+        BREATH = 0,
+    }
+
+    // 隠れ場所の種類(m_hideObjType)
+    public enum HideType
+    {
+        CLOSET = 0,
     }
 }

@@ -8,9 +8,9 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[HIDE_SWITCH_ID] = false;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = false;
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID] = false;
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
@@ -26,13 +26,13 @@ public partial class AIEnemy : MonoBehaviour
                     m_npcUtil.GeneratePath(pos);
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     m_animator.applyRootMotion = false;
                     break;
                 }
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -145,11 +145,11 @@ public partial class AIEnemy : MonoBehaviour
                                 //Npcが予期せず奇麗に前向きから動かなくなったらIdelBattleに戻る
                                 if (_CheckStuck(fsmEvent.GetDeltaTime) == true)
                                 {
-                                    ChangeState(m_states[(int)State.IdleBattle]);
+                                    ChangeState(m_states[(int)EState.EXIT_TURN]);
                                 }
                                 else if (m_npcUtil.IsMoving() == false)
                                 {
-                                    ChangeState(m_states[(int)State.IdleBattle]);
+                                    ChangeState(m_states[(int)EState.EXIT_TURN]);
                                 }
                                 break;
                             }
@@ -180,7 +180,7 @@ public partial class AIEnemy : MonoBehaviour
                                 //Npcが予期せず奇麗に前向きから動かなくなったらIdelBattleに戻る
                                 if (_CheckStuck(fsmEvent.GetDeltaTime) == true)
                                 {
-                                    ChangeState(m_states[(int)State.IdleBattle]);
+                                    ChangeState(m_states[(int)EState.EXIT_TURN]);
                                 }
                                 else
                                 {
@@ -195,7 +195,7 @@ public partial class AIEnemy : MonoBehaviour
 
                                     if (m_npcUtil.IsMoving() == false)
                                     {
-                                        ChangeState(m_states[(int)State.IdleBattle]);
+                                        ChangeState(m_states[(int)EState.EXIT_TURN]);
                                     }
                                 }
                                 break;
@@ -207,12 +207,12 @@ public partial class AIEnemy : MonoBehaviour
                     }
                     break;
                 }
-            case SR.CheckEvent:
+            case (int)EventId.INSIGHT_START:
                 {
                     if (m_timer < 0.0f)
                     {
                         int playerInSight = CheckInsight();
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[INBEAM_SWITCH_ID] == true)
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[APPEAR_PERMIT_SWITCH_ID] == true)
                         {
                             if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID] == true)
                             {
@@ -222,12 +222,12 @@ public partial class AIEnemy : MonoBehaviour
                                     if (playerInSight >= 2)
                                     {
                                         SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
-                                        ChangeState(m_states[(int)State.Peek]);
+                                        ChangeState(m_states[(int)EState.PEEK]);
                                     }
                                     else
                                     {
                                         SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
-                                        ChangeState(m_states[(int)State.PeekReady]);
+                                        ChangeState(m_states[(int)EState.PEEK_READY]);
                                     }
                                 }
                             }
@@ -235,7 +235,7 @@ public partial class AIEnemy : MonoBehaviour
                             else if (playerInSight >= 2 && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                             {
                                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
-                                ChangeState(m_states[(int)State.ChaseReady]);
+                                ChangeState(m_states[(int)EState.CONTACT]);
                             }
                             else
                             {
@@ -244,7 +244,7 @@ public partial class AIEnemy : MonoBehaviour
                                 m_soundDetectTransform.position = Camera.main.transform.position;
                                 m_animator.SetBool("OnBattle", false);
                                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
-                                ChangeState(m_states[(int)State.Investigate]);
+                                ChangeState(m_states[(int)EState.SIGHT_DETECT]);
                             }
                         }
                         else
@@ -254,7 +254,7 @@ public partial class AIEnemy : MonoBehaviour
                                 if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                                 {
                                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
-                                    ChangeState(m_states[(int)State.ChaseReady]);
+                                    ChangeState(m_states[(int)EState.CONTACT]);
                                 }
                             }
                         }
@@ -271,9 +271,9 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[HIDE_SWITCH_ID] = false;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = false;
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID] = false;
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
@@ -304,17 +304,17 @@ public partial class AIEnemy : MonoBehaviour
                     m_attackTriggers[2].SetEnable(true);
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     break;
                 }
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     //Npcが予期せず奇麗に前向きから動かなくなったらIdelBattleに戻る
                     if (_CheckStuck(fsmEvent.GetDeltaTime) == true)
                     {
-                        ChangeState(m_states[(int)State.IdleBattle]);
+                        ChangeState(m_states[(int)EState.EXIT_TURN]);
                     }
                     else
                     {
@@ -336,18 +336,18 @@ public partial class AIEnemy : MonoBehaviour
 
                         if (m_npcUtil.IsMoving() == false)
                         {
-                            ChangeState(m_states[(int)State.IdleBattle]);
+                            ChangeState(m_states[(int)EState.EXIT_TURN]);
                         }
                     }
                     break;
                 }
-            case SR.CheckEvent:
+            case (int)EventId.INSIGHT_START:
                 {
                     if (m_timer < 0.0f)
                     {
                         if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID] == false)
                         {
-                            ChangeState(m_states[(int)State.ChaseReady]);
+                            ChangeState(m_states[(int)EState.CONTACT]);
                         }
                     }
                     break;
@@ -362,7 +362,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     int turnDir = _IsNeedTurn(30f, m_entrancePoints[m_entranceId].m_point.position + m_entrancePoints[m_entranceId].m_point.forward);
@@ -387,12 +387,12 @@ public partial class AIEnemy : MonoBehaviour
                     }
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     m_animator.applyRootMotion = false;
                     break;
                 }
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -400,11 +400,11 @@ public partial class AIEnemy : MonoBehaviour
                         || (m_animator.GetAnimatorTransitionInfo(0).IsUserName("TurnToIdle") == true)
                         || (m_animator.GetAnimatorTransitionInfo(0).IsUserName("TurnToIdleBattle") == true))
                     {
-                        ChangeState(m_states[(int)State.Exit]);
+                        ChangeState(m_states[(int)EState.EXIT_JUMP]);
                     }
                     break;
                 }
-            case SR.CheckEvent:
+            case (int)EventId.INSIGHT_START:
                 break;
         }
 
@@ -415,24 +415,24 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     m_animator.CrossFadeInFixedTime("Jump", 0.1f);
                     break;
                 }
-            case SR.Jump:
+            case (int)EventId.ANI_JUMP_START:
                 {
                     Vector3 currentPos = m_entrancePoints[m_entranceId].m_point.position + m_entrancePoints[m_entranceId].m_point.forward * m_jumpDist;
-                    m_transform.DOJump(currentPos, m_jumpHeight, 1, m_jumpDuration).OnComplete(() => ChangeState(m_states[(int)State.Move]));
+                    m_transform.DOJump(currentPos, m_jumpHeight, 1, m_jumpDuration).OnComplete(() => ChangeState(m_states[(int)EState.HIDE]));
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 break;
-            case SR.ThroughHole:
+            case (int)EventId.THROUGH_HOLE:
                 break;
-            case SR.ThroughGlass:
+            case (int)EventId.THROUGH_GLASS:
                 break;
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 break;
         }
 
@@ -443,7 +443,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     m_animator.CrossFadeInFixedTime("Jump", 0.1f);
@@ -453,12 +453,12 @@ public partial class AIEnemy : MonoBehaviour
                     m_stateId = 0;
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     break;
                 }
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     switch (m_stateId)
                     {
@@ -475,7 +475,7 @@ public partial class AIEnemy : MonoBehaviour
                         case 2:
                             if (m_animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 0.5f)
                             {
-                                if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[HIDE_SWITCH_ID] == true)
+                                if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] == true)
                                 {
                                     if (UnityEngine.Random.value < 0.5f)
                                     {
@@ -483,26 +483,26 @@ public partial class AIEnemy : MonoBehaviour
                                         //隠れた後の待機方向によって状態を変える
                                         if (turnDir == 0)
                                         {
-                                            ChangeState(m_states[(int)State.ThroughHoleTurnL]);
+                                            ChangeState(m_states[(int)EState.TURN_LEFT]);
                                         }
                                         else if (turnDir == 1)
                                         {
-                                            ChangeState(m_states[(int)State.ThroughHoleTurnR]);
+                                            ChangeState(m_states[(int)EState.TURN_RIGHT]);
                                         }
                                         else
                                         {
-                                            ChangeState(m_states[(int)State.ThroughHoleStraight]);
+                                            ChangeState(m_states[(int)EState.WALK_FRONT]);
                                         }
                                     }
                                     else
                                     {
                                         if (UnityEngine.Random.value < 0.5f)
                                         {
-                                            ChangeState(m_states[(int)State.FrontGlassReady]);
+                                            ChangeState(m_states[(int)EState.ROAR]);
                                         }
                                         else
                                         {
-                                            ChangeState(m_states[(int)State.SideGlassReady]);
+                                            ChangeState(m_states[(int)EState.BACK_STEP]);
                                         }
                                     }
                                 }
@@ -511,12 +511,12 @@ public partial class AIEnemy : MonoBehaviour
                                     //プレイヤに見えていない場合は逃げていく
                                     if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] == false)
                                     {
-                                        ChangeState(m_states[(int)State.Exit]);
+                                        ChangeState(m_states[(int)EState.EXIT_JUMP]);
                                     }
                                     else
                                     {
                                         m_enterFlag = true;
-                                        ChangeState(m_states[(int)State.Patrol]);
+                                        ChangeState(m_states[(int)EState.LOOK_AROUND]);
                                     }
                                 }
                             }
@@ -525,7 +525,7 @@ public partial class AIEnemy : MonoBehaviour
                     break;
                 }
             //着地走行移行
-            case SR.Jump:
+            case (int)EventId.ANI_JUMP_START:
                 {
                     //アニメーションと同期が取れずｚれてしまう場合はアニメーションイベントのSR_Jump後に設定する
                     m_transform.DOJump(m_jumpPos, 3.1f, 1, 1f)
@@ -536,9 +536,9 @@ public partial class AIEnemy : MonoBehaviour
                         });
                     break;
                 }
-            case SR.ThroughHole:
+            case (int)EventId.THROUGH_HOLE:
                 break;
-            case SR.ThroughGlass:
+            case (int)EventId.THROUGH_GLASS:
                 break;
         }
 
@@ -549,7 +549,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     m_animator.CrossFadeInFixedTime("ThroughHole", 0.1f);
@@ -560,18 +560,18 @@ public partial class AIEnemy : MonoBehaviour
                     m_attackTriggers[3].SetAttackData(m_attackDataExitCharge);
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     break;
                 }
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("StandupToIdleBattle") == true)
                     {
                         if (SingletonMonoBehaviour<TemporaryData>.Instance.m_playerControl.IsDead() == true)
                         {
-                            ChangeState(m_states[(int)State.Exit]);
+                            ChangeState(m_states[(int)EState.EXIT_JUMP]);
                         }
                         else
                         {
@@ -579,22 +579,22 @@ public partial class AIEnemy : MonoBehaviour
                             //隠れた後の待機方向によって状態を変える
                             if (turnDir == 0)
                             {
-                                ChangeState(m_states[(int)State.ThroughHoleTurnL]);
+                                ChangeState(m_states[(int)EState.TURN_LEFT]);
                             }
                             else if (turnDir == 1)
                             {
-                                ChangeState(m_states[(int)State.ThroughHoleTurnR]);
+                                ChangeState(m_states[(int)EState.TURN_RIGHT]);
                             }
                             else
                             {
-                                ChangeState(m_states[(int)State.ThroughHoleStraight]);
+                                ChangeState(m_states[(int)EState.WALK_FRONT]);
                             }
                         }
                     }
                     break;
                 }
             //着地走行移行
-            case SR.Jump:
+            case (int)EventId.ANI_JUMP_START:
                 {
                     m_transform.DOMove(m_transform.position + m_transform.forward * 2.1f, 0.33f).SetEase(Ease.OutSine);
                     break;
@@ -608,7 +608,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     m_animator.CrossFadeInFixedTime("ThroughGlass", 0.1f);
@@ -619,13 +619,13 @@ public partial class AIEnemy : MonoBehaviour
                     m_stateId = 0;
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     m_animator.applyRootMotion = false;
                     break;
                 }
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     switch (m_stateId)
                     {
@@ -635,17 +635,17 @@ public partial class AIEnemy : MonoBehaviour
                             {
                                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("StandupGlassToIdleBattle") == true)
                                 {
-                                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[HIDE_SWITCH_ID] == true)
+                                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] == true)
                                     {
                                         if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID] == true)
                                         {
-                                            if (m_prevState == m_states[(int)State.Peek])
+                                            if (m_prevState == m_states[(int)EState.PEEK])
                                             {
-                                                ChangeState(m_states[(int)State.Peek]);
+                                                ChangeState(m_states[(int)EState.PEEK]);
                                             }
                                             else
                                             {
-                                                ChangeState(m_states[(int)State.PeekApproach]);
+                                                ChangeState(m_states[(int)EState.HIDE_FOUND]);
                                             }
                                         }
                                         else if (UnityEngine.Random.value < 0.5f)
@@ -653,46 +653,46 @@ public partial class AIEnemy : MonoBehaviour
                                             int turnDir = _IsNeedTurn(45f, m_playerTransform.position);
                                             if (turnDir == 0)
                                             {
-                                                ChangeState(m_states[(int)State.ThroughHoleTurnL]);
+                                                ChangeState(m_states[(int)EState.TURN_LEFT]);
                                             }
                                             else if (turnDir == 1)
                                             {
-                                                ChangeState(m_states[(int)State.ThroughHoleTurnR]);
+                                                ChangeState(m_states[(int)EState.TURN_RIGHT]);
                                             }
                                             else
                                             {
-                                                ChangeState(m_states[(int)State.ThroughHoleStraight]);
+                                                ChangeState(m_states[(int)EState.WALK_FRONT]);
                                             }
                                         }
                                         else if (UnityEngine.Random.value < 0.5f)
                                         {
-                                            ChangeState(m_states[(int)State.FrontGlassReady]);
+                                            ChangeState(m_states[(int)EState.ROAR]);
                                         }
                                         else
                                         {
-                                            ChangeState(m_states[(int)State.SideGlassReady]);
+                                            ChangeState(m_states[(int)EState.BACK_STEP]);
                                         }
                                     }
                                     else if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] == false)
                                     {
-                                        ChangeState(m_states[(int)State.Exit]);
+                                        ChangeState(m_states[(int)EState.EXIT_JUMP]);
                                     }
-                                    else if (m_prevState == m_states[(int)State.Chase])
+                                    else if (m_prevState == m_states[(int)EState.CHASE_RUN])
                                     {
-                                        ChangeState(m_states[(int)State.Chase]);
+                                        ChangeState(m_states[(int)EState.CHASE_RUN]);
                                     }
-                                    else if (m_prevState == m_states[(int)State.ChaseSearch])
+                                    else if (m_prevState == m_states[(int)EState.CHASE_JUMP])
                                     {
-                                        ChangeState(m_states[(int)State.ChaseSearch]);
+                                        ChangeState(m_states[(int)EState.CHASE_JUMP]);
                                     }
-                                    else if (m_prevState == m_states[(int)State.Peek])
+                                    else if (m_prevState == m_states[(int)EState.PEEK])
                                     {
-                                        ChangeState(m_states[(int)State.Peek]);
+                                        ChangeState(m_states[(int)EState.PEEK]);
                                     }
                                     else
                                     {
                                         m_enterFlag = true;
-                                        ChangeState(m_states[(int)State.Patrol]);
+                                        ChangeState(m_states[(int)EState.LOOK_AROUND]);
                                     }
                                 }
                                 break;
@@ -701,7 +701,7 @@ public partial class AIEnemy : MonoBehaviour
                     break;
                 }
             //着地走行移行
-            case SR.Jump:
+            case (int)EventId.ANI_JUMP_START:
                 {
                     m_transform.DOJump(m_jumpPos, -0.05f, 1, 0.7f);
                     m_stateId++;
@@ -716,11 +716,11 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     m_transform.gameObject.layer = 26;
                     m_insightObj.SetActive(false);
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[HIDE_SWITCH_ID] = false;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
                     m_rangeSensor.gameObject.SetActive(true);
@@ -731,11 +731,11 @@ public partial class AIEnemy : MonoBehaviour
                     m_animator.Play("PeekReady");
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 break;
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 break;
-            case SR.CheckEvent:
+            case (int)EventId.INSIGHT_START:
                 break;
         }
 
@@ -746,9 +746,9 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[HIDE_SWITCH_ID] = true;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = true;
                     m_fovCollider.Length = 100f;
                     m_rangeSensor.gameObject.SetActive(false);
                     m_chaseRangeSensor.gameObject.SetActive(true);
@@ -758,15 +758,15 @@ public partial class AIEnemy : MonoBehaviour
                     m_breathTimer = 1f;
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 break;
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
                     break;
                 }
-            case SR.CheckEvent:
+            case (int)EventId.INSIGHT_START:
                 break;
         }
 
@@ -777,14 +777,14 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 0.5f);
                     m_animator.CrossFadeInFixedTime("PeekDown", 0.25f);
                     _ResetSwitches();
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     m_npcUtil.DeleteLookAtTarget(2f);
                     m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 0.5f);
@@ -792,14 +792,14 @@ public partial class AIEnemy : MonoBehaviour
                     m_insightObj.SetActive(true);
                     break;
                 }
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
 
                     if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("PeekStandupToIdleBattle") == true)
                     {
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[HIDE_SWITCH_ID] == true)
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] == true)
                         {
                             m_chaseDuration = 0f;
                             m_outSightTimer = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyOutSightTime;
@@ -807,27 +807,27 @@ public partial class AIEnemy : MonoBehaviour
                             int turnDir = _IsNeedTurn(45f, m_playerTransform.position);
                             if (turnDir == 0)
                             {
-                                ChangeState(m_states[(int)State.ThroughHoleTurnL]);
+                                ChangeState(m_states[(int)EState.TURN_LEFT]);
                             }
                             else if (turnDir == 1)
                             {
-                                ChangeState(m_states[(int)State.ThroughHoleTurnR]);
+                                ChangeState(m_states[(int)EState.TURN_RIGHT]);
                             }
                             else
                             {
-                                ChangeState(m_states[(int)State.ThroughHoleStraight]);
+                                ChangeState(m_states[(int)EState.WALK_FRONT]);
                             }
                         }
                         else
                         {
                             m_patrolGroupId = 14;
                             m_patrolPointId = 3;
-                            ChangeState(m_states[(int)State.Patrol]);
+                            ChangeState(m_states[(int)EState.LOOK_AROUND]);
                         }
                     }
                     break;
                 }
-            case SR.CheckEvent:
+            case (int)EventId.INSIGHT_START:
                 break;
         }
 
@@ -838,9 +838,9 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[HIDE_SWITCH_ID] = false;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
                     m_rangeSensor.gameObject.SetActive(true);
@@ -855,16 +855,16 @@ public partial class AIEnemy : MonoBehaviour
                     m_timer = 2.0f;
                     break;
                 }
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     m_timer -= fsmEvent.GetDeltaTime;
                     if(m_timer < 0.0f)
                     {
-                        ChangeState(m_states[(int)State.KuraEnterJump]);
+                        ChangeState(m_states[(int)EState.KURA_ENTER_JUMP]);
                     }
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 break;
         }
         return TinyFsmState.End();
@@ -879,7 +879,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)Signal.Enter:
+            case (int)TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     m_animator.CrossFadeInFixedTime("Jump", 0.1f);
@@ -889,12 +889,12 @@ public partial class AIEnemy : MonoBehaviour
                     m_stateId = 0;
                     break;
                 }
-            case (int)Signal.Exit:
+            case (int)TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     break;
                 }
-            case (int)Signal.Update:
+            case (int)TinyFsmSignal.UPDATE:
                 {
                     switch (m_stateId)
                     {
@@ -912,11 +912,11 @@ public partial class AIEnemy : MonoBehaviour
                             {
                                 if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] == false)
                                 {
-                                    ChangeState(m_states[(int)State.Exit]);
+                                    ChangeState(m_states[(int)EState.EXIT_JUMP]);
                                 }
                                 else
                                 {
-                                    ChangeState(m_states[(int)State.ChaseReady]);
+                                    ChangeState(m_states[(int)EState.CONTACT]);
                                 }
                             }
                             break;
@@ -924,7 +924,7 @@ public partial class AIEnemy : MonoBehaviour
                     break;
                 }
             //着地走行移行
-            case SR.Jump:
+            case (int)EventId.ANI_JUMP_START:
                 {
                     //アニメーションと同期が取れずズレてしまう場合はアニメーションイベントのSR_Jump後に設定する
                     m_transform.DOJump(new Vector3(50.5f, 10.9f, 17.25f), 3.1f, 1, 1f)
@@ -935,9 +935,9 @@ public partial class AIEnemy : MonoBehaviour
                         });
                     break;
                 }
-            case SR.ThroughHole:
+            case (int)EventId.THROUGH_HOLE:
                 break;
-            case SR.ThroughGlass:
+            case (int)EventId.THROUGH_GLASS:
                 break;
         }
 

@@ -985,15 +985,15 @@ public class PlayerControl : MonoBehaviour
 
                     if(NsInputManager.Instance.GetButtonDown("Menu") == true)
                     {
-                        UIMenu.Instance.Show(UIMenu.Mode.TOP);
+                        UIMenu.Instance.Show((int)UIMenu.MenuCategory.Inventory);
                     }
                     else if(NsInputManager.Instance.GetButtonDown("Map") == true)
                     {
-                        UIMenu.Instance.Show(UIMenu.Mode.MAP);
+                        UIMenu.Instance.Show((int)UIMenu.MenuCategory.Map);
                     }
                     else if(NsInputManager.Instance.GetButtonDown("File") == true)
                     {
-                        UIMenu.Instance.Show(UIMenu.Mode.FILE);
+                        UIMenu.Instance.Show((int)UIMenu.MenuCategory.File);
                     }
                     else if(NsInputManager.Instance.GetButtonDown("Action") == true)
                     {
@@ -1186,15 +1186,15 @@ public class PlayerControl : MonoBehaviour
                 {
                     if(NsInputManager.Instance.GetButtonDown("Menu") == true)
                     {
-                        UIMenu.Instance.Show(UIMenu.Mode.TOP);
+                        UIMenu.Instance.Show((int)UIMenu.MenuCategory.Inventory);
                     }
                     else if(NsInputManager.Instance.GetButtonDown("Map") == true)
                     {
-                        UIMenu.Instance.Show(UIMenu.Mode.MAP);
+                        UIMenu.Instance.Show((int)UIMenu.MenuCategory.Map);
                     }
                     else if(NsInputManager.Instance.GetButtonDown("File") == true)
                     {
-                        UIMenu.Instance.Show(UIMenu.Mode.FILE);
+                        UIMenu.Instance.Show((int)UIMenu.MenuCategory.File);
                     }
                     else if(NsInputManager.Instance.GetButtonDown("Recovery") == true)
                     {
@@ -1341,7 +1341,7 @@ public class PlayerControl : MonoBehaviour
                     Transform cameraTransform = TemporaryData.Instance.m_mainCameraControl.transform;
                     Vector3 pos = cameraTransform.position + (cameraTransform.up * Random.Range(-0.1f, 0.1f)) + (cameraTransform.right * Random.Range(-0.1f, 0.1f));
                     Vector3 rot = new Vector3(0.0f, Random.Range(-180.0f, 180.0f), 0.0f);
-                    EffectControl effectControl = EffectManager.Instance.PlayEffect(17, pos, Quaternion.Euler(rot), DataTable.TimeType.GameTime);
+                    EffectController effectControl = EffectManager.Instance.PlayEffect(17, pos, Quaternion.Euler(rot), DataTable.TimeType.GameTime);
                     effectControl.gameObject.GetComponent<BFX_BloodSettings>().GroundHeight = m_transform.position.y;
 
                     GameObject ragDoll = Instantiate(m_isLayDeath == true ? m_deadDollLayPrefab : m_deadDollPrefab, m_transform.position, Quaternion.Euler(0.0f, TemporaryData.Instance.m_mainCameraControl.transform.eulerAngles.y, (m_isLayDeath == true ? Random.Range(-15.0f, 15.0f) : 0.0f)));
@@ -2270,7 +2270,7 @@ public class PlayerControl : MonoBehaviour
         Transform cameraTransform = TemporaryData.Instance.m_mainCameraControl.transform;
         Vector3 pos = cameraTransform.position + (cameraTransform.up * Random.Range(-0.25f, 0.25f)) + (cameraTransform.right * Random.Range(-0.25f, 0.25f));
         Vector3 rot = new Vector3(0.0f, cameraTransform.eulerAngles.y - 90.0f + Random.Range(-15.0f, 15.0f), 0.0f);
-        EffectControl effectControl = EffectManager.Instance.PlayEffect(Random.Range(10, 17), pos, Quaternion.Euler(rot), DataTable.TimeType.GameTime);
+        EffectController effectControl = EffectManager.Instance.PlayEffect(Random.Range(10, 17), pos, Quaternion.Euler(rot), DataTable.TimeType.GameTime);
 
         effectControl.gameObject.GetComponent<BFX_BloodSettings>().GroundHeight = m_transform.position.y;
 

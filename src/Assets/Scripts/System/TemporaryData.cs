@@ -209,7 +209,7 @@ public class TemporaryData : SingletonMonoBehaviour<TemporaryData>
         // カーソル表示時に強制ポインタ表示.
         if (m_isShowMouseCursor)
         {
-            if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == ControllerKind.Mouse)
+            if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == NsInputManager.ControllerKind.MOUSE_KEYBOARD)
             {
                 Cursor.lockState = CursorLockMode.Confined;
                 Cursor.visible = true;

@@ -156,7 +156,7 @@ public class UILoadSave : SingletonMonoBehaviour<UILoadSave>
                         m_keepMouseCursorOk = true,
                         m_keepShowingOk = false,
                     };
-                    UIConfirm.Instance.ShowConfirm(CONFIRM_HEADER_TEXT[m_selectSlotId], "SYS_CONFIRM_SAVE_DELETE_COMPLETE", confirmParam);
+                    UIConfirm.Instance.ShowConfirm(CONFIRM_HEADER_TEXT[m_selectSlotId], "SYS_CONFIRM_SAVE_DELETE_COMPLETE", confirmParam, true);
                 }
                 else if (m_isSave)
                 {
@@ -167,7 +167,7 @@ public class UILoadSave : SingletonMonoBehaviour<UILoadSave>
                 else
                 {
                     m_loadFlag = true;
-                    SceneChanger.Instance.LoadGame(m_selectSlotId - 1, Ease.Linear, 0.5f);
+                    SceneChanger.Instance.LoadGame(m_selectSlotId - 1, Ease.Linear, 0.5f, Color.black, true, false);
                 }
             }
             else if (TemporaryData.Instance.m_confirmStatus == TemporaryData.ConfirmStatus.OK)
@@ -424,7 +424,7 @@ public class UILoadSave : SingletonMonoBehaviour<UILoadSave>
             }
             else
             {
-                UIConfirm.Instance.ShowConfirm(CONFIRM_HEADER_TEXT[slot], "SYS_CONFIRM_SAVE_NEW", confirmParam);
+                UIConfirm.Instance.ShowConfirm(CONFIRM_HEADER_TEXT[slot], "SYS_CONFIRM_SAVE_NEW", confirmParam, true);
             }
         }
         else
@@ -559,7 +559,7 @@ public class UILoadSave : SingletonMonoBehaviour<UILoadSave>
             m_keepMouseCursorOk = true,
             m_keepShowingOk = false,
         };
-        UIConfirm.Instance.ShowConfirm(CONFIRM_HEADER_TEXT[m_selectSlotId], "SYS_CONFIRM_SAVE_COMPLETE", confirmParam);
+        UIConfirm.Instance.ShowConfirm(CONFIRM_HEADER_TEXT[m_selectSlotId], "SYS_CONFIRM_SAVE_COMPLETE", confirmParam, true);
 
         m_saveFlag = false;
     }

@@ -1,4 +1,3 @@
-using NsInput;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -122,7 +122,7 @@ public class UITutorialSimple : SingletonMonoBehaviour<UITutorialSimple>
             Destroy(child.gameObject);
         }
 
-        if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == NsInputManager.ControllerKind.MouseKeyboard)
+        if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == NsInputManager.ControllerKind.MOUSE_KEYBOARD)
         {
             foreach (GameObject icon in m_tutorials[(int)type].m_mouseKeyboardIcons)
             {

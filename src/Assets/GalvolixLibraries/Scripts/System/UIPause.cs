@@ -320,7 +320,7 @@ public class UIPause : SingletonMonoBehaviour<UIPause> {
                 SingletonMonoBehaviour<TemporaryData>.Instance.ResetControlLock(TemporaryData.ControlLockType.PLAYER);
                 SingletonMonoBehaviour<TemporaryData>.Instance.ResetControlLock(TemporaryData.ControlLockType.CAMERA);
                 if (m_eventSkipSettings.m_eventSkipType == EventSkipSettings.EventSkipType.ChangeScene) {
-                    SingletonMonoBehaviour<SceneChanger>.instance.ChangeScene(m_eventSkipSettings.m_sceneName, Ease.Linear, 0.5f, Color.black, null, 0f, 0f, null, 0f, 0f, m_eventSkipSettings.m_showIndicator, m_eventSkipSettings.m_stopBgm, m_eventSkipSettings.m_playerPos, m_eventSkipSettings.m_playerRot, m_eventSkipSettings.m_cameraRot);
+                    SingletonMonoBehaviour<SceneChanger>.Instance.ChangeScene(m_eventSkipSettings.m_sceneName, Ease.Linear, 0.5f, Color.black, null, 0f, 0f, null, 0f, 0f, m_eventSkipSettings.m_showIndicator, m_eventSkipSettings.m_stopBgm, m_eventSkipSettings.m_playerPos, m_eventSkipSettings.m_playerRot, m_eventSkipSettings.m_cameraRot);
                 } else if(m_eventSkipSettings.m_eventSkipType == EventSkipSettings.EventSkipType.SkipTimeline) {
                     StartCoroutine(_TimelineSkip());
                 }

@@ -17,7 +17,7 @@ public class SoundDetectionTest : MonoBehaviour
     /// <summary>
     /// 効果音検知時に呼び出されるメソッド
     /// </summary>
-    public void SoundDetection(Vector3 point)
+    public void MesSoundDetection(Vector3 point)
     {
         Debug.Log(point);
     }

@@ -13,9 +13,9 @@ public partial class AIEnemy : MonoBehaviour
     private void Update()
     {
         var state = m_fsmBehavior.GetCurrentState();
-        if (state == m_states[(int)State.INACTIVE] ||
-            state == m_states[(int)State.INIT] ||
-            state == m_states[(int)State.HIDE])
+        if (state == m_states[(int)EState.INACTIVE] ||
+            state == m_states[(int)EState.INIT] ||
+            state == m_states[(int)EState.HIDE])
         {
             return;
         }
@@ -24,25 +24,25 @@ public partial class AIEnemy : MonoBehaviour
         var delta = Time.deltaTime;
 
         float sqrDistance = 9999.0f;
-        if (state == m_states[(int)State.IDLE] ||
-            state == m_states[(int)State.LOOK_AROUND] ||
-            state == m_states[(int)State.STILL] ||
-            state == m_states[(int)State.TURN_LEFT_START] ||
-            state == m_states[(int)State.TURN_RIGHT_START] ||
-            state == m_states[(int)State.FIND_LOOK] ||
-            state == m_states[(int)State.SUSPICIOUS] ||
-            state == m_states[(int)State.LOST_LOOK] ||
-            state == m_states[(int)State.CHASE_PLAY] ||
-            state == m_states[(int)State.GRAB_MISS] ||
-            state == m_states[(int)State.VOMIT] ||
-            state == m_states[(int)State.CHASE_TO_HIDE_START] ||
-            state == m_states[(int)State.HIDE_LOOK] ||
-            state == m_states[(int)State.ENTER_FIND_IDLE] ||
-            state == m_states[(int)State.ESCAPE_FLOOR_SET])
+        if (state == m_states[(int)EState.IDLE] ||
+            state == m_states[(int)EState.LOOK_AROUND] ||
+            state == m_states[(int)EState.PATROL] ||
+            state == m_states[(int)EState.PATROL_TURN_LEFT] ||
+            state == m_states[(int)EState.PATROL_TURN_RIGHT] ||
+            state == m_states[(int)EState.PATROL_LOOK_BACK] ||
+            state == m_states[(int)EState.SIGHT_DETECT] ||
+            state == m_states[(int)EState.SOUND_DETECT] ||
+            state == m_states[(int)EState.CHASE_RUN] ||
+            state == m_states[(int)EState.THROW_ATTACK] ||
+            state == m_states[(int)EState.VOMIT] ||
+            state == m_states[(int)EState.HIDE_RESEARCH] ||
+            state == m_states[(int)EState.HIDE_FOUND] ||
+            state == m_states[(int)EState.ENTER] ||
+            state == m_states[(int)EState.EXIT])
         {
             sqrDistance = m_transform.position.SqrDistance(m_playerTransform.position);
         }
-        SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.SQR_DISTANCE_VARIABLE_ID] = sqrDistance;
+        SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] = sqrDistance;
 
         float heightDif = Mathf.Abs(m_transform.position.y - m_playerTransform.position.y);
 
@@ -50,20 +50,20 @@ public partial class AIEnemy : MonoBehaviour
         var rate = Mathf.Lerp(m_volumeFixRate.x, m_volumeFixRate.y, heightPercent);
         m_volumeRate = rate;
 
-        SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.HEIGHT_DIFFERENCE_VARIABLE_ID] = heightDif;
+        SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[HEIGHT_DIFFERENCE_VARIABLE_ID] = heightDif;
 
         m_audioPlayer.SetVolumeRate(m_volumeRate);
         foreach (var x in m_footstepPlayers) { x.SetVolumeRate(m_volumeRate); }
 
-        if (state == m_states[(int)State.LOOK_AROUND] ||
-            state == m_states[(int)State.FIND_LOOK] ||
-            (m_isShouting && state == m_states[(int)State.SPOT_LOOK]))
+        if (state == m_states[(int)EState.LOOK_AROUND] ||
+            state == m_states[(int)EState.PATROL_LOOK_BACK] ||
+            (m_isShouting && state == m_states[(int)EState.CONTACT]))
         {
             var lookPosition = m_sightSensorTarget.position;
             lookPosition.y = m_sightSensor.transform.position.y;
             m_sightSensor.transform.LookAt(lookPosition);
         }
-        else if (state == m_states[(int)State.SUSPICIOUS])
+        else if (state == m_states[(int)EState.SIGHT_DETECT])
         {
             var lookPosition = m_sightSensorTarget2.position;
             lookPosition.y = m_sightSensor.transform.position.y;
@@ -88,7 +88,7 @@ public partial class AIEnemy : MonoBehaviour
             }
             else
             {
-                if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.PLAYER_HIDE_SWITCH_ID])
+                if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID])
                 {
                     if (CheckInsight() >= 1)
                     {
@@ -156,7 +156,7 @@ public partial class AIEnemy : MonoBehaviour
                 }
             }
 
-            if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_CHASE_SWITCH_ID])
+            if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID])
             {
                 if (m_dbgChasePosObj) { m_dbgChasePosObj.transform.position = m_chasePos; }
 
@@ -240,32 +240,32 @@ public partial class AIEnemy : MonoBehaviour
     private void FixedUpdate()
     {
         var state = m_fsmBehavior.GetCurrentState();
-        if (state == m_states[(int)State.INACTIVE] ||
-            state == m_states[(int)State.INIT] ||
-            state == m_states[(int)State.HIDE])
+        if (state == m_states[(int)EState.INACTIVE] ||
+            state == m_states[(int)EState.INIT] ||
+            state == m_states[(int)EState.HIDE])
         {
             return;
         }
 
         // ドアチェック
-        if (state == m_states[(int)State.STILL] ||
-            state == m_states[(int)State.CHASE_PLAY])
+        if (state == m_states[(int)EState.PATROL] ||
+            state == m_states[(int)EState.CHASE_RUN])
         {
             _CheckOpenDoor(0.5f);
         }
-        else if (state == m_states[(int)State.TAKE_OFF_ATTACK_RUSH] ||
-                 (state == m_states[(int)State.ESCAPE_FLOOR_SET] && m_stateId == 3))
+        else if (state == m_states[(int)EState.CHASE_JUMP] ||
+                 (state == m_states[(int)EState.EXIT] && m_stateId == 3))
         {
             _CheckOpenDoor(0.5f);
         }
         else if (
-                 state == m_states[(int)State.ESCAPE_IDLE] ||
-                 state == m_states[(int)State.TAKE_OFF_ATTACK_LOOK] ||
-                 state == m_states[(int)State.GRAB_MISS] ||
-                 state == m_states[(int)State.CHASE_TO_HIDE_START] ||
-                 state == m_states[(int)State.HIDE_LOOK] ||
-                 (state == m_states[(int)State.ESCAPE_FLOOR_SET] && m_stateId == 5) ||
-                 state == m_states[(int)State.JUMP_ATTACK])
+                 state == m_states[(int)EState.DASH_JUMP] ||
+                 state == m_states[(int)EState.ATTACK] ||
+                 state == m_states[(int)EState.THROW_ATTACK] ||
+                 state == m_states[(int)EState.HIDE_RESEARCH] ||
+                 state == m_states[(int)EState.HIDE_FOUND] ||
+                 (state == m_states[(int)EState.EXIT] && m_stateId == 5) ||
+                 state == m_states[(int)EState.JUMP_ATTACK])
         {
             _CheckOpenDoor(1.0f);
         }
@@ -285,16 +285,16 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsm.UserSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_CHASE_SWITCH_ID] = false;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                     // 警戒度はリフレッシュ
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[(int)VARIABLE_ID.TENSION_BGM_COUNT_VARIABLE_ID] = 0;
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[(int)VARIABLE_ID.TENSION_BGM_DENY_COUNT_VARIABLE_ID] = 0;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[TENSION_BGM_COUNT_VARIABLE_ID] = 0;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[TENSION_BGM_DENY_COUNT_VARIABLE_ID] = 0;
                 }
                 break;
 
-            case TinyFsm.UserSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     if (!SingletonMonoBehaviour<TemporaryData>.Instance.m_isChangeSceneBlackOut)
                     {
@@ -303,10 +303,10 @@ public partial class AIEnemy : MonoBehaviour
                         m_vomitTimer = UnityEngine.Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                         m_callTimer = UnityEngine.Random.Range(m_voiceCallInterval.x, m_voiceCallInterval.y);
 
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_EXIST_SWITCH_ID])
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID])
                         {
                             _SetVisible(true);
-                            if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[(int)VARIABLE_ID.CHICKEN_COUNT_VARIABLE_ID] == 3)
+                            if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == 3)
                             {
                                 m_chickObj.SetActive(true);
                             }
@@ -332,31 +332,31 @@ public partial class AIEnemy : MonoBehaviour
                             m_patrolReverseFlag = (UnityEngine.Random.value < 0.5f ? true : false);
 
                             // イベントモードによって敵の初期行動を変える
-                            var mode = SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[(int)VARIABLE_ID.EVENT_MODE_VARIABLE_ID];
+                            var mode = SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[EVENT_MODE_VARIABLE_ID];
                             if (mode == 1)
                             {
                                 // イベント1の時はシャワー待機行動
-                                ChangeState(m_states[(int)State.SHOWER_EVENT_IDLE]);
+                                ChangeState(m_states[(int)EState.EVENT_IDLE]);
                             }
                             else if (mode == 2)
                             {
                                 // イベント2の時は庭待機行動
-                                ChangeState(m_states[(int)State.GARDEN_EVENT_IDLE]);
+                                ChangeState(m_states[(int)EState.EVENT_IDLE_CAN_NOTICE]);
                             }
                             else
                             {
-                                ChangeState(m_states[(int)State.IDLE]);
+                                ChangeState(m_states[(int)EState.IDLE]);
                             }
                         }
                         else
                         {
-                            ChangeState(m_states[(int)State.INACTIVE]);
+                            ChangeState(m_states[(int)EState.INACTIVE]);
                         }
                     }
                 }
                 break;
 
-            case TinyFsm.UserSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 break;
         }
 
@@ -367,7 +367,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsm.UserSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     // 諸々の処理を停止
                     m_npcUtil.StopNpc();
@@ -379,7 +379,7 @@ public partial class AIEnemy : MonoBehaviour
                 }
                 break;
 
-            case TinyFsm.UserSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     // 諸々の処理を再開
                     m_npcUtil.GetNavMeshAgent().enabled = true;
@@ -388,7 +388,7 @@ public partial class AIEnemy : MonoBehaviour
                     _SetVisible(true);
                     if (SingletonMonoBehaviour<PlayerData>.Instance)
                     {
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[(int)VARIABLE_ID.CHICKEN_COUNT_VARIABLE_ID] == 3)
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == 3)
                         {
                             m_chickObj.SetActive(true);
                         }
@@ -396,7 +396,7 @@ public partial class AIEnemy : MonoBehaviour
                 }
                 break;
 
-            case TinyFsm.UserSignal.STOP:
+            case TinyFsmSignal.STOP:
                 break;
         }
 
@@ -407,12 +407,12 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsm.UserSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_CHASE_SWITCH_ID] = false;
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_EXIST_SWITCH_ID] = false;
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.SQR_DISTANCE_VARIABLE_ID] = 9999.0f;
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.HEIGHT_DIFFERENCE_VARIABLE_ID] = 0.0f;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = false;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] = 9999.0f;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[HEIGHT_DIFFERENCE_VARIABLE_ID] = 0.0f;
 
                     m_npcUtil.StopNpc();
                     m_npcUtil.GetNavMeshAgent().enabled = false;
@@ -426,15 +426,15 @@ public partial class AIEnemy : MonoBehaviour
 
                     m_bonusContentsManager.ResetBonusContents();
 
-                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.ENEMY_ENTER_TIMER_VARIABLE_ID] <= 0.0f)
+                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[APPEAR_TIMER_VARIABLE_ID] <= 0.0f)
                     {
-                        SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.ENEMY_ENTER_TIMER_VARIABLE_ID]
+                        SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[APPEAR_TIMER_VARIABLE_ID]
                             = UnityEngine.Random.Range(m_enterInterval.x, m_enterInterval.y) * SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyEnterIntervalRate;
                     }
                 }
                 break;
 
-            case TinyFsm.UserSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     m_lookBackTimer = UnityEngine.Random.Range(m_lookBackInterval.x, m_lookBackInterval.y);
 
@@ -444,7 +444,7 @@ public partial class AIEnemy : MonoBehaviour
                     _SetVisible(true);
                     if (SingletonMonoBehaviour<PlayerData>.Instance)
                     {
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[(int)VARIABLE_ID.CHICKEN_COUNT_VARIABLE_ID] == 3)
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == 3)
                         {
                             m_chickObj.SetActive(true);
                         }
@@ -454,15 +454,15 @@ public partial class AIEnemy : MonoBehaviour
                 }
                 break;
 
-            case TinyFsm.UserSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     // 未発見状態。ギミックで出現フラグが立っているならタイマー更新
-                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_GIMMICK_VISIBLE_SWITCH_ID])
+                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[APPEAR_PERMIT_SWITCH_ID])
                     {
-                        SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.ENEMY_ENTER_TIMER_VARIABLE_ID] -= fsmEvent.GetDeltaTime;
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.ENEMY_ENTER_TIMER_VARIABLE_ID] < 0.0f)
+                        SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[APPEAR_TIMER_VARIABLE_ID] -= fsmEvent.GetDeltaTime;
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[APPEAR_TIMER_VARIABLE_ID] < 0.0f)
                         {
-                            ChangeState(m_states[(int)State.ENTER_FIND_IDLE]);
+                            ChangeState(m_states[(int)EState.ENTER]);
                         }
                     }
                 }
@@ -476,11 +476,11 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsm.UserSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     // プレイヤー追跡判定
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_CHASE_SWITCH_ID] = false;
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_EXIST_SWITCH_ID] = true;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
                     m_rangeSensor.gameObject.SetActive(true);
                     m_chaseRangeSensor.gameObject.SetActive(false);
@@ -505,7 +505,7 @@ public partial class AIEnemy : MonoBehaviour
                 }
                 break;
 
-            case TinyFsm.UserSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     var delta = fsmEvent.GetDeltaTime;
 
@@ -516,7 +516,7 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         if (UnityEngine.Random.value < 0.5f)
                         {
-                            ChangeState(m_states[(int)State.LOOK_AROUND]);
+                            ChangeState(m_states[(int)EState.LOOK_AROUND]);
                         }
                         else
                         {
@@ -527,15 +527,15 @@ public partial class AIEnemy : MonoBehaviour
                             int turn = _IsNeedTurn(45.0f, calcPath ? m_npcUtil.GetMoveNextPosition() : m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_point.position);
                             if (turn == 0)
                             {
-                                ChangeState(m_states[(int)State.TURN_LEFT_START]);
+                                ChangeState(m_states[(int)EState.PATROL_TURN_LEFT]);
                             }
                             else if (turn == 1)
                             {
-                                ChangeState(m_states[(int)State.TURN_RIGHT_START]);
+                                ChangeState(m_states[(int)EState.PATROL_TURN_RIGHT]);
                             }
                             else
                             {
-                                ChangeState(m_states[(int)State.STILL]);
+                                ChangeState(m_states[(int)EState.PATROL]);
                             }
                         }
                     }
@@ -545,25 +545,25 @@ public partial class AIEnemy : MonoBehaviour
             case (int)EventId.INSIGHT_START:
                 {
                     var inSightLv = CheckInsight();
-                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.PLAYER_HIDE_SWITCH_ID])
+                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID])
                     {
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                         {
                             if (inSightLv >= 2)
                             {
-                                ChangeState(m_states[(int)State.HIDE_LOOK]);
+                                ChangeState(m_states[(int)EState.HIDE_FOUND]);
                             }
                             else
                             {
-                                ChangeState(m_states[(int)State.HIDE_LOOK_NO_TIME]);
+                                ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
                             }
                         }
                     }
                     else
                     {
-                        if (inSightLv >= 2 && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
+                        if (inSightLv >= 2 && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                         {
-                            ChangeState(m_states[(int)State.SPOT_LOOK]);
+                            ChangeState(m_states[(int)EState.CONTACT]);
                         }
                         else
                         {
@@ -572,7 +572,7 @@ public partial class AIEnemy : MonoBehaviour
 
                             m_soundDetectPos = m_playerTransform.position;
                             m_soundDetectTransform.position = Camera.main.transform.position;
-                            ChangeState(m_states[(int)State.SUSPICIOUS]);
+                            ChangeState(m_states[(int)EState.SIGHT_DETECT]);
                         }
                     }
                 }
@@ -580,20 +580,20 @@ public partial class AIEnemy : MonoBehaviour
 
             case (int)EventId.VOMIT_START:
                 {
-                    ChangeState(m_states[(int)State.VOMIT]);
+                    ChangeState(m_states[(int)EState.VOMIT]);
                 }
                 break;
 
             case (int)EventId.AVOID_LIGHT_REQUEST:
                 {
-                    ChangeState(m_states[(int)State.AVOID_LIGHT]);
+                    ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);
                 }
                 break;
 
-            case TinyFsm.UserSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 break;
 
-            case TinyFsm.UserSignal.STOP:
+            case TinyFsmSignal.STOP:
                 break;
         }
 
@@ -606,13 +606,13 @@ public partial class AIEnemy : MonoBehaviour
 
         switch (fsmEvent.Signal)
         {
-            case TinyFsm.UserSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     // プレイヤー追跡判定
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
 
                     m_npcUtil.StopNpc();
-                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.PLAYER_CHASE_HIDE_SWITCH_ID] && (int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty <= 1 && m_hideEventObj)
+                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID] && (int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty <= 1 && m_hideEventObj)
                     {
                         var status = m_hideEventObj.GetComponent<HideObjectStatus>();
                         if (status)
@@ -626,7 +626,7 @@ public partial class AIEnemy : MonoBehaviour
                             _UpdatePatrolPointNearest();
                         }
                     }
-                    else if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_CHASE_SWITCH_ID] || m_prevState == m_states[(int)State.CHASE_PLAY] || m_prevState == m_states[(int)State.GRAB_MISS])
+                    else if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] || m_prevState == m_states[(int)EState.CHASE_RUN] || m_prevState == m_states[(int)EState.THROW_ATTACK])
                     {
                         // プレイヤー追跡中、追跡直後、掴み損ね直後ならルート再計算
                         _UpdatePatrolPointNearest();
@@ -642,7 +642,7 @@ public partial class AIEnemy : MonoBehaviour
                     else
                     {
                         // 隠れたプレイヤーを追跡中は隠れ成功回数が多いほど見回しが短くなる
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.PLAYER_CHASE_HIDE_SWITCH_ID])
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID])
                         {
                             if (UnityEngine.Random.value < 0.5f)
                             {
@@ -676,7 +676,7 @@ public partial class AIEnemy : MonoBehaviour
                 }
                 break;
 
-            case TinyFsm.UserSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     if (m_npcUtil.GetLookAtTarget())
                     {
@@ -687,7 +687,7 @@ public partial class AIEnemy : MonoBehaviour
                 }
                 break;
 
-            case TinyFsm.UserSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     var delta = fsmEvent.GetDeltaTime;
 
@@ -702,14 +702,14 @@ public partial class AIEnemy : MonoBehaviour
                         {
                             if (m_timer <= 0.0f)
                             {
-                                if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_CHASE_SWITCH_ID])
+                                if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID])
                                 {
                                     bool escape = false;
-                                    if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_GIMMICK_VISIBLE_SWITCH_ID])
+                                    if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[APPEAR_PERMIT_SWITCH_ID])
                                     {
                                         escape = true;
                                     }
-                                    else if (m_prevState == m_states[(int)State.CHASE_TO_HIDE_START])
+                                    else if (m_prevState == m_states[(int)EState.HIDE_RESEARCH])
                                     {
                                         if (UnityEngine.Random.value < m_hideExitProbability[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty])
                                         {
@@ -725,9 +725,9 @@ public partial class AIEnemy : MonoBehaviour
                                     }
 
                                     // 初回逃走は無くせないのでここで判定しておく
-                                    if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_ESCAPE_SUCCESS_ONCE_SWITCH_ID])
+                                    if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[ESCAPE_SUCCESS_ONCE_SWITCH_ID])
                                     {
-                                        SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_ESCAPE_SUCCESS_ONCE_SWITCH_ID] = true;
+                                        SingletonMonoBehaviour<PlayerData>.Instance.m_switches[ESCAPE_SUCCESS_ONCE_SWITCH_ID] = true;
                                         if ((int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty <= 1)
                                         {
                                             escape = true;
@@ -737,17 +737,17 @@ public partial class AIEnemy : MonoBehaviour
                                     // 逃走
                                     if (escape)
                                     {
-                                        ChangeState(m_states[(int)State.ESCAPE_FLOOR_SET]);
+                                        ChangeState(m_states[(int)EState.EXIT]);
                                     }
                                     else
                                     {
-                                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.PLAYER_CHASE_HIDE_SWITCH_ID])
+                                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID])
                                         {
                                             m_hideEndTimer = HIDE_AFTER_ACTION_LIMIT_TIME;
                                         }
                                         // 追跡の失敗
-                                        SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_CHASE_SWITCH_ID] = false;
-                                        SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.PLAYER_CHASE_HIDE_SWITCH_ID] = false;
+                                        SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
+                                        SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID] = false;
                                         m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
                                         m_rangeSensor.gameObject.SetActive(true);
                                         m_chaseRangeSensor.gameObject.SetActive(false);
@@ -756,15 +756,15 @@ public partial class AIEnemy : MonoBehaviour
                                         int turn = _IsNeedTurn(45.0f, calcPath ? m_npcUtil.GetMoveNextPosition() : m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_point.position);
                                         if (turn == 0)
                                         {
-                                            ChangeState(m_states[(int)State.TURN_LEFT_START]);
+                                            ChangeState(m_states[(int)EState.PATROL_TURN_LEFT]);
                                         }
                                         else if (turn == 1)
                                         {
-                                            ChangeState(m_states[(int)State.TURN_RIGHT_START]);
+                                            ChangeState(m_states[(int)EState.PATROL_TURN_RIGHT]);
                                         }
                                         else
                                         {
-                                            ChangeState(m_states[(int)State.STILL]);
+                                            ChangeState(m_states[(int)EState.PATROL]);
                                         }
                                     }
                                 }
@@ -774,15 +774,15 @@ public partial class AIEnemy : MonoBehaviour
                                     int turn = _IsNeedTurn(45.0f, calcPath ? m_npcUtil.GetMoveNextPosition() : m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_point.position);
                                     if (turn == 0)
                                     {
-                                        ChangeState(m_states[(int)State.TURN_LEFT_START]);
+                                        ChangeState(m_states[(int)EState.PATROL_TURN_LEFT]);
                                     }
                                     else if (turn == 1)
                                     {
-                                        ChangeState(m_states[(int)State.TURN_RIGHT_START]);
+                                        ChangeState(m_states[(int)EState.PATROL_TURN_RIGHT]);
                                     }
                                     else
                                     {
-                                        ChangeState(m_states[(int)State.STILL]);
+                                        ChangeState(m_states[(int)EState.PATROL]);
                                     }
                                 }
                             }
@@ -804,17 +804,17 @@ public partial class AIEnemy : MonoBehaviour
                         m_npcUtil.SetLookAtWeights(1.0f, 1.0f, 1.0f, 0.8f, 0.65f, 0.5f, 0.25f);
                     }
 
-                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.PLAYER_HIDE_SWITCH_ID])
+                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID])
                     {
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                         {
                             if (inSightLv >= 2)
                             {
-                                ChangeState(m_states[(int)State.HIDE_LOOK]);
+                                ChangeState(m_states[(int)EState.HIDE_FOUND]);
                             }
                             else
                             {
-                                ChangeState(m_states[(int)State.HIDE_LOOK_NO_TIME]);
+                                ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
                             }
                         }
                     }
@@ -822,14 +822,14 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         if (m_detectSightTimer < 0.0f)
                         {
-                            if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[(int)SWITCH_ID.ENEMY_CHASE_SWITCH_ID])
+                            if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID])
                             {
                                 // 追跡中は見えたら発見
-                                ChangeState(m_states[(int)State.SPOT_LOOK]);
+                                ChangeState(m_states[(int)EState.CONTACT]);
                             }
-                            else if (inSightLv >= 2 && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[(int)VARIABLE_ID.SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
+                            else if (inSightLv >= 2 && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                             {
-                                ChangeState(m_states[(int)State.SPOT_LOOK]);
+                                ChangeState(m_states[(int)EState.CONTACT]);
                             }
                             else
                             {
@@ -838,7 +838,7 @@ public partial class AIEnemy : MonoBehaviour
 
                                 m_soundDetectPos = m_playerTransform.position;
                                 m_soundDetectTransform.position = Camera.main.transform.position;
-                                ChangeState(m_states[(int)State.SUSPICIOUS]);
+                                ChangeState(m_states[(int)EState.SIGHT_DETECT]);
                             }
                         }
                     }
@@ -851,21 +851,21 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         if (m_hideObjType == (int)AIEnemy.HideType.CLOSET)
                         {
-                            ChangeState(m_states[(int)State.CLOSET_FOUND]);
+                            ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);
                         }
                         else
                         {
-                            ChangeState(m_states[(int)State.BED_FOUND]);
+                            ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CABINET]);
                         }
                     }
                     else
                     {
-                        ChangeState(m_states[(int)State.HIDE_LOOK]);
+                        ChangeState(m_states[(int)EState.HIDE_FOUND]);
                     }
                 }
                 break;
 
-            case TinyFsm.UserSignal.STOP:
+            case TinyFsmSignal.STOP:
                 break;
         }
 

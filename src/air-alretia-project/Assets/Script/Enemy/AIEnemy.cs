@@ -16,7 +16,7 @@ public partial class AIEnemy : MonoBehaviour
   {
     switch (fsmEvent.Signal)
     {
-      case TinyFsmSignal.OnEnter:
+      case TinyFsmSignal.ENTER:
         //調査場所の抽出
         Vector3 researchPos = Vector3.zero;
         Transform researchPosRoot = m_hideEventObj.transform.Find("hide_research_pos");
@@ -37,7 +37,7 @@ public partial class AIEnemy : MonoBehaviour
 
         //調査場所までの距離を算出
         var sqrDist = Vector3Extension.SqrDistance(m_transform.position, researchPos);
-        if (sqrDist <= 25f && PlayerData.Instance.m_difficulty <= PlayerData.DifficultyId.Hard)
+        if (sqrDist <= 25f && PlayerData.Instance.m_difficulty <= PlayerData.Difficulty.HARD)
         {
           //警戒移動
           if (m_npcUtil.MoveNpc(researchPos, m_walkFrontParam.m_speed,
@@ -54,7 +54,7 @@ public partial class AIEnemy : MonoBehaviour
           }
         }
         //高難度なら距離に関わらず追跡移動
-        else if (sqrDist >= 100f || PlayerData.Instance.m_difficulty >= PlayerData.DifficultyId.Hard)
+        else if (sqrDist >= 100f || PlayerData.Instance.m_difficulty >= PlayerData.Difficulty.HARD)
         {
           //追跡移動
           var fix = GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyRunSpeedFix;
@@ -93,21 +93,21 @@ public partial class AIEnemy : MonoBehaviour
           break;
         }
         break;
-      case TinyFsmSignal.OnExit:
+      case TinyFsmSignal.EXIT:
         m_hideStateId = -1;
         break;
-      case TinyFsmSignal.Update:
+      case TinyFsmSignal.UPDATE:
         //足止め検出
         if (m_navMeshStuckFlag)
         {
           m_navMeshStuckFlag = false;
-          ChangeState(m_states[StateID.Patrol]);
+          ChangeState(m_states[(int)EState.PATROL]);
           break;
         }
 
         if (_CheckStuck(fsmEvent.GetDeltaTime))
         {
-          ChangeState(m_states[StateID.Patrol]);
+          ChangeState(m_states[(int)EState.PATROL]);
           break;
         }
 
@@ -128,7 +128,7 @@ public partial class AIEnemy : MonoBehaviour
         //移動が終わったとき
         if (!m_npcUtil.IsMoving())
         {
-          ChangeState(m_states[StateID.Patrol]);
+          ChangeState(m_states[(int)EState.PATROL]);
           break;
         }
 
@@ -165,7 +165,7 @@ public partial class AIEnemy : MonoBehaviour
           }
         }
         break;
-      case TinyFsmSignal.SensorIn:
+      case (int)EventId.INSIGHT_START:
         if (PlayerData.Instance.m_switches[PLAYER_HIDE_SWITCH_ID])
         {
           //プレイヤーを探す
@@ -173,11 +173,11 @@ public partial class AIEnemy : MonoBehaviour
           {
             if (m_hideObjType == 0)
             {
-              ChangeState(m_states[StateID.HideFoundSurpriseCloset]);
+              ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);
             }
             else
             {
-              ChangeState(m_states[StateID.HideFoundSurpriseCabinet]);
+              ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CABINET]);
             }
           }
           else
@@ -185,24 +185,24 @@ public partial class AIEnemy : MonoBehaviour
             //調査が終わる
             if (CheckInsight() >= 2)
             {
-              ChangeState(m_states[StateID.HideFound]);
+              ChangeState(m_states[(int)EState.HIDE_FOUND]);
             }
             else
             {
-              ChangeState(m_states[StateID.LostCheck]);
+              ChangeState(m_states[(int)EState.LOOK_AROUND]);
             }
           }
         }
         else
         {
-          ChangeState(m_states[StateID.Chase]);
+          ChangeState(m_states[(int)EState.CHASE_RUN]);
         }
         break;
-      case EventID.Sound:
-        ChangeState(m_states[StateID.SoundCheck]);
+      case (int)EventId.SOUND:
+        ChangeState(m_states[(int)EState.SOUND_DETECT]);
         break;
-      case EventID.Cough:
-        ChangeState(m_states[StateID.Patrol]);
+      case (int)EventId.COUGH:
+        ChangeState(m_states[(int)EState.PATROL]);
         break;
     }
 
@@ -218,8 +218,8 @@ public partial class AIEnemy : MonoBehaviour
   {
     switch (fsmEvent.Signal)
     {
-      case TinyFsmSignal.OnEnter:
-        PlayVoice(VocalId.Confusion);
+      case TinyFsmSignal.ENTER:
+        PlayVoice((int)AfterSnapVoiceId.CONFUSION);
 
         //音プレイヤーに教える
         PlayerData.Instance.m_switches[SOUND_DETECT_SWITCH_ID] = true;
@@ -237,7 +237,7 @@ public partial class AIEnemy : MonoBehaviour
         //発見アニメーション
         m_animator.CrossFadeInFixedTime("SightDetect", 0.25f);
         break;
-      case TinyFsmSignal.OnExit:
+      case TinyFsmSignal.EXIT:
         //音プレイヤーに教える
         if (PlayerData.Instance)
           PlayerData.Instance.m_switches[SOUND_DETECT_SWITCH_ID] = false;
@@ -246,11 +246,11 @@ public partial class AIEnemy : MonoBehaviour
         m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 1f);
         m_animator.applyRootMotion = false;
         break;
-      case TinyFsmSignal.Update:
+      case TinyFsmSignal.UPDATE:
         var info = m_animator.GetAnimatorTransitionInfo(0);
         if (info.IsUserName("NoticeToWalkFront"))
         {
-          ChangeState(m_states[StateID.HideFound]);
+          ChangeState(m_states[(int)EState.HIDE_FOUND]);
           break;
         }
         break;
@@ -268,7 +268,7 @@ public partial class AIEnemy : MonoBehaviour
   {
     switch (fsmEvent.Signal)
     {
-      case TinyFsmSignal.OnEnter:
+      case TinyFsmSignal.ENTER:
         //隠れ場所の復帰位置を設定
         Vector3 recoveryPos = m_hideEventObj.transform.Find("hide_found_pos").position;
         m_recoveryPos = recoveryPos;
@@ -330,24 +330,24 @@ public partial class AIEnemy : MonoBehaviour
         }
 
         //隠れ失敗カウントを進める
-        if (PlayerData.Instance.m_switches[PlayerData.SwitchId.Chase])
+        if (PlayerData.Instance.m_switches[CHASE_SWITCH_ID])
           ++TemporaryData.Instance.m_hideFailCount;
         break;
-      case TinyFsmSignal.OnExit:
+      case TinyFsmSignal.EXIT:
         m_hideStateId = -1;
         break;
-      case TinyFsmSignal.Update:
+      case TinyFsmSignal.UPDATE:
         //足止め検出
         if (m_navMeshStuckFlag)
         {
           m_navMeshStuckFlag = false;
-          ChangeState(m_states[StateID.Patrol]);
+          ChangeState(m_states[(int)EState.PATROL]);
           break;
         }
 
         if (_CheckStuck(fsmEvent.GetDeltaTime))
         {
-          ChangeState(m_states[StateID.Patrol]);
+          ChangeState(m_states[(int)EState.PATROL]);
           break;
         }
 
@@ -379,15 +379,15 @@ public partial class AIEnemy : MonoBehaviour
           //プレイヤーが隠れたままなら調査
           if (PlayerData.Instance.m_switches[PLAYER_HIDE_SWITCH_ID])
           {
-            ChangeState(m_states[StateID.HideResearch]);
+            ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
           }
           else
           {
             //追跡中かどうかで分岐
-            if (PlayerData.Instance.m_switches[PlayerData.SwitchId.Chase])
-              ChangeState(m_states[StateID.Chase]);
+            if (PlayerData.Instance.m_switches[CHASE_SWITCH_ID])
+              ChangeState(m_states[(int)EState.CHASE_RUN]);
             else
-              ChangeState(m_states[StateID.SightDetect]);
+              ChangeState(m_states[(int)EState.CONTACT]);
           }
           break;
         }
@@ -432,7 +432,7 @@ public partial class AIEnemy : MonoBehaviour
           }
         }
         break;
-      case TinyFsmSignal.SensorIn:
+      case (int)EventId.INSIGHT_START:
         if (PlayerData.Instance.m_switches[PLAYER_HIDE_SWITCH_ID])
           break;
 
@@ -440,22 +440,22 @@ public partial class AIEnemy : MonoBehaviour
         if (CheckInsight() >= 2)
         {
           //プレイヤーを発見する
-          if (PlayerData.Instance.m_switches[PlayerData.SwitchId.Chase])
+          if (PlayerData.Instance.m_switches[CHASE_SWITCH_ID])
           {
-            ChangeState(m_states[StateID.Chase]);
+            ChangeState(m_states[(int)EState.CHASE_RUN]);
           }
           else
           {
-            ChangeState(m_states[StateID.SightDetect]);
+            ChangeState(m_states[(int)EState.CONTACT]);
           }
           break;
         }
         break;
-      case EventID.Sound:
-        ChangeState(m_states[StateID.SoundCheck]);
+      case (int)EventId.SOUND:
+        ChangeState(m_states[(int)EState.SOUND_DETECT]);
         break;
-      case EventID.Cough:
-        ChangeState(m_states[StateID.Patrol]);
+      case (int)EventId.COUGH:
+        ChangeState(m_states[(int)EState.PATROL]);
         break;
     }
 
@@ -471,7 +471,7 @@ public partial class AIEnemy : MonoBehaviour
   {
     switch (fsmEvent.Signal)
     {
-      case TinyFsmSignal.OnEnter:
+      case TinyFsmSignal.ENTER:
         PlayerData.Instance.m_switches[HIDE_FOUND_SURPRISE_SWITCH_ID_CLOSET] = true;
 
         //復帰地点の設定
@@ -506,13 +506,13 @@ public partial class AIEnemy : MonoBehaviour
         //隠れ失敗カウントを0に戻す
         TemporaryData.Instance.m_hideFailCount = 0;
         break;
-      case TinyFsmSignal.OnExit:
+      case TinyFsmSignal.EXIT:
         m_hideStateId = -1;
 
         m_npcUtil.DeleteLookAtTarget(0.5f);
         m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 0.5f);
         break;
-      case TinyFsmSignal.Update:
+      case TinyFsmSignal.UPDATE:
         switch (m_stateId)
         {
           case 0:
@@ -588,7 +588,7 @@ public partial class AIEnemy : MonoBehaviour
   {
     switch (fsmEvent.Signal)
     {
-      case TinyFsmSignal.OnEnter:
+      case TinyFsmSignal.ENTER:
         PlayerData.Instance.m_switches[HIDE_FOUND_SURPRISE_SWITCH_ID_CABINET] = true;
 
         //隠れ場所の復帰位置を設定
@@ -617,7 +617,7 @@ public partial class AIEnemy : MonoBehaviour
         //隠れ失敗カウントを0に戻す
         TemporaryData.Instance.m_hideFailCount = 0;
         break;
-      case TinyFsmSignal.OnExit:
+      case TinyFsmSignal.EXIT:
         m_hideStateId = -1;
 
         if (m_hideEventObj)
@@ -626,7 +626,7 @@ public partial class AIEnemy : MonoBehaviour
         m_npcUtil.DeleteLookAtTarget(0.5f);
         m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 0.5f);
         break;
-      case TinyFsmSignal.Update:
+      case TinyFsmSignal.UPDATE:
         //アニメーション前に動作させる処理
         var deltaTime = fsmEvent.GetDeltaTime;
         _UpdateBreath(deltaTime, false, 1f);
@@ -638,13 +638,13 @@ public partial class AIEnemy : MonoBehaviour
             if (m_navMeshStuckFlag)
             {
               m_navMeshStuckFlag = false;
-              ChangeState(m_states[StateID.Patrol]);
+              ChangeState(m_states[(int)EState.PATROL]);
               break;
             }
 
             if (_CheckStuck(fsmEvent.GetDeltaTime))
             {
-              ChangeState(m_states[StateID.Patrol]);
+              ChangeState(m_states[(int)EState.PATROL]);
               break;
             }
 
@@ -707,16 +707,16 @@ public partial class AIEnemy : MonoBehaviour
   {
     switch (fsmEvent.Signal)
     {
-      case TinyFsmSignal.OnEnter:
+      case TinyFsmSignal.ENTER:
         //追跡中でなければ追跡を開始する
-        if (!PlayerData.Instance.m_switches[PlayerData.SwitchId.Chase])
+        if (!PlayerData.Instance.m_switches[CHASE_SWITCH_ID])
         {
           //経過時間の初期化
           m_chaseDuration = 0f;
           //発見待機時間の初期化
           m_outSightTimer = GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyOutSightTime;
           //追跡フラグのオン
-          PlayerData.Instance.m_switches[PlayerData.SwitchId.Chase] = true;
+          PlayerData.Instance.m_switches[CHASE_SWITCH_ID] = true;
           //存在スイッチのオン
           PlayerData.Instance.m_switches[EXIST_SWITCH_ID] = true;
 
@@ -747,11 +747,11 @@ public partial class AIEnemy : MonoBehaviour
           m_animator.CrossFadeInFixedTime("HoldCabinet", 0.5f);
         }
         break;
-      case TinyFsmSignal.OnExit:
+      case TinyFsmSignal.EXIT:
         m_npcUtil.DeleteLookAtTarget(0.5f);
         m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 0.5f);
         break;
-      case TinyFsmSignal.Update:
+      case TinyFsmSignal.UPDATE:
         {
           var deltaTime = fsmEvent.GetDeltaTime;
           _UpdateBreath(deltaTime, false, 1f);
@@ -770,7 +770,7 @@ public partial class AIEnemy : MonoBehaviour
   {
     switch (fsmEvent.Signal)
     {
-      case TinyFsmSignal.OnEnter:
+      case TinyFsmSignal.ENTER:
         //登場ポイントと逆順設定（ランダム）
         m_entranceId = _GetEntranceId();
         m_patrolReverseFlag = UnityEngine.Random.value < 0.5f;
@@ -799,13 +799,13 @@ public partial class AIEnemy : MonoBehaviour
         m_attackTriggers[3].SetOwner(gameObject);
         m_attackTriggers[3].SetAttackData(m_attackDataExitCharge);
         break;
-      case TinyFsmSignal.OnExit:
+      case TinyFsmSignal.EXIT:
         if (PlayerData.Instance)
           PlayerData.Instance.m_switches[EXIST_SWITCH_ID] = true;
 
         _DisableAllAttackTriggers();
         break;
-      case TinyFsmSignal.Update:
+      case TinyFsmSignal.UPDATE:
         {
           var deltaTime = fsmEvent.GetDeltaTime;
           _UpdateBreath(deltaTime, false, 1f);
@@ -813,10 +813,10 @@ public partial class AIEnemy : MonoBehaviour
 
         if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("LandToIdleBattle"))
         {
-          ChangeState(m_states[StateID.Battle]);
+          ChangeState(m_states[(int)EState.IDLE]);
         }
         break;
-      case TinyFsmSignal.SensorIn:
+      case (int)EventId.INSIGHT_START:
         {
           var info = m_animator.GetCurrentAnimatorStateInfo(0);
           if (!info.IsName("Land"))
@@ -835,10 +835,10 @@ public partial class AIEnemy : MonoBehaviour
           if (fix > GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyNearSightSqrDistance)
             break;
 
-          ChangeState(m_states[StateID.SightDetect]);
+          ChangeState(m_states[(int)EState.CONTACT]);
         }
         break;
-      case EventID.Create:
+      case (int)EventId.ANI_JUMP_START:
         {
           var endPos = m_entrancePoints[m_entranceId].m_point.position;
           m_transform.DOJump(endPos, m_jumpHeight, 1, m_jumpDuration)

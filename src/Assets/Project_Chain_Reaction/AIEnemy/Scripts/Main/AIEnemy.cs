@@ -15,18 +15,18 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsmSignal.Enter:
+            case TinyFsmSignal.ENTER:
                 _BeginPatrol();
                 break;
 
-            case TinyFsmSignal.Update:
+            case TinyFsmSignal.UPDATE:
 
                 //スタックしているかを調べる
                 if (_CheckStuck(fsmEvent.GetDeltaTime))
                 {
                     m_patrolGroupId = m_patrolGroupIdPrev;
                     m_patrolPointId = m_patrolPointIdPrev;
-                    ChangeState(m_states[(int)EnemyStateName.RECOVERY]);
+                    ChangeState(m_states[(int)EState.IDLE]);
                 }
                 else
                 {
@@ -45,7 +45,7 @@ public partial class AIEnemy : MonoBehaviour
                         {
                             //短い振り返りへ
                             m_lookBackTimer = UnityEngine.Random.Range(m_lookBackInterval.x, m_lookBackInterval.y);
-                            ChangeState(m_states[(int)EnemyStateName.PATROL_LOOKBACK]);
+                            ChangeState(m_states[(int)EState.PATROL_LOOK_BACK]);
                             break;
                         }
                         else
@@ -93,12 +93,12 @@ public partial class AIEnemy : MonoBehaviour
                                 float angle = Vector3.Angle(m_transform.forward, m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_point.transform.position - m_transform.position) * (cross.y < 0 ? -1 : 1) / 180f;
                                 if (angle < -0.7f)
                                 {
-                                    ChangeState(m_states[(int)EnemyStateName.PATROL_TURN_LEFT]);
+                                    ChangeState(m_states[(int)EState.PATROL_TURN_LEFT]);
                                     break;
                                 }
                                 else if (angle > 0.7f)
                                 {
-                                    ChangeState(m_states[(int)EnemyStateName.PATROL_TURN_RIGHT]);
+                                    ChangeState(m_states[(int)EState.PATROL_TURN_RIGHT]);
                                     break;
                                 }
                             }
@@ -109,7 +109,7 @@ public partial class AIEnemy : MonoBehaviour
                             if (UnityEngine.Random.value <= m_patrolGroups[m_patrolGroupIdPrev].m_points[m_patrolPointIdPrev].m_stopProbability)
                             {
                                 //待機ステートに移行
-                                ChangeState(m_states[(int)EnemyStateName.PATROL_WAIT]);
+                                ChangeState(m_states[(int)EState.IDLE]);
                             }
                             else
                             {
@@ -119,12 +119,12 @@ public partial class AIEnemy : MonoBehaviour
                                     float angle = Vector3.Angle(m_transform.forward, m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_point.transform.position - m_transform.position) * (cross.y < 0 ? -1 : 1) / 180f;
                                     if (angle < -0.7f)
                                     {
-                                        ChangeState(m_states[(int)EnemyStateName.PATROL_TURN_LEFT]);
+                                        ChangeState(m_states[(int)EState.PATROL_TURN_LEFT]);
                                         break;
                                     }
                                     else if (angle > 0.7f)
                                     {
-                                        ChangeState(m_states[(int)EnemyStateName.PATROL_TURN_RIGHT]);
+                                        ChangeState(m_states[(int)EState.PATROL_TURN_RIGHT]);
                                         break;
                                     }
                                 }
@@ -135,7 +135,7 @@ public partial class AIEnemy : MonoBehaviour
                     break;
                 }
                 break;
-            case TinyFsmSignal.TimelineSight:
+            case (int)EventId.INSIGHT_START:
 
                 //視界イベント開始
                 int Insight = CheckInsight();
@@ -150,13 +150,13 @@ public partial class AIEnemy : MonoBehaviour
                         if (Insight >= 2)
                         {
                             //非表示
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_SIGHT_FREEZE]);
+                            ChangeState(m_states[(int)EState.HIDE_FOUND]);
                         }
                         else
                         {
                             //見つからなかったので
                             //最後に見つけた位置を調査する
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_NORMAL]);
+                            ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
                         }
                     }
                 }
@@ -167,7 +167,7 @@ public partial class AIEnemy : MonoBehaviour
                     SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                     {
                         //視界発見ステートへ
-                        ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                     else
                     {
@@ -175,20 +175,20 @@ public partial class AIEnemy : MonoBehaviour
                         m_detectSightTimer = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyFarSightDetectTime;
                         m_soundDetectPos = m_playerTransform.position;
                         m_soundDetectTransform.position = Camera.main.transform.position;
-                        ChangeState(m_states[(int)EnemyStateName.SOUND_DETECT]);
+                        ChangeState(m_states[(int)EState.SIGHT_DETECT]);
                     }
                 }
                 break;
 
-            case TinyFsmSignal.TimelineSound:
-                ChangeState(m_states[(int)EnemyStateName.REGIST_SOUNDDETECT]);
+            case (int)EventId.SOUND:
+                ChangeState(m_states[(int)EState.SOUND_DETECT]);
                 break;
 
-            case TinyFsmSignal.TimelineCry:
-                ChangeState(m_states[(int)EnemyStateName.REGIST_CRYDETECT]);
+            case (int)EventId.CRY:
+                ChangeState(m_states[(int)EState.SOUND_DETECT]);
                 break;
 
-            case TinyFsmSignal.Exit:
+            case TinyFsmSignal.EXIT:
                 break;
         }
 
@@ -203,7 +203,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsmSignal.Enter:
+            case TinyFsmSignal.ENTER:
 
                 m_npcUtil.StopNpc();
 
@@ -222,12 +222,12 @@ public partial class AIEnemy : MonoBehaviour
                 m_animator.SetBool("TurnToWalk", true);
                 break;
 
-            case TinyFsmSignal.Exit:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_animator.SetBool("TurnToWalk", false);
                 break;
 
-            case TinyFsmSignal.Update:
+            case TinyFsmSignal.UPDATE:
 
                 //呼吸
                 float deltaTime = fsmEvent.GetDeltaTime;
@@ -235,9 +235,9 @@ public partial class AIEnemy : MonoBehaviour
 
                 //パトロールへのトランジションに入ったらパトロールに変更
                 if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("TurnToWalk"))
-                ChangeState(m_states[(int)EnemyStateName.PATROL]);
+                ChangeState(m_states[(int)EState.PATROL]);
                 break;
-            case TinyFsmSignal.TimelineSight:
+            case (int)EventId.INSIGHT_START:
 
                 //視界イベント開始
                 int Insight = CheckInsight();
@@ -252,13 +252,13 @@ public partial class AIEnemy : MonoBehaviour
                         if (Insight >= 2)
                         {
                             //非表示
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_SIGHT_FREEZE]);
+                            ChangeState(m_states[(int)EState.HIDE_FOUND]);
                         }
                         else
                         {
                             //見つからなかったので
                             //最後に見つけた位置を調査する
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_NORMAL]);
+                            ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
                         }
                     }
                 }
@@ -269,7 +269,7 @@ public partial class AIEnemy : MonoBehaviour
                     SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                     {
                         //視界発見ステートへ
-                        ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                     else
                     {
@@ -277,7 +277,7 @@ public partial class AIEnemy : MonoBehaviour
                         m_detectSightTimer = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyFarSightDetectTime;
                         m_soundDetectPos = m_playerTransform.position;
                         m_soundDetectTransform.position = Camera.main.transform.position;
-                        ChangeState(m_states[(int)EnemyStateName.SOUND_DETECT]);
+                        ChangeState(m_states[(int)EState.SIGHT_DETECT]);
                     }
                 }
                 break;
@@ -294,7 +294,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsmSignal.Enter:
+            case TinyFsmSignal.ENTER:
 
                 m_npcUtil.StopNpc();
 
@@ -313,12 +313,12 @@ public partial class AIEnemy : MonoBehaviour
                 m_animator.SetBool("TurnToWalk", true);
                 break;
 
-            case TinyFsmSignal.Exit:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_animator.SetBool("TurnToWalk", false);
                 break;
 
-            case TinyFsmSignal.Update:
+            case TinyFsmSignal.UPDATE:
 
                 //呼吸
                 float deltaTime = fsmEvent.GetDeltaTime;
@@ -326,10 +326,10 @@ public partial class AIEnemy : MonoBehaviour
 
                 //パトロールへのトランジションに入ったらパトロールに変更
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("TurnToWalk"))
-                    ChangeState(m_states[(int)EnemyStateName.PATROL]);
+                    ChangeState(m_states[(int)EState.PATROL]);
 
                 break;
-            case TinyFsmSignal.TimelineSight:
+            case (int)EventId.INSIGHT_START:
 
                 //視界イベント開始
                 int Insight = CheckInsight();
@@ -344,13 +344,13 @@ public partial class AIEnemy : MonoBehaviour
                         if (Insight >= 2)
                         {
                             //非表示
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_SIGHT_FREEZE]);
+                            ChangeState(m_states[(int)EState.HIDE_FOUND]);
                         }
                         else
                         {
                             //見つからなかったので
                             //最後に見つけた位置を調査する
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_NORMAL]);
+                            ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
                         }
                     }
                 }
@@ -361,7 +361,7 @@ public partial class AIEnemy : MonoBehaviour
                     SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                     {
                         //視界発見ステートへ
-                        ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                     else
                     {
@@ -369,7 +369,7 @@ public partial class AIEnemy : MonoBehaviour
                         m_detectSightTimer = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyFarSightDetectTime;
                         m_soundDetectPos = m_playerTransform.position;
                         m_soundDetectTransform.position = Camera.main.transform.position;
-                        ChangeState(m_states[(int)EnemyStateName.SOUND_DETECT]);
+                        ChangeState(m_states[(int)EState.SIGHT_DETECT]);
                     }
                 }
                 break;
@@ -386,7 +386,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsmSignal.Enter:
+            case TinyFsmSignal.ENTER:
 
                 m_npcUtil.StopNpc();
 
@@ -420,13 +420,13 @@ public partial class AIEnemy : MonoBehaviour
 
                 break;
 
-            case TinyFsmSignal.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 1f);
                 m_animator.applyRootMotion = false;
                 break;
 
-            case TinyFsmSignal.Update:
+            case TinyFsmSignal.UPDATE:
 
                 //呼吸
                 float deltaTime = fsmEvent.GetDeltaTime;
@@ -442,10 +442,10 @@ public partial class AIEnemy : MonoBehaviour
 
                 //パトロールへのトランジションに入ったらパトロールに変更
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("LookBackShortToWalkFront"))
-                    ChangeState(m_states[(int)EnemyStateName.PATROL]);
+                    ChangeState(m_states[(int)EState.PATROL]);
                 break;
 
-            case TinyFsmSignal.TimelineSight:
+            case (int)EventId.INSIGHT_START:
 
                 //視界イベント開始
                 int Insight = CheckInsight();
@@ -470,13 +470,13 @@ public partial class AIEnemy : MonoBehaviour
                         if (Insight >= 2)
                         {
                             //非表示
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_SIGHT_FREEZE]);
+                            ChangeState(m_states[(int)EState.HIDE_FOUND]);
                         }
                         else
                         {
                             //見つからなかったので
                             //最後に見つけた位置を調査する
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_NORMAL]);
+                            ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
                         }
                     }
                 }
@@ -489,7 +489,7 @@ public partial class AIEnemy : MonoBehaviour
                         SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                         {
                             //視界発見ステートへ
-                            ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                            ChangeState(m_states[(int)EState.CONTACT]);
                         }
                         else
                         {
@@ -497,7 +497,7 @@ public partial class AIEnemy : MonoBehaviour
                             m_detectSightTimer = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyFarSightDetectTime;
                             m_soundDetectPos = m_playerTransform.position;
                             m_soundDetectTransform.position = Camera.main.transform.position;
-                            ChangeState(m_states[(int)EnemyStateName.SOUND_DETECT]);
+                            ChangeState(m_states[(int)EState.SIGHT_DETECT]);
                         }
                     }
                 }
@@ -515,7 +515,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsmSignal.Enter:
+            case TinyFsmSignal.ENTER:
                 PlayVoice(8);
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[SOUND_DETECT_SWITCH_ID] = true;
                 //徘徊情報を破棄して
@@ -535,7 +535,7 @@ public partial class AIEnemy : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("SightDetect", 0.25f);
                 break;
 
-            case TinyFsmSignal.Exit:
+            case TinyFsmSignal.EXIT:
                 if (SingletonMonoBehaviour<PlayerData>.Instance)
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[SOUND_DETECT_SWITCH_ID] = false;
                 m_npcUtil.DeleteLookAtTarget(0.5f);
@@ -543,19 +543,19 @@ public partial class AIEnemy : MonoBehaviour
                 m_animator.applyRootMotion = false;
                 break;
 
-            case TinyFsmSignal.Update:
+            case TinyFsmSignal.UPDATE:
 
                 //アニメーションが終わったら難易度に応じて走りか歩きで探査
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("NoticeToWalkFront"))
                 {
                     if ((int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty >= 2)
-                        ChangeState(m_states[(int)EnemyStateName.SOUND_RESEARCH_RUN]);
+                        ChangeState(m_states[(int)EState.SOUND_RESEARCH_RUN]);
                     else
-                        ChangeState(m_states[(int)EnemyStateName.SOUND_RESEARCH_WALK]);
+                        ChangeState(m_states[(int)EState.SOUND_RESEARCH_WALK]);
                 }
 
                 break;
-            case TinyFsmSignal.TimelineSight:
+            case (int)EventId.INSIGHT_START:
                 //発見直後なので
                 if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID])
                 {
@@ -563,12 +563,12 @@ public partial class AIEnemy : MonoBehaviour
                     if (CheckInsight() >= 2 &&
                         SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                     {
-                        ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                     else if (m_detectSightTimer < 0f)
                     {
                         //タイマーが経過した
-                        ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                 }
                 break;
@@ -585,7 +585,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsmSignal.Enter:
+            case TinyFsmSignal.ENTER:
                 PlayVoice(8);
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[SOUND_DETECT_SWITCH_ID] = true;
                 //徘徊情報を破棄して
@@ -608,7 +608,7 @@ public partial class AIEnemy : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("SoundDetect", 0.5f);
                 break;
 
-            case TinyFsmSignal.Exit:
+            case TinyFsmSignal.EXIT:
                 if (SingletonMonoBehaviour<PlayerData>.Instance)
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[SOUND_DETECT_SWITCH_ID] = false;
                 m_npcUtil.DeleteLookAtTarget(0.5f);
@@ -619,20 +619,20 @@ public partial class AIEnemy : MonoBehaviour
                 }
                 break;
 
-            case TinyFsmSignal.Update:
+            case TinyFsmSignal.UPDATE:
 
                 //アニメーションが終わったら難易度に応じて走りか歩きで探査
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("NoticeToWalkFront"))
                 {
                     if ((int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty >= 2)
-                        ChangeState(m_states[(int)EnemyStateName.SOUND_RESEARCH_RUN]);
+                        ChangeState(m_states[(int)EState.SOUND_RESEARCH_RUN]);
                     else
-                        ChangeState(m_states[(int)EnemyStateName.SOUND_RESEARCH_WALK]);
+                        ChangeState(m_states[(int)EState.SOUND_RESEARCH_WALK]);
                 }
 
                 break;
 
-            case TinyFsmSignal.TimelineSight:
+            case (int)EventId.INSIGHT_START:
                 //発見直後なので
                 if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID])
                 {
@@ -640,12 +640,12 @@ public partial class AIEnemy : MonoBehaviour
                     if (CheckInsight() >= 2 &&
                         SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID] <= SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                     {
-                        ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                     else if (m_detectSightTimer < 0f)
                     {
                         //タイマーが経過した
-                        ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                 }
                 break;
@@ -662,7 +662,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsmSignal.Enter:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.SetLookAtTarget(m_soundDetectTransform, 0.5f);
 
                 Vector3 target = m_soundDetectPos;
@@ -698,18 +698,18 @@ public partial class AIEnemy : MonoBehaviour
                 }
                 break;
 
-            case TinyFsmSignal.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(1f);
                 break;
 
-            case TinyFsmSignal.Update:
+            case TinyFsmSignal.UPDATE:
 
                 //スタックしているかを調べる
                 if (_CheckStuck(fsmEvent.GetDeltaTime))
                 {
                     m_patrolGroupId = m_patrolGroupIdPrev;
                     m_patrolPointId = m_patrolPointIdPrev;
-                    ChangeState(m_states[(int)EnemyStateName.RECOVERY]);
+                    ChangeState(m_states[(int)EState.IDLE]);
                 }
                 else
                 {
@@ -727,7 +727,7 @@ public partial class AIEnemy : MonoBehaviour
                                 m_chaseTimer -= deltaTime;
                                 if (m_chaseTimer < 0f)
                                 {
-                                    ChangeState(m_states[(int)EnemyStateName.SOUND_RESEARCH_RUN]);
+                                    ChangeState(m_states[(int)EState.SOUND_RESEARCH_RUN]);
                                 }
                             }
                         }
@@ -769,12 +769,12 @@ public partial class AIEnemy : MonoBehaviour
                     }
                     else
                     {
-                        ChangeState(m_states[(int)EnemyStateName.PATROL_WAIT]);
+                        ChangeState(m_states[(int)EState.IDLE]);
                     }
                 }
                 break;
 
-            case TinyFsmSignal.TimelineSight:
+            case (int)EventId.INSIGHT_START:
 
                 //視界イベント開始
                 int Insight = CheckInsight();
@@ -789,13 +789,13 @@ public partial class AIEnemy : MonoBehaviour
                         if (Insight >= 2)
                         {
                             //非表示
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_SIGHT_FREEZE]);
+                            ChangeState(m_states[(int)EState.HIDE_FOUND]);
                         }
                         else
                         {
                             //見つからなかったので
                             //最後に見つけた位置を調査する
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_NORMAL]);
+                            ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
                         }
                     }
                 }
@@ -806,25 +806,25 @@ public partial class AIEnemy : MonoBehaviour
                     SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                     {
                         //視界発見ステートへ
-                        ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                     else
                     {
                         //視界発見タイマーが経過した場合
                         if (m_detectSightTimer < 0f)
                         {
-                            ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                            ChangeState(m_states[(int)EState.CONTACT]);
                         }
                     }
                 }
                 break;
 
-            case TinyFsmSignal.TimelineSound:
-                ChangeState(m_states[(int)EnemyStateName.REGIST_SOUNDDETECT]);
+            case (int)EventId.SOUND:
+                ChangeState(m_states[(int)EState.SOUND_DETECT]);
                 break;
 
-            case TinyFsmSignal.TimelineCry:
-                ChangeState(m_states[(int)EnemyStateName.REGIST_CRYDETECT]);
+            case (int)EventId.CRY:
+                ChangeState(m_states[(int)EState.SOUND_DETECT]);
                 break;
         }
 
@@ -839,7 +839,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case TinyFsmSignal.Enter:
+            case TinyFsmSignal.ENTER:
 
                 //目ではなく音の発生場所を見る
                 m_npcUtil.SetLookAtTarget(m_soundDetectTransform, 0.5f);
@@ -880,26 +880,26 @@ public partial class AIEnemy : MonoBehaviour
                 }
                 break;
 
-            case TinyFsmSignal.Exit:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(1f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 1f); //目の向き微調整
                 break;
 
-            case TinyFsmSignal.Update:
+            case TinyFsmSignal.UPDATE:
 
                 //スタックしているかを調べる
                 if (_CheckStuck(fsmEvent.GetDeltaTime))
                 {
                     m_patrolGroupId = m_patrolGroupIdPrev;
                     m_patrolPointId = m_patrolPointIdPrev;
-                    ChangeState(m_states[(int)EnemyStateName.RECOVERY]);
+                    ChangeState(m_states[(int)EState.IDLE]);
                 }
                 else
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime, true);
 
-                    float runSpeedFix = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyRunSpeedFix;
+                    runSpeedFix = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyRunSpeedFix;
                     float speedRatio = 1f;
                     if (((int)m_controller.collisionFlags & (int)CollisionFlags.Sides) == 0)
                     {
@@ -933,12 +933,12 @@ public partial class AIEnemy : MonoBehaviour
                     }
                     else
                     {
-                        ChangeState(m_states[(int)EnemyStateName.PATROL_WAIT]);
+                        ChangeState(m_states[(int)EState.IDLE]);
                     }
                 }
                 break;
 
-            case TinyFsmSignal.TimelineSight:
+            case (int)EventId.INSIGHT_START:
 
                 //視界イベント開始
                 int Insight = CheckInsight();
@@ -953,13 +953,13 @@ public partial class AIEnemy : MonoBehaviour
                         if (Insight >= 2)
                         {
                             //非表示
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_SIGHT_FREEZE]);
+                            ChangeState(m_states[(int)EState.HIDE_FOUND]);
                         }
                         else
                         {
                             //見つからなかったので
                             //最後に見つけた位置を調査する
-                            ChangeState(m_states[(int)EnemyStateName.HIDDEN_NORMAL]);
+                            ChangeState(m_states[(int)EState.HIDE_RESEARCH]);
                         }
                     }
                 }
@@ -970,25 +970,25 @@ public partial class AIEnemy : MonoBehaviour
                     SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyNearSightSqrDistance)
                     {
                         //視界発見ステートへ
-                        ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                        ChangeState(m_states[(int)EState.CONTACT]);
                     }
                     else
                     {
                         //視界発見タイマーが経過した場合
                         if (m_detectSightTimer < 0f)
                         {
-                            ChangeState(m_states[(int)EnemyStateName.SIGHT_DETECT]);
+                            ChangeState(m_states[(int)EState.CONTACT]);
                         }
                     }
                 }
                 break;
 
-            case TinyFsmSignal.TimelineSound:
-                ChangeState(m_states[(int)EnemyStateName.REGIST_SOUNDDETECT]);
+            case (int)EventId.SOUND:
+                ChangeState(m_states[(int)EState.SOUND_DETECT]);
                 break;
 
-            case TinyFsmSignal.TimelineCry:
-                ChangeState(m_states[(int)EnemyStateName.REGIST_CRYDETECT]);
+            case (int)EventId.CRY:
+                ChangeState(m_states[(int)EState.SOUND_DETECT]);
                 break;
         }
 

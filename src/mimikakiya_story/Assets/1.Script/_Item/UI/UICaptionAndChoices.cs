@@ -140,7 +140,7 @@ public class UICaptionAndChoices : SingletonMonoBehaviour<UICaptionAndChoices> {
             if (!m_choiceSelected) {
                 // 選択肢を選んでいる最中
 
-                if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == NsInputManager.ControllerKind.Keyboard) {
+                if (SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == NsInputManager.ControllerKind.MOUSE_KEYBOARD) {
                     // キーボード・マウス
 
                     if (DISABLE_MOUSE_CURSOR) {

@@ -46,7 +46,7 @@ public class UIPartsTutorialButtonIcon : MonoBehaviour
 				string identifierName = "";	// 識別タイプ名
 
 				// 操作がキーボードマウスかゲームパッドか
-				if( SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == ControllerKind.KeyboardMouse )
+				if( SingletonMonoBehaviour<NsInputManager>.Instance.GetControllerKind() == NsInputManager.ControllerKind.MOUSE_KEYBOARD )
 				{
 					// キーボードマウス操作の場合はキーボードマウスの割り当て情報のみ使用する。
 

@@ -106,12 +106,12 @@ public class PuzzleEmblem : MonoBehaviour
             }
 
             // 回転（左）
-            if (NsInputManager.Instance.GetButtonDown("UIPrevTab") || NsInputManager.Instance.GetControllerKind() != NsInputManager.ControllerKind.KEYBOARD && NsInputManager.Instance.GetButtonDown("UIApply"))
+            if (NsInputManager.Instance.GetButtonDown("UIPrevTab") || NsInputManager.Instance.GetControllerKind() != NsInputManager.ControllerKind.MOUSE_KEYBOARD && NsInputManager.Instance.GetButtonDown("UIApply"))
             {
                 _Rotate(true);
             }
             // 回転（右）
-            else if (NsInputManager.Instance.GetButtonDown("UINextTab") || NsInputManager.Instance.GetControllerKind() != NsInputManager.ControllerKind.KEYBOARD && NsInputManager.Instance.GetButtonDown("UISubmit"))
+            else if (NsInputManager.Instance.GetButtonDown("UINextTab") || NsInputManager.Instance.GetControllerKind() != NsInputManager.ControllerKind.MOUSE_KEYBOARD && NsInputManager.Instance.GetButtonDown("UISubmit"))
             {
                 _Rotate(false);
             }

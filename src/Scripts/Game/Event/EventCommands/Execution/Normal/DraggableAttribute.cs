@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace PriorityAtributes
+{
+    /// <summary>
+    /// 指定した操作の時にシーン上でドラッグ編集できる項目
+    /// </summary>
+    public class DraggableAttribute : PropertyAttribute
+    {
+        public readonly string operation;
+
+        public DraggableAttribute(string operation)
+        {
+            this.operation = operation;
+        }
+    }
+}

@@ -1,0 +1,148 @@
+// Stand-in for Cinemachine 2 (namespace Cinemachine): virtual cameras keep their lens, priority and noise settings;
+// the brain makes the highest-priority active virtual camera live (raising its m_OnCameraLive), and copies its pose
+// and lens to the Unity camera once a frame (EngineUpdate). Cuts only: there is no blending here.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Cinemachine
+{
+    public interface ICinemachineCamera
+    {
+        string Name { get; }
+        int Priority { get; set; }
+        GameObject VirtualCameraGameObject { get; }
+        bool IsValid { get; }
+    }
+
+    [System.Serializable]
+    public struct LensSettings
+    {
+        public float FieldOfView;
+        public float OrthographicSize;
+        public float NearClipPlane;
+        public float FarClipPlane;
+        public float Dutch;
+
+        public static LensSettings Default
+        {
+            get { return new LensSettings { FieldOfView = 40f, OrthographicSize = 10f, NearClipPlane = 0.1f, FarClipPlane = 5000f, Dutch = 0f }; }
+        }
+    }
+
+    public abstract class CinemachineVirtualCameraBase : MonoBehaviour, ICinemachineCamera
+    {
+        [System.Serializable]
+        public struct TransitionParams
+        {
+            public bool m_InheritPosition;
+            public CinemachineBrain.VcamActivatedEvent m_OnCameraLive;
+        }
+
+        public int m_Priority = 10;
+        public Transform m_Follow;
+        public Transform m_LookAt;
+
+        public string Name { get { return name; } }
+        public int Priority { get { return m_Priority; } set { m_Priority = value; } }
+        public GameObject VirtualCameraGameObject { get { return this != null ? gameObject : null; } }
+        public bool IsValid { get { return this != null; } }
+        public Transform Follow { get { return m_Follow; } set { m_Follow = value; } }
+        public Transform LookAt { get { return m_LookAt; } set { m_LookAt = value; } }
+
+        internal abstract void RaiseCameraLive(ICinemachineCamera incoming, ICinemachineCamera outgoing);
+        internal abstract LensSettings Lens { get; }
+    }
+
+    public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
+    {
+        public LensSettings m_Lens = LensSettings.Default;
+        public TransitionParams m_Transitions = new TransitionParams { m_OnCameraLive = new CinemachineBrain.VcamActivatedEvent() };
+
+        internal override LensSettings Lens { get { return m_Lens; } }
+
+        internal override void RaiseCameraLive(ICinemachineCamera incoming, ICinemachineCamera outgoing)
+        {
+            if (m_Transitions.m_OnCameraLive != null) m_Transitions.m_OnCameraLive.Invoke(incoming, outgoing);
+        }
+
+        // The pipeline component of type T on this virtual camera (here: on its GameObject or a child), or null.
+        public T GetCinemachineComponent<T>() where T : CinemachineComponentBase
+        {
+            T c = GetComponent<T>();
+            if (c == null) c = GetComponentInChildren<T>(true);
+            return c;
+        }
+    }
+
+    public abstract class CinemachineComponentBase : MonoBehaviour
+    {
+        public CinemachineVirtualCameraBase VirtualCamera { get { return GetComponentInParent<CinemachineVirtualCameraBase>(); } }
+    }
+
+    public class CinemachineBasicMultiChannelPerlin : CinemachineComponentBase
+    {
+        public float m_AmplitudeGain = 1f;
+        public float m_FrequencyGain = 1f;
+    }
+
+    [System.Serializable]
+    public struct CinemachineBlendDefinition
+    {
+        public enum Style { Cut, EaseInOut, EaseIn, EaseOut, HardIn, HardOut, Linear, Custom }
+
+        public Style m_Style;
+        public float m_Time;
+
+        public CinemachineBlendDefinition(Style style, float time) { m_Style = style; m_Time = time; }
+    }
+
+    public class CinemachineBrain : MonoBehaviour
+    {
+        [System.Serializable]
+        public class VcamActivatedEvent : UnityEvent<ICinemachineCamera, ICinemachineCamera> { }
+
+        public CinemachineBlendDefinition m_DefaultBlend = new CinemachineBlendDefinition(CinemachineBlendDefinition.Style.EaseInOut, 2f);
+        public VcamActivatedEvent m_CameraActivatedEvent = new VcamActivatedEvent();
+
+        private CinemachineVirtualCameraBase m_active;
+
+        public ICinemachineCamera ActiveVirtualCamera { get { return m_active != null ? m_active : null; } }
+
+        // Cuts only in the stand-in.
+        public bool IsBlending { get { return false; } }
+
+        internal override void EngineUpdate()
+        {
+            CinemachineVirtualCameraBase best = null;
+            foreach (CinemachineVirtualCameraBase v in Object.FindObjectsOfType<CinemachineVirtualCameraBase>())
+            {
+                if (v == null || !v.isActiveAndEnabled) continue;
+                if (best == null || v.m_Priority > best.m_Priority || (v.m_Priority == best.m_Priority && ReferenceEquals(v, m_active))) best = v;
+            }
+            if (!ReferenceEquals(best, m_active) && !(best == null && m_active == null))
+            {
+                CinemachineVirtualCameraBase outgoing = m_active != null ? m_active : null;
+                m_active = best;
+                if (best != null)
+                {
+                    best.RaiseCameraLive(best, outgoing);
+                    m_CameraActivatedEvent.Invoke(best, outgoing);
+                }
+            }
+            if (m_active != null)
+            {
+                LensSettings lens = m_active.Lens;
+                transform.position = m_active.transform.position;
+                transform.rotation = m_active.transform.rotation * Quaternion.Euler(0f, 0f, lens.Dutch);
+                Camera cam = GetComponent<Camera>();
+                if (cam != null)
+                {
+                    cam.fieldOfView = lens.FieldOfView;
+                    cam.nearClipPlane = lens.NearClipPlane;
+                    cam.farClipPlane = lens.FarClipPlane;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+// Stand-in for Unity's UnityEngine.Application: paths (persistentDataPath settable by the host/tests), Quit (sets HasQuit and
+// calls OnApplicationQuit on the scripts), targetFrameRate, systemLanguage, platform.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        static string s_PersistentDataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
+        static SystemLanguage s_SystemLanguage = SystemLanguage.English;
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                try { Directory.CreateDirectory(s_PersistentDataPath); } catch (IOException) { }
+                return s_PersistentDataPath;
+            }
+        }
+        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
+        public static bool isPlaying => true;
+        public static bool isEditor => false;
+        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
+        public static string version => "1.0";
+        public static int targetFrameRate { get; set; } = -1;
+        public static SystemLanguage systemLanguage => s_SystemLanguage;
+
+        /// <summary>Stand-in only: true once Application.Quit() was called (cleared by FrameDriver.Reset).</summary>
+        public static bool HasQuit { get; private set; }
+
+        /// <summary>Stand-in only: sets persistentDataPath (created if missing).</summary>
+        public static void SetPersistentDataPath(string path)
+        {
+            s_PersistentDataPath = Path.GetFullPath(path);
+            Directory.CreateDirectory(s_PersistentDataPath);
+        }
+
+        /// <summary>Stand-in only: the OS language that systemLanguage reports (default English).</summary>
+        public static void SetSystemLanguage(SystemLanguage language) { s_SystemLanguage = language; }
+
+        public static void Quit() => Quit(0);
+
+        public static void Quit(int exitCode)
+        {
+            if (HasQuit) return;
+            HasQuit = true;
+            FrameDriver.RequestQuit();
+        }
+
+        internal static void ResetAll()
+        {
+            HasQuit = false;
+            targetFrameRate = -1;
+        }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
+        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, PS4 = 25, XboxOne = 27, Switch = 32, GameCoreXboxSeries = 36, PS5 = 38
+    }
+
+    public enum SystemLanguage
+    {
+        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
+        Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17,
+        Hungarian = 18, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25,
+        Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33,
+        Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40,
+        ChineseTraditional = 41, Unknown = 42
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for Unity's SendMessage/BroadcastMessage/SendMessageUpwards (internal): calls the method of that name (no parameter,
+// or one parameter that accepts the value) on every MonoBehaviour of the object (also disabled ones), as Unity does.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class CoreMessages
+    {
+        static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> s_Cache = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
+
+        static MethodInfo[] Candidates(Type t, string name)
+        {
+            if (!s_Cache.TryGetValue(t, out var dict)) { dict = new Dictionary<string, MethodInfo[]>(); s_Cache[t] = dict; }
+            if (dict.TryGetValue(name, out var arr)) return arr;
+            var list = new List<MethodInfo>();
+            for (Type c = t; c != null && c != typeof(MonoBehaviour); c = c.BaseType)
+                foreach (MethodInfo m in c.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition) list.Add(m);
+            arr = list.ToArray();
+            dict[name] = arr;
+            return arr;
+        }
+
+        // mode: 0 = this object, 1 = this object and all children, 2 = this object and all parents.
+        internal static void Send(GameObject go, string methodName, object value, bool hasValue, SendMessageOptions options, int mode)
+        {
+            if (!Object.IsAlive(go)) return;
+            var targets = new List<GameObject>();
+            if (mode == 1) EngineCore.Collect(go, targets);
+            else if (mode == 2) for (Transform t = go.transform; !ReferenceEquals(t, null); t = t.m_Parent) targets.Add(t.m_GameObject);
+            else targets.Add(go);
+
+            bool received = false;
+            foreach (GameObject g in targets)
+            {
+                if (g.m_Destroyed) continue;
+                foreach (Component c in g.m_Components.ToArray())
+                {
+                    if (!(c is MonoBehaviour) || c.m_Destroyed) continue;
+                    MethodInfo m = Pick(Candidates(c.GetType(), methodName), value, hasValue);
+                    if (m == null) continue;
+                    received = true;
+                    object[] args = m.GetParameters().Length == 1 ? new[] { value } : null;
+                    try { m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null); }
+                    catch (Exception e) { EngineCore.LogException(e, "SendMessage " + c.GetType().Name + "." + methodName + " on '" + g.name + "'"); }
+                }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        static MethodInfo Pick(MethodInfo[] candidates, object value, bool hasValue)
+        {
+            MethodInfo noArg = null;
+            foreach (MethodInfo m in candidates)
+            {
+                ParameterInfo[] ps = m.GetParameters();
+                if (ps.Length == 0) { if (noArg == null) noArg = m; continue; }
+                if (!hasValue) continue;
+                Type pt = ps[0].ParameterType;
+                if (value == null ? !pt.IsValueType : pt.IsInstanceOfType(value)) return m;
+            }
+            return noArg;
+        }
+    }
+}

@@ -1,0 +1,76 @@
+// Stand-in for Unity's UnityEngine.Time: clocks advanced only by the frame driver (FrameDriver.Step), so runs repeat exactly.
+// Inside FixedUpdate, time/deltaTime report the fixed clock as in Unity.
+using System;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal static double s_Time, s_UnscaledTime, s_FixedTime, s_Realtime, s_LevelLoadTime;
+        internal static float s_DeltaTime, s_UnscaledDeltaTime;
+        internal static bool s_InFixedStep;
+        static float s_TimeScale = 1f;
+        static float s_FixedDeltaTime = 0.02f;
+        static float s_MaximumDeltaTime = 1f / 3f;
+        static int s_FrameCount;
+
+        public static float time => s_InFixedStep ? (float)s_FixedTime : (float)s_Time;
+        public static float deltaTime => s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime;
+        public static float unscaledTime => (float)s_UnscaledTime;
+        public static float unscaledDeltaTime => s_InFixedStep ? fixedUnscaledDeltaTime : s_UnscaledDeltaTime;
+        public static float smoothDeltaTime => s_DeltaTime;
+        public static float fixedTime => (float)s_FixedTime;
+        public static float realtimeSinceStartup => (float)s_Realtime;
+        public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoadTime);
+        public static int frameCount => s_FrameCount;
+
+        public static float timeScale
+        {
+            get => s_TimeScale;
+            set
+            {
+                if (value < 0f || value > 100f || float.IsNaN(value))
+                {
+                    Debug.LogError("Time.timeScale is out of range. Needs to be between 0 and 100.");
+                    return;
+                }
+                s_TimeScale = value;
+            }
+        }
+
+        public static float fixedDeltaTime
+        {
+            get => s_FixedDeltaTime;
+            set => s_FixedDeltaTime = Math.Max(0.0001f, value);
+        }
+
+        public static float fixedUnscaledDeltaTime => s_TimeScale > 0f ? s_FixedDeltaTime / s_TimeScale : s_FixedDeltaTime;
+
+        public static float maximumDeltaTime
+        {
+            get => s_MaximumDeltaTime;
+            set => s_MaximumDeltaTime = Math.Max(value, s_FixedDeltaTime);
+        }
+
+        internal static void Advance(float step)
+        {
+            s_FrameCount++;
+            s_UnscaledDeltaTime = step;
+            s_UnscaledTime += step;
+            s_Realtime += step;
+            s_DeltaTime = Math.Min(step, s_MaximumDeltaTime) * s_TimeScale;
+            s_Time += s_DeltaTime;
+        }
+
+        internal static void ResetAll()
+        {
+            s_Time = s_UnscaledTime = s_FixedTime = s_Realtime = s_LevelLoadTime = 0;
+            s_DeltaTime = s_UnscaledDeltaTime = 0f;
+            s_InFixedStep = false;
+            s_TimeScale = 1f;
+            s_FixedDeltaTime = 0.02f;
+            s_MaximumDeltaTime = 1f / 3f;
+            s_FrameCount = 0;
+        }
+    }
+}

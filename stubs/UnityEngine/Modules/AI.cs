@@ -1,0 +1,204 @@
+// Stand-in for Unity's navigation module (UnityEngine.AI): there is no baked NavMesh, so every point counts as on the
+// mesh, paths are straight lines and a NavMeshAgent walks straight to its destination at its speed (once a frame).
+using System;
+
+namespace UnityEngine.AI
+{
+    public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
+
+    public struct NavMeshHit
+    {
+        public Vector3 position { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public int mask { get; set; }
+        public bool hit { get; set; }
+    }
+
+    public sealed class NavMeshPath
+    {
+        internal Vector3[] m_Corners = new Vector3[0];
+        public NavMeshPath() { }
+        public Vector3[] corners => (Vector3[])m_Corners.Clone();
+        public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
+        public int GetCornersNonAlloc(Vector3[] results)
+        {
+            int n = Math.Min(results.Length, m_Corners.Length);
+            Array.Copy(m_Corners, results, n);
+            return n;
+        }
+        public void ClearCorners() { m_Corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
+
+        internal void SetStraight(Vector3 from, Vector3 to)
+        {
+            m_Corners = new[] { from, to };
+            status = NavMeshPathStatus.PathComplete;
+        }
+    }
+
+    public static class NavMesh
+    {
+        public const int AllAreas = -1;
+
+        // No NavMesh data: the source position itself is the nearest point on the mesh.
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = 1, hit = true };
+            return true;
+        }
+
+        public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
+        {
+            if (path == null) throw new ArgumentNullException(nameof(path));
+            path.SetStraight(sourcePosition, targetPosition);
+            return true;
+        }
+    }
+
+    public class NavMeshAgent : Behaviour
+    {
+        bool m_SimInit;
+        Vector3 m_SimPos;
+        bool m_HasPath;
+        Vector3 m_Destination;
+        Vector3 m_Velocity;
+
+        public float speed { get; set; } = 3.5f;
+        public float angularSpeed { get; set; } = 120f;
+        public float acceleration { get; set; } = 8f;
+        public float stoppingDistance { get; set; }
+        public bool autoBraking { get; set; } = true;
+        public bool autoRepath { get; set; } = true;
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public float baseOffset { get; set; }
+        public int areaMask { get; set; } = NavMesh.AllAreas;
+        public int avoidancePriority { get; set; } = 50;
+        public bool isStopped { get; set; }
+        public bool updatePosition { get; set; } = true;
+        public bool updateRotation { get; set; } = true;
+        public bool updateUpAxis { get; set; } = true;
+
+        public bool isOnNavMesh => true;
+        public bool pathPending => false;
+        public bool isPathStale => false;
+        public bool hasPath => m_HasPath;
+        public NavMeshPathStatus pathStatus => m_HasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
+
+        Vector3 SimPos
+        {
+            get
+            {
+                if (!m_SimInit) { m_SimPos = transform.position; m_SimInit = true; }
+                return m_SimPos;
+            }
+            set { m_SimPos = value; m_SimInit = true; }
+        }
+
+        public Vector3 nextPosition
+        {
+            get => SimPos;
+            set
+            {
+                SimPos = value;
+                if (updatePosition) transform.position = value;
+            }
+        }
+
+        public Vector3 destination
+        {
+            get => m_HasPath ? m_Destination : SimPos;
+            set => SetDestination(value);
+        }
+
+        public bool SetDestination(Vector3 target)
+        {
+            m_Destination = target;
+            m_HasPath = true;
+            return true;
+        }
+
+        public void ResetPath()
+        {
+            m_HasPath = false;
+            m_Velocity = Vector3.zero;
+        }
+
+        public bool Warp(Vector3 newPosition)
+        {
+            SimPos = newPosition;
+            transform.position = newPosition;
+            ResetPath();
+            return true;
+        }
+
+        public void Move(Vector3 offset)
+        {
+            nextPosition = SimPos + offset;
+        }
+
+        public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
+            => NavMesh.CalculatePath(SimPos, targetPosition, areaMask, path);
+
+        public NavMeshPath path
+        {
+            get
+            {
+                NavMeshPath p = new NavMeshPath();
+                if (m_HasPath) p.SetStraight(SimPos, m_Destination);
+                return p;
+            }
+            set
+            {
+                if (value != null && value.status != NavMeshPathStatus.PathInvalid && value.m_Corners.Length > 0)
+                    SetDestination(value.m_Corners[value.m_Corners.Length - 1]);
+                else ResetPath();
+            }
+        }
+
+        public float remainingDistance => m_HasPath ? Vector3.Distance(SimPos, m_Destination) : 0f;
+        public Vector3 steeringTarget => m_HasPath ? m_Destination : SimPos;
+        public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
+        public Vector3 desiredVelocity
+        {
+            get
+            {
+                if (!m_HasPath || isStopped) return Vector3.zero;
+                Vector3 d = m_Destination - SimPos;
+                return d.magnitude <= Math.Max(stoppingDistance, 1E-04f) ? Vector3.zero : d.normalized * speed;
+            }
+        }
+
+        internal override void EngineUpdate()
+        {
+            // With updatePosition the agent follows where its transform was put.
+            if (updatePosition) SimPos = transform.position;
+            float dt = Time.deltaTime;
+            m_Velocity = Vector3.zero;
+            if (!m_HasPath || isStopped || dt <= 0f) return;
+
+            Vector3 pos = SimPos;
+            Vector3 toTarget = m_Destination - pos;
+            float dist = toTarget.magnitude;
+            float stopAt = Math.Max(stoppingDistance, 0f);
+            if (dist <= stopAt || dist < 1E-04f) return;
+
+            float step = Math.Min(speed * dt, dist - stopAt);
+            Vector3 dir = toTarget / dist;
+            Vector3 next = pos + dir * step;
+            m_Velocity = dir * (step / dt);
+            SimPos = next;
+            if (updatePosition) transform.position = next;
+
+            if (updateRotation)
+            {
+                Vector3 flat = new Vector3(dir.x, 0f, dir.z);
+                if (flat.sqrMagnitude > 1E-08f)
+                {
+                    Quaternion look = Quaternion.LookRotation(flat);
+                    transform.rotation = Quaternion.RotateTowards(transform.rotation, look, angularSpeed * dt);
+                }
+            }
+        }
+    }
+}

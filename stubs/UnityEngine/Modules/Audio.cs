@@ -1,0 +1,259 @@
+// Stand-in for Unity's audio module (UnityEngine.AudioClip, AudioSource, AudioListener, audio filters, AudioRolloffMode):
+// no sound; an AudioSource "plays" for its clip's length at its pitch, its clock advanced once a frame by the frame driver
+// in unscaled time (as in Unity, audio ignores Time.timeScale; AudioListener.pause and Pause() stop it).
+using System.Collections.Generic;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+
+    public sealed class AudioClip : Object
+    {
+        float m_Length;
+        int m_Samples;
+        int m_Channels = 1;
+        int m_Frequency = 44100;
+
+        internal AudioClip() { }
+
+        public float length => m_Length;
+        public int samples => m_Samples;
+        public int channels => m_Channels;
+        public int frequency => m_Frequency;
+
+        // Unity's signature.
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            AudioClip c = new AudioClip();
+            c.name = name;
+            c.m_Samples = lengthSamples;
+            c.m_Channels = channels;
+            c.m_Frequency = frequency;
+            c.m_Length = frequency > 0 ? (float)lengthSamples / frequency : 0f;
+            return c;
+        }
+
+        // Stand-in only: a silent clip of the given length in seconds.
+        public static AudioClip Create(string name, float lengthSeconds)
+        {
+            AudioClip c = new AudioClip();
+            c.name = name;
+            c.m_Length = lengthSeconds < 0f ? 0f : lengthSeconds;
+            c.m_Samples = (int)(c.m_Length * c.m_Frequency);
+            return c;
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        AudioClip m_Clip;
+        float m_Time;
+        bool m_Playing;      // started (possibly still waiting for its delay)
+        bool m_Paused;
+        float m_Delay;
+        readonly List<float> m_OneShots = new List<float>();  // remaining seconds of each PlayOneShot
+
+        public AudioClip clip { get => m_Clip; set => m_Clip = value; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        public AudioRolloffMode rolloffMode { get; set; } = AudioRolloffMode.Logarithmic;
+        public int priority { get; set; } = 128;
+        public float dopplerLevel { get; set; } = 1f;
+        public float spread { get; set; }
+        public float panStereo { get; set; }
+        public float reverbZoneMix { get; set; } = 1f;
+        public bool bypassEffects { get; set; }
+        public bool bypassListenerEffects { get; set; }
+        public bool bypassReverbZones { get; set; }
+        public bool ignoreListenerPause { get; set; }
+        public bool ignoreListenerVolume { get; set; }
+        public AudioMixerGroup outputAudioMixerGroup { get; set; }
+
+        // Playback position in seconds.
+        public float time
+        {
+            get => m_Time;
+            set
+            {
+                float len = m_Clip != null ? m_Clip.length : 0f;
+                m_Time = value < 0f ? 0f : (len > 0f && value > len ? len : value);
+            }
+        }
+        public int timeSamples
+        {
+            get => m_Clip != null ? (int)(m_Time * m_Clip.frequency) : 0;
+            set => time = m_Clip != null && m_Clip.frequency > 0 ? (float)value / m_Clip.frequency : 0f;
+        }
+
+        public bool isPlaying
+            => isActiveAndEnabled && !m_Paused && ((m_Playing && m_Clip != null) || m_OneShots.Count > 0);
+
+        public void Play()
+        {
+            if (m_Awoken && !m_EnabledCalled) return;   // Unity: "Can not play a disabled audio source"
+            if (m_Playing) m_Time = 0f;
+            m_Playing = true;
+            m_Paused = false;
+            m_Delay = 0f;
+        }
+        public void Play(ulong delay)
+        {
+            Play();
+            m_Delay = (float)delay / 44100f;
+        }
+        public void PlayDelayed(float delay)
+        {
+            Play();
+            m_Delay = delay < 0f ? 0f : delay;
+        }
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (clip == null || !isActiveAndEnabled) return;
+            m_OneShots.Add(clip.length);
+        }
+        public void Stop()
+        {
+            m_Playing = false;
+            m_Paused = false;
+            m_Time = 0f;
+            m_Delay = 0f;
+            m_OneShots.Clear();
+        }
+        public void Pause() { if (m_Playing || m_OneShots.Count > 0) m_Paused = true; }
+        public void UnPause() { m_Paused = false; }
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+        {
+            if (clip == null) return;
+            GameObject go = new GameObject("One shot audio");
+            go.transform.position = position;
+            AudioSource source = go.AddComponent<AudioSource>();
+            source.clip = clip;
+            source.spatialBlend = 1f;
+            source.volume = volume;
+            source.Play();
+            Object.Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
+        }
+
+        // Unity plays a playOnAwake source when it becomes enabled and stops a source that is disabled.
+        internal override void EngineEnable()
+        {
+            if (playOnAwake && m_Clip != null) Play();
+        }
+        internal override void EngineDisable()
+        {
+            Stop();
+        }
+
+        internal override void EngineUpdate()
+        {
+            if (m_Paused || (AudioListener.pause && !ignoreListenerPause)) return;
+            float dt = Time.unscaledDeltaTime;   // Unity's audio does not follow Time.timeScale
+            if (dt <= 0f) return;
+            float rate = pitch < 0f ? -pitch : pitch;
+
+            for (int i = m_OneShots.Count - 1; i >= 0; i--)
+            {
+                m_OneShots[i] -= dt * rate;
+                if (m_OneShots[i] <= 0f) m_OneShots.RemoveAt(i);
+            }
+
+            if (!m_Playing) return;
+            if (m_Clip == null) { m_Playing = false; return; }
+            if (m_Delay > 0f)
+            {
+                m_Delay -= dt;
+                if (m_Delay > 0f) return;
+                dt = -m_Delay;
+                m_Delay = 0f;
+            }
+            float len = m_Clip.length;
+            m_Time += dt * rate;
+            if (m_Time >= len - 1E-04f)
+            {
+                if (loop && len > 0f) m_Time %= len;
+                else { m_Playing = false; m_Time = 0f; }
+            }
+        }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static bool pause { get; set; }
+        public static float volume { get; set; } = 1f;
+        internal static void ResetAll() { pause = false; volume = 1f; }
+    }
+
+    public class AudioLowPassFilter : Behaviour
+    {
+        public float cutoffFrequency { get; set; } = 5000f;
+        public float lowpassResonanceQ { get; set; } = 1f;
+    }
+
+    public class AudioHighPassFilter : Behaviour
+    {
+        public float cutoffFrequency { get; set; } = 5000f;
+        public float highpassResonanceQ { get; set; } = 1f;
+    }
+
+    public class AudioReverbFilter : Behaviour
+    {
+        public float dryLevel { get; set; }
+        public float room { get; set; }
+        public float roomHF { get; set; }
+        public float roomLF { get; set; }
+        public float decayTime { get; set; } = 1f;
+        public float reverbLevel { get; set; }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+        readonly Dictionary<string, AudioMixerGroup> m_Groups = new Dictionary<string, AudioMixerGroup>();
+
+        public AudioMixer() { }
+
+        public AudioMixerGroup outputAudioMixerGroup { get; set; }
+
+        // Stand-in: every parameter counts as exposed; a value that was never set reads as 0.
+        public bool SetFloat(string name, float value) { m_Floats[name] = value; return true; }
+        public bool GetFloat(string name, out float value)
+        {
+            if (!m_Floats.TryGetValue(name, out value)) value = 0f;
+            return true;
+        }
+        public bool ClearFloat(string name) => m_Floats.Remove(name);
+
+        // Stand-in: groups are made on first request, one per path.
+        public AudioMixerGroup[] FindMatchingGroups(string subPath)
+        {
+            string key = subPath ?? "";
+            if (!m_Groups.TryGetValue(key, out AudioMixerGroup g))
+            {
+                g = new AudioMixerGroup();
+                g.name = key.Length == 0 ? "Master" : key;
+                g.audioMixer = this;
+                m_Groups[key] = g;
+            }
+            return new[] { g };
+        }
+    }
+
+    public class AudioMixerGroup : Object
+    {
+        public AudioMixerGroup() { }
+        public AudioMixer audioMixer { get; internal set; }
+    }
+}

@@ -1,0 +1,82 @@
+// Stand-in for Unity's Screen, Resolution, FullScreenMode, Cursor, CursorLockMode, QualitySettings, AnisotropicFiltering
+// and Gizmos: a 1920x1080 display that keeps what is set on it; gizmo drawing does nothing.
+namespace UnityEngine
+{
+    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
+    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+    public enum AnisotropicFiltering { Disable = 0, Enable = 1, ForceEnable = 2 }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
+    }
+
+    public static class Screen
+    {
+        static readonly Resolution[] s_Resolutions =
+        {
+            new Resolution { width = 1280, height = 720, refreshRate = 60 },
+            new Resolution { width = 1600, height = 900, refreshRate = 60 },
+            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+        };
+
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static float dpi => 96f;
+        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        public static bool fullScreen
+        {
+            get => fullScreenMode != FullScreenMode.Windowed;
+            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
+        }
+        public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static Resolution[] resolutions => (Resolution[])s_Resolutions.Clone();
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+            => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
+        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            fullScreenMode = fullscreenMode;
+        }
+        internal static void ResetAll() { width = 1920; height = 1080; fullScreenMode = FullScreenMode.FullScreenWindow; }
+    }
+
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; } = CursorLockMode.None;
+        internal static void ResetAll() { visible = true; lockState = CursorLockMode.None; }
+    }
+
+    public static class QualitySettings
+    {
+        static int s_Level = 3;
+        public static int vSyncCount { get; set; } = 1;
+        public static int masterTextureLimit { get; set; }
+        public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
+        public static string[] names => new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+        public static int GetQualityLevel() => s_Level;
+        public static void SetQualityLevel(int index) => s_Level = index;
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_Level = index;
+        internal static void ResetAll()
+        {
+            s_Level = 3; vSyncCount = 1; masterTextureLimit = 0; anisotropicFiltering = AnisotropicFiltering.Enable;
+        }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawRay(Vector3 from, Vector3 direction) { }
+    }
+}

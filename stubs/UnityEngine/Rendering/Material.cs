@@ -1,0 +1,157 @@
+// Stand-in for Unity's UnityEngine.Material and UnityEngine.Shader: a material keeps the properties set on it
+// (by name or by Shader.PropertyToID id) and its keywords; a few HDRP/Lit defaults answer unset reads.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Shader : Object
+    {
+        private static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
+        private static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
+
+        // Stable ids: the same name always gives the same id within a run.
+        public static int PropertyToID(string name)
+        {
+            if (name == null) name = "";
+            lock (s_ids)
+            {
+                int id;
+                if (!s_ids.TryGetValue(name, out id))
+                {
+                    id = s_ids.Count + 1;
+                    s_ids.Add(name, id);
+                }
+                return id;
+            }
+        }
+
+        // Every shader name is found (one Shader object per name).
+        public static Shader Find(string name)
+        {
+            if (name == null) return null;
+            lock (s_shaders)
+            {
+                Shader s;
+                if (!s_shaders.TryGetValue(name, out s) || s == null)
+                {
+                    s = new Shader();
+                    s.name = name;
+                    s_shaders[name] = s;
+                }
+                return s;
+            }
+        }
+    }
+
+    public class Material : Object
+    {
+        private Dictionary<int, object> m_props = new Dictionary<int, object>();
+        private HashSet<string> m_keywords = new HashSet<string>();
+
+        public Shader shader;
+        public int renderQueue = -1;
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            if (source != null)
+            {
+                name = source.name;
+                shader = source.shader;
+                renderQueue = source.renderQueue;
+                m_props = new Dictionary<int, object>(source.m_props);
+                m_keywords = new HashSet<string>(source.m_keywords);
+            }
+        }
+
+        private static readonly int s_color = Shader.PropertyToID("_Color");
+        private static readonly int s_mainTex = Shader.PropertyToID("_MainTex");
+
+        // Values an HDRP/Lit material has before anything is set.
+        private static object Default(int id)
+        {
+            if (id == Shader.PropertyToID("_BaseColor") || id == s_color) return Color.white;
+            if (id == Shader.PropertyToID("_EmissiveColor")) return Color.black;
+            if (id == Shader.PropertyToID("_SmoothnessRemapMax")) return 1f;
+            return null;
+        }
+
+        private T Get<T>(int id, T fallback)
+        {
+            object v;
+            if (m_props.TryGetValue(id, out v) || (v = Default(id)) != null)
+            {
+                if (v is T) return (T)v;
+                if (typeof(T) == typeof(float) && v is int) return (T)(object)(float)(int)v;
+                if (typeof(T) == typeof(int) && v is float) return (T)(object)(int)(float)v;
+                if (typeof(T) == typeof(Vector4) && v is Color) { Color c = (Color)v; return (T)(object)new Vector4(c.r, c.g, c.b, c.a); }
+                if (typeof(T) == typeof(Color) && v is Vector4) { Vector4 c = (Vector4)v; return (T)(object)new Color(c.x, c.y, c.z, c.w); }
+            }
+            return fallback;
+        }
+
+        private void Set(int id, object value)
+        {
+            m_props[id] = value;
+        }
+
+        public bool HasProperty(string name) { return true; }
+        public bool HasProperty(int nameID) { return true; }
+
+        public Color color { get { return GetColor(s_color); } set { SetColor(s_color, value); } }
+        public Texture mainTexture { get { return GetTexture(s_mainTex); } set { SetTexture(s_mainTex, value); } }
+        public Vector2 mainTextureOffset { get { return GetTextureOffset(s_mainTex); } set { SetTextureOffset(s_mainTex, value); } }
+        public Vector2 mainTextureScale { get { return GetTextureScale(s_mainTex); } set { SetTextureScale(s_mainTex, value); } }
+
+        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
+        public Color GetColor(int nameID) { return Get(nameID, new Color(0f, 0f, 0f, 0f)); }
+        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
+        public void SetColor(int nameID, Color value) { Set(nameID, value); }
+
+        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
+        public float GetFloat(int nameID) { return Get(nameID, 0f); }
+        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
+        public void SetFloat(int nameID, float value) { Set(nameID, value); }
+
+        public int GetInt(string name) { return GetInt(Shader.PropertyToID(name)); }
+        public int GetInt(int nameID) { return Get(nameID, 0); }
+        public void SetInt(string name, int value) { SetInt(Shader.PropertyToID(name), value); }
+        public void SetInt(int nameID, int value) { Set(nameID, (float)value); }
+
+        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
+        public Vector4 GetVector(int nameID) { return Get(nameID, new Vector4(0f, 0f, 0f, 0f)); }
+        public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
+        public void SetVector(int nameID, Vector4 value) { Set(nameID, value); }
+
+        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
+        public Texture GetTexture(int nameID) { return Get<Texture>(nameID, null); }
+        public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
+        public void SetTexture(int nameID, Texture value) { Set(nameID, value); }
+
+        // Texture offset/scale are kept under "<name>_ST" as Unity does (xy = scale, zw = offset).
+        private static int ST(int nameID) { return Shader.PropertyToID("@" + nameID + "_ST"); }
+        public Vector2 GetTextureOffset(string name) { return GetTextureOffset(Shader.PropertyToID(name)); }
+        public Vector2 GetTextureOffset(int nameID) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); return new Vector2(st.z, st.w); }
+        public void SetTextureOffset(string name, Vector2 value) { SetTextureOffset(Shader.PropertyToID(name), value); }
+        public void SetTextureOffset(int nameID, Vector2 value) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); Set(ST(nameID), new Vector4(st.x, st.y, value.x, value.y)); }
+        public Vector2 GetTextureScale(string name) { return GetTextureScale(Shader.PropertyToID(name)); }
+        public Vector2 GetTextureScale(int nameID) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); return new Vector2(st.x, st.y); }
+        public void SetTextureScale(string name, Vector2 value) { SetTextureScale(Shader.PropertyToID(name), value); }
+        public void SetTextureScale(int nameID, Vector2 value) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); Set(ST(nameID), new Vector4(value.x, value.y, st.z, st.w)); }
+
+        public void EnableKeyword(string keyword) { m_keywords.Add(keyword); }
+        public void DisableKeyword(string keyword) { m_keywords.Remove(keyword); }
+        public bool IsKeywordEnabled(string keyword) { return m_keywords.Contains(keyword); }
+
+        public void CopyPropertiesFromMaterial(Material mat)
+        {
+            if (mat == null) return;
+            m_props = new Dictionary<int, object>(mat.m_props);
+            m_keywords = new HashSet<string>(mat.m_keywords);
+        }
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in for Unity's UnityEngine.Mesh and MeshFilter: a mesh keeps the vertex data set on it; nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Mesh : Object
+    {
+        private Vector3[] m_vertices = new Vector3[0];
+        private Vector3[] m_normals = new Vector3[0];
+        private Vector2[] m_uv = new Vector2[0];
+        private int[] m_triangles = new int[0];
+
+        public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
+        public Vector3[] normals { get { return (Vector3[])m_normals.Clone(); } set { m_normals = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
+        public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
+        public int[] triangles { get { return (int[])m_triangles.Clone(); } set { m_triangles = value != null ? (int[])value.Clone() : new int[0]; } }
+        public int vertexCount { get { return m_vertices.Length; } }
+
+        public void GetVertices(List<Vector3> vertices)
+        {
+            vertices.Clear();
+            vertices.AddRange(m_vertices);
+        }
+
+        public void SetVertices(List<Vector3> inVertices)
+        {
+            m_vertices = inVertices != null ? inVertices.ToArray() : new Vector3[0];
+        }
+
+        public void MarkDynamic() { }
+        public void RecalculateNormals() { }
+        public void RecalculateBounds() { }
+    }
+
+    public class MeshFilter : Component
+    {
+        [SerializeField] private Mesh m_Mesh;
+        [System.NonSerialized] private bool m_instanced;
+
+        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; m_instanced = false; } }
+
+        // As in Unity, reading `mesh` gives this filter its own copy of the shared mesh (an empty one if none).
+        public Mesh mesh
+        {
+            get
+            {
+                if (m_Mesh == null) { m_Mesh = new Mesh(); m_instanced = true; }
+                if (!m_instanced)
+                {
+                    Mesh src = m_Mesh;
+                    m_Mesh = new Mesh { name = src.name + " Instance", vertices = src.vertices, normals = src.normals, uv = src.uv, triangles = src.triangles };
+                    m_instanced = true;
+                }
+                return m_Mesh;
+            }
+            set { m_Mesh = value; m_instanced = true; }
+        }
+    }
+}

@@ -1,0 +1,88 @@
+// Stand-in for Unity's UnityEngine.Texture, Texture2D, RenderTexture and Sprite: blank images that keep their
+// size and settings; no pixels are stored or drawn.
+namespace UnityEngine
+{
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, DefaultHDR = 9, R8 = 16 }
+
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public TextureFormat format = TextureFormat.RGBA32;
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+            : this(width, height)
+        {
+            format = textureFormat;
+        }
+
+        public void Apply() { }
+    }
+
+    public class RenderTexture : Texture
+    {
+        private static RenderTexture s_active;
+
+        public int depth;
+        public RenderTextureFormat format;
+        private bool m_created;
+
+        public RenderTexture(int width, int height, int depth)
+            : this(width, height, depth, RenderTextureFormat.Default) { }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+        {
+            this.width = width;
+            this.height = height;
+            this.depth = depth;
+            this.format = format;
+        }
+
+        public static RenderTexture active { get { return s_active; } set { s_active = value; } }
+
+        public bool Create() { m_created = true; return true; }
+        public void Release() { m_created = false; }
+        public bool IsCreated() { return m_created; }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0)
+        {
+            return new RenderTexture(width, height, depthBuffer);
+        }
+
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+            if (temp != null) temp.Release();
+        }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            var s = new Sprite();
+            s.texture = texture;
+            s.rect = rect;
+            s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
+            s.pixelsPerUnit = pixelsPerUnit;
+            if (texture != null) s.name = texture.name;
+            return s;
+        }
+    }
+}

@@ -1,0 +1,82 @@
+// Stand-in for Unity's uGUI graphics (UnityEngine.UI.Graphic, MaskableGraphic, Image, RawImage): they keep the values
+// set on them (color, sprite, fill, material); nothing is drawn.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] protected Material m_Material;
+        [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private bool m_RaycastTarget = true;
+
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+
+        public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+
+        private static Material s_DefaultGraphicMaterial;
+
+        // The shared default UI material ("UI/Default"), used when none is set, as in Unity.
+        public static Material defaultGraphicMaterial
+        {
+            get
+            {
+                if (s_DefaultGraphicMaterial == null) s_DefaultGraphicMaterial = new Material(Shader.Find("UI/Default"));
+                return s_DefaultGraphicMaterial;
+            }
+        }
+
+        public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
+
+        public virtual Material material
+        {
+            get { return m_Material != null ? m_Material : defaultMaterial; }
+            set { m_Material = value; }
+        }
+
+        public RectTransform rectTransform
+        {
+            get
+            {
+                RectTransform rt = transform as RectTransform;
+                return rt != null ? rt : GetComponent<RectTransform>();
+            }
+        }
+
+        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        [SerializeField] private bool m_Maskable = true;
+        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private Type m_Type = Type.Simple;
+        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
+        [SerializeField] private float m_FillAmount = 1f;
+        [SerializeField] private bool m_PreserveAspect;
+
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        public Type type { get { return m_Type; } set { m_Type = value; } }
+        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; } }
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] private Texture m_Texture;
+        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+
+        public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
+        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
+    }
+}
