@@ -1,0 +1,247 @@
+using System;
+using DataTable;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// Unity's part of the start: the system prefabs that SystemLoader instantiates, and the logo and
+    /// title scenes, built as their scene files and prefabs would hold them.
+    /// </summary>
+    public static partial class GameScenes
+    {
+        public const string LogoScene = "00_logo";
+        public const string TitleScene = "00_test00_title";
+        public const string LoadingScene = "sys_loading";
+
+        public static GameObject SteamPrefab, UiPrefab, SystemPrefab;
+
+        /// <summary>Resets the engine, registers the scenes and loads the logo scene, as the player starts.</summary>
+        public static void Start(string savePath)
+        {
+            Prepare(savePath);
+            SceneManager.LoadScene(LogoScene);
+            FrameDriver.Step();
+        }
+
+        /// <summary>Resets the engine and registers the prefabs and scenes, without loading one.</summary>
+        public static void Prepare(string savePath)
+        {
+            FrameDriver.Reset();
+            Application.SetPersistentDataPath(savePath);
+            SteamPrefab = BuildSteamPrefab();
+            UiPrefab = BuildUiPrefab();
+            SystemPrefab = BuildSystemPrefab();
+            SceneManager.RegisterScene(LogoScene, () => { AddSystemLoader(); BuildLogo(); });
+            SceneManager.RegisterScene(TitleScene, () => { AddSystemLoader(); BuildTitle(); });
+            SceneManager.RegisterScene(LoadingScene, () => AddSystemLoader());
+        }
+
+        /// <summary>The SystemLoader every scene holds.</summary>
+        public static SystemLoader AddSystemLoader()
+        {
+            AddCamera();
+            var loader = Prefab.Object("SystemLoader").AddComponent<SystemLoader>();
+            loader.systemObject = new[]
+            {
+                new SystemLoader.PreloadSystemObject { loadObject = SteamPrefab, objectTag = "SteamWorks", dontDestroyOnLoad = true },
+                new SystemLoader.PreloadSystemObject { loadObject = UiPrefab, objectTag = "UIManager", dontDestroyOnLoad = true },
+                new SystemLoader.PreloadSystemObject { loadObject = SystemPrefab, objectTag = "GameManager", dontDestroyOnLoad = true },
+            };
+            return loader;
+        }
+
+        static GameObject BuildSteamPrefab()
+        {
+            var root = Prefab.Object("SteamWorks", null, "SteamWorks").MakeAsset();
+            root.AddComponent<SteamManager>();
+            root.AddComponent<SteamAchievement>();
+            return root;
+        }
+
+        // The game's data singletons, the fade, the debug tools and the input module.
+        static GameObject BuildSystemPrefab()
+        {
+            var root = Prefab.Object("GameManager", null, "GameManager").MakeAsset();
+            Prefab.Add<NsInputManager>(root);
+            var volume = Prefab.Object("Volume", root.transform).AddComponent<UnityEngine.Rendering.Volume>();
+            volume.sharedProfile = ScriptableObject.CreateInstance<UnityEngine.Rendering.VolumeProfile>();
+            volume.sharedProfile.Add<IE.RichFX.Overlay>();
+            volume.sharedProfile.Add<IE.RichFX.GrayScale>();
+            volume.sharedProfile.Add<UnityEngine.Rendering.HighDefinition.DepthOfField>();
+            volume.sharedProfile.Add<UnityEngine.Rendering.HighDefinition.MotionBlur>();
+            volume.sharedProfile.Add<IE.RichFX.RadialBlur>();
+            Prefab.Add<VolumeController>(volume.gameObject);
+            var option = Prefab.Add<OptionData>(root);
+            option.m_supportScreenResolutions = new[]
+            {
+                new OptionData.ScreenResolutionData { width = 1280, height = 720 },
+                new OptionData.ScreenResolutionData { width = 1600, height = 900 },
+                new OptionData.ScreenResolutionData { width = 1920, height = 1080 },
+            };
+            Prefab.Add<SystemData>(root);
+            Prefab.Add<PlayerData>(root);
+            Prefab.Add<TemporaryData>(root);
+            Prefab.Add<TextManager>(root);
+            Prefab.Add<TimeController>(root);
+            Prefab.Add<AudioManager>(root);
+            FillGameData(Prefab.Add<GameData>(root));
+            Prefab.Add<EffectManager>(root);
+
+            var canvas = Prefab.Object("_SYSTEM_CANVAS_", root.transform);
+            var fade = Prefab.Object("SYS_Fade", canvas.transform);
+            fade.AddComponent<Image>().color = Color.clear;
+            Prefab.Add<FadeController>(fade);
+            Prefab.Object("SYS_Debug", canvas.transform);
+            Prefab.Add<DebugMenu>(Prefab.Object("_DEBUG_TOOLS_", root.transform));
+
+            var eventSystem = Prefab.Object("EventSystem", root.transform);
+            eventSystem.AddComponent<EventSystem>();
+            eventSystem.AddComponent<StandaloneInputModule>();
+
+            // GameManager.Awake initialises the others, so it comes last.
+            root.AddComponent<GameManager>();
+            return root;
+        }
+
+        static void FillGameData(GameData data)
+        {
+            data.m_maxHealth = 100f;
+            data.m_maxStamina = 100f;
+            data.m_healthThreshold = new[] { 30f, 60f };
+            data.m_actionIconDatas = new[] { new GameData.ActionIconData { m_color = Color.white } };
+            data.m_difficultyData = new GameData.DifficultyData[4];
+            for (int i = 0; i < data.m_difficultyData.Length; i++)
+            {
+                data.m_difficultyData[i] = new GameData.DifficultyData
+                {
+                    m_healthRecoveryIntervalFix = 1f, m_healthRecoverySpeedFix = 1f, m_staminaDecreaseSpeedFix = 1f,
+                    m_staminaRecoverySpeedFix = 1f, m_damageFix = 1f, m_soundDetectFix = 1f, m_enemyRunSpeedFix = 1f,
+                    m_enemyChaseAccuracyLossFix = 1f, m_enemyEnterIntervalRate = 1f,
+                };
+            }
+            data.m_itemDB.items = new Database_item.ItemData[150];
+            for (int i = 0; i < data.m_itemDB.items.Length; i++)
+            {
+                data.m_itemDB.items[i] = new Database_item.ItemData
+                {
+                    nameKey = "ITEM_NAME_" + i, descriptionKey = "ITEM_DESC_" + i,
+                    icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero), showUseScreen = true,
+                };
+            }
+            data.m_fileDB.files = new Database_file.FileData[60];
+            for (int i = 0; i < data.m_fileDB.files.Length; i++)
+            {
+                data.m_fileDB.files[i] = new Database_file.FileData
+                {
+                    nameKey = "FILE_NAME_" + i, openAudio = new AudioPlayData(), pageAudio = new AudioPlayData(),
+                    pages = new System.Collections.Generic.List<Database_file.PageData> { new Database_file.PageData { textKey = "FILE_TEXT_" + i } },
+                };
+            }
+            data.m_effectDB.effects = new Database_effect.EffectData[0];
+        }
+
+        // The system UI: every screen singleton, wired as the prefab holds it.
+        static GameObject BuildUiPrefab()
+        {
+            var root = Prefab.Object("UIManager", null, "UIManager").MakeAsset();
+            root.AddComponent<Canvas>();
+            var sceneChanger = Prefab.Object("SceneChanger", root.transform);
+            sceneChanger.AddComponent<CanvasGroup>();
+            Prefab.Add<SceneChanger>(sceneChanger);
+            var confirm = Prefab.Add<UIConfirm>(Prefab.Object("UIConfirm", root.transform));
+            Prefab.Array<NsButton>(confirm, "m_buttons", 4);
+            Prefab.Array<TextMeshProUGUI>(confirm, "m_buttonTexts", 4);
+            Prefab.Add<UICaptionAndChoices>(Prefab.Object("UICaptionAndChoices", root.transform));
+            Prefab.Array<NsButton>(Prefab.Add<UIPause>(Prefab.Object("UIPause", root.transform)), "m_buttons", Enum.GetValues(typeof(UIPause.PauseContentType)).Length);
+            Prefab.Array<NsButton>(Prefab.Add<UILoadSave>(Prefab.Object("UILoadSave", root.transform)), "m_buttons", 5);
+            var gameOver = Prefab.Add<UIGameOver>(Prefab.Object("UIGameOver", root.transform));
+            Prefab.Array<NsButton>(gameOver, "m_buttons", 4);
+            Prefab.Array<CanvasGroup>(gameOver, "m_canvasGroupButtons", 4);
+            Prefab.Set(gameOver, "m_descriptionLabels", new[] { "GAMEOVER_RETRY", "GAMEOVER_LOAD", "GAMEOVER_DIFFICULTY", "GAMEOVER_TITLE" });
+            Prefab.Add<UIActionIcon>(Prefab.Object("UIActionIcon", root.transform));
+            Prefab.Add<UIPicture>(Prefab.Object("UIPicture", root.transform));
+            Prefab.Add<UIItemSimple>(Prefab.Object("UIItemSimple", root.transform));
+            Prefab.Add<UIItem>(Prefab.Object("UIItem", root.transform));
+            Prefab.Add<UITutorialSimple>(Prefab.Object("UITutorialSimple", root.transform));
+            Prefab.Add<UITutorialDetail>(Prefab.Object("UITutorialDetail", root.transform));
+            Prefab.Add<UIControlGuide>(Prefab.Object("UIControlGuide", root.transform));
+            Prefab.Add<UIMenu>(Prefab.Object("UIMenu", root.transform));
+            Prefab.Add<UIMap>(Prefab.Object("UIMap", root.transform));
+            Prefab.Add<UIFile>(Prefab.Object("UIFile", root.transform));
+            Prefab.Add<UIUseItem>(Prefab.Object("UIUseItem", root.transform));
+            Prefab.Add<UIOption>(Prefab.Object("UIOption", root.transform));
+            Prefab.Add<UISaveIcon>(Prefab.Object("UISaveIcon", root.transform));
+            Prefab.Add<UIBonusContents>(Prefab.Object("UIBonusContents", root.transform));
+            return root;
+        }
+
+        // The first scene: the splash logos.
+        static void BuildLogo()
+        {
+            var logo = Prefab.Add<UILogo>(Prefab.Object("UI_Logo"));
+            var datas = new UILogo.LogoData[2];
+            for (int i = 0; i < datas.Length; i++)
+            {
+                var canvasGroup = Prefab.Object("Logo" + i, logo.transform).AddComponent<CanvasGroup>();
+                Text(canvasGroup.transform, "text", i == 0 ? "NS STUDIO" : "HOLLOW COCOON");
+                datas[i] = new UILogo.LogoData { m_canvasGroup = canvasGroup, m_fadeInTime = 0.5f, m_showTime = 1.5f, m_fadeOutTime = 0.5f };
+            }
+            Prefab.Set(logo, "m_logoDatas", datas);
+            Prefab.Set(logo, "m_delay", 0.5f);
+        }
+
+        // The title scene: "press any key", then the title menu.
+        static void BuildTitle()
+        {
+            var titleObj = Prefab.Object("UI_Title");
+            var title = Prefab.Add<UITitle>(titleObj);
+            var labels = new[] { "CONTINUE", "NEW GAME", "LOAD GAME", "OPTIONS", "SHOP", "BONUS CONTENTS", "CREDITS", "QUIT GAME" };
+            var buttons = new NsButton[labels.Length];
+            for (int i = 0; i < labels.Length; i++)
+            {
+                var item = Prefab.Object("Button" + i, Prefab.Get<CanvasGroup>(title, "m_canvasGroup").transform);
+                item.transform.localPosition = new Vector3(0f, -60f * i, 0f);
+                buttons[i] = item.AddComponent<NsButton>();
+                Text(item.transform, "text", labels[i]);
+                var content = Prefab.Add<UIPartsTitleContent>(item);
+                Prefab.Set(content, "m_uiTitle", title);
+                Prefab.Set(content, "m_type", (UITitle.TitleContentType)i);
+                Prefab.Set(content, "m_selectAlpha", 1f);
+                Prefab.Set(content, "m_deselectAlpha", 0.5f);
+            }
+            Prefab.Set(title, "m_buttons", buttons);
+            Prefab.Set(title, "m_fadeTime", 0.5f);
+
+            var logo = Prefab.Add<UITitleLogo>(Prefab.Object("UI_TitleLogo"));
+            Prefab.Set(logo, "m_titleUi", title);
+            var logoGroup = Prefab.Get<CanvasGroup>(logo, "m_canvasGroup").transform;
+            var textGroup = Prefab.Get<CanvasGroup>(logo, "m_textCanvasGroup").transform;
+            Prefab.Set(logo, "m_logoObjs", new[] { Text(logoGroup, "logoJapanese", "虚ろな繭").gameObject, Text(logoGroup, "logo", "HOLLOW COCOON").gameObject });
+            Prefab.Set(logo, "m_textObjs", new[] { Text(textGroup, "pressAnyKey", "PRESS ANY KEY").gameObject, Text(textGroup, "pressAnyButton", "PRESS ANY BUTTON").gameObject });
+            Prefab.Set(logo, "m_fadeTime", 0.5f);
+            Prefab.Set(logo, "m_textFadeTime", 0.5f);
+            Prefab.Set(logo, "m_hideFadeTime", 0.5f);
+        }
+
+        /// <summary>The scene's main camera, which carries the audio listener.</summary>
+        public static Camera AddCamera()
+        {
+            var camera = Prefab.Object("Main Camera", null, "MainCamera");
+            camera.AddComponent<AudioListener>();
+            return camera.AddComponent<Camera>();
+        }
+
+        /// <summary>A text object with the given content.</summary>
+        public static TextMeshProUGUI Text(Transform parent, string name, string content)
+        {
+            var text = Prefab.Object(name, parent).AddComponent<TextMeshProUGUI>();
+            text.text = content;
+            return text;
+        }
+    }
+}
