@@ -211,6 +211,7 @@ namespace Rewired
 
             public Controller GetLastActiveController()
             {
+                m_player.Tick();    // this frame's input counts, as Rewired updates before the scripts
                 switch (StandInDevices.LastActive)
                 {
                     case ControllerType.Joystick:
