@@ -36,6 +36,13 @@ public class ActionTrigger : MonoBehaviour
         m_insideEvents.RemoveAll(e => e == null);
         UIActionIcon actionIcon = SingletonMonoBehaviour<UIActionIcon>.Instance;
 
+        // イベント中はアイコンを出し直さず、調べる対象もなし（イベントがアイコンを隠せるように）
+        if (SingletonMonoBehaviour<TemporaryData>.Instance.m_isEvent)
+        {
+            m_currentTarget = null;
+            return;
+        }
+
         // アイコン表示範囲内のイベントのうち最も近いものを調べる対象にする
         NS_Event target = null;
         float minSqrDistance = float.MaxValue;

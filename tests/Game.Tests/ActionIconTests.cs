@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J26: action icons over events (the player's ActionTrigger over NS_Event pages with trigger Action).
+public class ActionIconTests
+{
+    // The icon pool as the UI prefab holds it: sight icon when in reach, action icon on the one the button acts on.
+    static void Rig()
+    {
+        HudEvents.PresetSounds();
+        var prefab = Prefab.Object("ActionIcon").MakeAsset();
+        var part = Prefab.Add<UIPartsActionIcon>(prefab);
+        Prefab.Set(part, "m_fadeTime", 0.1f);
+        Prefab.Set(part, "m_inactiveConfig", Config(1f, 1f, 0f));
+        Prefab.Set(part, "m_activeConfig", Config(1.5f, 0f, 1f));
+        Prefab.Set(part, "m_scaleByDistance", new UIPartsActionIcon.ScaleByDistance { minScaleDistance = 1f, maxScaleDistance = 10f, minScaleFix = 1f, maxScaleFix = 0.5f });
+        var icons = GameScenes.UiPrefab.transform.Find("UIActionIcon").GetComponent<UIActionIcon>();
+        Prefab.Set(icons, "m_iconPrefab", prefab);
+        Prefab.Set(icons, "m_iconPoolNum", 3);
+    }
+
+    static UIPartsActionIcon.IconConfig Config(float scale, float sight, float action) => new UIPartsActionIcon.IconConfig
+    {
+        m_scale = scale, m_transitTime = 0.1f, m_frameColor = Color.white, m_baseColor = Color.gray,
+        m_sightIconAlpha = sight, m_sightIconFadeTime = 0.1f, m_actionIconAlpha = action, m_actionIconFadeTime = 0.1f,
+    };
+
+    // The player's trigger (the camera stands where the player looks from, as MainCameraControl makes it primary).
+    static ActionTrigger Player()
+    {
+        var player = Prefab.Object("Player", null, "Player");
+        return Prefab.Object("ActionTrigger", player.transform, "ActionTrigger").AddComponent<ActionTrigger>();
+    }
+
+    static UIPartsActionIcon IconOf(NS_Event ev) => UnityEngine.Object.FindObjectsOfType<UIPartsActionIcon>().FirstOrDefault(i => i.GetOwnerEvent() == ev);
+
+    static float ActionAlpha(NS_Event ev) => Prefab.Get<Image>(IconOf(ev), "m_actionIcon").color.a;
+
+    static void Enter(ActionTrigger trigger, params NS_Event[] events)
+    {
+        TemporaryData.Instance.m_primaryCamera = Camera.main;
+        foreach (NS_Event ev in events) trigger.SendMessage("OnTriggerEnter", ev.GetComponent<Collider>());
+        TestGame.Wait(0.5f);
+    }
+
+    [Fact]
+    public void NearestEventGetsActionIconAndIconsStayHiddenWhileItsEventRuns()
+    {
+        ActionTrigger trigger = null;
+        NS_Event door = null, shelf = null;
+        TestGame.Boot(() =>
+        {
+            Rig();
+            trigger = Player();
+            door = HudEvents.Make("Door", new Vector3(0f, 0f, 1f), EventTrigger.Action,
+                HudEvents.Command<EventCommand_ControlUI>(c => { c.hideActionIcons = true; c.hideActionIconImmediate = true; }),
+                HudEvents.Command<EventCommand_Wait>(c => c.waitTime = 1f));
+            shelf = HudEvents.Make("Shelf", new Vector3(0f, 0f, 2f), EventTrigger.Action);
+        });
+        var errors = new List<Exception>();
+        FrameDriver.ExceptionLogged += errors.Add;
+
+        Enter(trigger, door, shelf);
+        Assert.Same(door, trigger.GetCurrentTarget());
+        Assert.Equal(1f, ActionAlpha(door));                     // the nearest: action icon
+        Assert.Equal(0f, ActionAlpha(shelf));                    // in reach: sight icon only
+        Assert.Equal(1f, Prefab.Get<Image>(IconOf(shelf), "m_sightIcon").color.a);
+        Assert.True(PlayerData.Instance.m_switches[6]);          // the "examine" tutorial is due
+
+        trigger.GetCurrentTarget().ExecuteEventFromAction();      // PlayerControl on "Action"
+        TestGame.Wait(0.5f);
+        Assert.True(TemporaryData.Instance.m_isEvent);
+        Assert.False(UIActionIcon.Instance.IsShowIcon(door));     // the event hid the icons ...
+        Assert.False(UIActionIcon.Instance.IsShowIcon(shelf));    // ... and they stay hidden while it runs
+        TestGame.Wait(1f);
+        Assert.False(door.IsEventing());
+        Assert.Equal(1f, ActionAlpha(door));
+        Assert.True(UIActionIcon.Instance.IsShowIcon(shelf));
+
+        trigger.SendMessage("OnTriggerExit", door.GetComponent<Collider>());
+        TestGame.Wait(0.5f);
+        Assert.False(UIActionIcon.Instance.IsShowIcon(door));
+        Assert.Same(shelf, trigger.GetCurrentTarget());
+        Assert.Equal(1f, ActionAlpha(shelf));
+        FrameDriver.ExceptionLogged -= errors.Add;
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void IconOnlyWithinRangeForActionPagesAndTutorialOnlyUntilDone()
+    {
+        ActionTrigger trigger = null;
+        NS_Event far = null, touch = null;
+        TestGame.Boot(() =>
+        {
+            Rig();
+            trigger = Player();
+            far = HudEvents.Make("Far", new Vector3(0f, 0f, 2f), EventTrigger.Action);
+            far.eventPages[0].actionIconSqrRange = 1f;
+            touch = HudEvents.Make("Touch", new Vector3(0f, 0f, 0.5f), EventTrigger.Touch);
+        });
+        SystemData.Instance.m_switches[2] = true;                 // the player has already examined something
+
+        Enter(trigger, far, touch);
+        Assert.False(UIActionIcon.Instance.IsShowIcon(far));      // inside the trigger but out of the page's range
+        Assert.False(UIActionIcon.Instance.IsShowIcon(touch));    // not an action page
+        Assert.Null(trigger.GetCurrentTarget());
+
+        trigger.transform.position = new Vector3(0f, 0f, 1.5f);
+        TestGame.Wait(0.5f);
+        Assert.Same(far, trigger.GetCurrentTarget());
+        Assert.Equal(1f, ActionAlpha(far));
+        Assert.False(PlayerData.Instance.m_switches[6]);
+    }
+}
