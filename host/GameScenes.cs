@@ -88,11 +88,18 @@ namespace Host
             Prefab.Add<TemporaryData>(root);
             Prefab.Add<TextManager>(root);
             Prefab.Add<TimeController>(root);
-            Prefab.Add<AudioManager>(root);
+            var audio = Prefab.Add<AudioManager>(root);
+            var presetSe = new AudioPlayData[Enum.GetValues(typeof(AudioManager.PresetSeType)).Length];
+            for (int i = 0; i < presetSe.Length; i++)
+            {
+                presetSe[i] = new AudioPlayData { clip = AudioClip.Create(((AudioManager.PresetSeType)i).ToString(), 0.2f), volume = 1f, pitch = 1f };
+            }
+            Prefab.Set(audio, "m_presetSeDatas", presetSe);
             FillGameData(Prefab.Add<GameData>(root));
             Prefab.Add<EffectManager>(root);
 
             var canvas = Prefab.Object("_SYSTEM_CANVAS_", root.transform);
+            canvas.AddComponent<Canvas>();
             var fade = Prefab.Object("SYS_Fade", canvas.transform);
             fade.AddComponent<Image>().color = Color.clear;
             Prefab.Add<FadeController>(fade);
@@ -154,8 +161,8 @@ namespace Host
             sceneChanger.AddComponent<CanvasGroup>();
             Prefab.Add<SceneChanger>(sceneChanger);
             var confirm = Prefab.Add<UIConfirm>(Prefab.Object("UIConfirm", root.transform));
-            Prefab.Array<NsButton>(confirm, "m_buttons", 4);
-            Prefab.Array<TextMeshProUGUI>(confirm, "m_buttonTexts", 4);
+            Prefab.Array<NsButton>(confirm, "m_buttons", 5);
+            Prefab.Array<TextMeshProUGUI>(confirm, "m_buttonTexts", 5);
             Prefab.Add<UICaptionAndChoices>(Prefab.Object("UICaptionAndChoices", root.transform));
             Prefab.Array<NsButton>(Prefab.Add<UIPause>(Prefab.Object("UIPause", root.transform)), "m_buttons", Enum.GetValues(typeof(UIPause.PauseContentType)).Length);
             Prefab.Array<NsButton>(Prefab.Add<UILoadSave>(Prefab.Object("UILoadSave", root.transform)), "m_buttons", 5);
