@@ -165,7 +165,7 @@ namespace Host
             Prefab.Array<TextMeshProUGUI>(confirm, "m_buttonTexts", 5);
             Prefab.Add<UICaptionAndChoices>(Prefab.Object("UICaptionAndChoices", root.transform));
             Prefab.Array<NsButton>(Prefab.Add<UIPause>(Prefab.Object("UIPause", root.transform)), "m_buttons", Enum.GetValues(typeof(UIPause.PauseContentType)).Length);
-            Prefab.Array<NsButton>(Prefab.Add<UILoadSave>(Prefab.Object("UILoadSave", root.transform)), "m_buttons", 5);
+            BuildLoadSave(root.transform);
             var gameOver = Prefab.Add<UIGameOver>(Prefab.Object("UIGameOver", root.transform));
             Prefab.Array<NsButton>(gameOver, "m_buttons", 4);
             Prefab.Array<CanvasGroup>(gameOver, "m_canvasGroupButtons", 4);
@@ -181,7 +181,7 @@ namespace Host
             Prefab.Add<UIMap>(Prefab.Object("UIMap", root.transform));
             Prefab.Add<UIFile>(Prefab.Object("UIFile", root.transform));
             Prefab.Add<UIUseItem>(Prefab.Object("UIUseItem", root.transform));
-            Prefab.Add<UIOption>(Prefab.Object("UIOption", root.transform));
+            BuildOption(root.transform);
             Prefab.Add<UISaveIcon>(Prefab.Object("UISaveIcon", root.transform));
             Prefab.Add<UIBonusContents>(Prefab.Object("UIBonusContents", root.transform));
             return root;
@@ -220,6 +220,7 @@ namespace Host
                 Prefab.Set(content, "m_type", (UITitle.TitleContentType)i);
                 Prefab.Set(content, "m_selectAlpha", 1f);
                 Prefab.Set(content, "m_deselectAlpha", 0.5f);
+                buttons[i].onClick.AddListener(content.Decide);
             }
             Prefab.Set(title, "m_buttons", buttons);
             Prefab.Set(title, "m_fadeTime", 0.5f);
