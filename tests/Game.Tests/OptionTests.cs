@@ -1,0 +1,325 @@
+// J7: options — change each setting, apply, save, reset a tab to defaults, discard on cancel.
+// J8: key binding — rebind an action for keyboard/mouse or pad, restore defaults, keep it saved.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using Rewired;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.Rendering.HighDefinition;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class OptionTests : IDisposable
+{
+    readonly List<Exception> m_errors = new List<Exception>();
+    public OptionTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
+    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
+
+    [Fact]
+    public void ChangeApplySaveResetATabToDefaultsAndDiscardOnCancel()
+    {
+        TestGame.Boot();
+        Dialogs.Complete();
+        UIOption.Instance.Show();
+        TestGame.Wait(0.5f);
+        Assert.Contains("Page0/Viewport/Content/Row0/label: Language", Dialogs.Selected());
+
+        TestGame.Press("UINextTab");
+        TestGame.Press("UINextTab");                            // AUDIO
+        TestGame.Press("UIHorizontal", -1);                     // マスター音量 8 → 7（即時反映）
+        Assert.Contains("Page2/Viewport/Content/Row0/value: 7", Dialogs.Selected());
+        Assert.Equal(7, OptionData.Instance.m_masterVolume);
+
+        TestGame.Press("UIApply");                              // 反映して保存
+        Dialogs.Answer(UIConfirm.ConfirmType.OK);
+        Assert.Equal(7, ES3.Load<int>("masterVolume", "option.sav"));
+
+        TestGame.Press("UIVertical", -1);
+        TestGame.Press("UIHorizontal", 1);                      // ボイス 8 → 9
+        TestGame.Press("UIDefault");                            // このタブを初期値へ
+        string screen = Program.Screen();
+        Assert.Contains("Row0/value: 8", screen);
+        Assert.Contains("Row1/value: 8", screen);
+
+        TestGame.Press("UICancel");                             // 変更を破棄して閉じる
+        Dialogs.Answer(UIConfirm.ConfirmType.YesOrNo, yes: true);
+        TestGame.Wait(0.5f);
+        Assert.False(UIOption.Instance.IsShowing);
+        Assert.Equal(7, OptionData.Instance.m_masterVolume);    // 保存した値に戻る
+        Assert.Equal(8, OptionData.Instance.m_voiceVolume);
+        Assert.Empty(m_errors);
+    }
+
+    [Fact]
+    public void OptionsPersistAcrossARestartAndATamperedFileIsRecreated()
+    {
+        string saves = TestGame.Boot();
+        OptionData option = OptionData.Instance;
+        option.m_textLanguage = OptionData.Languages.JAPANESE;
+        option.m_cameraFieldOfView = OptionData.CameraFovType.FOV_90;
+        option.m_muteLisencedMusic = true;
+        option.m_fpsLimit = OptionData.FpsLimit.FPS_120;
+        option.SaveOptionData();
+
+        Restart(saves);
+        option = OptionData.Instance;
+        Assert.Equal(OptionData.Languages.JAPANESE, option.m_textLanguage);
+        Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
+        Assert.Equal(OptionData.CameraFovType.FOV_90, option.m_cameraFieldOfView);
+        Assert.True(option.m_muteLisencedMusic);
+        Assert.Equal(120, Application.targetFrameRate);
+
+        ES3.DeleteKey("master_option_nasus", "option.sav");    // 改ざん・破損
+        Restart(saves);
+        Assert.Equal(OptionData.CameraFovType.FOV_80, OptionData.Instance.m_cameraFieldOfView);
+        Assert.False(OptionData.Instance.m_muteLisencedMusic);
+        Assert.True(ES3.KeyExists("master_option_nasus", "option.sav"));
+        Assert.Empty(m_errors);
+    }
+
+    [Fact]
+    public void AppliedOptionsReachTheSceneCamerasVolumesAndLights()
+    {
+        Cinemachine.CinemachineVirtualCamera vcam = null;
+        LiftGammaGain liftGammaGain = null;
+        MotionBlur motionBlur = null;
+        HDAdditionalLightData light = null;
+        TestGame.Boot(() =>
+        {
+            var volume = Prefab.Object("Volume", null, "Volume").AddComponent<Volume>();
+            volume.sharedProfile = ScriptableObject.CreateInstance<VolumeProfile>();
+            liftGammaGain = volume.sharedProfile.Add<LiftGammaGain>();
+            var optionVolume = Prefab.Object("OptionVolume", null, "OptionVolume").AddComponent<Volume>();
+            optionVolume.sharedProfile = ScriptableObject.CreateInstance<VolumeProfile>();
+            optionVolume.sharedProfile.Add<ContactShadows>();
+            optionVolume.sharedProfile.Add<AmbientOcclusion>();
+            optionVolume.sharedProfile.Add<Bloom>();
+            motionBlur = optionVolume.sharedProfile.Add<MotionBlur>();
+            light = Prefab.Object("Light").AddComponent<HDAdditionalLightData>();
+            var eventCamera = Prefab.Object("EventVcam");
+            vcam = eventCamera.AddComponent<Cinemachine.CinemachineVirtualCamera>();
+            eventCamera.AddComponent<VirtualCameraParamFix>();
+        });
+        OptionData option = OptionData.Instance;
+        option.m_cameraFieldOfView = OptionData.CameraFovType.FOV_70;
+        option.m_brightness = 20;
+        option.m_vsync = true;
+        option.m_motionBlur = false;
+        option.m_volumeLight = false;
+        option.ApplyOptionData();
+
+        Assert.Equal(42.9956664462496f, vcam.m_Lens.FieldOfView, 3);     // VirtualCameraParamFix
+        Assert.Equal(0.5f, liftGammaGain.gamma.value.w, 3);                     // 明るさ最大
+        Assert.Equal(1, QualitySettings.vSyncCount);
+        Assert.Equal(-1, Application.targetFrameRate);
+        Assert.True(motionBlur.intensity.overrideState);
+        Assert.Equal(0f, motionBlur.intensity.value);
+        Assert.False(light.affectsVolumetric);
+
+        // 16:10 の解像度ならレンダーテクスチャも 16:10
+        option.m_supportScreenResolutions = new[] { new OptionData.ScreenResolutionData(), new OptionData.ScreenResolutionData { width = 1280, height = 800 } };
+        option.m_screenResolution = 1;
+        var rtCamera = Prefab.Object("Monitor").AddComponent<RenderTextureCamera>();
+        rtCamera.templateCamera = Camera.main;
+        FrameDriver.Run(2);
+        Camera copy = UnityEngine.Object.FindObjectsOfType<Camera>(true).Single(c => c.name == "RenderTextureCamera");
+        Assert.Equal(800, copy.targetTexture.height);
+        Assert.False(copy.gameObject.activeSelf);
+        Assert.Null(copy.GetComponent<AudioListener>());
+        Assert.Empty(m_errors);
+    }
+
+    [Fact]
+    public void VSyncOnMakesTheFrameRateAndDynamicResolutionRowsUnselectable()
+    {
+        TestGame.Boot();
+        Dialogs.Complete();
+        UIOption.Instance.Show();
+        TestGame.Wait(0.5f);
+        TestGame.Press("UIPrevTab");                            // GRAPHICS
+        for (int i = 0; i < 4; i++) TestGame.Press("UIVertical", -1);
+        Assert.Contains("Row4/label: V-Sync", Dialogs.Selected());
+        TestGame.Press("UIHorizontal", 1);                      // 垂直同期 ON
+        TestGame.Press("UIVertical", -1);                       // フレームレートと動的解像度を飛ばす
+        Assert.Contains("Row7/label: Rendering Quality", Dialogs.Selected());
+        TestGame.Press("UIVertical", 1);
+        Assert.Contains("Row4/label: V-Sync", Dialogs.Selected());
+        Assert.Empty(m_errors);
+    }
+
+    [Fact]
+    public void RebindAKeyboardActionAndKeepItAcrossARestart()
+    {
+        string saves = TestGame.Boot();
+        Dialogs.Complete();
+        Dialogs.ButtonIcons();
+        OpenKeyBinding(pad: false);
+        Assert.Contains("KeyBindKeyboard/Viewport/Content/Bind0/label: Move Forward", Dialogs.Selected());
+        UIPartsKeyBindButton action = Bind(false, 4);
+        Assert.Equal("E", Key(action));
+
+        for (int i = 0; i < 4; i++) TestGame.Press("UIVertical", -1);
+        TestGame.Press("UISubmit");                             // 「Action」の入力待ち
+        TestGame.Wait(0.2f);
+        InputFeed.PressKey(KeyCode.G);
+        FrameDriver.Run(2);
+        Assert.Equal("G", Key(action));
+        Assert.True(Pressed(KeyCode.G, "Action"));
+        Assert.False(Pressed(KeyCode.E, "Action"));
+
+        TestGame.Press("UICancel");                             // 閉じると保存
+        TestGame.Wait(0.3f);
+        Restart(saves);
+        Assert.True(Pressed(KeyCode.G, "Action"));
+        Assert.False(Pressed(KeyCode.E, "Action"));
+        Assert.Empty(m_errors);
+    }
+
+    [Fact]
+    public void AnUnassignedActionKeepsTheBindingPageOpenAndDefaultsRestoreIt()
+    {
+        TestGame.Boot();
+        Dialogs.Complete();
+        Dialogs.ButtonIcons();
+        OpenKeyBinding(pad: false);
+        for (int i = 0; i < 4; i++) TestGame.Press("UIVertical", -1);
+        TestGame.Press("UISubmit");
+        TestGame.Wait(0.2f);
+        InputFeed.PressKey(KeyCode.W);                          // 前進のキーを「Action」へ：前進が未割り当てに
+        FrameDriver.Run(2);
+        Assert.Equal("-", Key(Bind(false, 0)));
+
+        TestGame.Press("UICancel");                             // 未割り当てがあるので閉じない
+        Dialogs.Answer(UIConfirm.ConfirmType.OK);
+        Assert.True(Bind(false, 0).transform.parent.gameObject.activeInHierarchy);
+        Assert.Contains("Bind0/label: Move Forward", Dialogs.Selected());
+
+        TestGame.Press("UIDefault");                            // 初期値に戻す
+        Assert.Equal("W", Key(Bind(false, 0)));
+        Assert.Equal("E", Key(Bind(false, 4)));
+        TestGame.Press("UICancel");
+        TestGame.Wait(0.3f);
+        Assert.Contains("Key Bindings (Keyboard / Mouse)", Dialogs.Selected());
+        Assert.True(Pressed(KeyCode.E, "Action"));
+        Assert.Empty(m_errors);
+    }
+
+    [Fact]
+    public void APadBindingIsKeptForTheSamePadOnly()
+    {
+        string saves = TestGame.Prepare();
+        Restart(saves, StandInDevices.XboxOneGuid);
+        Dialogs.Complete();
+        Dialogs.ButtonIcons();
+        OpenKeyBinding(pad: true);
+        Assert.Equal("A", Key(Bind(true, 0)));
+        TestGame.Press("UISubmit");                             // 「Action」の入力待ち
+        TestGame.Wait(0.2f);
+        StandInDevices.PressJoystickElement("Right Trigger");      // 既定で空いているトリガー
+        FrameDriver.Run(2);
+        Assert.Equal("Right Trigger", Key(Bind(true, 0)));
+        TestGame.Press("UICancel");
+        TestGame.Wait(0.3f);
+
+        Restart(saves, StandInDevices.XboxOneGuid);
+        Assert.True(PressedPad("Right Trigger", "Action"));
+
+        Restart(saves, StandInDevices.PlayStation4Guid);       // 別のパッドでは既定の割り当て
+        Assert.True(PressedPad("A", "Action"));
+        Assert.False(PressedPad("Right Trigger", "Action"));
+        Assert.Empty(m_errors);
+    }
+
+    // ---- helpers ----
+
+    // The same save folder, as when the game starts again (with that pad plugged in).
+    static void Restart(string saves, Guid? pad = null)
+    {
+        GameScenes.Prepare(saves);
+        if (pad.HasValue) StandInDevices.ConnectJoystick(pad.Value);
+        SceneManager.RegisterScene("test", () => GameScenes.AddSystemLoader());
+        SceneManager.LoadScene("test");
+        FrameDriver.Run(2);
+    }
+
+    static void OpenKeyBinding(bool pad)
+    {
+        UIOption.Instance.Show();
+        TestGame.Wait(0.5f);
+        TestGame.Press("UINextTab");                            // CONTROLS
+        for (int i = 0; i < (pad ? 7 : 6); i++) TestGame.Press("UIVertical", -1);
+        TestGame.Press("UISubmit");
+        TestGame.Wait(0.2f);
+    }
+
+    static UIPartsKeyBindButton Bind(bool pad, int index)
+        => Prefab.Get<UIOption.KeyBindParam[]>(UIOption.Instance, "m_keybindParams")[pad ? 1 : 0].m_keybindButtons[index];
+
+    static string Key(UIPartsKeyBindButton button)
+    {
+        var icon = Prefab.Get<Image>(button, "m_icon");
+        return icon.enabled ? icon.sprite.name : Prefab.Get<TextMeshProUGUI>(button, "m_text").text;
+    }
+
+    static bool Pressed(KeyCode key, string action)
+    {
+        InputFeed.PressKey(key);
+        FrameDriver.Step();
+        return NsInputManager.Instance.GetButton(action);
+    }
+
+    static bool PressedPad(string element, string action)
+    {
+        StandInDevices.PressJoystickElement(element);
+        FrameDriver.Step();
+        return NsInputManager.Instance.GetButton(action);
+    }
+}
+
+/// <summary>What the system prefab's dialogs and input module hold for these screens.</summary>
+static class Dialogs
+{
+    // The host's UIConfirm holds four buttons; its OK dialog selects the fifth (UIConfirm.cs:177).
+    public static void Complete()
+    {
+        UIConfirm confirm = UIConfirm.Instance;
+        if (Prefab.Get<NsButton[]>(confirm, "m_buttons").Length >= 5) return;
+        Prefab.Array<NsButton>(confirm, "m_buttons", 5);
+        Prefab.Array<TextMeshProUGUI>(confirm, "m_buttonTexts", 5);
+        confirm.Init();
+    }
+
+    // The dialog's button is decided as its onClick does (no, yes, ok).
+    public static void Answer(UIConfirm.ConfirmType type, bool yes = false)
+    {
+        Assert.True(FrameDriver.RunUntil(() => UIConfirm.Instance.IsShowing, 60));
+        TestGame.Wait(0.5f);
+        UIConfirm.Instance.Decide(type == UIConfirm.ConfirmType.OK ? 2 : yes ? 1 : 0);
+        TestGame.Wait(0.5f);
+    }
+
+    public static string Selected()
+        => string.Join("\n", Program.Screen().Split('\n').Where(l => l.StartsWith("> ")));
+
+    // NsInputManager's button images per device kind (MOUSE_KEYBOARD, GAMEPAD, XBOX, PLAYSTATION, PLAYSTATION5):
+    // a key or element without an image cannot be bound.
+    public static void ButtonIcons()
+    {
+        var keys = Enumerable.Range('A', 26).Select(c => ((char)c).ToString()).Concat(new[] { "Left Shift", "Left Control", "Tab", "Escape", "Space" });
+        var pad = new[] { "A", "B", "X", "Y", "Left Shoulder", "Right Shoulder", "Left Trigger", "Right Trigger", "Back", "Start",
+            "Left Stick Button", "Right Stick Button", "D-Pad Up", "D-Pad Down", "D-Pad Left", "D-Pad Right" };
+        Prefab.Set(NsInputManager.Instance, "m_buttonIconMaps", new[] { keys, pad, pad, pad, pad }.Select(names => new NsInputManager.ButtonIconMaps
+        {
+            maps = names.Select(n =>
+            {
+                Sprite s = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                s.name = n;
+                return new NsInputManager.ButtonIconMapOne { identifierName = n, sprite = s };
+            }).ToArray(),
+        }).ToArray());
+    }
+}
