@@ -1,0 +1,38 @@
+// J40: text by key with [v=NNNN]/[sv=NNNN] variable tags, language switch.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class TextTests : IDisposable
+{
+    readonly List<Exception> m_errors = new List<Exception>();
+    public TextTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
+    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
+
+    [Fact]
+    public void TextByKeyFillsVariableTagsAndFollowsTheLanguageOption()
+    {
+        TestGame.Boot();
+        Dialogs.Complete();
+        TextManager text = TextManager.Instance;
+        PlayerData.Instance.m_variables_int[12] = 5;
+        SystemData.Instance.m_variables[16] = 7;
+        Assert.Equal("Quit the game?", text.GetText(TextManager.TextCategory.System, "SYS_CONFIRM_QUIT"));
+        Assert.Equal("", text.GetText(TextManager.TextCategory.Game, ""));
+        // 辞書に無いキーはそのまま返り、タグは変数の値になる
+        Assert.Equal("Game/Found [v=0012] of 9, cleared [sv=0016] times ([v=0012])".Replace("[v=0012]", "5").Replace("[sv=0016]", "7"),
+            text.GetText(TextManager.TextCategory.Game, "Found [v=0012] of 9, cleared [sv=0016] times ([v=0012])"));
+
+        UIOption.Instance.Show();                               // 言語の項目で切り替えると即時反映
+        TestGame.Wait(0.5f);
+        TestGame.Press("UIHorizontal", -1);
+        Assert.Equal(OptionData.Languages.JAPANESE, OptionData.Instance.m_textLanguage);
+        Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
+        Assert.Contains("Row0/value: 日本語", Dialogs.Selected());
+        TestGame.Press("UIHorizontal", -1);                     // 端でループ
+        Assert.Equal("Portuguese (Brazil)", I2.Loc.LocalizationManager.CurrentLanguage);
+        Assert.Equal("Quit the game?", text.GetText(TextManager.TextCategory.System, "SYS_CONFIRM_QUIT"));   // 訳が無ければ英語
+        Assert.Empty(m_errors);
+    }
+}
