@@ -29,6 +29,8 @@ public class SaveTests : IDisposable
         TestGame.Wait(0.4f);
         Assert.InRange(Prefab.Get<CanvasGroup>(UnityEngine.Object.FindObjectOfType<UIAutoSaveWarningIcon>(), "m_canvasGroupIcon").alpha, 0.5f, 1f);
         SystemData.Instance.m_switches[21] = true;              // セーブのチュートリアルは表示済み
+        Prefab.Set(UISaveIcon.Instance, "m_iconFadeTimeIn", 0.2f);
+        Prefab.Set(UISaveIcon.Instance, "m_iconStayTime", 1f);
         PlayerData.Instance.m_variables_int[20] = 5;
         PlayerData.Instance.GetItem(3, 2);
 
@@ -46,6 +48,7 @@ public class SaveTests : IDisposable
         saveBook.ExecuteEventFromDirect(0);
         TestGame.Wait(0.5f);
         Assert.True(File.Exists(Path.Combine(saves, "auto.sav")));
+        Assert.Equal(1f, Prefab.Get<CanvasGroup>(UISaveIcon.Instance, "m_canvasGroupIcon").alpha);   // セーブ中アイコン
         Assert.Equal(0f, Time.timeScale);                       // イベントから開くと時間が止まる
         string screen = Program.Screen();
         Assert.DoesNotContain("AUTO SAVE", screen);
