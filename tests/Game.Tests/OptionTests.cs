@@ -23,7 +23,6 @@ public class OptionTests : IDisposable
     public void ChangeApplySaveResetATabToDefaultsAndDiscardOnCancel()
     {
         TestGame.Boot();
-        Dialogs.Complete();
         UIOption.Instance.Show();
         TestGame.Wait(0.5f);
         Assert.Contains("Page0/Viewport/Content/Row0/label: Language", Dialogs.Selected());
@@ -137,7 +136,6 @@ public class OptionTests : IDisposable
     public void VSyncOnMakesTheFrameRateAndDynamicResolutionRowsUnselectable()
     {
         TestGame.Boot();
-        Dialogs.Complete();
         UIOption.Instance.Show();
         TestGame.Wait(0.5f);
         TestGame.Press("UIPrevTab");                            // GRAPHICS
@@ -155,7 +153,6 @@ public class OptionTests : IDisposable
     public void RebindAKeyboardActionAndKeepItAcrossARestart()
     {
         string saves = TestGame.Boot();
-        Dialogs.Complete();
         Dialogs.ButtonIcons();
         OpenKeyBinding(pad: false);
         Assert.Contains("KeyBindKeyboard/Viewport/Content/Bind0/label: Move Forward", Dialogs.Selected());
@@ -183,7 +180,6 @@ public class OptionTests : IDisposable
     public void AnUnassignedActionKeepsTheBindingPageOpenAndDefaultsRestoreIt()
     {
         TestGame.Boot();
-        Dialogs.Complete();
         Dialogs.ButtonIcons();
         OpenKeyBinding(pad: false);
         for (int i = 0; i < 4; i++) TestGame.Press("UIVertical", -1);
@@ -213,7 +209,6 @@ public class OptionTests : IDisposable
     {
         string saves = TestGame.Prepare();
         Restart(saves, StandInDevices.XboxOneGuid);
-        Dialogs.Complete();
         Dialogs.ButtonIcons();
         OpenKeyBinding(pad: true);
         Assert.Equal("A", Key(Bind(true, 0)));
@@ -280,19 +275,9 @@ public class OptionTests : IDisposable
     }
 }
 
-/// <summary>What the system prefab's dialogs and input module hold for these screens.</summary>
+/// <summary>Answers to the confirm dialog, the selected lines of the screen, and the button images NsInputManager holds.</summary>
 static class Dialogs
 {
-    // The host's UIConfirm holds four buttons; its OK dialog selects the fifth (UIConfirm.cs:177).
-    public static void Complete()
-    {
-        UIConfirm confirm = UIConfirm.Instance;
-        if (Prefab.Get<NsButton[]>(confirm, "m_buttons").Length >= 5) return;
-        Prefab.Array<NsButton>(confirm, "m_buttons", 5);
-        Prefab.Array<TextMeshProUGUI>(confirm, "m_buttonTexts", 5);
-        confirm.Init();
-    }
-
     // The dialog's button is decided as its onClick does (no, yes, ok).
     public static void Answer(UIConfirm.ConfirmType type, bool yes = false)
     {

@@ -25,7 +25,6 @@ public class SaveTests : IDisposable
             Prefab.Set(warning, "m_iconStayTime", 1f);
             Prefab.Set(warning, "m_iconFadeTimeOut", 0.5f);
         });
-        Dialogs.Complete();
         TestGame.Wait(0.4f);
         Assert.InRange(Prefab.Get<CanvasGroup>(UnityEngine.Object.FindObjectOfType<UIAutoSaveWarningIcon>(), "m_canvasGroupIcon").alpha, 0.5f, 1f);
         SystemData.Instance.m_switches[21] = true;              // セーブのチュートリアルは表示済み
@@ -89,7 +88,6 @@ public class SaveTests : IDisposable
     public void ATamperedOrForeignSaveIsRefusedAndTheLoadReturnsToTheTitle()
     {
         string saves = TestGame.Boot();
-        Dialogs.Complete();
         PlayerData.Instance.SavePlayerData(0);
         PlayerData.Instance.SavePlayerData(1);
         File.Copy(Path.Combine(saves, "save0.sav"), Path.Combine(saves, "auto.sav"));   // スロットのデータをオートセーブに
@@ -114,7 +112,6 @@ public class SaveTests : IDisposable
     public void ARetryWithAReservedChangeLowersTheSavedDifficultyUntilTheNextSave()
     {
         TestGame.Boot();
-        Dialogs.Complete();
         ItemToast();
         PlayerData player = PlayerData.Instance;
         player.m_difficulty = PlayerData.Difficulty.HARD;

@@ -14,7 +14,6 @@ public class TextTests : IDisposable
     public void TextByKeyFillsVariableTagsAndFollowsTheLanguageOption()
     {
         TestGame.Boot();
-        Dialogs.Complete();
         TextManager text = TextManager.Instance;
         PlayerData.Instance.m_variables_int[12] = 5;
         SystemData.Instance.m_variables[16] = 7;
