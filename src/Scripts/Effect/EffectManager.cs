@@ -73,6 +73,7 @@ public class EffectManager : SingletonMonoBehaviour<EffectManager>
                 !m_effectPool[i].IsPlaying)
             {
                 m_effectPool[i].transform.parent = parent;
+                m_effectPool[i].Tag = tag;
                 m_effectPool[i].transform.localPosition = position;
                 m_effectPool[i].transform.localRotation = rotation;
                 m_effectPool[i].Play(timeType);

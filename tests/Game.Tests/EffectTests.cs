@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// J34: effects — pooled play and stop by id, parent or tag.
+public class EffectTests : IDisposable
+{
+    readonly List<Exception> m_errors = new List<Exception>();
+    public EffectTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
+    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
+
+    // An effect prefab: a controller over one particle system lasting `duration` seconds (looping if 0).
+    static GameObject EffectPrefab(string name, float duration)
+    {
+        var root = Prefab.Object(name);
+        var controller = Prefab.Add<EffectController>(root);
+        var ps = Prefab.Array<ParticleSystem>(controller, "m_particles", 1)[0];
+        var main = ps.main;
+        main.duration = duration > 0f ? duration : 1f;
+        main.loop = duration <= 0f;
+        main.startLifetime = 0.5f;
+        return root.MakeAsset();
+    }
+
+    // The game's effect database and the manager's pool, as the system prefab holds them (before it is instantiated).
+    static void BootWithEffects(int poolSize, Action buildScene = null)
+    {
+        TestGame.Boot(() =>
+        {
+            GameScenes.SystemPrefab.GetComponent<GameData>().m_effectDB.effects = new[]
+            {
+                new Database_effect.EffectData { effectPrefab = EffectPrefab("Smoke", 1f) },
+                new Database_effect.EffectData { effectPrefab = EffectPrefab("Fire", 0f) },
+            };
+            var manager = GameScenes.SystemPrefab.GetComponent<EffectManager>();
+            Prefab.Set(manager, "m_effectPoolSize", poolSize);
+            Prefab.Set(manager, "m_preloadEffectAmount", 1);
+            buildScene?.Invoke();
+        });
+    }
+
+    static EventCommand_PlayEffect Command(Transform parent, bool stop, int id, Transform target, string tag)
+    {
+        var c = Prefab.Object("PlayEffect", parent).AddComponent<EventCommand_PlayEffect>();
+        c.controlType = stop;
+        c.stopType = EventCommand_PlayEffect.EffectStopType.Tag;
+        c.effectId = id;
+        c.position = new Vector3(0f, 1f, 0f);
+        c.parent = target;
+        c.tagName = tag;
+        return c;
+    }
+
+    static EffectController[] Pool => Prefab.Get<EffectController[]>(EffectManager.Instance, "m_effectPool");
+
+    [Fact]
+    public void EventPlaysAnEffectUnderItsParentAndStopsItByTag()
+    {
+        NS_Event play = null, stop = null;
+        Transform torch = null;
+        BootWithEffects(4, () =>
+        {
+            torch = Prefab.Object("Torch").transform;
+            torch.position = new Vector3(5f, 0f, 0f);
+            var playRoot = Prefab.Object("PlayEvent").AddComponent<EventCommand>();
+            playRoot.childCommands = new EventCommand[] { Command(playRoot.transform, false, 1, torch, "torch") };
+            (play = playRoot.gameObject.AddComponent<NS_Event>()).eventPages = new[] { new EventPage { eventCommands = playRoot } };
+            var stopRoot = Prefab.Object("StopEvent").AddComponent<EventCommand>();
+            stopRoot.childCommands = new EventCommand[] { Command(stopRoot.transform, true, 1, null, "torch") };
+            (stop = stopRoot.gameObject.AddComponent<NS_Event>()).eventPages = new[] { new EventPage { eventCommands = stopRoot } };
+        });
+        var preloaded = Pool[1];                    // 各エフェクト1つずつ先読みされている
+        Assert.False(preloaded.gameObject.activeSelf);
+
+        play.ExecuteEventFromDirect(0);
+        FrameDriver.Run(2);
+        Assert.Same(preloaded, torch.GetComponentInChildren<EffectController>());   // プールから再利用
+        Assert.True(preloaded.IsPlaying);
+        Assert.Equal(new Vector3(5f, 1f, 0f), preloaded.transform.position);
+        TestGame.Wait(3f);
+        Assert.True(preloaded.IsPlaying);           // ループするエフェクトは止めるまで続く
+
+        stop.ExecuteEventFromDirect(0);
+        FrameDriver.Run(2);
+        Assert.False(preloaded.IsPlaying);
+        Assert.False(preloaded.gameObject.activeSelf);
+        Assert.Same(EffectManager.Instance.transform, preloaded.transform.parent);   // プールへ戻る
+        Assert.Empty(m_errors);
+    }
+
+    [Fact]
+    public void PoolStopsByIdAndParentEndsFinishedEffectsAndReplacesTheOldest()
+    {
+        BootWithEffects(3);
+        var manager = EffectManager.Instance;
+        var a = new GameObject("A").transform;
+        var fire1 = manager.PlayEffect(1, Vector3.zero, Quaternion.identity, DataTable.TimeType.GameTime, a);
+        var fire2 = manager.PlayEffect(1, Vector3.zero, Quaternion.identity);
+        Assert.NotSame(fire1, fire2);               // 再生中のものは使わず、空きに新しく作る
+        manager.StopEffectByParent(a);
+        Assert.False(fire1.IsPlaying);
+        Assert.True(fire2.IsPlaying);
+        manager.StopEffectById(1);
+        Assert.False(fire2.IsPlaying);
+
+        var smoke = manager.PlayEffect(0, Vector3.zero, Quaternion.identity, DataTable.TimeType.RealTime);
+        TestGame.Wait(2f);
+        Assert.False(smoke.IsPlaying);              // 粒子が尽きたら自動で戻る
+        Assert.False(smoke.gameObject.activeSelf);
+
+        // プールが埋まったら最も古いものを捨てて作り直す
+        var playing = new List<EffectController>();
+        for (int i = 0; i < 3; i++) playing.Add(manager.PlayEffect(1, Vector3.zero, Quaternion.identity));
+        var extra = manager.PlayEffect(1, Vector3.zero, Quaternion.identity);
+        FrameDriver.Run(1);
+        Assert.True(playing[0] == null);
+        Assert.Same(extra, Pool[2]);
+        Assert.True(extra.IsPlaying && playing[2].IsPlaying);
+        Assert.Empty(m_errors);
+    }
+}
