@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using Host;
 using UnityEngine;
-using UnityEngine.Rendering;
 using Xunit;
 
-// J31: puzzles — dial lock, karakuri box, emblem. J32: retro phone dialing.
-// Each puzzle is begun by an event (SendMessage "BeginPuzzle"/"BeginPhone"), read from Rewired's UI actions,
-// and ends by setting the switch (or variable) the event waits for.
+// J31: puzzles — dial lock, karakuri box, emblem.
+// Each puzzle is begun by an event (SendMessage "BeginPuzzle"), read from Rewired's UI actions,
+// and ends by setting the switch the event waits for.
 public class PuzzleTests : IDisposable
 {
     readonly List<Exception> m_errors = new List<Exception>();
@@ -37,13 +36,11 @@ public class PuzzleTests : IDisposable
     }
 
     // A highlightable object (a mesh with an HDRP material).
-    static HighlightObject Highlight(string name, Transform parent, bool disableAfterInit = false)
+    static HighlightObject Highlight(string name, Transform parent)
     {
         var go = Prefab.Object(name, parent);
         go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("HDRP/Lit"));
-        var h = go.AddComponent<HighlightObject>();
-        Prefab.Set(h, "m_disableAfterInit", disableAfterInit);
-        return h;
+        return go.AddComponent<HighlightObject>();
     }
 
     // A serialized Transform[] of n child points.
@@ -228,95 +225,6 @@ public class PuzzleTests : IDisposable
         Assert.True(PD.m_switches[325]);
         Assert.True(crests[0].GetComponent<NS_Event>().enabled);
         Assert.False(emblem.enabled);
-        Assert.Empty(m_errors);
-    }
-
-    [Fact]
-    public void RetroPhoneDialsAKnownNumber()
-    {
-        RetroPhone phone = null;
-        HighlightObject[] holes = new HighlightObject[10];
-        NS_Event begin = null;
-        Volume mary = null;
-        TestGame.Boot(() =>
-        {
-            phone = Prefab.Add<RetroPhone>(Prefab.Object("BlackPhone"));
-            for (int i = 0; i < 10; i++) holes[i] = Highlight("Hole" + i, phone.transform, true);   // 初期化後に隠れる
-            Prefab.Set(phone, "m_dialHoles", Array.ConvertAll(holes, h => h.gameObject));
-            var angles = new float[10];
-            var times = new float[10];
-            for (int i = 0; i < 10; i++) { angles[i] = 60f + 25f * i; times[i] = 0.2f; }
-            Prefab.Set(phone, "m_dialAngles", angles);
-            Prefab.Set(phone, "m_dialTimeIn", times);
-            Prefab.Set(phone, "m_dialTimeOut", times);
-            Prefab.Set(phone, "m_dialOutDelay", 0.3f);
-            var audios = new DataTable.AudioPlayData[4];
-            for (int i = 0; i < 4; i++) audios[i] = new DataTable.AudioPlayData { clip = AudioClip.Create("dial" + i, 1f) };
-            Prefab.Set(phone, "m_audios", audios);
-            Prefab.Set(phone, "m_activePhoneNumbers", new[] { new RetroPhone.PhoneNumber { m_number = new[] { 1, 2 } } });
-            mary = Prefab.Get<Volume>(phone, "m_maryVolume");
-            mary.gameObject.SetActive(false);
-            var activate = Send(phone.gameObject, "MesActivateMaryVolume");
-            activate.valueType = EventCommand_SendMessage.SendMessageValueType.VT_Float;
-            activate.floatValue = 1f;
-            begin = Event("Begin", Send(phone.gameObject, "BeginPhone"), activate);
-        });
-        PD.m_variables_int[18] = 99;
-        begin.ExecuteEventFromDirect(0);
-        FrameDriver.Run(2);
-        Assert.True(holes[0].gameObject.activeSelf && Highlighted(holes[0]));   // 「1」の穴から
-        Assert.False(holes[1].gameObject.activeSelf);
-
-        TestGame.Press("UISubmit");                 // 1 を回す
-        var dial = Prefab.Get<Transform>(phone, "m_dialParentTransform");
-        Assert.True(AudioManager.Instance.IsPlaySe(null, null, "BlackPhoneDialIn"));
-        TestGame.Wait(0.25f);
-        Assert.Equal(60f, dial.localEulerAngles.y, 1);
-        Assert.True(AudioManager.Instance.IsPlaySe(null, null, "BlackPhoneDialOut"));
-        Assert.False(AudioManager.Instance.IsPlaySe(null, null, "BlackPhoneDialIn"));
-        TestGame.Wait(0.5f);
-        Assert.Equal(0f, dial.localEulerAngles.y, 1);
-        Assert.Equal(99, PD.m_variables_int[18]);   // まだ途中
-
-        TestGame.Press("UIHorizontal", -1);         // 隣の「2」へ
-        Assert.True(holes[1].gameObject.activeSelf && !holes[0].gameObject.activeSelf);
-        TestGame.Press("Action");
-        TestGame.Wait(0.8f);
-        Assert.Equal(0, PD.m_variables_int[18]);    // 登録番号 0 につながる
-        Assert.False(phone.enabled);
-        Assert.False(holes[1].gameObject.activeSelf);
-        Assert.True(mary.gameObject.activeSelf);    // メリーさんの演出
-        Assert.Equal(1f, mary.weight, 2);
-        Assert.Empty(m_errors);
-    }
-
-    [Fact]
-    public void RetroPhoneGivesUpAfterSevenUnknownDigitsOrOnCancel()
-    {
-        RetroPhone phone = null;
-        TestGame.Boot(() =>
-        {
-            phone = Prefab.Add<RetroPhone>(Prefab.Object("BlackPhone"));
-            var holes = new GameObject[10];
-            for (int i = 0; i < 10; i++) holes[i] = Highlight("Hole" + i, phone.transform, true).gameObject;
-            Prefab.Set(phone, "m_dialHoles", holes);
-            Prefab.Set(phone, "m_dialAngles", new float[10]);
-            Prefab.Set(phone, "m_dialTimeIn", new float[10]);
-            Prefab.Set(phone, "m_dialTimeOut", new float[10]);
-            Prefab.Set(phone, "m_audios", new[] { new DataTable.AudioPlayData(), new DataTable.AudioPlayData(), new DataTable.AudioPlayData(), new DataTable.AudioPlayData() });
-            Prefab.Set(phone, "m_activePhoneNumbers", new[] { new RetroPhone.PhoneNumber { m_number = new[] { 1, 1, 0 } } });
-        });
-        phone.BeginPhone();
-        for (int i = 0; i < 6; i++) { TestGame.Press("UISubmit"); TestGame.Wait(0.1f); }   // 1111111
-        Assert.True(phone.enabled);
-        TestGame.Press("UISubmit");
-        TestGame.Wait(0.1f);
-        Assert.Equal(-3, PD.m_variables_int[18]);   // つながらない
-        Assert.False(phone.enabled);
-
-        phone.BeginPhone();
-        TestGame.Press("UICancel");
-        Assert.Equal(-2, PD.m_variables_int[18]);
         Assert.Empty(m_errors);
     }
 

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using Host;
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
+using Xunit;
+
+// J38: time scale, slow motion, pause, manual physics steps, timeline freeze (TimeController, TimelineController).
+public class TimeTests : IDisposable
+{
+    readonly List<Exception> m_errors = new List<Exception>();
+    public TimeTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
+    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
+
+    // An event whose page 0 runs the commands in order.
+    static NS_Event Event(string name, params EventCommand[] commands)
+    {
+        var root = Prefab.Object(name).AddComponent<EventCommand>();
+        foreach (var c in commands) c.transform.SetParent(root.transform, false);
+        root.childCommands = commands;
+        var ev = root.gameObject.AddComponent<NS_Event>();
+        ev.eventPages = new[] { new EventPage { eventCommands = root } };
+        return ev;
+    }
+
+    static T Command<T>(Action<T> setup) where T : EventCommand
+    {
+        var c = Prefab.Object(typeof(T).Name).AddComponent<T>();
+        setup(c);
+        return c;
+    }
+
+    [Fact]
+    public void EventSlowsTimeThenPausesWhileTheTimelineHolds()
+    {
+        NS_Event ev = null;
+        PlayableDirector director = null;
+        EventCommand_ControlSwitches done = null;
+        TestGame.Boot(() =>
+        {
+            director = Prefab.Object("Cutscene").AddComponent<PlayableDirector>();
+            director.playableAsset = new TimelineAsset { fixedDuration = 6.0 };
+            ev = Event("SlowMotion",
+                Command<EventCommand_TimelineControl>(c => { c.playableDirectorObj = director.gameObject; c.controlType = EventCommand_TimelineControl.TimelineControlType.Play; }),
+                Command<EventCommand_TimeControl>(c =>
+                {
+                    c.controlType = EventCommand_TimeControl.TimeControlType.ChangeTimeScaleOneShot;
+                    c.timeScale = 0.2f; c.duration = 1f; c.inTransitTime = 0.5f; c.outTransitTime = 0.5f; c.waitComplete = true;
+                }),
+                Command<EventCommand_TimeControl>(c => { c.controlType = EventCommand_TimeControl.TimeControlType.Pause; c.duration = 1f; c.waitComplete = true; }),
+                done = Command<EventCommand_ControlSwitches>(c => { c.switchId = 401; c.switchState = true; }));
+        });
+        ev.ExecuteEventFromDirect(0);
+        FrameDriver.Run(1);
+        Assert.NotNull(director.GetComponent<TimelineController>());
+        TestGame.Wait(0.25f);
+        Assert.InRange(Time.timeScale, 0.4f, 0.8f);         // 0.5秒かけて 0.2 へ
+        TestGame.Wait(0.5f);
+        Assert.Equal(0.2f, Time.timeScale, 3);
+        TestGame.Wait(1f);                                  // 1秒（実時間）待って 1 へ戻る
+        Assert.InRange(Time.timeScale, 0.3f, 1f);
+        Assert.False(PlayerData.Instance.m_switches[401]);
+
+        Assert.True(FrameDriver.RunUntil(() => Time.timeScale == 0f, 60));  // 一時停止
+        FrameDriver.Run(2);
+        double frozenAt = director.time;
+        Assert.Equal(0.0, director.playableGraph.GetRootPlayable(0).GetSpeed());   // タイムラインも止まる
+        TestGame.Wait(0.5f);
+        Assert.Equal(frozenAt, director.time);
+        TestGame.Wait(0.6f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(1.0, director.playableGraph.GetRootPlayable(0).GetSpeed());
+        Assert.True(PlayerData.Instance.m_switches[401]);  // 待ち終えてイベントが進む
+
+        TestGame.Wait(6f);                                  // 終わったタイムラインから外れる
+        Assert.Null(director.GetComponent<TimelineController>());
+        Assert.Empty(m_errors);
+    }
+
+    [Fact]
+    public void EventStepsRigidbodiesByHandWhileAutoSimulationIsOff()
+    {
+        NS_Event begin = null, end = null;
+        TestGame.Boot(() =>
+        {
+            Prefab.Object("Crate").AddComponent<Rigidbody>();
+            begin = Event("Begin", Command<EventCommand_SimulateRigidbody>(c => { c.simulateFlag = true; c.allRigidbodyFlag = true; }));
+            end = Event("End", Command<EventCommand_SimulateRigidbody>(c => c.simulateFlag = false));
+        });
+        begin.ExecuteEventFromDirect(0);
+        FrameDriver.Run(2);
+        Assert.False(Physics.autoSimulation);
+        TestGame.Wait(0.5f);                                // 手動で物理を進める間も自動には戻らない
+        Assert.False(Physics.autoSimulation);
+        end.ExecuteEventFromDirect(0);
+        FrameDriver.Run(2);
+        Assert.True(Physics.autoSimulation);
+        Assert.Empty(m_errors);
+    }
+}
