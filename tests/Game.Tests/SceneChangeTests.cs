@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// J9: scene change with fade and loading indicator; return to title, with the unlocks and achievements after a clear.
+public class SceneChangeTests
+{
+    // An event object whose single page runs the given command, as a level holds it.
+    static NS_Event Event(EventCommand command)
+    {
+        var root = Prefab.Object("Event");
+        var tree = Prefab.Object("Commands", root.transform).AddComponent<EventCommand>();
+        command.transform.SetParent(tree.transform, false);
+        command.parentCommand = tree;
+        tree.childCommands = new[] { command };
+        var ev = root.AddComponent<NS_Event>();
+        ev.eventPages = new[] { new EventPage { eventCommands = tree } };
+        return ev;
+    }
+
+    static List<System.Exception> Errors()
+    {
+        var errors = new List<System.Exception>();
+        FrameDriver.ExceptionLogged += errors.Add;
+        return errors;
+    }
+
+    [Fact]
+    public void EventChangesSceneBehindAFadeWithTheLoadingIndicator()
+    {
+        NS_Event ev = null;
+        TestGame.Boot(() =>
+        {
+            var command = Prefab.Object("ChangeScene").AddComponent<EventCommand_ChangeScene>();
+            command.sceneName = "next";
+            command.fadeTime = 0.5f;
+            command.fadeColor = Color.black;
+            command.showIndicator = true;
+            command.stopBgm = true;
+            ev = Event(command);
+        });
+        TitleScreens.Level("next");
+        var errors = Errors();
+        var changer = SceneChanger.Instance;
+        var indicator = changer.GetComponent<CanvasGroup>();
+        ev.ExecuteEventFromDirect(0);
+        FrameDriver.Step();
+        changer.ChangeScene("other", DG.Tweening.Ease.Linear, 0f, Color.black, null, 1f, 1f, null, 1f, 1f, false, false, Vector3.zero, 0f, Vector2.zero);
+        Assert.True(TemporaryData.Instance.m_isChangeScene);
+        Assert.False(TemporaryData.Instance.IsCanPauseMenu());
+
+        // 暗転しきってから読み込み中の表示（黒いフェードには白いアイコン）
+        Assert.True(FrameDriver.RunUntil(() => indicator.alpha == 1f, 120));
+        Assert.True(FadeController.Instance.IsCovered());
+        Assert.True(Prefab.Get<GameObject>(changer, "m_iconWhite").activeSelf);
+        Assert.False(Prefab.Get<GameObject>(changer, "m_iconBlack").activeSelf);
+
+        Assert.True(FrameDriver.RunUntil(() => !TemporaryData.Instance.m_isChangeScene, 600));
+        Assert.Equal("next", SceneManager.GetActiveScene().name);   // 重なった切り替えは無視された
+        Assert.True(FadeController.Instance.IsCleared());
+        Assert.Equal(0f, indicator.alpha);
+        Assert.False(Prefab.Get<GameObject>(changer, "m_iconWhite").activeSelf);
+        Assert.False(TemporaryData.Instance.m_isChangeSceneBlackOut);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void ReturnToTitleAfterAClearUnlocksShopBonusAndNightmareWithAchievements()
+    {
+        NS_Event ev = null;
+        TestGame.Boot(() =>
+        {
+            var command = Prefab.Object("ReturnToTitle").AddComponent<EventCommand_ReturnToTitle>();
+            command.fadeTime = 0.5f;
+            command.fadeColor = Color.black;
+            ev = Event(command);
+        });
+        TitleScreens.Wire();
+        var errors = Errors();
+        TemporaryData.Instance.m_isClearReturnToTitle = true;      // スタッフロールが立てる
+        TemporaryData.Instance.m_isClearEndingId = 3;
+        PlayerData.Instance.m_difficulty = PlayerData.Difficulty.NORMAL;
+        ev.ExecuteEventFromDirect(0);
+
+        // 解放のお知らせ三つ（ショップ、特典、ナイトメア）を OK で閉じる
+        foreach (string text in new[] { "The shop has been unlocked.", "You received the tinfoil hat.", "Nightmare difficulty has been unlocked." })
+        {
+            Assert.True(FrameDriver.RunUntil(() => UIConfirm.Instance.IsShowing && !FadeController.Instance.IsFading, 300));
+            Assert.Contains(text, Program.Screen());
+            TestGame.Wait(0.5f);
+            TestGame.Press("UISubmit");
+        }
+        Assert.True(FrameDriver.RunUntil(() => !TemporaryData.Instance.m_isChangeScene, 600));
+        Assert.Equal(GameScenes.TitleScene, SceneManager.GetActiveScene().name);
+        Assert.True(SystemData.Instance.m_switches[30]);
+        Assert.True(SystemData.Instance.m_switches[78]);
+        Assert.True(SystemData.Instance.m_switches[31]);
+        Assert.True(ES3.Load<bool[]>("switches", "system.sav")[31]);   // タイトルの初期化で保存
+        Steamworks.SteamUserStats.GetAchievement("ACH_D", out bool achieved);
+        Assert.True(achieved);
+        Steamworks.SteamUserStats.GetAchievement("ACH_K", out achieved);
+        Assert.False(achieved);
+        Assert.True(FadeController.Instance.IsCleared());
+        Assert.False(TemporaryData.Instance.m_isClearReturnToTitle);
+        Assert.Empty(errors);
+    }
+}

@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// J29: shop (tickets into points, buy an unlock). J30: bonus contents (enemy costume viewer, parts applied to enemies).
+public class ShopAndBonusTests
+{
+    static List<System.Exception> Errors()
+    {
+        var errors = new List<System.Exception>();
+        FrameDriver.ExceptionLogged += errors.Add;
+        return errors;
+    }
+
+    static void Press(string action, float value = 1f, int times = 1)
+    {
+        for (int i = 0; i < times; i++) TestGame.Press(action, value);
+        TestGame.Wait(0.5f);
+    }
+
+    // クリア済み、チュートリアル既読のタイトルから開く
+    static void OpenFromTitle(int row, System.Action before)
+    {
+        TitleScreens.Open(() =>
+        {
+            SystemData.Instance.m_switches[30] = true;
+            SystemData.Instance.m_switches[27] = true;
+            SystemData.Instance.m_switches[28] = true;
+            before();
+        });
+        Press("UIVertical", -1, row - 1);
+        Press("UISubmit");
+    }
+
+    [Fact]
+    public void ShopConvertsTicketsIntoCappedPointsAndBuysAnUnlock()
+    {
+        var sd = SystemData.Instance;
+        OpenFromTitle(4, () =>
+        {
+            SystemData.Instance.m_variables[10] = 9970;
+            SystemData.Instance.m_variables[7] = 3;              // ×1
+            SystemData.Instance.m_variables[8] = 2;              // ×5
+            SystemData.Instance.m_variables[9] = 1;              // ×20
+        });
+        var errors = Errors();
+        Assert.True(UIConfirm.Instance.IsShowing);              // 変換のお知らせ
+        Assert.Equal(33, SystemData.Instance.m_variables[15]);
+        Press("UISubmit");
+        sd = SystemData.Instance;
+        Assert.Equal(9999, sd.m_variables[10]);                  // 上限
+        Assert.Equal(new[] { 0, 0, 0 }, new[] { sd.m_variables[7], sd.m_variables[8], sd.m_variables[9] });
+        Assert.Contains("9999", Program.Screen());
+
+        Press("UISubmit");                                       // 一つ目の商品
+        Assert.True(UIConfirm.Instance.IsShowing);
+        Press("UIHorizontal");                                   // はい
+        Press("UISubmit");
+        Assert.True(sd.m_switches[70]);
+        Assert.Equal(9969, sd.m_variables[10]);
+        Assert.Contains("SOLD", Program.Screen());
+
+        Press("UICancel");
+        Assert.False(Object.FindObjectOfType<UIShop>().IsShowing);
+        Assert.Equal(9969, ES3.Load<int[]>("variables", "system.sav")[10]);
+        Assert.True(ES3.Load<bool[]>("switches", "system.sav")[70]);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void ShopRefusesWithoutEnoughPointsAndSellsOnlyOnce()
+    {
+        OpenFromTitle(4, () =>
+        {
+            SystemData.Instance.m_variables[10] = 100;
+            SystemData.Instance.m_switches[70] = true;           // 一つ目は購入済み
+        });
+        Press("UISubmit");
+        Assert.False(UIConfirm.Instance.IsShowing);
+        Press("UIVertical", -1);
+        Assert.True(TitleScreens.HairObjects[2].activeSelf);    // 商品の見本を敵に着せる
+        Press("UISubmit");                                       // 500 ポイントの商品
+        Assert.False(UIConfirm.Instance.IsShowing);
+        Assert.False(SystemData.Instance.m_switches[TitleScreens.HairSwitch]);
+        Assert.Equal(100, SystemData.Instance.m_variables[10]);
+    }
+
+    [Fact]
+    public void BonusContentsDressesTheEnemyWithUnlockedPartsOnly()
+    {
+        EnemyBonusContentsManager levelEnemy = null;
+        OpenFromTitle(5, () => SystemData.Instance.m_switches[TitleScreens.HairSwitch] = true);
+        var errors = Errors();
+        var sd = SystemData.Instance;
+        var model = Prefab.Object("LevelEnemy");                 // シーンにいる敵
+        for (int i = 0; i < 3; i++) Prefab.Object("hair" + i, model.transform);
+        levelEnemy = TitleScreens.Enemy(model);
+        Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Hair/m_buttonText: Item/HAIR_BLACK", Program.Screen());
+
+        Press("UIHorizontal");                                   // 赤は未解放なので白へ
+        Assert.Contains("Hair/m_buttonText: Item/HAIR_WHITE", Program.Screen());
+        Assert.Equal(2, sd.m_variables[TitleScreens.HairVariable]);
+        Assert.True(TitleScreens.HairObjects[2].activeSelf);
+        Assert.False(TitleScreens.HairObjects[0].activeSelf);
+        Assert.False(TitleScreens.HairObjects[1].activeSelf);
+
+        Press("UICancel");
+        Assert.False(UIBonusContents.Instance.IsShowing);
+        Assert.True(model.transform.GetChild(2).gameObject.activeSelf);   // 閉じるとシーンの敵にも反映
+        Assert.False(model.transform.GetChild(0).gameObject.activeSelf);
+        Assert.Equal(2, ES3.Load<int[]>("variables", "system.sav")[TitleScreens.HairVariable]);
+        Assert.Contains("> UI_Title/m_canvasGroup/Button5/text: BONUS CONTENTS", Program.Screen());
+        Assert.Empty(errors);
+    }
+}
