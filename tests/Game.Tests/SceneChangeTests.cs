@@ -56,12 +56,16 @@ public class SceneChangeTests
         Assert.True(FadeController.Instance.IsCovered());
         Assert.True(Prefab.Get<GameObject>(changer, "m_iconWhite").activeSelf);
         Assert.False(Prefab.Get<GameObject>(changer, "m_iconBlack").activeSelf);
+        var mixer = AudioManager.Instance.GetAudioMixer();
+        Assert.True(mixer.GetFloat("SeVolume", out float se) && se == -80f);   // 効果音も絞られている
 
         Assert.True(FrameDriver.RunUntil(() => !TemporaryData.Instance.m_isChangeScene, 600));
         Assert.Equal("next", SceneManager.GetActiveScene().name);   // 重なった切り替えは無視された
         Assert.True(FadeController.Instance.IsCleared());
         Assert.Equal(0f, indicator.alpha);
         Assert.False(Prefab.Get<GameObject>(changer, "m_iconWhite").activeSelf);
+        Assert.Equal(1f, Prefab.Get<UnityEngine.UI.Image>(changer, "m_progressBarWhite").fillAmount);
+        Assert.True(mixer.GetFloat("SeVolume", out se) && se > -80f);
         Assert.False(TemporaryData.Instance.m_isChangeSceneBlackOut);
         Assert.Empty(errors);
     }
@@ -105,5 +109,26 @@ public class SceneChangeTests
         Assert.True(FadeController.Instance.IsCleared());
         Assert.False(TemporaryData.Instance.m_isClearReturnToTitle);
         Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void ReturnToTitleAfterANightmareClearUnlocksItsAchievementWithoutRepeatingUnlocks()
+    {
+        TestGame.Boot();
+        TitleScreens.Wire();
+        SystemData.Instance.m_switches[30] = true;
+        SystemData.Instance.m_switches[31] = true;
+        TemporaryData.Instance.m_isClearReturnToTitle = true;
+        TemporaryData.Instance.m_isClearEndingId = 0;
+        PlayerData.Instance.m_difficulty = PlayerData.Difficulty.NIGHTMARE;
+        SceneChanger.Instance.ReturnToTitle(DG.Tweening.Ease.Linear, 0.5f, Color.black, true);
+        Assert.True(FrameDriver.RunUntil(() => !TemporaryData.Instance.m_isChangeScene, 600));
+        Assert.False(UIConfirm.Instance.IsShowing);              // 解放済みのお知らせは出ない
+        Assert.False(SystemData.Instance.m_switches[78]);        // FINAL 以外では特典なし
+        Steamworks.SteamUserStats.GetAchievement("ACH_A", out bool achieved);
+        Assert.True(achieved);
+        Steamworks.SteamUserStats.GetAchievement("ACH_K", out achieved);
+        Assert.True(achieved);
+        Assert.Equal(GameScenes.TitleScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 }

@@ -36,7 +36,6 @@ public class ShopAndBonusTests
     [Fact]
     public void ShopConvertsTicketsIntoCappedPointsAndBuysAnUnlock()
     {
-        var sd = SystemData.Instance;
         OpenFromTitle(4, () =>
         {
             SystemData.Instance.m_variables[10] = 9970;
@@ -48,7 +47,7 @@ public class ShopAndBonusTests
         Assert.True(UIConfirm.Instance.IsShowing);              // 変換のお知らせ
         Assert.Equal(33, SystemData.Instance.m_variables[15]);
         Press("UISubmit");
-        sd = SystemData.Instance;
+        var sd = SystemData.Instance;
         Assert.Equal(9999, sd.m_variables[10]);                  // 上限
         Assert.Equal(new[] { 0, 0, 0 }, new[] { sd.m_variables[7], sd.m_variables[8], sd.m_variables[9] });
         Assert.Contains("9999", Program.Screen());
@@ -89,13 +88,12 @@ public class ShopAndBonusTests
     [Fact]
     public void BonusContentsDressesTheEnemyWithUnlockedPartsOnly()
     {
-        EnemyBonusContentsManager levelEnemy = null;
         OpenFromTitle(5, () => SystemData.Instance.m_switches[TitleScreens.HairSwitch] = true);
         var errors = Errors();
         var sd = SystemData.Instance;
         var model = Prefab.Object("LevelEnemy");                 // シーンにいる敵
         for (int i = 0; i < 3; i++) Prefab.Object("hair" + i, model.transform);
-        levelEnemy = TitleScreens.Enemy(model);
+        TitleScreens.Enemy(model);
         Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Hair/m_buttonText: Item/HAIR_BLACK", Program.Screen());
 
         Press("UIHorizontal");                                   // 赤は未解放なので白へ

@@ -93,6 +93,7 @@ public static class TitleScreens
         foreach (var button in Prefab.Get<NsButton[]>(title, "m_buttons"))
         {
             var content = button.GetComponent<UIPartsTitleContent>();
+            button.navigation = new Navigation { mode = Navigation.Mode.Explicit };   // UITitle links the rows
             button.onClick.AddListener(content.Decide);
             button.gameObject.AddComponent<NsEventTrigger>().m_onSelect.AddListener(content.Select);
         }

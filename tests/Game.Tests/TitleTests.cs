@@ -41,7 +41,9 @@ public class TitleTests
 
         TemporaryData.Instance.m_isUpdateSystemData = true;
         SystemData.Instance.m_switches[5] = true;
-        Down(1);
+        Down(2);                                                 // 最後から先頭へ（隠れたコンティニューは飛ばす）
+        Assert.Contains("> UI_Title/m_canvasGroup/Button1/text: NEW GAME", Program.Screen());
+        TestGame.Press("UIVertical", 1);
         TestGame.Press("UISubmit");                              // QUIT GAME
         Assert.True(FrameDriver.RunUntil(() => Application.HasQuit, 120));
         Assert.True(FadeController.Instance.IsCovered());
