@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J20: file viewer (pages, image/text, read-all achievement).
+public class FileTests
+{
+    // ファイル画面のプレハブ: 本文テキストはその親の下、ページ送りの矢印は2つずつ
+    static void WireFile()
+    {
+        var file = UIFile.Instance;
+        Prefab.Get<TextMeshProUGUI>(file, "m_fileText").transform.SetParent(Prefab.Get<RectTransform>(file, "m_fileTextBody"), false);
+        Prefab.Get<TextMeshProUGUI>(file, "m_moveText").transform.SetParent(Prefab.Get<RectTransform>(file, "m_moveTextBody"), false);
+        Prefab.Array<Image>(file, "m_prevPage", 2);
+        Prefab.Array<Image>(file, "m_nextPage", 2);
+        Prefab.Set(UIMenu.Instance, "m_fileIdList", new List<int> { 3, 5 });   // 全ファイル数は2
+
+        GameData.Instance.m_fileDB.files[5].pages = new List<Database_file.PageData>
+        {
+            new Database_file.PageData { textKey = "FILE_5_PAGE_1", sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero),
+                spriteSize = new Vector2(300f, 200f), enableChangeMode = true, beginImage = true },
+            new Database_file.PageData { textKey = "FILE_5_PAGE_2", alignment = TextAlignment.Center },
+        };
+    }
+
+    static EventCommand View(int fileId, bool forceRead) =>
+        UiScreens.Command<EventCommand_ViewFile>(c => { c.fileId = fileId; c.showName = true; c.forceReadComplete = forceRead; c.getFile = true; });
+
+    static bool Achieved()
+    {
+        Steamworks.SteamUserStats.GetAchievement("ACH_G", out bool achieved);
+        return achieved;
+    }
+
+    static bool TextShown() => Program.Screen().Contains("m_fileTextBody/m_fileText: File/FILE_5_PAGE_");
+
+    [Fact]
+    public void FileViewerTurnsPagesTogglesImageAndTextAndUnlocksTheAchievementWhenAllAreRead()
+    {
+        UiScreens.Boot();
+        WireFile();
+        UiScreens.Run(View(3, false));
+        Assert.Contains("m_nameText: File/FILE_NAME_3", Program.Screen());
+        Assert.Equal(0f, Time.timeScale);
+        TestGame.Press("UICancel");
+        TestGame.Wait(0.5f);
+        Assert.False(UIFile.Instance.IsShowing);
+        Assert.True(PlayerData.Instance.HaveFile(3));
+        Assert.False(Achieved());                               // まだ1つしか読んでいない
+
+        UiScreens.Run(View(5, true));
+        var image = Prefab.Get<Image>(UIFile.Instance, "m_fileImage");
+        Assert.True(image.gameObject.activeSelf);               // 1ページ目は画像から
+        Assert.Equal(new Vector2(300f, 200f), image.rectTransform.sizeDelta);
+        Assert.False(TextShown());
+        TestGame.Press("UISub");
+        Assert.Contains("m_fileText: File/FILE_5_PAGE_1", Program.Screen());
+        TestGame.Press("UICancel");                             // 最後まで読むまで閉じられない
+        TestGame.Wait(0.5f);
+        Assert.True(UIFile.Instance.IsShowing);
+
+        TestGame.Press("UIHorizontal", 1f);
+        TestGame.Wait(0.5f);
+        Assert.Contains("m_fileText: File/FILE_5_PAGE_2", Program.Screen());
+        Assert.Contains("m_nowPageText: 2", Program.Screen());
+        Assert.False(image.gameObject.activeSelf);
+        TestGame.Press("UIHorizontal", -1f);
+        TestGame.Wait(0.5f);
+        Assert.Contains("m_nowPageText: 1", Program.Screen());
+        TestGame.Press("UISubmit");
+        TestGame.Wait(0.5f);
+        TestGame.Press("UICancel");
+        TestGame.Wait(0.5f);
+        Assert.False(UIFile.Instance.IsShowing);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(PlayerData.Instance.HaveFile(5));
+        Assert.Equal(5, PlayerData.Instance.m_latestFileId);
+        Assert.Equal(new List<int> { 3, 5 }, SystemData.Instance.m_alreadyGetFiles);
+        Assert.True(TemporaryData.Instance.m_isUpdateSystemData);
+        Assert.True(Achieved());
+        Assert.Equal(0, UiScreens.Errors);
+    }
+}

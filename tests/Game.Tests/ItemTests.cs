@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J19: items (obtained screen, toast, use-item carousel, item count).
+public class ItemTests
+{
+    const int Egg = 2, Stone = 11, InfiniteCoin = 149;
+
+    // プレハブが持つもの: 入手トーストの項目、使用画面のアイコン7つと左右の矢印
+    static void WireItems()
+    {
+        var toast = Prefab.Object("ItemToast").MakeAsset();
+        toast.AddComponent<CanvasGroup>();
+        var item = Prefab.Object("Base", toast.transform);
+        Prefab.Object("Icon", item.transform).AddComponent<Image>();
+        GameScenes.Text(item.transform, "Name", "");
+        GameScenes.Text(item.transform, "Num", "");
+        var simple = UIItemSimple.Instance;
+        Prefab.Set(simple, "m_itemPrefab", toast);
+        Prefab.Set(simple, "m_fadeTimeBegin", 0.2f);
+        Prefab.Set(simple, "m_fadeTimeEnd", 0.2f);
+        Prefab.Set(simple, "m_showDuration", 2f);
+
+        var useItem = UIUseItem.Instance;
+        Prefab.Array<Image>(useItem, "m_itemIcons", 7);
+        foreach (string arrows in new[] { "m_prevArrow", "m_nextArrow" })
+        {
+            var pair = new[] { Prefab.Object(arrows + "0", useItem.transform), Prefab.Object(arrows + "1", useItem.transform) };
+            pair[1].AddComponent<Image>();
+            Prefab.Set(useItem, arrows, pair);
+        }
+        useItem.SendMessage("Start");                           // アイコンの初期位置を取り直す
+    }
+
+    static TextMeshProUGUI Counter(int itemId, bool arcade = false)
+    {
+        var go = Prefab.Object("Count" + itemId);
+        go.SetActive(false);
+        var text = go.AddComponent<TextMeshProUGUI>();
+        var counter = go.AddComponent<UIPartsItemCountText>();
+        Prefab.Set(counter, "m_itemId", itemId);
+        Prefab.Set(counter, "m_isArcadeGame", arcade);
+        go.SetActive(true);
+        return text;
+    }
+
+    static EventCommand Obtain(int itemId, int amount) =>
+        UiScreens.Command<EventCommand_ChangeItems>(c => { c.itemId = itemId; c.constantValue = amount; c.showGetScreen = true; });
+
+    static EventCommand UseItem(params int[] useItems) =>
+        UiScreens.Command<EventCommand_UseItem>(c =>
+        {
+            c.captionKey = "CAP_USE";
+            c.useItems = new List<int>(useItems);
+            c.childCommands = new[] { UiScreens.Switch(200), UiScreens.Switch(201) };
+        });
+
+    [Fact]
+    public void ItemIsShownWhenFirstObtainedThenToastedCountedAndUsedFromTheCarousel()
+    {
+        UiScreens.Boot();
+        WireItems();
+        var player = PlayerData.Instance;
+        var count = Counter(Stone);
+        UiScreens.Run(Obtain(Stone, 1));
+        Assert.True(UIItem.Instance.IsShowing);
+        Assert.Contains("m_nameText: Item/ITEM_NAME_11", Program.Screen());
+        Assert.Contains("m_descriptionText: Item/ITEM_DESC_11", Program.Screen());
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("0", count.text);                          // 閉じてから手に入る
+        TestGame.Press("UICancel");
+        TestGame.Wait(0.5f);
+        Assert.False(UIItem.Instance.IsShowing);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal("1", count.text);
+        Assert.Contains(Stone, player.m_alreadyGetItems);
+
+        UiScreens.Run(Obtain(Stone, 2));                        // 2回目からはトースト
+        Assert.False(UIItem.Instance.IsShowing);
+        Assert.Contains("Base/Name: Item/ITEM_NAME_11", Program.Screen());
+        Assert.Contains("Base/Num: x2", Program.Screen());
+        Assert.Equal("3", count.text);
+        TestGame.Wait(3f);
+        Assert.DoesNotContain("Base/Name", Program.Screen());
+
+        player.GetItem(Egg, 1);
+        UiScreens.Run(UseItem(Stone));
+        Assert.Contains("m_captionText: Game/CAP_USE", Program.Screen());
+        Assert.Contains("m_nameText: Item/ITEM_NAME_2", Program.Screen());
+        TestGame.Press("UISubmit");                             // タマゴはここでは使えない
+        TestGame.Wait(0.5f);
+        Assert.True(UIUseItem.Instance.IsShowing);
+        TestGame.Press("UIHorizontal", 1f);
+        TestGame.Wait(0.5f);
+        Assert.Contains("m_nameText: Item/ITEM_NAME_11", Program.Screen());
+        TestGame.Press("UISubmit");
+        TestGame.Wait(0.5f);
+        Assert.False(UIUseItem.Instance.IsShowing);
+        Assert.Equal(Stone, TemporaryData.Instance.m_useItemIndex);
+        Assert.True(player.m_switches[200]);                    // 使ったアイテムの分岐
+        Assert.False(player.m_switches[201]);
+        Assert.Equal(0, UiScreens.Errors);
+    }
+
+    [Fact]
+    public void CancellingTheCarouselRunsTheLastBranchAndArcadeCoinsCountAsInfinite()
+    {
+        UiScreens.Boot();
+        WireItems();
+        UiScreens.Run(UseItem(Stone));
+        Assert.Contains("m_nameText: No items", Program.Screen());
+        TestGame.Press("UICancel");
+        TestGame.Wait(0.5f);
+        Assert.Equal(-2, TemporaryData.Instance.m_useItemIndex);
+        Assert.True(PlayerData.Instance.m_switches[201]);       // 使わなかったときの分岐(useItems の次)
+
+        PlayerData.Instance.GetItem(InfiniteCoin, 1);
+        Assert.Equal("∞", Counter(Stone, arcade: true).text);
+        Assert.Equal(0, UiScreens.Errors);
+    }
+}

@@ -1,0 +1,290 @@
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// J21: pause menu (resume, checkpoint, load, options, bonus, main menu, quit, event skip).
+// J22: game over (retry, load, change difficulty, title).
+public class PauseTests
+{
+
+    // ボタンをカンバスグループの下に置き、クリック・選択イベントをプレハブのとおりにつなぐ
+    static NsButton[] Rows(Component screen, string group, string[] labels)
+    {
+        var parent = Prefab.Get<CanvasGroup>(screen, group).transform;
+        parent.SetParent(Prefab.Get<GameObject>(screen, "m_canvas").transform, false);
+        var buttons = Prefab.Get<NsButton[]>(screen, "m_buttons");
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            buttons[i].transform.SetParent(parent, false);
+            buttons[i].navigation = new Navigation { mode = Navigation.Mode.Explicit };
+            GameScenes.Text(buttons[i].transform, "text", labels[i]);
+            buttons[i].gameObject.AddComponent<NsEventTrigger>();
+        }
+        return buttons;
+    }
+
+    // ロード画面のスロット表示(プレハブの各ボタンの中身)
+    static void WireLoadSave()
+    {
+        var buttons = Prefab.Get<NsButton[]>(UILoadSave.Instance, "m_buttons");
+        var slots = new UILoadSave.ButtonParam[buttons.Length];
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            slots[i] = new UILoadSave.ButtonParam();
+            Prefab.Wire(slots[i], buttons[i].transform, 0);
+            buttons[i].navigation = new Navigation { mode = Navigation.Mode.Explicit };
+        }
+        Prefab.Set(UILoadSave.Instance, "m_buttonParams", slots);
+    }
+
+    static void WirePause()
+    {
+        WireLoadSave();
+        var buttons = Rows(UIPause.Instance, "m_canvasGroup",
+            new[] { "RESUME", "CHECKPOINT", "LOAD GAME", "OPTIONS", "BONUS CONTENTS", "MAIN MENU", "QUIT GAME", "EVENT SKIP" });
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            var content = buttons[i].gameObject.AddComponent<UIPartsPauseContent>();
+            Prefab.Set(content, "m_type", (UIPause.PauseContentType)i);
+            Prefab.Set(content, "m_text", buttons[i].GetComponentInChildren<TMPro.TextMeshProUGUI>());
+            buttons[i].onClick.AddListener(content.Decide);
+            buttons[i].GetComponent<NsEventTrigger>().m_onSelect.AddListener(content.Select);
+        }
+    }
+
+    static void WireGameOver()
+    {
+        WireLoadSave();
+        var gameOver = UIGameOver.Instance;
+        var buttons = Rows(gameOver, "m_canvasGroupContents", new[] { "RETRY", "LOAD GAME", "CHANGE DIFFICULTY", "TITLE" });
+        Prefab.Get<CanvasGroup>(gameOver, "m_canvasGroupDescription").transform.SetParent(Prefab.Get<GameObject>(gameOver, "m_canvas").transform, false);
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            int id = i;
+            buttons[i].onClick.AddListener(() => gameOver.Decide(id));
+            buttons[i].GetComponent<NsEventTrigger>().m_onSelect.AddListener(() => gameOver.Select(id));
+        }
+        Prefab.Set(gameOver, "m_contentsFadeTime", 0.5f);
+    }
+
+    // このシーンで中断セーブ(オートセーブ)を作る: リトライ先になる
+    static void SaveRetry(PlayerData.Difficulty difficulty)
+    {
+        PlayerData.Instance.m_difficulty = difficulty;
+        PlayerData.Instance.m_switches[150] = true;
+        PlayerData.Instance.SavePlayerData(-1);
+        PlayerData.Instance.ResetPlayerData();
+    }
+
+    static string Selected()
+    {
+        foreach (string line in Program.Screen().Split('\n')) if (line.StartsWith(">")) return line;
+        return "";
+    }
+
+    static void Choose(string label, string action = "UIVertical", float dir = -1f)
+    {
+        for (int i = 0; i < 10 && !Selected().EndsWith(": " + label); i++) TestGame.Press(action, dir);
+        Assert.EndsWith(": " + label, Selected());
+        TestGame.Press("UISubmit");
+        TestGame.Wait(0.5f);
+    }
+
+    // シーンが読み直される(元のシーンのカメラが消えて新しく作られる)まで待つ
+    static void WaitSceneChange()
+    {
+        var camera = Camera.main;
+        Assert.True(FrameDriver.RunUntil(() => camera == null && !TemporaryData.Instance.m_isChangeScene, 1200));
+    }
+
+    [Fact]
+    public void PauseMenuResumesOpensTheLoadWindowAndReturnsToTheTitle()
+    {
+        UiScreens.Boot();
+        WirePause();
+        TestGame.Press("Pause");
+        TestGame.Wait(0.5f);
+        Assert.True(TemporaryData.Instance.m_isPause);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.EndsWith("RESUME", Selected());
+        Assert.DoesNotContain("EVENT SKIP", Program.Screen());   // スキップ設定がない
+        Choose("RESUME");
+        Assert.False(UIPause.Instance.IsShowing);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(TemporaryData.Instance.IsPlayerControllable());
+
+        TestGame.Press("Pause");
+        TestGame.Wait(0.5f);
+        Choose("LOAD GAME");
+        Assert.True(UILoadSave.Instance.IsShowing);
+        TestGame.Press("UICancel");
+        TestGame.Wait(1f);
+        Assert.False(UILoadSave.Instance.IsShowing);
+        Assert.EndsWith("LOAD GAME", Selected());               // ロード画面から戻ると元の項目
+
+        Choose("MAIN MENU");
+        Assert.True(UIConfirm.Instance.IsShowing);
+        TestGame.Press("UISubmit");                             // いいえ
+        TestGame.Wait(0.5f);
+        Assert.EndsWith("MAIN MENU", Selected());
+        TestGame.Press("UISubmit");
+        TestGame.Wait(0.5f);
+        TestGame.Press("UIHorizontal", -1);                     // はい
+        TestGame.Press("UISubmit");
+        WaitSceneChange();
+        Assert.Equal(GameScenes.TitleScene, SceneManager.GetActiveScene().name);
+        Assert.False(TemporaryData.Instance.m_isPause);
+        Assert.Equal(0, UiScreens.Errors);
+    }
+
+    [Fact]
+    public void CheckpointIsOfferedOnlyWithAValidRetrySave()
+    {
+        UiScreens.Boot();
+        WirePause();
+        TestGame.Press("Pause");
+        TestGame.Wait(0.5f);
+        Choose("CHECKPOINT");                                   // 中断セーブがないので何も起きない
+        Assert.False(UIConfirm.Instance.IsShowing);
+        TestGame.Press("UICancel");
+        TestGame.Wait(0.5f);
+
+        SaveRetry(PlayerData.Difficulty.HARD);
+        TestGame.Press("Pause");
+        TestGame.Wait(0.5f);
+        Choose("CHECKPOINT");
+        Assert.True(UIConfirm.Instance.IsShowing);
+        TestGame.Press("UIHorizontal", -1);
+        TestGame.Press("UISubmit");
+        WaitSceneChange();
+        Assert.True(PlayerData.Instance.m_switches[150]);       // 中断セーブから再開
+        Assert.Equal(PlayerData.Difficulty.HARD, PlayerData.Instance.m_difficulty);
+        Assert.Equal(0, UiScreens.Errors);
+    }
+
+    [Fact]
+    public void EventSkipIsShownWhileItsSettingsAreActiveAndSkipsTheTimeline()
+    {
+        EventSkipSettings skip = null;
+        UiScreens.Boot(() =>
+        {
+            skip = new GameObject("Skip").AddComponent<EventSkipSettings>();
+            skip.m_eventSkipType = EventSkipSettings.EventSkipType.SkipTimeline;
+            skip.m_playableDirector = new GameObject("Timeline").AddComponent<UnityEngine.Playables.PlayableDirector>();
+            var timeline = ScriptableObject.CreateInstance<UnityEngine.Timeline.TimelineAsset>();
+            timeline.fixedDuration = 30;
+            skip.m_playableDirector.playableAsset = timeline;
+        });
+        WirePause();
+        var director = skip.m_playableDirector;
+        bool stopped = false;
+        director.stopped += d => stopped = true;
+        director.Play();
+        TestGame.Press("Pause");
+        TestGame.Wait(0.5f);
+        Choose("EVENT SKIP", "UIVertical", 1f);                 // 先頭から上へ回り込む
+        TestGame.Wait(1.5f);
+        Assert.False(UIPause.Instance.IsShowing);
+        Assert.True(stopped);                                   // 最後まで飛ばして止めた
+        Assert.False(director.playableGraph.IsValid());
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(FadeController.Instance.IsCleared());
+
+        skip.gameObject.SetActive(false);
+        TestGame.Press("Pause");
+        TestGame.Wait(0.5f);
+        Assert.DoesNotContain("EVENT SKIP", Program.Screen());
+        Assert.Equal(0, UiScreens.Errors);
+    }
+
+    [Fact]
+    public void QuitSavesChangedSystemDataThenQuits()
+    {
+        UiScreens.Boot();
+        WirePause();
+        SystemData.Instance.m_switches[30] = true;
+        TemporaryData.Instance.m_isUpdateSystemData = true;
+        TestGame.Press("Pause");
+        TestGame.Wait(0.5f);
+        Choose("QUIT GAME");
+        TestGame.Press("UIHorizontal", -1);
+        TestGame.Press("UISubmit");
+        Assert.True(FrameDriver.RunUntil(() => Application.HasQuit, 120));
+        SystemData.Instance.LoadSystemData();
+        Assert.True(SystemData.Instance.m_switches[30]);
+        Assert.Equal(0, UiScreens.Errors);
+    }
+
+    [Fact]
+    public void GameOverRetriesFromTheRetrySaveAndOpensTheLoadWindow()
+    {
+        UiScreens.Boot();
+        WireGameOver();
+        SaveRetry(PlayerData.Difficulty.NORMAL);
+        UIGameOver.Instance.Show();
+        TestGame.Wait(1f);
+        Assert.EndsWith("RETRY", Selected());
+        Assert.Contains("System/GAMEOVER_RETRY", Program.Screen());
+        Assert.Equal(1, SystemData.Instance.m_variables[1]);   // 命尽きた回数(ノーマル)
+
+        Choose("LOAD GAME");
+        Assert.True(UILoadSave.Instance.IsShowing);
+        TestGame.Press("UICancel");
+        TestGame.Wait(1f);
+        Assert.EndsWith("LOAD GAME", Selected());
+
+        Choose("RETRY", "UIVertical", 1f);
+        WaitSceneChange();
+        Assert.True(PlayerData.Instance.m_switches[150]);
+        Assert.False(UIGameOver.Instance.enabled);
+        Assert.Equal(0, UiScreens.Errors);
+    }
+
+    [Fact]
+    public void WithoutARetrySaveOnlyLoadAndTitleAreOffered()
+    {
+        UiScreens.Boot();
+        WireGameOver();
+        UIGameOver.Instance.Show();
+        TestGame.Wait(1f);
+        string screen = Program.Screen();
+        Assert.EndsWith("LOAD GAME", Selected());
+        Assert.DoesNotContain("RETRY", screen);
+        Assert.DoesNotContain("CHANGE DIFFICULTY", screen);
+        Choose("TITLE");
+        WaitSceneChange();
+        Assert.Equal(GameScenes.TitleScene, SceneManager.GetActiveScene().name);
+        Assert.Equal(0, UiScreens.Errors);
+    }
+
+    [Fact]
+    public void ChangingTheDifficultyLowersItOnRetryAndIsOfferedAfterTheFifthDeath()
+    {
+        UiScreens.Boot();
+        WireGameOver();
+        SaveRetry(PlayerData.Difficulty.HARD);
+        PlayerData.Instance.m_difficulty = PlayerData.Difficulty.HARD;
+        SystemData.Instance.m_variables[2] = 4;                 // 5回目の死亡で自動的に提案される
+        UIGameOver.Instance.Show();
+        TestGame.Wait(1f);
+        Assert.True(SystemData.Instance.m_switches[11]);
+        Assert.Contains("Lower the difficulty from Hard to Normal", Program.Screen());
+        TestGame.Press("UISubmit");                             // いいえ
+        TestGame.Wait(0.5f);
+        Assert.EndsWith("RETRY", Selected());
+
+        Choose("CHANGE DIFFICULTY");                            // 自分で選ぶ
+        TestGame.Press("UIHorizontal", -1);
+        TestGame.Press("UISubmit");                             // 長押しのはい
+        TestGame.Wait(0.5f);
+        Assert.EndsWith("OK", Selected());
+        Assert.Contains("The difficulty was changed from Hard to Normal.", Program.Screen());
+        TestGame.Press("UISubmit");
+        WaitSceneChange();
+        Assert.Equal(PlayerData.Difficulty.NORMAL, PlayerData.Instance.m_difficulty);
+        Assert.True(PlayerData.Instance.m_switches[150]);
+        Assert.Equal(0, UiScreens.Errors);
+    }
+}
