@@ -10,22 +10,23 @@ public class ItemTests
 {
     const int Egg = 2, Stone = 11, InfiniteCoin = 149;
 
-    // プレハブが持つもの: 入手トーストの項目、使用画面のアイコン7つと左右の矢印
+    // UI のプレハブ(インスタンス化される前)が持つもの: 入手トーストの項目、使用画面のアイコン7つと左右の矢印
     static void WireItems()
     {
+        GameObject ui = GameScenes.UiPrefab;
         var toast = Prefab.Object("ItemToast").MakeAsset();
         toast.AddComponent<CanvasGroup>();
         var item = Prefab.Object("Base", toast.transform);
         Prefab.Object("Icon", item.transform).AddComponent<Image>();
         GameScenes.Text(item.transform, "Name", "");
         GameScenes.Text(item.transform, "Num", "");
-        var simple = UIItemSimple.Instance;
+        var simple = ui.GetComponentInChildren<UIItemSimple>(true);
         Prefab.Set(simple, "m_itemPrefab", toast);
         Prefab.Set(simple, "m_fadeTimeBegin", 0.2f);
         Prefab.Set(simple, "m_fadeTimeEnd", 0.2f);
         Prefab.Set(simple, "m_showDuration", 2f);
 
-        var useItem = UIUseItem.Instance;
+        var useItem = ui.GetComponentInChildren<UIUseItem>(true);
         Prefab.Array<Image>(useItem, "m_itemIcons", 7);
         foreach (string arrows in new[] { "m_prevArrow", "m_nextArrow" })
         {
@@ -33,7 +34,6 @@ public class ItemTests
             pair[1].AddComponent<Image>();
             Prefab.Set(useItem, arrows, pair);
         }
-        useItem.SendMessage("Start");                           // アイコンの初期位置を取り直す
     }
 
     static TextMeshProUGUI Counter(int itemId, bool arcade = false)
@@ -62,8 +62,7 @@ public class ItemTests
     [Fact]
     public void ItemIsShownWhenFirstObtainedThenToastedCountedAndUsedFromTheCarousel()
     {
-        UiScreens.Boot();
-        WireItems();
+        UiScreens.Boot(WireItems);
         var player = PlayerData.Instance;
         var count = Counter(Stone);
         UiScreens.Run(Obtain(Stone, 1));
@@ -109,8 +108,7 @@ public class ItemTests
     [Fact]
     public void CancellingTheCarouselRunsTheLastBranchAndArcadeCoinsCountAsInfinite()
     {
-        UiScreens.Boot();
-        WireItems();
+        UiScreens.Boot(WireItems);
         UiScreens.Run(UseItem(Stone));
         Assert.Contains("m_nameText: No items", Program.Screen());
         TestGame.Press("UICancel");

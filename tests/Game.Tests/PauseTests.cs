@@ -8,7 +8,6 @@ using Xunit;
 // J22: game over (retry, load, change difficulty, title).
 public class PauseTests
 {
-
     // ボタンをカンバスグループの下に置き、クリック・選択イベントをプレハブのとおりにつなぐ
     static NsButton[] Rows(Component screen, string group, string[] labels)
     {
@@ -165,7 +164,7 @@ public class PauseTests
     }
 
     [Fact]
-    public void EventSkipIsShownWhileItsSettingsAreActiveAndSkipsTheTimeline()
+    public void EventSkipIsShownWhileItsSettingsAreActiveAndSkipsTheTimelineOrChangesTheScene()
     {
         EventSkipSettings skip = null;
         UiScreens.Boot(() =>
@@ -196,6 +195,18 @@ public class PauseTests
         TestGame.Press("Pause");
         TestGame.Wait(0.5f);
         Assert.DoesNotContain("EVENT SKIP", Program.Screen());
+        TestGame.Press("UICancel");
+        TestGame.Wait(0.5f);
+
+        skip.m_eventSkipType = EventSkipSettings.EventSkipType.ChangeScene;   // シーンを切り替えて飛ばす
+        skip.m_sceneName = "after_event";
+        SceneManager.RegisterScene("after_event", () => GameScenes.AddSystemLoader());
+        skip.gameObject.SetActive(true);
+        TestGame.Press("Pause");
+        TestGame.Wait(0.5f);
+        Choose("EVENT SKIP", "UIVertical", 1f);
+        Assert.True(FrameDriver.RunUntil(() => SceneManager.GetActiveScene().name == "after_event" && !TemporaryData.Instance.m_isChangeScene, 1200));
+        Assert.False(UIPause.Instance.IsShowing);
         Assert.Equal(0, UiScreens.Errors);
     }
 

@@ -30,6 +30,7 @@ public static class UiScreens
         var confirm = UIConfirm.Instance;
         var group = Prefab.Get<CanvasGroup>(confirm, "m_canvasGroup").transform;
         group.SetParent(Prefab.Get<GameObject>(confirm, "m_canvas").transform, false);
+        foreach (string text in new[] { "m_headerText", "m_descriptionText" }) Prefab.Get<TextMeshProUGUI>(confirm, text).transform.SetParent(group, false);
         string[] labels = { "NO", "YES", "NO", "YES", "OK" };
         var buttons = new NsButton[5];
         var texts = new TextMeshProUGUI[5];
