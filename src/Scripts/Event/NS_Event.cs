@@ -21,6 +21,7 @@ public class NS_Event : MonoBehaviour
     private Transform m_playerTransform;        // プレイヤーの位置（向き判定用）
     private EventCollider m_eventCollider;      // 接触判定
     private bool m_isTouching;                  // 接触中か
+    private List<int> m_momentTempSwitchIds = new List<int>();   // 一瞬だけオンにした一時スイッチ
 
     // 起動時に呼ばれる処理
     private void Start()
@@ -41,15 +42,16 @@ public class NS_Event : MonoBehaviour
     // 無効時に呼ばれる処理（非アクティブになるとコルーチンも止まる）
     private void OnDisable()
     {
-        if (!gameObject.activeInHierarchy && m_isEventing)
+        if (!gameObject.activeInHierarchy)
         {
-            _EndMainThread();
+            _StopThreads();
         }
     }
 
-    // 破棄時に呼ばれる処理
+    // 破棄時に呼ばれる処理（コルーチンも止まる）
     private void OnDestroy()
     {
+        _StopThreads();
         if (SingletonMonoBehaviour<EventManager>.Instance)
         {
             SingletonMonoBehaviour<EventManager>.Instance.RemoveEvent(this);
@@ -58,6 +60,19 @@ public class NS_Event : MonoBehaviour
 
     // 更新処理
     private void Update()
+    {
+        _UpdatePage();
+
+        // 一瞬だけオンにした一時スイッチは、ページを一度判定したらオフに戻す
+        foreach (int id in m_momentTempSwitchIds)
+        {
+            SetTempSwitch(id, false);
+        }
+        m_momentTempSwitchIds.Clear();
+    }
+
+    // ページを選び、起動タイプ別に実行する
+    private void _UpdatePage()
     {
         // 条件を満たす最後のページを選ぶ
         int pageId = -1;
@@ -158,6 +173,17 @@ public class NS_Event : MonoBehaviour
         }
     }
 
+    // 実行中のスレッドを終了扱いにする
+    private void _StopThreads()
+    {
+        if (m_isEventing)
+        {
+            _EndMainThread();
+        }
+        m_subThreads.Clear();
+        m_subThreadCount = 0;
+    }
+
     // メインスレッドでページを実行
     private void _StartMainThread(int pageId)
     {
@@ -184,7 +210,10 @@ public class NS_Event : MonoBehaviour
         if (s_eventingCount <= 0)
         {
             s_eventingCount = 0;
-            SingletonMonoBehaviour<TemporaryData>.Instance.m_isEvent = false;
+            if (SingletonMonoBehaviour<TemporaryData>.Instance)     // 終了時は先に破棄されていることがある
+            {
+                SingletonMonoBehaviour<TemporaryData>.Instance.m_isEvent = false;
+            }
         }
 
         // メインスレッドがブレークしたらサブスレッドも
@@ -318,13 +347,7 @@ public class NS_Event : MonoBehaviour
     // 一時スイッチを一瞬だけオンにする（敵がドアや隠れ場所を開ける時に送信）
     private void MsgTempSwitchOnMoment(int id)
     {
-        StartCoroutine(_TempSwitchOnMoment(id));
-    }
-
-    private IEnumerator _TempSwitchOnMoment(int id)
-    {
         SetTempSwitch(id, true);
-        yield return null;
-        SetTempSwitch(id, false);
+        m_momentTempSwitchIds.Add(id);
     }
 }

@@ -54,5 +54,15 @@ public class EventCommand_ShowChoices : EventCommand
         {
             yield return eventCoroutine.Current;
         }
+
+        if (isForceEnd)
+        {
+            if (parentCommand)
+            {
+                parentCommand.ForceEnd();
+            }
+
+            isForceEnd = false;
+        }
     }
 }
