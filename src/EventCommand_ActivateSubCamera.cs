@@ -23,7 +23,7 @@ public class EventCommand_ActivateSubCamera : EventCommand
         {
             // 基本カメラに戻す
             SingletonMonoBehaviour<TemporaryData>.Instance.m_primaryCamera.enabled = false;
-            SingletonMonoBehaviour<TemporaryData>.Instance.m_primaryCamera = Camera.main;
+            SingletonMonoBehaviour<TemporaryData>.Instance.m_primaryCamera = SingletonMonoBehaviour<TemporaryData>.Instance.m_mainCameraBrain.GetComponent<Camera>();   // 無効のカメラはCamera.mainで取れない
             SingletonMonoBehaviour<TemporaryData>.Instance.m_primaryCamera.enabled = true;
         }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
-using static EventTests;
+using static EventBuilder;
 using Calc = EventCommand_ControlVariables.CalculationType;
 using Operand = EventCommand_ControlVariables.VariableOperandType;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
-using static EventTests;
+using static EventBuilder;
 
 // J11: event flow commands — loop, end loop, conditional branch, choices, end event, sub-event, wait.
 public class EventFlowTests : IDisposable

@@ -3,57 +3,14 @@ using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
+using static EventBuilder;
 
 // J10: events — a page chosen by its conditions, started by the action button, by touch or directly, runs its command tree.
 public class EventTests : IDisposable
 {
-    internal readonly List<Exception> Errors = new List<Exception>();
-    public EventTests() { FrameDriver.ExceptionLogged += Errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= Errors.Add; }
-
-    // A command object under the event object, linked into its parent's children as the editor tool does.
-    internal static T Cmd<T>(EventCommand parent, Action<T> set = null) where T : EventCommand
-    {
-        Transform owner = parent.transform.parent ? parent.transform.parent : parent.transform;
-        var c = Prefab.Object(typeof(T).Name, owner).AddComponent<T>();
-        c.parentCommand = parent;
-        parent.childCommands = new List<EventCommand>(parent.childCommands) { c }.ToArray();
-        set?.Invoke(c);
-        return c;
-    }
-
-    // An event object with a root command for each page.
-    internal static NS_Event Event(string name, params EventPage[] pages)
-    {
-        var ev = Prefab.Object(name).AddComponent<NS_Event>();
-        foreach (var page in pages)
-            page.eventCommands = Prefab.Object("Commands", ev.transform).AddComponent<EventCommand>();
-        ev.eventPages = pages;
-        return ev;
-    }
-
-    internal static EventCommand_ControlVariables AddVar(EventCommand parent, int id, int value) =>
-        Cmd<EventCommand_ControlVariables>(parent, c => { c.variableId = id; c.calcType = EventCommand_ControlVariables.CalculationType.Add; c.constantValueInt = value; });
-
-    // The preset sounds (cursor, decide …) the system prefab's AudioManager holds.
-    internal static void PresetSe()
-    {
-        var datas = new DataTable.AudioPlayData[Enum.GetValues(typeof(AudioManager.PresetSeType)).Length];
-        for (int i = 0; i < datas.Length; i++) datas[i] = new DataTable.AudioPlayData { clip = AudioClip.Create("se" + i, 0.2f) };
-        Prefab.Set(AudioManager.Instance, "m_presetSeDatas", datas);
-    }
-
-    // The player as its prefab holds it: PlayerControl with its bodies and the ActionTrigger.
-    internal static PlayerControl Player()
-    {
-        var go = Prefab.Object("Player", null, "Player");
-        go.AddComponent<CharacterController>();
-        go.AddComponent<Animator>();
-        foreach (var body in new[] { "InsightBody", "BlockBody", "DamageTrigger" })
-            Prefab.Object(body, go.transform).AddComponent<CapsuleCollider>();
-        Prefab.Object("ActionTrigger", go.transform, "ActionTrigger").AddComponent<ActionTrigger>();
-        return Prefab.Add<PlayerControl>(go);
-    }
+    readonly List<Exception> errors = new List<Exception>();
+    public EventTests() { FrameDriver.ExceptionLogged += errors.Add; }
+    public void Dispose() { FrameDriver.ExceptionLogged -= errors.Add; }
 
     [Fact]
     public void EventRunsItsLastMatchingPageByActionTouchOrDirectly()
@@ -101,7 +58,7 @@ public class EventTests : IDisposable
 
         door.ExecuteEventFromDirect(1);
         Assert.Equal(2, PlayerData.Instance.m_variables_int[3]);
-        Assert.Empty(Errors);
+        Assert.Empty(errors);
     }
 
     // 敵が扉を開ける: Update の中から一瞬だけ一時スイッチを入れる
@@ -129,7 +86,7 @@ public class EventTests : IDisposable
         Assert.Equal(1, PlayerData.Instance.m_variables_int[7]);
         Assert.Equal(1, PlayerData.Instance.m_variables_int[6]);
         Assert.True(ev.IsSubThreding());
-        Assert.Empty(Errors);
+        Assert.Empty(errors);
     }
 
     [Fact]
@@ -156,7 +113,7 @@ public class EventTests : IDisposable
         ambient.gameObject.SetActive(true);
         FrameDriver.Run(1);
         Assert.Equal(2, PlayerData.Instance.m_variables_int[6]);    // 再開する
-        Assert.Empty(Errors);
+        Assert.Empty(errors);
     }
 
     [Fact]
@@ -185,7 +142,7 @@ public class EventTests : IDisposable
         FrameDriver.Run(4);
         Assert.True(far.enabled);
         Assert.False(near.enabled);
-        Assert.Empty(Errors);
+        Assert.Empty(errors);
     }
 
     [Fact]
@@ -264,6 +221,37 @@ public class EventTests : IDisposable
         Assert.False(M(new Conditions { type = ConditionType.Eventing }));
         pd.m_health = 30f;
         Assert.True(M(new Conditions { type = ConditionType.Health, floatValue = 0.5f, comparisonType = ComparisonType.LessThan }));
-        Assert.Empty(Errors);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void ActionTargetIsTheNearestEventThatCanBeActedOnInItsRange()
+    {
+        NS_Event near = null, far = null;
+        TestGame.Boot(() =>
+        {
+            Prefab.Object("ActionTrigger", null, "ActionTrigger").AddComponent<ActionTrigger>();
+            near = Event("Near", new EventPage(), new EventPage { trigger = EventTrigger.Touch, conditions = new[] { new Conditions { dataId = 50 } } });
+            far = Event("Far", new EventPage());
+            near.transform.position = Vector3.forward;
+            far.transform.position = Vector3.forward * 2f;
+        });
+        var trigger = GameObject.FindWithTag("ActionTrigger");
+        var actionTrigger = trigger.GetComponent<ActionTrigger>();
+        trigger.SendMessage("OnTriggerEnter", far.gameObject.AddComponent<BoxCollider>());
+        trigger.SendMessage("OnTriggerEnter", near.gameObject.AddComponent<BoxCollider>());
+        FrameDriver.Run(2);
+        Assert.Same(near, actionTrigger.GetCurrentTarget());
+        PlayerData.Instance.m_switches[50] = true;                  // 近い方は接触で起動するページに
+        FrameDriver.Run(2);
+        Assert.Same(far, actionTrigger.GetCurrentTarget());
+        far.eventPages[0].actionIconSqrRange = 1f;                  // アイコン半径の外
+        FrameDriver.Run(2);
+        Assert.Null(actionTrigger.GetCurrentTarget());
+        far.eventPages[0].actionIconSqrRange = -1f;
+        trigger.SendMessage("OnTriggerExit", far.GetComponent<Collider>());
+        FrameDriver.Run(2);
+        Assert.Null(actionTrigger.GetCurrentTarget());
+        Assert.Empty(errors);
     }
 }
