@@ -33,6 +33,7 @@ public class EventPresentationTests : IDisposable
         PlayableDirector director = null;
         var se = AudioClip.Create("se", 1f);
         var bgm = AudioClip.Create("bgm", 10f);
+        var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
         TestGame.Boot(() =>
         {
             var picture = Prefab.Object("Picture");
@@ -59,7 +60,7 @@ public class EventPresentationTests : IDisposable
             ev = Event("Cutscene", new EventPage());
             var root = ev.eventPages[0].eventCommands;
             Cmd<EventCommand_ShowCaption>(root, c => { c.key = "LINE1"; c.showTime = 0.5f; c.waitComplete = true; });
-            Cmd<EventCommand_ShowPicture>(root, c => { c.id = 1; c.sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); c.scale = Vector3.one; c.color = Color.white; });
+            Cmd<EventCommand_ShowPicture>(root, c => { c.id = 1; c.sprite = sprite; c.scale = Vector3.one; c.color = Color.white; });
             Cmd<EventCommand_FadeScreen>(root, c => { c.fadeType = true; c.fadeTime = 0.2f; c.fadeColor = Color.black; c.waitComplete = true; });
             Cmd<EventCommand_PlaySE>(root, c => { c.operation = true; c.audioClip = se; c.volume = c.pitch = 1f; });
             Cmd<EventCommand_PlayBGM>(root, c => { c.m_clip = bgm; c.m_volume = c.m_pitch = 1f; });
@@ -73,6 +74,9 @@ public class EventPresentationTests : IDisposable
             Cmd<EventCommand_TimelineControl>(root, c => { c.playableDirectorObj = director.gameObject; c.waitComplete = true; });
             Cmd<EventCommand_MoveNpc>(root, c => { c.owner = npc; c.targetType = EventCommand_MoveNpc.TargetType.World; c.targetPosition = new Vector3(3f, 0f, 0f); c.moveSpeed = 4f; c.rotateSpeed = 10f; c.acceleration = 100f; });
             Cmd<EventCommand_ChangeLookAtIK>(root, c => { c.owner = npc; c.target = box.transform; });
+            Cmd<EventCommand_RememberAndRestore>(root, c => { c.type = EventCommand_RememberAndRestore.OperationType.LookAtTarget; c.targetNpc = npc; });
+            Cmd<EventCommand_ChangeLookAtIK>(root, c => c.owner = npc);    // 注視をやめて、覚えた注視先に戻す
+            Cmd<EventCommand_RememberAndRestore>(root, c => { c.type = EventCommand_RememberAndRestore.OperationType.LookAtTarget; c.targetNpc = npc; c.isRestore = true; });
             Cmd<EventCommand_TimeControl>(root, c => c.timeScale = 0.5f);
             Cmd<EventCommand_ActivateSubCamera>(root);                  // 基本カメラに戻す
         });
@@ -87,6 +91,7 @@ public class EventPresentationTests : IDisposable
         Assert.DoesNotContain("Game/LINE1", Program.Screen());
         TestGame.Wait(0.3f);
         Assert.True(FadeController.Instance.IsCovered());
+        Assert.Contains(UIPicture.Instance.GetComponentsInChildren<UnityEngine.UI.Image>(), i => i.sprite == sprite && i.gameObject.activeInHierarchy);
         Assert.True(Playing(se) && Playing(bgm));
         Assert.Same(sub, TemporaryData.Instance.m_primaryCamera);
         Assert.True(sub.enabled && !main.enabled);
