@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using Cinemachine;
+using DataTable;
+using Host;
+using SensorToolkit;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Rendering;
+
+/// <summary>
+/// The smallest scene objects the actors need, as the map scenes and their prefabs hold them:
+/// the player with its camera rig and action trigger, the enemy, the boss, blood/spark effects.
+/// </summary>
+public static class ActorScene
+{
+    public static readonly List<Exception> Errors = new List<Exception>();
+
+    /// <summary>Boots a scene built by <paramref name="build"/>, with the game data the actors read tuned.</summary>
+    public static void Boot(Action build)
+    {
+        UnityEngine.Random.InitState(1);
+        TestGame.Boot(() =>
+        {
+            Errors.Clear();
+            // ダメージ表示のピクチャ枠(プレハブが持つ数)
+            var picture = GameScenes.UiPrefab.transform.Find("UIPicture").GetComponent<UIPicture>();
+            Prefab.Set(picture, "m_pictureNum", 30);
+            Prefab.Get<GameObject>(picture, "m_picturePrefab").AddComponent<UnityEngine.UI.Image>();
+            Tune(GameScenes.SystemPrefab);
+            build();
+        });
+        FrameDriver.ExceptionLogged += e => Errors.Add(e);
+    }
+
+    // ゲームデータ(体力・スタミナ・敵の視界)と、血(10-17)・火花(34)のエフェクト
+    static void Tune(GameObject system)
+    {
+        var data = system.GetComponent<GameData>();
+        data.m_staminaThreshold = 30f; data.m_staminaDecreaseSpeed = 40f; data.m_staminaRecoverySpeed = 20f;
+        data.m_healthRecoveryInterval = 0.5f; data.m_healthRecoverySpeed = 50f;
+        foreach (var d in data.m_difficultyData)
+        {
+            d.m_enemySightLength = 10f; d.m_enemySightFov = 90f; d.m_enemyNearSightSqrDistance = 36f;
+            d.m_enemyOutSightTime = 2f; d.m_enemyFarSightDetectTime = 1f;
+        }
+        var effect = Prefab.Object("Effect").MakeAsset();
+        effect.AddComponent<EffectController>();
+        effect.AddComponent<BFX_BloodSettings>();
+        data.m_effectDB.effects = new Database_effect.EffectData[40];
+        for (int i = 0; i < 40; i++) data.m_effectDB.effects[i] = new Database_effect.EffectData { effectPrefab = effect };
+        Prefab.Set(system.GetComponent<EffectManager>(), "m_effectPoolSize", 8);
+    }
+
+    static AudioRandomPlayData[] Voices(int n = 4)
+    {
+        var list = new AudioRandomPlayData[n];
+        for (int i = 0; i < n; i++) list[i] = new AudioRandomPlayData { playDatas = new[] { new AudioPlayData { clip = AudioClip.Create("voice", 1f) } } };
+        return list;
+    }
+
+    /// <summary>The player (tag Player) with its camera rig (tag PlayerCamera), main camera and action trigger.</summary>
+    public static PlayerControl Player(Vector3 position)
+    {
+        GameObject.FindWithTag("MainCamera").AddComponent<CinemachineBrain>();
+
+        var player = Prefab.Object("Player", null, "Player");
+        player.transform.position = position;
+        player.AddComponent<CharacterController>();
+        player.AddComponent<Animator>();
+        var footsteps = Prefab.Add<FootstepPlayer>(player);
+        var step = new FootstepPlayer.FootstepData { m_audioPlayData = new List<AudioPlayDataRange> { new AudioPlayDataRange { clip = AudioClip.Create("step", 0.3f) } } };
+        Prefab.Set(footsteps, "m_footstepsWalk", new[] { step });
+        Prefab.Set(footsteps, "m_footstepsRun", new[] { step });
+        Prefab.Set(footsteps, "m_soundDetectionFlag", true);
+        Prefab.Object("InsightBody", player.transform, "PlayerInsightBody").AddComponent<CapsuleCollider>();
+        Prefab.Object("BlockBody", player.transform).AddComponent<CapsuleCollider>();
+        Prefab.Object("DamageTrigger", player.transform).AddComponent<CapsuleCollider>();
+        var graphic = Prefab.Object("graphic", player.transform);
+        var head = Prefab.Object("Head", graphic.transform, "PlayerCameraTarget");
+        head.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+        var headController = head.AddComponent<HeadController>();
+
+        var pills = Prefab.Object("Pills").MakeAsset();
+        pills.AddComponent<Animator>();
+        pills.AddComponent<PillsController>();
+        var doll = Prefab.Object("DeadDoll");
+        Prefab.Object("Head", doll.transform);
+        Prefab.Object("Body", doll.transform).AddComponent<Rigidbody>();
+        doll.MakeAsset();
+
+        var control = player.AddComponent<PlayerControl>();
+        Prefab.Set(control, "m_graphicTransform", graphic.transform);
+        Prefab.Set(control, "m_headTransform", head.transform);
+        Prefab.Set(control, "m_headController", headController);
+        Prefab.Set(control, "m_pillsPrefab", pills);
+        Prefab.Set(control, "m_deadDollPrefab", doll);
+        Prefab.Set(control, "m_deadDollLayPrefab", doll);
+        Prefab.Set(control, "m_flashlightPrefab", FlashLight());
+        Prefab.Wire(control, player.transform, 0);
+        Prefab.Set(control, "m_walkParam", Move(2f));
+        Prefab.Set(control, "m_runParam", Move(5f));
+        Prefab.Set(control, "m_tiredWalkParam", Move(1.5f));
+        Prefab.Set(control, "m_tiredRunParam", Move(3f));
+        Prefab.Set(control, "m_crouchParam", Move(1f));
+        Prefab.Set(control, "m_baseGravity", 10f);
+        Prefab.Set(control, "m_crouchHeight", 0.8f);
+        Prefab.Set(control, "m_crouchTime", 0.2f);
+        Prefab.Set(control, "m_pillsSounds", new[] { AudioClip.Create("pills0", 1f), AudioClip.Create("pills1", 1f) });
+        Prefab.Set(control, "m_flashlightSounds", new[] { AudioClip.Create("light0", 1f), AudioClip.Create("light1", 1f) });
+        Prefab.Set(control, "m_flashlightStayPos", new Vector3(0.2f, -0.2f, 0.3f));
+        var overlay = Prefab.Get<object>(control, "m_damageOverlayParam");
+        Prefab.Set(overlay, "m_damageSprites", new[] { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) });
+        Prefab.Set(overlay, "m_damageSpriteSize", new[] { Vector2.one });
+        foreach (var field in new[] { "m_voiceRecoveryPlayData", "m_voiceLowDamagePlayData", "m_voiceDeadPlayData" })
+            Prefab.Set(control, field, Voices(1)[0]);
+
+        // カメラリグ(子0がバーチャルカメラ)
+        var rig = Prefab.Object("PlayerCamera", null, "PlayerCamera");
+        Prefab.Object("VirtualCamera", rig.transform).AddComponent<CinemachineVirtualCamera>();
+        var cameraControl = Prefab.Add<MainCameraControl>(rig);
+        cameraControl.m_distances = new[] { new MainCameraControl.SpeedAndDistance() };
+        cameraControl.m_height = 0f;
+        Prefab.Get<GameObject>(cameraControl, "m_lookBackCameraL").AddComponent<CinemachineVirtualCamera>();
+        Prefab.Get<GameObject>(cameraControl, "m_lookBackCameraR").AddComponent<CinemachineVirtualCamera>();
+        Prefab.Add<MainCameraStatus>(rig);
+
+        var trigger = Prefab.Object("ActionTrigger", head.transform, "ActionTrigger");
+        trigger.AddComponent<SphereCollider>();
+        trigger.AddComponent<ActionTrigger>();
+        return control;
+    }
+
+    static object Move(float speed)
+    {
+        var param = Activator.CreateInstance(typeof(PlayerControl).GetNestedType("MoveParam", System.Reflection.BindingFlags.NonPublic));
+        Prefab.Set(param, "m_speed", speed);
+        Prefab.Set(param, "m_rotateSpeed", 10f);
+        Prefab.Set(param, "m_acceleration", 10f);
+        return param;
+    }
+
+    // 懐中電灯のプレハブ(子 "root" を PlayerControl が動かす)
+    static GameObject FlashLight()
+    {
+        var asset = Prefab.Object("FlashLight");
+        var root = Prefab.Object("root", asset.transform);
+        var light = Prefab.Object("SpotLight", root.transform);
+        light.AddComponent<Light>();
+        light.AddComponent<UnityEngine.Rendering.HighDefinition.HDAdditionalLightData>();
+        asset.MakeAsset();
+        light.AddComponent<LightInitialValueData>();
+        var controller = asset.AddComponent<FlashLightController>();
+        Prefab.Set(controller, "m_rootTransform", root.transform);
+        Prefab.Set(controller, "m_mainSpotLight", light.GetComponent<Light>());
+        Prefab.Set(controller, "m_lights", new[] { light.GetComponent<Light>() });
+        Prefab.Set(controller, "m_lightPatterns", new[] { new FlashLightController.FlashLightData { m_lightIntensityRange = new Vector2(100f, 600f), m_lightDistance = 20f } });
+        Prefab.Wire(controller, asset.transform, 0);
+        return asset;
+    }
+
+    static Volume Volume(Component owner, string field)
+    {
+        var volume = Prefab.Get<Volume>(owner, field);
+        volume.sharedProfile = ScriptableObject.CreateInstance<VolumeProfile>();
+        volume.sharedProfile.Add<IE.RichFX.RadialBlur>();
+        volume.sharedProfile.Add<UnityEngine.Rendering.HighDefinition.MotionBlur>();
+        return volume;
+    }
+
+    static void Param(object owner, string field, float speed)
+    {
+        var param = Prefab.Get<object>(owner, field);
+        Prefab.Set(param, "m_speed", speed);
+        Prefab.Set(param, "m_rotateSpeed", 10f);
+        Prefab.Set(param, "m_acceleration", 10f);
+    }
+
+    // 敵・ボス共通の体(CharacterController, Animator, NavMeshAgent, NpcUtility, 攻撃判定4つ)
+    static GameObject Body(string name, Vector3 position, out AttackTrigger[] triggers)
+    {
+        var enemy = Prefab.Object(name, null, "Enemy");
+        enemy.transform.position = position;
+        enemy.AddComponent<CharacterController>();
+        var animator = enemy.AddComponent<Animator>();
+        // アニメーターコントローラーの遷移(ステートが1秒で終わると次へ)
+        foreach (var (from, to, user) in new[] { ("Land", "IdleBattle", "LandToIdleBattle"), ("Shout", "IdleBattle", "ShoutToIdleBattle"),
+            ("Attack", "IdleBattle", "AttackToIdleBattle"), ("ThrowAttack", "IdleBattle", "ThrowAttackToIdleBattle"),
+            ("JumpAttack", "IdleBattle", "JumpAttackToIdleBattle"), ("Roar", "IdleBattle", "RoarToIdleBattle"),
+            ("BackStep", "Standup", "BackStepToStandup"), ("DashJump", "Standup", "DashJumpToStandup"), ("Standup", "IdleBattle", "StandupToIdleBattle"),
+            ("TurnL", "IdleBattle", "TurnToIdleBattle"), ("TurnR", "IdleBattle", "TurnToIdleBattle"), ("Vomit", "Idle", "VomitToIdle"),
+            ("AttackBreakBegin", "IdleBattle", "AttackBreakStandupToIdleBattle"), ("LookBack", "Idle", ""), ("LookAround", "Idle", ""),
+            ("SoundDetect", "WalkFront", "NoticeToWalkFront"), ("SightDetect", "WalkFront", "NoticeToWalkFront") })
+            animator.AddExitTransition(from, to, user);
+        enemy.AddComponent<NavMeshAgent>();
+        Prefab.Add<NpcUtility>(enemy);
+        enemy.AddComponent<AudioPlayer>();
+        triggers = new AttackTrigger[4];
+        for (int i = 0; i < 4; i++)
+        {
+            triggers[i] = Prefab.Object("AttackTrigger" + i, enemy.transform).AddComponent<AttackTrigger>();
+            Prefab.Set(triggers[i], "m_damage", 10f);
+        }
+        return enemy;
+    }
+
+    /// <summary>The stalker: enters at <paramref name="entrance"/> (facing away from the map), patrols two points beside it.</summary>
+    public static AIEnemy Enemy(Transform entrance)
+    {
+        var enemy = Body("Enemy", entrance.position + Vector3.down * 100f, out var triggers);
+        var sight = Prefab.Object("SightSensor", enemy.transform);
+        sight.transform.localPosition = Vector3.up;
+        sight.AddComponent<FOVCollider>();
+        var ai = Prefab.Add<AIEnemy>(enemy);
+        Prefab.Set(ai, "m_sightSensor", Sensor(sight.AddComponent<TriggerSensor>()));
+        Prefab.Set(ai, "m_rangeSensor", Sensor(Prefab.Get<RangeSensor>(ai, "m_rangeSensor"), 2f));
+        Prefab.Set(ai, "m_chaseRangeSensor", Sensor(Prefab.Get<RangeSensor>(ai, "m_chaseRangeSensor"), 15f));
+        Prefab.Set(ai, "m_attackTriggers", triggers);
+        Prefab.Set(ai, "m_audioPlayer", enemy.GetComponent<AudioPlayer>());
+        Prefab.Set(ai, "m_bonusContentsManager", enemy.AddComponent<EnemyBonusContentsManager>());
+        Volume(ai, "m_shoutVolume");
+        Volume(ai, "m_throwHoldVolume");
+        var points = new AIEnemy.PatrolPoint[2];
+        for (int i = 0; i < 2; i++)
+        {
+            var point = Prefab.Object("Patrol" + i);
+            point.transform.position = entrance.position + new Vector3(i == 0 ? -1f : 1f, 0f, -6f);
+            points[i] = new AIEnemy.PatrolPoint { m_point = point.transform, m_stopProbability = 1f };
+        }
+        Prefab.Set(ai, "m_patrolGroups", new[] { new AIEnemy.PatrolGroup { m_points = points } });
+        Prefab.Set(ai, "m_entrancePoints", new[] { new AIEnemy.EntranceParam { m_point = entrance } });
+        foreach (var field in new[] { "m_voiceLookAroundPlayDataList", "m_voiceDetectPlayDataList", "m_roarVoiceDataList", "m_lowAttackVoicePlayDataList",
+            "m_highAttackVoicePlayDataList", "m_stepVoicePlayDataList", "m_voiceCallPlayDataList", "m_voiceVomitReadyPlayDataList", "m_voiceVomitPlayDataList", "m_voiceDamagePlayDataList" })
+            Prefab.Set(ai, field, Voices());
+        Prefab.Set(ai, "m_contactVoiceDataList", Voices()[0].playDatas);
+        Prefab.Set(ai, "m_voiceBreathIdlePlayDataList", new[] { new AudioRandomPlayDataRange(), new AudioRandomPlayDataRange() });
+        Prefab.Set(ai, "m_lostExitProbability", new float[4]);
+        Prefab.Set(ai, "m_hideExitProbability", new float[4]);
+        Param(ai, "m_walkParam", 1.5f);
+        Param(ai, "m_walkFrontParam", 2f);
+        Param(ai, "m_runParam", 5f);
+        foreach (var (field, value) in new[] { ("m_idleTime", 1f), ("m_idleInterval", 5f), ("m_lookBackInterval", 99f), ("m_vomitInterval", 999f),
+            ("m_blinkInterval", 3f), ("m_voiceCallInterval", 999f), ("m_voiceBreathIdleInterval", 5f), ("m_enterInterval", 1f), ("m_runTime", 5f),
+            ("m_walkTime", 2f), ("m_detectWalkTime", 2f), ("m_exitWalkTime", 0.5f), ("m_updateChasePositionInterval", 0.5f), ("m_volumeFixRate", 1f) })
+            Prefab.Set(ai, field, new Vector2(value, value));
+        foreach (var (field, value) in new[] { ("m_jumpDist", 5f), ("m_jumpHeight", 1f), ("m_jumpDuration", 0.5f), ("m_farSqrDist", 400f),
+            ("m_attackDist", 1.5f), ("m_jumpAttackDist", 0f), ("m_avoidLightDuration", 1f), ("m_avoidLightSpeed", 2f), ("m_avoidLightRotateSpeed", 5f) })
+            Prefab.Set(ai, field, value);
+        return ai;
+    }
+
+    static Sensor Sensor(Sensor sensor, float range = 0f)
+    {
+        sensor.EnableTagFilter = true;
+        sensor.AllowedTags = new[] { "PlayerInsightBody" };
+        if (sensor is RangeSensor rangeSensor) rangeSensor.SensorRange = range;
+        return sensor;
+    }
+
+    /// <summary>A state of the enemy's machine, by its EState.</summary>
+    public static bool Is(AIEnemy ai, AIEnemy.EState state) => ai.m_fsmBehavior.GetCurrentState() == ai.m_states[(int)state];
+}

@@ -1,0 +1,102 @@
+using Host;
+using UnityEngine;
+using Xunit;
+using Move = PlayerControl.GroundMoveState;
+
+// J14: player — walk, run, crouch, stamina, health, damage, death, recovery, flashlight, open menu, act on an event.
+public class PlayerTests
+{
+    static void Hold(float seconds, params string[] actions)
+    {
+        foreach (string action in actions) InputFeed.HoldAction(action, 1f, seconds);
+        TestGame.Wait(seconds);
+    }
+
+    [Fact]
+    public void PlayerWalksRunsCrouchesLightsRecoversActsAndOpensTheMenu()
+    {
+        PlayerControl player = null;
+        NS_Event nsEvent = null;
+        ActorScene.Boot(() =>
+        {
+            player = ActorScene.Player(Vector3.zero);
+            // 調べると スイッチ300 をオンにするイベント
+            var eventObj = Prefab.Object("Event");
+            eventObj.transform.position = new Vector3(0f, 1f, 6f);
+            eventObj.AddComponent<SphereCollider>();
+            nsEvent = eventObj.AddComponent<NS_Event>();
+            var command = eventObj.AddComponent<EventCommand_ControlSwitches>();
+            command.switchId = 300;
+            command.switchState = true;
+            nsEvent.eventPages = new[] { new EventPage { eventCommands = command } };
+        });
+        PlayerData.Instance.GetItem(2, 1);   // 回復薬
+        PlayerData.Instance.GetItem(5, 1);   // 懐中電灯
+
+        Hold(0.5f, "MoveVertical");
+        Assert.Equal(Move.WALK, player.GetGroundMoveState());
+        float walked = player.transform.position.z;
+        Assert.True(walked > 0.3f);
+        Hold(0.5f, "MoveVertical", "Run");
+        Assert.Equal(Move.RUN, player.GetGroundMoveState());
+        Assert.True(player.transform.position.z - walked > walked);     // 走りは歩きより速い
+        Assert.True(PlayerData.Instance.m_stamina < GameData.Instance.m_maxStamina);
+        Hold(0.5f, "Crouch");
+        Assert.True(player.IsCrouch());
+        Assert.Equal(Move.CROUCH_IDLE, player.GetGroundMoveState());
+        TestGame.Wait(0.5f);
+        Assert.False(player.IsCrouch());
+
+        TestGame.Press("FlashLight");
+        var flashLight = player.GetFlashLightController();
+        Assert.NotNull(flashLight);
+        Assert.True(PlayerData.Instance.m_switches[16]);
+        Assert.True(flashLight.GetComponentInChildren<Light>().enabled);
+
+        player.ApplyDamage(50f, Vector3.back);
+        Assert.Equal(50f, PlayerData.Instance.m_health);
+        TestGame.Press("Recovery");
+        Assert.Equal(1, player.GetRecoveryStatus());
+        Assert.False(PlayerData.Instance.HaveItem(2));
+        Object.FindObjectOfType<PillsController>().SendMessage("AniRecovery");  // アニメーションイベント
+        TestGame.Wait(1.5f);
+        Assert.True(PlayerData.Instance.IsFullHealth());
+
+        // 調べる
+        player.transform.Find("graphic/Head/ActionTrigger").SendMessage("OnTriggerEnter", nsEvent.GetComponent<Collider>());
+        TestGame.Wait(0.1f);
+        TestGame.Press("Action");
+        Assert.True(PlayerData.Instance.m_switches[300]);
+
+        Assert.Empty(ActorScene.Errors);
+
+        // メニュー(マップ)を開く。中身の組み立ては UIMenu の仕事(J18)
+        TestGame.Press("Map");
+        Assert.True(UIMenu.Instance.IsShowing);
+        Assert.True(TemporaryData.Instance.m_isMenu);
+        Assert.False(TemporaryData.Instance.IsPlayerControllable());
+    }
+
+    // 体力は次のしきい値までしか自然回復しない。通常以下の難易度では一撃死せず 1 残り、次で死亡してゲームオーバー
+    [Fact]
+    public void HealthRecoversToTheNextThresholdAndTheLastHitKills()
+    {
+        PlayerControl player = null;
+        ActorScene.Boot(() => player = ActorScene.Player(Vector3.zero));
+
+        player.ApplyDamage(50f, Vector3.back);
+        TestGame.Wait(2f);
+        Assert.Equal(60f, PlayerData.Instance.m_health, 3);
+
+        player.ApplyDamage(100f, Vector3.back);
+        Assert.Equal(1f, PlayerData.Instance.m_health);
+        Assert.False(player.IsDead());
+        player.ApplyDamage(100f, Vector3.back);
+        TestGame.Wait(0.1f);
+        Assert.True(player.IsDead());
+        Assert.False(TemporaryData.Instance.IsPlayerControllable());
+        var head = GameObject.FindWithTag("PlayerCameraTarget").transform;
+        Assert.Equal(GameObject.Find("DeadDoll(Clone)").transform.Find("Head").position, head.position);
+        Assert.Empty(ActorScene.Errors);
+    }
+}
