@@ -10,7 +10,7 @@ using UnityEngine.Rendering;
 
 /// <summary>
 /// The smallest scene objects the actors need, as the map scenes and their prefabs hold them:
-/// the player with its camera rig and action trigger, the enemy, the boss, blood/spark effects.
+/// the player with its camera rig and action trigger, the enemy's body and the stalker, blood/spark effects.
 /// </summary>
 public static class ActorScene
 {
@@ -52,7 +52,20 @@ public static class ActorScene
         Prefab.Set(system.GetComponent<EffectManager>(), "m_effectPoolSize", 8);
     }
 
-    static AudioRandomPlayData[] Voices(int n = 4)
+    /// <summary>Holds actions (value 1) for that long.</summary>
+    public static void Hold(float seconds, params string[] actions)
+    {
+        foreach (string action in actions) InputFeed.HoldAction(action, 1f, seconds);
+        TestGame.Wait(seconds);
+    }
+
+    /// <summary>Sets serialized fields by name: Set(owner, "m_a", 1f, "m_b", 2f ...).</summary>
+    public static void Set(object owner, params object[] nameValues)
+    {
+        for (int i = 0; i < nameValues.Length; i += 2) Prefab.Set(owner, (string)nameValues[i], nameValues[i + 1]);
+    }
+
+    public static AudioRandomPlayData[] Voices(int n = 4)
     {
         var list = new AudioRandomPlayData[n];
         for (int i = 0; i < n; i++) list[i] = new AudioRandomPlayData { playDatas = new[] { new AudioPlayData { clip = AudioClip.Create("voice", 1f) } } };
@@ -70,9 +83,7 @@ public static class ActorScene
         player.AddComponent<Animator>();
         var footsteps = Prefab.Add<FootstepPlayer>(player);
         var step = new FootstepPlayer.FootstepData { m_audioPlayData = new List<AudioPlayDataRange> { new AudioPlayDataRange { clip = AudioClip.Create("step", 0.3f) } } };
-        Prefab.Set(footsteps, "m_footstepsWalk", new[] { step });
-        Prefab.Set(footsteps, "m_footstepsRun", new[] { step });
-        Prefab.Set(footsteps, "m_soundDetectionFlag", true);
+        Set(footsteps, "m_footstepsWalk", new[] { step }, "m_footstepsRun", new[] { step }, "m_soundDetectionFlag", true);
         Prefab.Object("InsightBody", player.transform, "PlayerInsightBody").AddComponent<CapsuleCollider>();
         Prefab.Object("BlockBody", player.transform).AddComponent<CapsuleCollider>();
         Prefab.Object("DamageTrigger", player.transform).AddComponent<CapsuleCollider>();
@@ -90,30 +101,20 @@ public static class ActorScene
         doll.MakeAsset();
 
         var control = player.AddComponent<PlayerControl>();
-        Prefab.Set(control, "m_graphicTransform", graphic.transform);
-        Prefab.Set(control, "m_headTransform", head.transform);
-        Prefab.Set(control, "m_headController", headController);
-        Prefab.Set(control, "m_pillsPrefab", pills);
-        Prefab.Set(control, "m_deadDollPrefab", doll);
-        Prefab.Set(control, "m_deadDollLayPrefab", doll);
-        Prefab.Set(control, "m_flashlightPrefab", FlashLight());
+        Set(control, "m_graphicTransform", graphic.transform, "m_headTransform", head.transform, "m_headController", headController,
+            "m_pillsPrefab", pills, "m_deadDollPrefab", doll, "m_deadDollLayPrefab", doll, "m_flashlightPrefab", FlashLight());
         Prefab.Wire(control, player.transform, 0);
-        Prefab.Set(control, "m_walkParam", Move(2f));
-        Prefab.Set(control, "m_runParam", Move(5f));
-        Prefab.Set(control, "m_tiredWalkParam", Move(1.5f));
-        Prefab.Set(control, "m_tiredRunParam", Move(3f));
-        Prefab.Set(control, "m_crouchParam", Move(1f));
-        Prefab.Set(control, "m_baseGravity", 10f);
-        Prefab.Set(control, "m_crouchHeight", 0.8f);
-        Prefab.Set(control, "m_crouchTime", 0.2f);
-        Prefab.Set(control, "m_pillsSounds", new[] { AudioClip.Create("pills0", 1f), AudioClip.Create("pills1", 1f) });
-        Prefab.Set(control, "m_flashlightSounds", new[] { AudioClip.Create("light0", 1f), AudioClip.Create("light1", 1f) });
-        Prefab.Set(control, "m_flashlightStayPos", new Vector3(0.2f, -0.2f, 0.3f));
-        var overlay = Prefab.Get<object>(control, "m_damageOverlayParam");
-        Prefab.Set(overlay, "m_damageSprites", new[] { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) });
-        Prefab.Set(overlay, "m_damageSpriteSize", new[] { Vector2.one });
-        foreach (var field in new[] { "m_voiceRecoveryPlayData", "m_voiceLowDamagePlayData", "m_voiceDeadPlayData" })
-            Prefab.Set(control, field, Voices(1)[0]);
+        Param(control, "m_walkParam", 2f);
+        Param(control, "m_runParam", 5f);
+        Param(control, "m_tiredWalkParam", 1.5f);
+        Param(control, "m_tiredRunParam", 3f);
+        Param(control, "m_crouchParam", 1f);
+        Set(control, "m_baseGravity", 10f, "m_crouchHeight", 0.8f, "m_crouchTime", 0.2f, "m_flashlightStayPos", new Vector3(0.2f, -0.2f, 0.3f),
+            "m_pillsSounds", new[] { AudioClip.Create("pills0", 1f), AudioClip.Create("pills1", 1f) },
+            "m_flashlightSounds", new[] { AudioClip.Create("light0", 1f), AudioClip.Create("light1", 1f) },
+            "m_voiceRecoveryPlayData", Voices(1)[0], "m_voiceLowDamagePlayData", Voices(1)[0], "m_voiceDeadPlayData", Voices(1)[0]);
+        Set(Prefab.Get<object>(control, "m_damageOverlayParam"), "m_damageSpriteSize", new[] { Vector2.one },
+            "m_damageSprites", new[] { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) });
 
         // カメラリグ(子0がバーチャルカメラ)
         var rig = Prefab.Object("PlayerCamera", null, "PlayerCamera");
@@ -131,15 +132,6 @@ public static class ActorScene
         return control;
     }
 
-    static object Move(float speed)
-    {
-        var param = Activator.CreateInstance(typeof(PlayerControl).GetNestedType("MoveParam", System.Reflection.BindingFlags.NonPublic));
-        Prefab.Set(param, "m_speed", speed);
-        Prefab.Set(param, "m_rotateSpeed", 10f);
-        Prefab.Set(param, "m_acceleration", 10f);
-        return param;
-    }
-
     // 懐中電灯のプレハブ(子 "root" を PlayerControl が動かす)
     static GameObject FlashLight()
     {
@@ -151,15 +143,13 @@ public static class ActorScene
         asset.MakeAsset();
         light.AddComponent<LightInitialValueData>();
         var controller = asset.AddComponent<FlashLightController>();
-        Prefab.Set(controller, "m_rootTransform", root.transform);
-        Prefab.Set(controller, "m_mainSpotLight", light.GetComponent<Light>());
-        Prefab.Set(controller, "m_lights", new[] { light.GetComponent<Light>() });
-        Prefab.Set(controller, "m_lightPatterns", new[] { new FlashLightController.FlashLightData { m_lightIntensityRange = new Vector2(100f, 600f), m_lightDistance = 20f } });
+        Set(controller, "m_rootTransform", root.transform, "m_mainSpotLight", light.GetComponent<Light>(), "m_lights", new[] { light.GetComponent<Light>() },
+            "m_lightPatterns", new[] { new FlashLightController.FlashLightData { m_lightIntensityRange = new Vector2(100f, 600f), m_lightDistance = 20f } });
         Prefab.Wire(controller, asset.transform, 0);
         return asset;
     }
 
-    static Volume Volume(Component owner, string field)
+    public static Volume Volume(Component owner, string field)
     {
         var volume = Prefab.Get<Volume>(owner, field);
         volume.sharedProfile = ScriptableObject.CreateInstance<VolumeProfile>();
@@ -168,16 +158,13 @@ public static class ActorScene
         return volume;
     }
 
-    static void Param(object owner, string field, float speed)
+    public static void Param(object owner, string field, float speed)
     {
-        var param = Prefab.Get<object>(owner, field);
-        Prefab.Set(param, "m_speed", speed);
-        Prefab.Set(param, "m_rotateSpeed", 10f);
-        Prefab.Set(param, "m_acceleration", 10f);
+        Set(Prefab.Get<object>(owner, field), "m_speed", speed, "m_rotateSpeed", 10f, "m_acceleration", 10f);
     }
 
     // 敵・ボス共通の体(CharacterController, Animator, NavMeshAgent, NpcUtility, 攻撃判定4つ)
-    static GameObject Body(string name, Vector3 position, out AttackTrigger[] triggers)
+    public static GameObject Body(string name, Vector3 position, out AttackTrigger[] triggers)
     {
         var enemy = Prefab.Object(name, null, "Enemy");
         enemy.transform.position = position;
@@ -204,6 +191,20 @@ public static class ActorScene
         return enemy;
     }
 
+    // 敵とボスに共通の設定(攻撃判定、音、演出ボリューム、ボイス、移動と時間)
+    public static void Common(MonoBehaviour ai, AttackTrigger[] triggers)
+    {
+        Set(ai, "m_attackTriggers", triggers, "m_audioPlayer", ai.GetComponent<AudioPlayer>(), "m_bonusContentsManager", ai.gameObject.AddComponent<EnemyBonusContentsManager>(),
+            "m_contactVoiceDataList", Voices()[0].playDatas, "m_roarVoiceDataList", Voices(), "m_lowAttackVoicePlayDataList", Voices(),
+            "m_highAttackVoicePlayDataList", Voices(), "m_stepVoicePlayDataList", Voices(), "m_voiceVomitReadyPlayDataList", Voices(), "m_voiceVomitPlayDataList", Voices(),
+            "m_attackDist", 1.5f, "m_vomitInterval", new Vector2(999f, 999f), "m_blinkInterval", new Vector2(3f, 3f), "m_voiceBreathIdleInterval", new Vector2(5f, 5f),
+            "m_runTime", new Vector2(5f, 5f), "m_walkTime", new Vector2(2f, 2f));
+        Volume(ai, "m_shoutVolume");
+        Volume(ai, "m_throwHoldVolume");
+        Param(ai, "m_walkParam", 1.5f);
+        Param(ai, "m_runParam", 5f);
+    }
+
     /// <summary>The stalker: enters at <paramref name="entrance"/> (facing away from the map), patrols two points beside it.</summary>
     public static AIEnemy Enemy(Transform entrance)
     {
@@ -212,14 +213,9 @@ public static class ActorScene
         sight.transform.localPosition = Vector3.up;
         sight.AddComponent<FOVCollider>();
         var ai = Prefab.Add<AIEnemy>(enemy);
-        Prefab.Set(ai, "m_sightSensor", Sensor(sight.AddComponent<TriggerSensor>()));
-        Prefab.Set(ai, "m_rangeSensor", Sensor(Prefab.Get<RangeSensor>(ai, "m_rangeSensor"), 2f));
-        Prefab.Set(ai, "m_chaseRangeSensor", Sensor(Prefab.Get<RangeSensor>(ai, "m_chaseRangeSensor"), 15f));
-        Prefab.Set(ai, "m_attackTriggers", triggers);
-        Prefab.Set(ai, "m_audioPlayer", enemy.GetComponent<AudioPlayer>());
-        Prefab.Set(ai, "m_bonusContentsManager", enemy.AddComponent<EnemyBonusContentsManager>());
-        Volume(ai, "m_shoutVolume");
-        Volume(ai, "m_throwHoldVolume");
+        Set(ai, "m_sightSensor", Sensor(sight.AddComponent<TriggerSensor>()), "m_rangeSensor", Sensor(Prefab.Get<RangeSensor>(ai, "m_rangeSensor"), 2f),
+            "m_chaseRangeSensor", Sensor(Prefab.Get<RangeSensor>(ai, "m_chaseRangeSensor"), 15f));
+        Common(ai, triggers);
         var points = new AIEnemy.PatrolPoint[2];
         for (int i = 0; i < 2; i++)
         {
@@ -227,25 +223,15 @@ public static class ActorScene
             point.transform.position = entrance.position + new Vector3(i == 0 ? -1f : 1f, 0f, -6f);
             points[i] = new AIEnemy.PatrolPoint { m_point = point.transform, m_stopProbability = 1f };
         }
-        Prefab.Set(ai, "m_patrolGroups", new[] { new AIEnemy.PatrolGroup { m_points = points } });
-        Prefab.Set(ai, "m_entrancePoints", new[] { new AIEnemy.EntranceParam { m_point = entrance } });
-        foreach (var field in new[] { "m_voiceLookAroundPlayDataList", "m_voiceDetectPlayDataList", "m_roarVoiceDataList", "m_lowAttackVoicePlayDataList",
-            "m_highAttackVoicePlayDataList", "m_stepVoicePlayDataList", "m_voiceCallPlayDataList", "m_voiceVomitReadyPlayDataList", "m_voiceVomitPlayDataList", "m_voiceDamagePlayDataList" })
-            Prefab.Set(ai, field, Voices());
-        Prefab.Set(ai, "m_contactVoiceDataList", Voices()[0].playDatas);
-        Prefab.Set(ai, "m_voiceBreathIdlePlayDataList", new[] { new AudioRandomPlayDataRange(), new AudioRandomPlayDataRange() });
-        Prefab.Set(ai, "m_lostExitProbability", new float[4]);
-        Prefab.Set(ai, "m_hideExitProbability", new float[4]);
-        Param(ai, "m_walkParam", 1.5f);
+        Set(ai, "m_patrolGroups", new[] { new AIEnemy.PatrolGroup { m_points = points } }, "m_entrancePoints", new[] { new AIEnemy.EntranceParam { m_point = entrance } },
+            "m_voiceLookAroundPlayDataList", Voices(), "m_voiceDetectPlayDataList", Voices(), "m_voiceCallPlayDataList", Voices(), "m_voiceDamagePlayDataList", Voices(),
+            "m_voiceBreathIdlePlayDataList", new[] { new AudioRandomPlayDataRange() }, "m_lostExitProbability", new float[4], "m_hideExitProbability", new float[4]);
         Param(ai, "m_walkFrontParam", 2f);
-        Param(ai, "m_runParam", 5f);
-        foreach (var (field, value) in new[] { ("m_idleTime", 1f), ("m_idleInterval", 5f), ("m_lookBackInterval", 99f), ("m_vomitInterval", 999f),
-            ("m_blinkInterval", 3f), ("m_voiceCallInterval", 999f), ("m_voiceBreathIdleInterval", 5f), ("m_enterInterval", 1f), ("m_runTime", 5f),
-            ("m_walkTime", 2f), ("m_detectWalkTime", 2f), ("m_exitWalkTime", 0.5f), ("m_updateChasePositionInterval", 0.5f), ("m_volumeFixRate", 1f) })
+        foreach (var (field, value) in new[] { ("m_idleTime", 1f), ("m_idleInterval", 5f), ("m_lookBackInterval", 99f), ("m_voiceCallInterval", 999f),
+            ("m_enterInterval", 1f), ("m_detectWalkTime", 2f), ("m_exitWalkTime", 0.5f), ("m_updateChasePositionInterval", 0.5f), ("m_volumeFixRate", 1f) })
             Prefab.Set(ai, field, new Vector2(value, value));
-        foreach (var (field, value) in new[] { ("m_jumpDist", 5f), ("m_jumpHeight", 1f), ("m_jumpDuration", 0.5f), ("m_farSqrDist", 400f),
-            ("m_attackDist", 1.5f), ("m_jumpAttackDist", 0f), ("m_avoidLightDuration", 1f), ("m_avoidLightSpeed", 2f), ("m_avoidLightRotateSpeed", 5f) })
-            Prefab.Set(ai, field, value);
+        Set(ai, "m_jumpDist", 5f, "m_jumpHeight", 1f, "m_jumpDuration", 0.5f, "m_farSqrDist", 400f, "m_avoidLightDuration", 1f, "m_avoidLightSpeed", 2f,
+            "m_avoidLightRotateSpeed", 5f);
         return ai;
     }
 

@@ -1,17 +1,12 @@
 using Host;
 using UnityEngine;
 using Xunit;
+using static ActorScene;
 using Move = PlayerControl.GroundMoveState;
 
 // J14: player — walk, run, crouch, stamina, health, damage, death, recovery, flashlight, open menu, act on an event.
 public class PlayerTests
 {
-    static void Hold(float seconds, params string[] actions)
-    {
-        foreach (string action in actions) InputFeed.HoldAction(action, 1f, seconds);
-        TestGame.Wait(seconds);
-    }
-
     [Fact]
     public void PlayerWalksRunsCrouchesLightsRecoversActsAndOpensTheMenu()
     {
@@ -37,6 +32,10 @@ public class PlayerTests
         Assert.Equal(Move.WALK, player.GetGroundMoveState());
         float walked = player.transform.position.z;
         Assert.True(walked > 0.3f);
+        var grass = Prefab.Add<FootstepTrigger>(Prefab.Object("Grass"));             // 草地に入ると足音が変わる
+        Set(grass, "m_enterId", DataTable.FootstepType.Grass);
+        grass.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        Assert.Equal((int)DataTable.FootstepType.Grass, player.GetComponent<FootstepPlayer>().GetFootstepId());
         Hold(0.5f, "MoveVertical", "Run");
         Assert.Equal(Move.RUN, player.GetGroundMoveState());
         Assert.True(player.transform.position.z - walked > walked);     // 走りは歩きより速い
@@ -75,6 +74,25 @@ public class PlayerTests
         Assert.True(UIMenu.Instance.IsShowing);
         Assert.True(TemporaryData.Instance.m_isMenu);
         Assert.False(TemporaryData.Instance.IsPlayerControllable());
+    }
+
+    // スタミナが尽きると疲労し、しきい値まで回復するまで走れない。しきい値を越えると全快する
+    [Fact]
+    public void ExhaustedPlayerWalksUntilStaminaPassesTheThresholdThenItRefills()
+    {
+        PlayerControl player = null;
+        ActorScene.Boot(() => player = ActorScene.Player(Vector3.zero));
+
+        Hold(3f, "MoveVertical", "Run");
+        Assert.Equal(Move.TIRED_WALK, player.GetGroundMoveState());
+        Assert.True(PlayerData.Instance.m_stamina < GameData.Instance.m_staminaThreshold);
+        Hold(1.5f, "MoveVertical", "Run");
+        Assert.Equal(Move.TIRED_WALK, player.GetGroundMoveState());
+        TestGame.Wait(1.5f);
+        Assert.True(PlayerData.Instance.IsFullStamina());
+        Hold(0.2f, "MoveVertical", "Run");
+        Assert.Equal(Move.RUN, player.GetGroundMoveState());
+        Assert.Empty(ActorScene.Errors);
     }
 
     // 体力は次のしきい値までしか自然回復しない。通常以下の難易度では一撃死せず 1 残り、次で死亡してゲームオーバー
