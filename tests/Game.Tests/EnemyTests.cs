@@ -14,12 +14,14 @@ public class EnemyTests
     {
         PlayerControl player = null;
         AIEnemy enemy = null;
+        OfudaController ofuda = null;
         ActorScene.Boot(() =>
         {
             player = Player(Vector3.zero);
             var entrance = Prefab.Object("Entrance");
             entrance.transform.position = new Vector3(0f, 0f, 20f);
             enemy = Enemy(entrance.transform);
+            ofuda = Ofuda();
         });
         Assert.True(Is(enemy, S.INACTIVE));
 
@@ -64,16 +66,19 @@ public class EnemyTests
         attack.SendMessage("OnTriggerEnter", player.transform.Find("DamageTrigger").GetComponent<Collider>());
         Assert.True(PlayerData.Instance.m_health < GameData.Instance.m_maxHealth);
 
-        // お札を嫌がって退き、退場する
-        var ofuda = Prefab.Object("Ofuda");
+        // お札を嫌がって退き、退場する(イベントがお札と敵にメッセージを送る)
+        var light = Prefab.Get<Light>(ofuda, "m_light");
         ofuda.transform.position = player.transform.position;
-        enemy.SendMessage("MesReserveAvoidLight", ofuda);
+        enemy.SendMessage("MesReserveAvoidLight", ofuda.gameObject);
         Assert.True(FrameDriver.RunUntil(() => Is(enemy, S.AVOID_LIGHT_WAIT), 600));
+        ofuda.BeginAvoidLight();
         enemy.SendMessage("MesBeginAvoidLight");
         Assert.True(Is(enemy, S.AVOID_LIGHT));
         float near = Vector3.Distance(enemy.transform.position, ofuda.transform.position);
         TestGame.Wait(0.5f);
         Assert.True(Vector3.Distance(enemy.transform.position, ofuda.transform.position) > near);
+        Assert.True(light.gameObject.activeSelf && light.intensity > 0f);
+        ofuda.EndAvoidLight();
         enemy.SendMessage("MesEndAvoidLight");
         Assert.True(FrameDriver.RunUntil(() => Is(enemy, S.EXIT_RUN), 300));
         Assert.False(PlayerData.Instance.m_switches[1]);
@@ -81,7 +86,23 @@ public class EnemyTests
         Assert.True(FrameDriver.RunUntil(() => Is(enemy, S.EXIT_JUMP), 900));
         enemy.SendMessage("AniJumpStart");
         Assert.True(FrameDriver.RunUntil(() => Is(enemy, S.HIDE), 120));
+        Assert.False(light.gameObject.activeSelf);                          // お札の光も消えた
         Assert.Empty(Errors);
+    }
+
+    // お札(光は使う時まで消えている)
+    static OfudaController Ofuda()
+    {
+        var obj = Prefab.Object("Ofuda");
+        obj.AddComponent<MeshRenderer>();
+        var ofuda = Prefab.Add<OfudaController>(obj);
+        Prefab.Get<GameObject>(ofuda, "m_burnOutObj").AddComponent<MeshRenderer>();
+        var light = Prefab.Get<Light>(ofuda, "m_light");
+        light.gameObject.AddComponent<UnityEngine.Rendering.HighDefinition.HDAdditionalLightData>();
+        light.gameObject.SetActive(false);
+        Volume(ofuda, "m_volume");
+        Set(ofuda, "m_baseLightIntensity", 10f, "m_lightMultiplierPeriod", 1f, "m_meshEffectFadeTime", 0.5f);
+        return ofuda;
     }
 
     // 追われて隠れるところを見られると隠れ場所を開けに来る(隠れ失敗)
