@@ -137,7 +137,7 @@ namespace Host
                 data.m_itemDB.items[i] = new Database_item.ItemData
                 {
                     nameKey = "ITEM_NAME_" + i, descriptionKey = "ITEM_DESC_" + i,
-                    icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero), showUseScreen = true,
+                    icon = Prefab.Sprite(), showUseScreen = true,
                 };
             }
             data.m_fileDB.files = new Database_file.FileData[60];
@@ -160,27 +160,22 @@ namespace Host
             var sceneChanger = Prefab.Object("SceneChanger", root.transform);
             sceneChanger.AddComponent<CanvasGroup>();
             Prefab.Add<SceneChanger>(sceneChanger);
-            var confirm = Prefab.Add<UIConfirm>(Prefab.Object("UIConfirm", root.transform));
-            Prefab.Array<NsButton>(confirm, "m_buttons", 5);
-            Prefab.Array<TextMeshProUGUI>(confirm, "m_buttonTexts", 5);
-            Prefab.Add<UICaptionAndChoices>(Prefab.Object("UICaptionAndChoices", root.transform));
-            Prefab.Array<NsButton>(Prefab.Add<UIPause>(Prefab.Object("UIPause", root.transform)), "m_buttons", Enum.GetValues(typeof(UIPause.PauseContentType)).Length);
+            BuildConfirm(root.transform);
+            BuildCaptionAndChoices(root.transform);
+            BuildPause(root.transform);
             BuildLoadSave(root.transform);
-            var gameOver = Prefab.Add<UIGameOver>(Prefab.Object("UIGameOver", root.transform));
-            Prefab.Array<NsButton>(gameOver, "m_buttons", 4);
-            Prefab.Array<CanvasGroup>(gameOver, "m_canvasGroupButtons", 4);
-            Prefab.Set(gameOver, "m_descriptionLabels", new[] { "GAMEOVER_RETRY", "GAMEOVER_LOAD", "GAMEOVER_DIFFICULTY", "GAMEOVER_TITLE" });
+            BuildGameOver(root.transform);
             Prefab.Add<UIActionIcon>(Prefab.Object("UIActionIcon", root.transform));
-            Prefab.Add<UIPicture>(Prefab.Object("UIPicture", root.transform));
-            Prefab.Add<UIItemSimple>(Prefab.Object("UIItemSimple", root.transform));
+            BuildPicture(root.transform);
+            BuildItemSimple(root.transform);
             Prefab.Add<UIItem>(Prefab.Object("UIItem", root.transform));
             Prefab.Add<UITutorialSimple>(Prefab.Object("UITutorialSimple", root.transform));
             Prefab.Add<UITutorialDetail>(Prefab.Object("UITutorialDetail", root.transform));
             Prefab.Add<UIControlGuide>(Prefab.Object("UIControlGuide", root.transform));
             Prefab.Add<UIMenu>(Prefab.Object("UIMenu", root.transform));
             Prefab.Add<UIMap>(Prefab.Object("UIMap", root.transform));
-            Prefab.Add<UIFile>(Prefab.Object("UIFile", root.transform));
-            Prefab.Add<UIUseItem>(Prefab.Object("UIUseItem", root.transform));
+            BuildFile(root.transform);
+            BuildUseItem(root.transform);
             BuildOption(root.transform);
             Prefab.Add<UISaveIcon>(Prefab.Object("UISaveIcon", root.transform));
             Prefab.Add<UIBonusContents>(Prefab.Object("UIBonusContents", root.transform));
@@ -202,8 +197,8 @@ namespace Host
             Prefab.Set(logo, "m_delay", 0.5f);
         }
 
-        // The title scene: "press any key", then the title menu.
-        static void BuildTitle()
+        /// <summary>The title scene: "press any key", then the title menu.</summary>
+        public static void BuildTitle()
         {
             var titleObj = Prefab.Object("UI_Title");
             var title = Prefab.Add<UITitle>(titleObj);
@@ -220,7 +215,9 @@ namespace Host
                 Prefab.Set(content, "m_type", (UITitle.TitleContentType)i);
                 Prefab.Set(content, "m_selectAlpha", 1f);
                 Prefab.Set(content, "m_deselectAlpha", 0.5f);
+                buttons[i].navigation = new Navigation { mode = Navigation.Mode.Explicit };   // UITitle links the rows
                 buttons[i].onClick.AddListener(content.Decide);
+                item.AddComponent<NsEventTrigger>().m_onSelect.AddListener(content.Select);
             }
             Prefab.Set(title, "m_buttons", buttons);
             Prefab.Set(title, "m_fadeTime", 0.5f);
@@ -242,6 +239,14 @@ namespace Host
             var camera = Prefab.Object("Main Camera", null, "MainCamera");
             camera.AddComponent<AudioListener>();
             return camera.AddComponent<Camera>();
+        }
+
+        /// <summary>Puts a screen's canvas group into its canvas, as the screen prefabs hold it; returns the group.</summary>
+        public static Transform InCanvas(Component screen, string group = "m_canvasGroup")
+        {
+            var t = Prefab.Get<CanvasGroup>(screen, group).transform;
+            t.SetParent(Prefab.Get<GameObject>(screen, "m_canvas").transform, false);
+            return t;
         }
 
         /// <summary>A text object with the given content.</summary>

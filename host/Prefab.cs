@@ -67,6 +67,9 @@ namespace Host
             return items;
         }
 
+        /// <summary>A blank 1x1 sprite.</summary>
+        public static Sprite Sprite() => UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+
         static FieldInfo Find(Type t, string field)
         {
             for (; t != null; t = t.BaseType)
@@ -125,7 +128,7 @@ namespace Host
                 var go = Object(name, owner);
                 return t == typeof(Transform) || t == typeof(RectTransform) ? go.transform : go.AddComponent(t);
             }
-            if (t == typeof(Sprite)) return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            if (t == typeof(Sprite)) return Sprite();
             if (t == typeof(AudioClip)) return AudioClip.Create(name, 1f);
             if (t == typeof(Material)) return new Material(Shader.Find("HDRP/Lit"));
             if (t == typeof(Texture2D)) return new Texture2D(1, 1);

@@ -1,10 +1,9 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static EventBuilder;
 
 // J26: action icons over events (the player's ActionTrigger over NS_Event pages with trigger Action).
 public class ActionIconTests
@@ -12,7 +11,6 @@ public class ActionIconTests
     // The icon pool as the UI prefab holds it: sight icon when in reach, action icon on the one the button acts on.
     static void Rig()
     {
-        HudEvents.PresetSounds();
         var prefab = Prefab.Object("ActionIcon").MakeAsset();
         var part = Prefab.Add<UIPartsActionIcon>(prefab);
         Prefab.Set(part, "m_fadeTime", 0.1f);
@@ -57,13 +55,11 @@ public class ActionIconTests
         {
             Rig();
             trigger = Player();
-            door = HudEvents.Make("Door", new Vector3(0f, 0f, 1f), EventTrigger.Action,
-                HudEvents.Command<EventCommand_ControlUI>(c => { c.hideActionIcons = true; c.hideActionIconImmediate = true; }),
-                HudEvents.Command<EventCommand_Wait>(c => c.waitTime = 1f));
-            shelf = HudEvents.Make("Shelf", new Vector3(0f, 0f, 2f), EventTrigger.Action);
+            door = Event("Door", new Vector3(0f, 0f, 1f), EventTrigger.Action,
+                Command<EventCommand_ControlUI>(c => { c.hideActionIcons = true; c.hideActionIconImmediate = true; }),
+                Command<EventCommand_Wait>(c => c.waitTime = 1f));
+            shelf = Event("Shelf", new Vector3(0f, 0f, 2f), EventTrigger.Action);
         });
-        var errors = new List<Exception>();
-        FrameDriver.ExceptionLogged += errors.Add;
 
         Enter(trigger, door, shelf);
         Assert.Same(door, trigger.GetCurrentTarget());
@@ -87,8 +83,7 @@ public class ActionIconTests
         Assert.False(UIActionIcon.Instance.IsShowIcon(door));
         Assert.Same(shelf, trigger.GetCurrentTarget());
         Assert.Equal(1f, ActionAlpha(shelf));
-        FrameDriver.ExceptionLogged -= errors.Add;
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -100,9 +95,9 @@ public class ActionIconTests
         {
             Rig();
             trigger = Player();
-            far = HudEvents.Make("Far", new Vector3(0f, 0f, 2f), EventTrigger.Action);
+            far = Event("Far", new Vector3(0f, 0f, 2f), EventTrigger.Action);
             far.eventPages[0].actionIconSqrRange = 1f;
-            touch = HudEvents.Make("Touch", new Vector3(0f, 0f, 0.5f), EventTrigger.Touch);
+            touch = Event("Touch", new Vector3(0f, 0f, 0.5f), EventTrigger.Touch);
         });
         SystemData.Instance.m_switches[2] = true;                 // the player has already examined something
 

@@ -14,23 +14,15 @@ using UnityEngine.Rendering;
 /// </summary>
 public static class ActorScene
 {
-    public static readonly List<Exception> Errors = new List<Exception>();
-
     /// <summary>Boots a scene built by <paramref name="build"/>, with the game data the actors read tuned.</summary>
     public static void Boot(Action build)
     {
         UnityEngine.Random.InitState(1);
         TestGame.Boot(() =>
         {
-            Errors.Clear();
-            // ダメージ表示のピクチャ枠(プレハブが持つ数)
-            var picture = GameScenes.UiPrefab.transform.Find("UIPicture").GetComponent<UIPicture>();
-            Prefab.Set(picture, "m_pictureNum", 30);
-            Prefab.Get<GameObject>(picture, "m_picturePrefab").AddComponent<UnityEngine.UI.Image>();
             Tune(GameScenes.SystemPrefab);
             build();
         });
-        FrameDriver.ExceptionLogged += e => Errors.Add(e);
     }
 
     // ゲームデータ(体力・スタミナ・敵の視界)と、血(10-17)・火花(34)のエフェクト
@@ -114,7 +106,7 @@ public static class ActorScene
             "m_flashlightSounds", new[] { AudioClip.Create("light0", 1f), AudioClip.Create("light1", 1f) },
             "m_voiceRecoveryPlayData", Voices(1)[0], "m_voiceLowDamagePlayData", Voices(1)[0], "m_voiceDeadPlayData", Voices(1)[0]);
         Set(Prefab.Get<object>(control, "m_damageOverlayParam"), "m_damageSpriteSize", new[] { Vector2.one },
-            "m_damageSprites", new[] { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) });
+            "m_damageSprites", new[] { Prefab.Sprite() });
 
         // カメラリグ(子0がバーチャルカメラ)
         var rig = Prefab.Object("PlayerCamera", null, "PlayerCamera");
@@ -205,9 +197,11 @@ public static class ActorScene
         Param(ai, "m_runParam", 5f);
     }
 
-    /// <summary>The stalker: enters at <paramref name="entrance"/> (facing away from the map), patrols two points beside it.</summary>
-    public static AIEnemy Enemy(Transform entrance)
+    /// <summary>The stalker: enters at an entrance there (facing away from the map), patrols two points beside it.</summary>
+    public static AIEnemy Enemy(Vector3 entrancePosition)
     {
+        var entrance = Prefab.Object("Entrance").transform;
+        entrance.position = entrancePosition;
         var enemy = Body("Enemy", entrance.position + Vector3.down * 100f, out var triggers);
         var sight = Prefab.Object("SightSensor", enemy.transform);
         sight.transform.localPosition = Vector3.up;

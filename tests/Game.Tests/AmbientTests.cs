@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Host;
 using TheVegetationEngine;
 using UnityEngine;
@@ -7,12 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // J36: ambient movers and props (A3Redux, 00_pelvaren, WavyMesh, TVEController, SpriteMaterialController).
-public class AmbientTests : IDisposable
+public class AmbientTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public AmbientTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     static T Prop<T>(string name, params (string field, object value)[] settings) where T : Component
         => Prop<T>(Prefab.Object(name), settings);
 
@@ -93,7 +87,7 @@ public class AmbientTests : IDisposable
         TestGame.Wait(1.1f);
         Assert.Equal(2f, TVEManager.Instance.globalMotion.windPower, 3);
         Assert.Equal(1f, poster.material.GetFloat("_Dissolve"), 3);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -141,6 +135,6 @@ public class AmbientTests : IDisposable
         AudioManager.Instance.StopSe();
         Hit(can, floor, 6f);                        // どちらも間隔待ちの間は鳴らない
         Assert.False(Playing(soft) || Playing(hard));
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -68,9 +68,7 @@ public class AnimalTests
             var crowObj = Prefab.Object("Crow");
             crow = crowObj.AddComponent<Animator>();
             Prefab.Set(Prefab.Add<AICrow>(crowObj), "m_idleTime", new Vector2(0.5f, 0.5f));
-            var entrance = Prefab.Object("Entrance");
-            entrance.transform.position = new Vector3(0f, 0f, -40f);
-            enemy = Enemy(entrance.transform);
+            enemy = Enemy(new Vector3(0f, 0f, -40f));
             var ride = Prefab.Get<GameObject>(enemy, "m_chickObj");
             ride.AddComponent<Animator>().Play("Idle");
             ride.AddComponent<RootMotion.FinalIK.LookAtIK>();
@@ -122,7 +120,7 @@ public class AnimalTests
         Assert.True(rideChick.activeSelf);
         TestGame.Wait(0.6f);
         Assert.StartsWith("IdleVariation", Name(rideChick.GetComponent<Animator>()));
-        Assert.Empty(Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     static AIChicken.EState State(AIChicken chicken)

@@ -1,8 +1,5 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using AeLa.EasyFeedback;
-using Host;
 using TRS.CaptureTool;
 using UnityEngine;
 using Xunit;
@@ -13,15 +10,10 @@ public class DebugMenuTests
     static void Key(KeyCode key) { InputFeed.PressKey(key); FrameDriver.Run(2); }
     static void Click(string label) { InputFeed.ClickLabel(label); FrameDriver.Run(2); }
 
-    // The system canvas is a Canvas in the prefab (the menu's "UI on/off" toggles it).
-    static void Rig() => GameScenes.SystemPrefab.transform.Find("_SYSTEM_CANVAS_").gameObject.AddComponent<Canvas>();
-
     [Fact]
     public void F12MenuEditsSwitchesItemsTimeScaleSavesAndHidesTheUi()
     {
-        TestGame.Boot(Rig);
-        var errors = new List<Exception>();
-        FrameDriver.ExceptionLogged += errors.Add;
+        TestGame.Boot();
         GameObject background = GameObject.FindWithTag("GameManager").transform.Find("_SYSTEM_CANVAS_/SYS_Debug").gameObject;
 
         Click("スイッチ");                                       // closed: nothing to click
@@ -50,14 +42,13 @@ public class DebugMenuTests
         Assert.True(TemporaryData.Instance.IsCameraControllable());
         Click(" 0005:SW_005");
         Assert.True(PlayerData.Instance.m_switches[5]);
-        FrameDriver.ExceptionLogged -= errors.Add;
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void F9FeedbackPausesRecordingAttachesTheGifAndResumes()
     {
-        TestGame.Boot(Rig);
+        TestGame.Boot();
         var tools = GameObject.FindWithTag("GameManager").transform.Find("_DEBUG_TOOLS_").GetComponent<DebugMenu>();
         FeedbackForm form = tools.feedbackForm;
         GifScript gif = tools.m_gifRecorder;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
+using static EventBuilder;
 
 // J23: confirm dialog (yes/no, hold yes/no, OK). J24: captions, object captions and choices, centre dot.
 public class DialogTests
@@ -17,7 +18,7 @@ public class DialogTests
     [Fact]
     public void ConfirmAnswersYesNoHoldAndOkWhileHelpBarsFade()
     {
-        UiScreens.Boot();
+        TestGame.Boot();
         var helpObj = Prefab.Object("Help");
         helpObj.SetActive(false);
         var help = Prefab.Add<UIPartsHelpParent>(helpObj);
@@ -50,13 +51,13 @@ public class DialogTests
         Assert.Contains("> UIManager(Clone)/UIConfirm/m_canvas/m_canvasGroup/Button4/text: OK", Program.Screen());
         TestGame.Press("UISubmit");
         Assert.Equal(TemporaryData.ConfirmStatus.OK, Status);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void ConfirmCancelAnswersNoOrOkAndIsIgnoredWhenNotAllowed()
     {
-        UiScreens.Boot();
+        TestGame.Boot();
         Show(UIConfirm.ConfirmType.YesOrNo);
         TestGame.Press("UICancel");
         Assert.Equal(TemporaryData.ConfirmStatus.NO, Status);
@@ -71,47 +72,39 @@ public class DialogTests
         TestGame.Press("UICancel");
         Assert.Equal(TemporaryData.ConfirmStatus.SHOW, Status);
         Assert.True(UIConfirm.Instance.IsShowing);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
-    // 選択肢プレハブ(ボタン+UIPartsChoice)をプレハブのとおりに与える
-    static EventCommand_ShowChoices Choices(bool enableCancel)
+    static EventCommand_ShowChoices Choices(bool enableCancel) => Command<EventCommand_ShowChoices>(c =>
     {
-        var prefab = Prefab.Object("Choice").MakeAsset();
-        prefab.AddComponent<NsButton>().navigation = new UnityEngine.UI.Navigation { mode = UnityEngine.UI.Navigation.Mode.Explicit };
-        Prefab.Add<UIPartsChoice>(prefab);
-        Prefab.Set(UICaptionAndChoices.Instance, "m_choicePrefab", prefab);
-        return UiScreens.Command<EventCommand_ShowChoices>(c =>
-        {
-            c.captionKey = "CAP_WHICH";
-            c.choiceKeys = new List<string> { "CHOICE_LEAVE", "CHOICE_OPEN" };
-            c.enableCancel = enableCancel;
-            c.childCommands = new[] { UiScreens.Switch(200), UiScreens.Switch(201) };
-        });
-    }
+        c.captionKey = "CAP_WHICH";
+        c.choiceKeys = new List<string> { "CHOICE_LEAVE", "CHOICE_OPEN" };
+        c.enableCancel = enableCancel;
+        c.childCommands = new EventCommand[] { Switch(200), Switch(201) };
+    });
 
     [Fact]
     public void CaptionsTimeOutObjectCaptionsWaitChoicesRunTheChosenBranchAndTheCentreDotFollowsTheOption()
     {
-        UiScreens.Boot();
+        TestGame.Boot();
         var ui = UICaptionAndChoices.Instance;
         OptionData.Instance.m_subtitleTextSize = OptionData.SubtitleTextSize.EXTRA_LARGE;
-        UiScreens.Run(UiScreens.Command<EventCommand_ShowCaption>(c => { c.key = "CAP_HELLO"; c.showTime = 1f; }));
+        Run(Command<EventCommand_ShowCaption>(c => { c.key = "CAP_HELLO"; c.showTime = 1f; }));
         var text = Prefab.Get<TMPro.TextMeshProUGUI>(ui, "m_textObj");
         Assert.Contains("Game/CAP_HELLO", Program.Screen());
         Assert.Equal(40f, text.fontSize);
         TestGame.Wait(1f);
         Assert.DoesNotContain("CAP_HELLO", Program.Screen());
 
-        var objectCaption = UiScreens.Command<EventCommand_ShowCaption>(c => { c.key = "CAP_DOOR"; c.showIcon = true; c.isObjectCaption = true; });
-        UiScreens.Run(objectCaption);
+        var objectCaption = Command<EventCommand_ShowCaption>(c => { c.key = "CAP_DOOR"; c.showIcon = true; c.isObjectCaption = true; });
+        Run(objectCaption);
         Assert.Contains("Game/CAP_DOOR", Program.Screen());
         Assert.False(TemporaryData.Instance.IsCanPauseMenu());
         TestGame.Press("Action");                              // 送りボタンで閉じる
         Assert.DoesNotContain("CAP_DOOR", Program.Screen());
         Assert.True(TemporaryData.Instance.IsCanPauseMenu());
 
-        UiScreens.Run(Choices(enableCancel: false));
+        Run(Choices(enableCancel: false));
         string screen = Program.Screen();
         Assert.Contains("Game/CAP_WHICH", screen);
         Assert.Contains("> UIManager(Clone)/UICaptionAndChoices/m_choiceParent/Choice(Clone)/m_textObj: Game/CHOICE_LEAVE", screen);
@@ -135,20 +128,20 @@ public class DialogTests
         Assert.False(dot.activeSelf);
         ui.SetDenyCenterDot(false);
         Assert.True(dot.activeSelf);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void CancellingChoicesPicksTheFixedCancelIdZero()
     {
-        UiScreens.Boot();
-        UiScreens.Run(Choices(enableCancel: true));
+        TestGame.Boot();
+        Run(Choices(enableCancel: true));
         TestGame.Press("UIVertical", -1);
         TestGame.Press("UICancel");
         TestGame.Wait(0.5f);
         Assert.Equal(0, TemporaryData.Instance.m_selectChoiceIndex);
         Assert.True(PlayerData.Instance.m_switches[200]);       // 先頭の分岐が実行される
         Assert.False(PlayerData.Instance.m_switches[201]);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
+using static EventBuilder;
 
 // J34: effects — pooled play and stop by id, parent or tag.
-public class EffectTests : IDisposable
+public class EffectTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public EffectTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     // An effect prefab: a controller over one particle system lasting `duration` seconds (looping if 0).
     static GameObject EffectPrefab(string name, float duration)
     {
@@ -41,17 +38,11 @@ public class EffectTests : IDisposable
         });
     }
 
-    static EventCommand_PlayEffect Command(Transform parent, bool stop, int id, Transform target, string tag)
+    static EventCommand_PlayEffect PlayEffect(bool stop, int id, Transform target, string tag) => Command<EventCommand_PlayEffect>(c =>
     {
-        var c = Prefab.Object("PlayEffect", parent).AddComponent<EventCommand_PlayEffect>();
-        c.controlType = stop;
-        c.stopType = EventCommand_PlayEffect.EffectStopType.Tag;
-        c.effectId = id;
-        c.position = new Vector3(0f, 1f, 0f);
-        c.parent = target;
-        c.tagName = tag;
-        return c;
-    }
+        c.controlType = stop; c.stopType = EventCommand_PlayEffect.EffectStopType.Tag; c.effectId = id;
+        c.position = new Vector3(0f, 1f, 0f); c.parent = target; c.tagName = tag;
+    });
 
     static EffectController[] Pool => Prefab.Get<EffectController[]>(EffectManager.Instance, "m_effectPool");
 
@@ -64,12 +55,8 @@ public class EffectTests : IDisposable
         {
             torch = Prefab.Object("Torch").transform;
             torch.position = new Vector3(5f, 0f, 0f);
-            var playRoot = Prefab.Object("PlayEvent").AddComponent<EventCommand>();
-            playRoot.childCommands = new EventCommand[] { Command(playRoot.transform, false, 1, torch, "torch") };
-            (play = playRoot.gameObject.AddComponent<NS_Event>()).eventPages = new[] { new EventPage { eventCommands = playRoot } };
-            var stopRoot = Prefab.Object("StopEvent").AddComponent<EventCommand>();
-            stopRoot.childCommands = new EventCommand[] { Command(stopRoot.transform, true, 1, null, "torch") };
-            (stop = stopRoot.gameObject.AddComponent<NS_Event>()).eventPages = new[] { new EventPage { eventCommands = stopRoot } };
+            play = Event("PlayEvent", PlayEffect(false, 1, torch, "torch"));
+            stop = Event("StopEvent", PlayEffect(true, 1, null, "torch"));
         });
         var preloaded = Pool[1];                    // 各エフェクト1つずつ先読みされている
         Assert.False(preloaded.gameObject.activeSelf);
@@ -87,7 +74,7 @@ public class EffectTests : IDisposable
         Assert.False(preloaded.IsPlaying);
         Assert.False(preloaded.gameObject.activeSelf);
         Assert.Same(EffectManager.Instance.transform, preloaded.transform.parent);   // プールへ戻る
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -118,6 +105,6 @@ public class EffectTests : IDisposable
         Assert.True(playing[0] == null);
         Assert.Same(extra, Pool[2]);
         Assert.True(extra.IsPlaying && playing[2].IsPlaying);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

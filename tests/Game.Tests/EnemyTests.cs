@@ -18,9 +18,7 @@ public class EnemyTests
         ActorScene.Boot(() =>
         {
             player = Player(Vector3.zero);
-            var entrance = Prefab.Object("Entrance");
-            entrance.transform.position = new Vector3(0f, 0f, 20f);
-            enemy = Enemy(entrance.transform);
+            enemy = Enemy(new Vector3(0f, 0f, 20f));
             ofuda = Ofuda();
         });
         Assert.True(Is(enemy, S.INACTIVE));
@@ -87,7 +85,7 @@ public class EnemyTests
         enemy.SendMessage("AniJumpStart");
         Assert.True(FrameDriver.RunUntil(() => Is(enemy, S.HIDE), 120));
         Assert.False(light.gameObject.activeSelf);                          // お札の光も消えた
-        Assert.Empty(Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     // お札(光は使う時まで消えている)
@@ -115,9 +113,7 @@ public class EnemyTests
         ActorScene.Boot(() =>
         {
             player = Player(Vector3.zero);
-            var entrance = Prefab.Object("Entrance");
-            entrance.transform.position = new Vector3(0f, 0f, 20f);
-            enemy = Enemy(entrance.transform);
+            enemy = Enemy(new Vector3(0f, 0f, 20f));
             closet = Prefab.Object("Closet");
             closet.transform.position = new Vector3(2f, 0f, 0f);
             Prefab.Object("hide_found_pos", closet.transform).transform.localPosition = new Vector3(0f, 0f, 1f);
@@ -136,7 +132,7 @@ public class EnemyTests
         Assert.Equal(1, TemporaryData.Instance.m_hideFailCount);
         Vector3 found = closet.transform.Find("hide_found_pos").position;
         Assert.True(FrameDriver.RunUntil(() => Vector3.Distance(enemy.transform.position, found) < 0.3f, 300));
-        Assert.Empty(Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     // 徘徊トリガーに入ると、遅れて敵の行き先が変わり、クールタイムの後にまた入れる
@@ -149,9 +145,7 @@ public class EnemyTests
         ActorScene.Boot(() =>
         {
             player = Player(Vector3.zero);
-            var entrance = Prefab.Object("Entrance");
-            entrance.transform.position = new Vector3(0f, 0f, 20f);
-            enemy = Enemy(entrance.transform);
+            enemy = Enemy(new Vector3(0f, 0f, 20f));
             var obj = Prefab.Object("PatrolTrigger");
             obj.AddComponent<BoxCollider>();
             trigger = obj.AddComponent<PatrolTrigger>();
@@ -171,7 +165,7 @@ public class EnemyTests
         Assert.Equal(1, enemy.GetPatrolPointId());
         TestGame.Wait(1.1f);
         Assert.True(trigger.GetComponent<Collider>().enabled);
-        Assert.Empty(Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -224,7 +218,7 @@ public class EnemyTests
         PlayerData.Instance.m_switches[526] = true;
         TestGame.Wait(0.1f);
         Assert.False(Is(AIEnemyBoss.EState.PILE_COMPLETE_ROAR));
-        Assert.Empty(Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     /// <summary>The giant boss, hidden until the battle switch, with the hanging rope it is tied to.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Host;
 using UnityEngine;
 using Xunit;
 using static EventBuilder;
@@ -8,21 +7,8 @@ using Calc = EventCommand_ControlVariables.CalculationType;
 using Operand = EventCommand_ControlVariables.VariableOperandType;
 
 // J12: event data commands — switches, temp switches, variables, items, files, player status, control locks.
-public class EventDataTests : IDisposable
+public class EventDataTests
 {
-    readonly List<Exception> errors = new List<Exception>();
-    public EventDataTests() { FrameDriver.ExceptionLogged += errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= errors.Add; }
-
-    // The use-item screen's arrows and the file viewer's page arrows, as their prefabs hold them.
-    static void WireScreens()
-    {
-        foreach (var field in new[] { "m_prevArrow", "m_nextArrow" })
-            Prefab.Set(UIUseItem.Instance, field, new[] { Prefab.Object("arrow", UIUseItem.Instance.transform), Prefab.Object("arrow", UIUseItem.Instance.transform) });
-        foreach (var field in new[] { "m_prevPage", "m_nextPage" })
-            Prefab.Array<UnityEngine.UI.Image>(UIFile.Instance, field, 2);
-    }
-
     [Fact]
     public void DataCommandsChangeSwitchesVariablesItemsFilesStatusAndLocks()
     {
@@ -30,7 +16,7 @@ public class EventDataTests : IDisposable
         PlayerControl player = null;
         TestGame.Boot(() =>
         {
-            player = Player();
+            player = ActorScene.Player(Vector3.zero);
             ev = Event("Event", new EventPage());
             var root = ev.eventPages[0].eventCommands;
             Cmd<EventCommand_ControlSwitches>(root, c => { c.switchId = 30; c.switchState = true; });
@@ -49,8 +35,6 @@ public class EventDataTests : IDisposable
             Cmd<EventCommand_SetControlPermission>(root, c => c.m_controlType = EventCommand_SetControlPermission.ControlPermissionType.PlayerAndCamera);
             Cmd<EventCommand_SetControlPermission>(root, c => { c.m_controlType = EventCommand_SetControlPermission.ControlPermissionType.Camera; c.m_permission = true; });
         });
-        PresetSe();
-        WireScreens();
         var pd = PlayerData.Instance;
         pd.m_variables_int[6] = 1;
 
@@ -80,7 +64,7 @@ public class EventDataTests : IDisposable
         Assert.False(TemporaryData.Instance.IsPlayerControllable());
         Assert.True(TemporaryData.Instance.IsCameraControllable());
         Assert.False(ev.IsEventing());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -115,7 +99,7 @@ public class EventDataTests : IDisposable
         Assert.InRange(pd.m_variables_int[33], 5, 6);
         Assert.Equal(new[] { 1, 1, 1 }, pd.m_variables_int[40..43]);
         Assert.Equal(5, SystemData.Instance.m_variables[4]);         // システム変数も演算子はプレイヤー変数
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -135,15 +119,6 @@ public class EventDataTests : IDisposable
             Cmd<EventCommand_EndEvent>(cancel);
             AddVar(root, 9, 1);                                     // 実行されない
         });
-        PresetSe();
-        WireScreens();
-        var toast = Prefab.Object("Item");                          // 簡易入手表示の行
-        toast.AddComponent<CanvasGroup>();
-        var row = Prefab.Object("Base", toast.transform);
-        Prefab.Object("Icon", row.transform).AddComponent<UnityEngine.UI.Image>();
-        GameScenes.Text(row.transform, "Name", "");
-        GameScenes.Text(row.transform, "Num", "");
-        Prefab.Set(UIItemSimple.Instance, "m_itemPrefab", toast.MakeAsset());
         var pd = PlayerData.Instance;
         pd.m_alreadyGetItems.Add(12);
         SystemData.Instance.m_switches[7] = true;                   // インベントリ案内は済み
@@ -159,6 +134,6 @@ public class EventDataTests : IDisposable
         Assert.Equal(100, pd.m_variables_int[8]);
         Assert.Equal(0, pd.m_variables_int[9]);
         Assert.False(ev.IsEventing());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Host;
 using UnityEngine;
@@ -6,21 +5,8 @@ using Xunit;
 using static EventBuilder;
 
 // J11: event flow commands — loop, end loop, conditional branch, choices, end event, sub-event, wait.
-public class EventFlowTests : IDisposable
+public class EventFlowTests
 {
-    readonly List<Exception> errors = new List<Exception>();
-    public EventFlowTests() { FrameDriver.ExceptionLogged += errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= errors.Add; }
-
-    // The choice rows as the caption UI's prefab holds them.
-    static void WireChoices()
-    {
-        var choice = Prefab.Object("Choice");
-        choice.AddComponent<NsButton>().navigation = new UnityEngine.UI.Navigation { mode = UnityEngine.UI.Navigation.Mode.Explicit };
-        Prefab.Add<UIPartsChoice>(choice);
-        Prefab.Set(UICaptionAndChoices.Instance, "m_choicePrefab", choice.MakeAsset());
-    }
-
     static EventCommand_ConditionalBranches Branch(EventCommand parent, Conditions condition) =>
         Cmd<EventCommand_ConditionalBranches>(parent, c => c.condition = condition);
 
@@ -49,8 +35,6 @@ public class EventFlowTests : IDisposable
             Cmd<EventCommand_ExecuteSubEvent>(yes, c => { c.targetEvent = sub; c.waitComplete = true; });
             AddVar(root, 2, 1);
         });
-        WireChoices();
-        PresetSe();
         var pd = PlayerData.Instance;
 
         ev.ExecuteEventFromDirect(0);
@@ -74,7 +58,7 @@ public class EventFlowTests : IDisposable
         FrameDriver.Run(2);
         Assert.Equal(11, pd.m_variables_int[2]);
         Assert.False(ev.IsEventing());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -95,7 +79,7 @@ public class EventFlowTests : IDisposable
         Assert.Equal(2, PlayerData.Instance.m_variables_int[1]);
         Assert.Equal(0, PlayerData.Instance.m_variables_int[2]);
         Assert.False(ev.IsEventing());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -118,6 +102,6 @@ public class EventFlowTests : IDisposable
         Time.timeScale = 1f;
         TestGame.Wait(0.6f);
         Assert.False(game.IsEventing());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

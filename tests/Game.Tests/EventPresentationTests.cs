@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Host;
 using RootMotion.FinalIK;
 using UnityEngine;
@@ -10,12 +9,8 @@ using static EventBuilder;
 
 // J13: event presentation commands — caption, picture, fade, sound, camera, light, animation, transform, set active,
 // send message, time scale, timeline, NPC move and look-at.
-public class EventPresentationTests : IDisposable
+public class EventPresentationTests
 {
-    readonly List<Exception> errors = new List<Exception>();
-    public EventPresentationTests() { FrameDriver.ExceptionLogged += errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= errors.Add; }
-
     class Cut : PlayableAsset { public override double duration => 0.5; }
     class Receiver : MonoBehaviour { public bool signal; void OnSignal(bool value) { signal = value; } }
 
@@ -33,14 +28,9 @@ public class EventPresentationTests : IDisposable
         PlayableDirector director = null;
         var se = AudioClip.Create("se", 1f);
         var bgm = AudioClip.Create("bgm", 10f);
-        var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        var sprite = Prefab.Sprite();
         TestGame.Boot(() =>
         {
-            var picture = Prefab.Object("Picture");
-            picture.AddComponent<UnityEngine.UI.Image>();
-            var pictures = GameScenes.UiPrefab.GetComponentInChildren<UIPicture>(true);   // 表示枠はプレハブに
-            Prefab.Set(pictures, "m_picturePrefab", picture.MakeAsset());
-            Prefab.Set(pictures, "m_pictureNum", 2);
             sub = Prefab.Object("SubCamera").AddComponent<Camera>();
             sub.enabled = false;
             lamp = Prefab.Object("Lamp").AddComponent<Light>();
@@ -114,7 +104,7 @@ public class EventPresentationTests : IDisposable
         Assert.Equal(0.5f, Time.timeScale);
         Assert.Same(main, TemporaryData.Instance.m_primaryCamera);
         Assert.True(main.enabled && !sub.enabled);
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -143,6 +133,6 @@ public class EventPresentationTests : IDisposable
         TestGame.Wait(0.6f);
         Assert.False(real.IsEventing());
         Assert.DoesNotContain("Game/REAL", Program.Screen());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

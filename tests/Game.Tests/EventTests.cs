@@ -1,17 +1,11 @@
-using System;
-using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
 using static EventBuilder;
 
 // J10: events — a page chosen by its conditions, started by the action button, by touch or directly, runs its command tree.
-public class EventTests : IDisposable
+public class EventTests
 {
-    readonly List<Exception> errors = new List<Exception>();
-    public EventTests() { FrameDriver.ExceptionLogged += errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= errors.Add; }
-
     [Fact]
     public void EventRunsItsLastMatchingPageByActionTouchOrDirectly()
     {
@@ -19,7 +13,7 @@ public class EventTests : IDisposable
         PlayerControl player = null;
         TestGame.Boot(() =>
         {
-            player = Player();
+            player = ActorScene.Player(Vector3.zero);
             var manager = Prefab.Object("EventManager").AddComponent<EventManager>();
             Prefab.Set(manager, "m_sqrRangeOutDistance", 100f);
             Prefab.Set(manager, "m_processEventPerFrame", 4);
@@ -58,7 +52,7 @@ public class EventTests : IDisposable
 
         door.ExecuteEventFromDirect(1);
         Assert.Equal(2, PlayerData.Instance.m_variables_int[3]);
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     // 敵が扉を開ける: Update の中から一瞬だけ一時スイッチを入れる
@@ -86,7 +80,7 @@ public class EventTests : IDisposable
         Assert.Equal(1, PlayerData.Instance.m_variables_int[7]);
         Assert.Equal(1, PlayerData.Instance.m_variables_int[6]);
         Assert.True(ev.IsSubThreding());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -113,7 +107,7 @@ public class EventTests : IDisposable
         ambient.gameObject.SetActive(true);
         FrameDriver.Run(1);
         Assert.Equal(2, PlayerData.Instance.m_variables_int[6]);    // 再開する
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -142,7 +136,7 @@ public class EventTests : IDisposable
         FrameDriver.Run(4);
         Assert.True(far.enabled);
         Assert.False(near.enabled);
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -221,7 +215,7 @@ public class EventTests : IDisposable
         Assert.False(M(new Conditions { type = ConditionType.Eventing }));
         pd.m_health = 30f;
         Assert.True(M(new Conditions { type = ConditionType.Health, floatValue = 0.5f, comparisonType = ComparisonType.LessThan }));
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -252,6 +246,6 @@ public class EventTests : IDisposable
         trigger.SendMessage("OnTriggerExit", far.GetComponent<Collider>());
         FrameDriver.Run(2);
         Assert.Null(actionTrigger.GetCurrentTarget());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -1,33 +1,27 @@
 using System.Collections.Generic;
 using Host;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static EventBuilder;
 
 // J20: file viewer (pages, image/text, read-all achievement).
 public class FileTests
 {
-    // ファイル画面のプレハブ: 本文テキストはその親の下、ページ送りの矢印は2つずつ
+    // 全ファイル数は2、ファイル5は画像つきのページと文字だけのページ
     static void WireFile()
     {
-        var file = UIFile.Instance;
-        Prefab.Get<TextMeshProUGUI>(file, "m_fileText").transform.SetParent(Prefab.Get<RectTransform>(file, "m_fileTextBody"), false);
-        Prefab.Get<TextMeshProUGUI>(file, "m_moveText").transform.SetParent(Prefab.Get<RectTransform>(file, "m_moveTextBody"), false);
-        Prefab.Array<Image>(file, "m_prevPage", 2);
-        Prefab.Array<Image>(file, "m_nextPage", 2);
-        Prefab.Set(UIMenu.Instance, "m_fileIdList", new List<int> { 3, 5 });   // 全ファイル数は2
-
+        Prefab.Set(UIMenu.Instance, "m_fileIdList", new List<int> { 3, 5 });
         GameData.Instance.m_fileDB.files[5].pages = new List<Database_file.PageData>
         {
-            new Database_file.PageData { textKey = "FILE_5_PAGE_1", sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero),
+            new Database_file.PageData { textKey = "FILE_5_PAGE_1", sprite = Prefab.Sprite(),
                 spriteSize = new Vector2(300f, 200f), enableChangeMode = true, beginImage = true },
             new Database_file.PageData { textKey = "FILE_5_PAGE_2", alignment = TextAlignment.Center },
         };
     }
 
     static EventCommand View(int fileId, bool forceRead) =>
-        UiScreens.Command<EventCommand_ViewFile>(c => { c.fileId = fileId; c.showName = true; c.forceReadComplete = forceRead; c.getFile = true; });
+        Command<EventCommand_ViewFile>(c => { c.fileId = fileId; c.showName = true; c.forceReadComplete = forceRead; c.getFile = true; });
 
     static bool Achieved()
     {
@@ -40,9 +34,9 @@ public class FileTests
     [Fact]
     public void FileViewerTurnsPagesTogglesImageAndTextAndUnlocksTheAchievementWhenAllAreRead()
     {
-        UiScreens.Boot();
+        TestGame.Boot();
         WireFile();
-        UiScreens.Run(View(3, false));
+        Run(View(3, false));
         Assert.Contains("m_nameText: File/FILE_NAME_3", Program.Screen());
         Assert.Equal(0f, Time.timeScale);
         TestGame.Press("UICancel");
@@ -51,7 +45,7 @@ public class FileTests
         Assert.True(PlayerData.Instance.HaveFile(3));
         Assert.False(Achieved());                               // まだ1つしか読んでいない
 
-        UiScreens.Run(View(5, true));
+        Run(View(5, true));
         var image = Prefab.Get<Image>(UIFile.Instance, "m_fileImage");
         Assert.True(image.gameObject.activeSelf);               // 1ページ目は画像から
         Assert.Equal(new Vector2(300f, 200f), image.rectTransform.sizeDelta);
@@ -81,6 +75,6 @@ public class FileTests
         Assert.Equal(new List<int> { 3, 5 }, SystemData.Instance.m_alreadyGetFiles);
         Assert.True(TemporaryData.Instance.m_isUpdateSystemData);
         Assert.True(Achieved());
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

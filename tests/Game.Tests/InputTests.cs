@@ -1,17 +1,11 @@
 // J39: input — buttons and axes by action, short/long press, vibration, controller kind.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using Rewired;
 using UnityEngine;
 using Xunit;
 
-public class InputTests : IDisposable
+public class InputTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public InputTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     [Fact]
     public void ButtonsAndAxesByActionPressLengthsControllerKindAndVibration()
     {
@@ -48,7 +42,7 @@ public class InputTests : IDisposable
         Assert.Equal(NsInputManager.ControllerKind.MOUSE_KEYBOARD, input.GetControllerKind());
         input.PlayVibration(0.5f, 0.2f);
         Assert.False(input.IsVibrated());
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -80,7 +74,7 @@ public class InputTests : IDisposable
         InputFeed.PressKey(KeyCode.E);
         FrameDriver.Step();
         Assert.True(input.GetButton("Action"));
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     // Runs frames for the given seconds and counts the frames each condition held.

@@ -2,39 +2,13 @@ using System.Collections.Generic;
 using Host;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static EventBuilder;
 
 // J19: items (obtained screen, toast, use-item carousel, item count).
 public class ItemTests
 {
     const int Egg = 2, Stone = 11, InfiniteCoin = 149;
-
-    // UI のプレハブ(インスタンス化される前)が持つもの: 入手トーストの項目、使用画面のアイコン7つと左右の矢印
-    static void WireItems()
-    {
-        GameObject ui = GameScenes.UiPrefab;
-        var toast = Prefab.Object("ItemToast").MakeAsset();
-        toast.AddComponent<CanvasGroup>();
-        var item = Prefab.Object("Base", toast.transform);
-        Prefab.Object("Icon", item.transform).AddComponent<Image>();
-        GameScenes.Text(item.transform, "Name", "");
-        GameScenes.Text(item.transform, "Num", "");
-        var simple = ui.GetComponentInChildren<UIItemSimple>(true);
-        Prefab.Set(simple, "m_itemPrefab", toast);
-        Prefab.Set(simple, "m_fadeTimeBegin", 0.2f);
-        Prefab.Set(simple, "m_fadeTimeEnd", 0.2f);
-        Prefab.Set(simple, "m_showDuration", 2f);
-
-        var useItem = ui.GetComponentInChildren<UIUseItem>(true);
-        Prefab.Array<Image>(useItem, "m_itemIcons", 7);
-        foreach (string arrows in new[] { "m_prevArrow", "m_nextArrow" })
-        {
-            var pair = new[] { Prefab.Object(arrows + "0", useItem.transform), Prefab.Object(arrows + "1", useItem.transform) };
-            pair[1].AddComponent<Image>();
-            Prefab.Set(useItem, arrows, pair);
-        }
-    }
 
     static TextMeshProUGUI Counter(int itemId, bool arcade = false)
     {
@@ -49,23 +23,23 @@ public class ItemTests
     }
 
     static EventCommand Obtain(int itemId, int amount) =>
-        UiScreens.Command<EventCommand_ChangeItems>(c => { c.itemId = itemId; c.constantValue = amount; c.showGetScreen = true; });
+        Command<EventCommand_ChangeItems>(c => { c.itemId = itemId; c.constantValue = amount; c.showGetScreen = true; });
 
     static EventCommand UseItem(params int[] useItems) =>
-        UiScreens.Command<EventCommand_UseItem>(c =>
+        Command<EventCommand_UseItem>(c =>
         {
             c.captionKey = "CAP_USE";
             c.useItems = new List<int>(useItems);
-            c.childCommands = new[] { UiScreens.Switch(200), UiScreens.Switch(201) };
+            c.childCommands = new EventCommand[] { Switch(200), Switch(201) };
         });
 
     [Fact]
     public void ItemIsShownWhenFirstObtainedThenToastedCountedAndUsedFromTheCarousel()
     {
-        UiScreens.Boot(WireItems);
+        TestGame.Boot();
         var player = PlayerData.Instance;
         var count = Counter(Stone);
-        UiScreens.Run(Obtain(Stone, 1));
+        Run(Obtain(Stone, 1));
         Assert.True(UIItem.Instance.IsShowing);
         Assert.Contains("m_nameText: Item/ITEM_NAME_11", Program.Screen());
         Assert.Contains("m_descriptionText: Item/ITEM_DESC_11", Program.Screen());
@@ -78,7 +52,7 @@ public class ItemTests
         Assert.Equal("1", count.text);
         Assert.Contains(Stone, player.m_alreadyGetItems);
 
-        UiScreens.Run(Obtain(Stone, 2));                        // 2回目からはトースト
+        Run(Obtain(Stone, 2));                        // 2回目からはトースト
         Assert.False(UIItem.Instance.IsShowing);
         Assert.Contains("Base/Name: Item/ITEM_NAME_11", Program.Screen());
         Assert.Contains("Base/Num: x2", Program.Screen());
@@ -87,7 +61,7 @@ public class ItemTests
         Assert.DoesNotContain("Base/Name", Program.Screen());
 
         player.GetItem(Egg, 1);
-        UiScreens.Run(UseItem(Stone));
+        Run(UseItem(Stone));
         Assert.Contains("m_captionText: Game/CAP_USE", Program.Screen());
         Assert.Contains("m_nameText: Item/ITEM_NAME_2", Program.Screen());
         TestGame.Press("UISubmit");                             // タマゴはここでは使えない
@@ -102,14 +76,14 @@ public class ItemTests
         Assert.Equal(Stone, TemporaryData.Instance.m_useItemIndex);
         Assert.True(player.m_switches[200]);                    // 使ったアイテムの分岐
         Assert.False(player.m_switches[201]);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void CancellingTheCarouselRunsTheLastBranchAndArcadeCoinsCountAsInfinite()
     {
-        UiScreens.Boot(WireItems);
-        UiScreens.Run(UseItem(Stone));
+        TestGame.Boot();
+        Run(UseItem(Stone));
         Assert.Contains("m_nameText: No items", Program.Screen());
         TestGame.Press("UICancel");
         TestGame.Wait(0.5f);
@@ -118,6 +92,6 @@ public class ItemTests
 
         PlayerData.Instance.GetItem(InfiniteCoin, 1);
         Assert.Equal("∞", Counter(Stone, arcade: true).text);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

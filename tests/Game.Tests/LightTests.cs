@@ -1,17 +1,12 @@
 using System;
-using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using UnityEngine.Rendering.HighDefinition;
 using Xunit;
 
 // J35: lights — culling and shadow update by distance, Perlin flicker, emission, highlight.
-public class LightTests : IDisposable
+public class LightTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public LightTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     // A light registered with the LightManager, as a lit scene holds it.
     static HDAdditionalLightData Register(string name, Vector3 position, Action<LightManagerRegister> setup)
     {
@@ -80,7 +75,7 @@ public class LightTests : IDisposable
         option.ApplyOptionVolume();
         Assert.True(lamp.affectsVolumetric);
         Assert.False(far.affectsVolumetric);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -144,6 +139,6 @@ public class LightTests : IDisposable
         ufo.gameObject.SendMessage("EndShine");
         TestGame.Wait(0.5f);
         Assert.InRange(ufoLight.intensity, 0.9f, 1.1f);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -27,12 +27,11 @@ public class MenuTests
         return button;
     }
 
-    // メニューのプレハブが持つもの: タブ、アイテムアイコン、使う/やめるメニュー、ファイル項目、ヘルス表示、マップ、ファイルのページ矢印
+    // メニューのプレハブが持つもの: タブ、アイテムアイコン、使う/やめるメニュー、ファイル項目、ヘルス表示、マップ
     static void WireMenu()
     {
         var menu = UIMenu.Instance;
-        var group = Prefab.Get<CanvasGroup>(menu, "m_canvasGroup").transform;
-        group.SetParent(Prefab.Get<GameObject>(menu, "m_canvas").transform, false);
+        var group = GameScenes.InCanvas(menu);
         var tabs = new UIMenu.CategoryParam[3];
         for (int i = 0; i < 3; i++)
         {
@@ -75,17 +74,13 @@ public class MenuTests
         Prefab.Set(map, "m_scaleRange", new Vector2(1f, 2f));
         Prefab.Set(map, "m_mapDatas", new[] { new UIMap.MapData
         {
-            m_mapImages = new[] { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero), Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) },
+            m_mapImages = new[] { Prefab.Sprite(), Prefab.Sprite() },
             m_mapTexts = new[] { Asset("Floor1"), Asset("Floor2") },
             m_mapSceneName = "test", m_enableSwitchId = MapSwitch,
             m_changeFloorSwitches = new List<DataTable.KeyAndValue> { new DataTable.KeyAndValue { Key = 1, Value = Floor2Switch } },
             m_leftBottomMapPos = new Vector2(-100f, -100f), m_rightUpperMapPos = new Vector2(100f, 100f),
             m_leftBottomScenePos = new Vector2(0f, 0f), m_rightUpperScenePos = new Vector2(100f, 100f),
         } });
-
-        var uiFile = UIFile.Instance;
-        Prefab.Array<Image>(uiFile, "m_prevPage", 2);
-        Prefab.Array<Image>(uiFile, "m_nextPage", 2);
     }
 
     // シーンのプレイヤー(マップは位置だけを読む)
@@ -102,7 +97,7 @@ public class MenuTests
     [Fact]
     public void MenuUsesAnItemListsFilesAndShowsTheMapThenCloses()
     {
-        UiScreens.Boot();
+        TestGame.Boot();
         WireMenu();
         AddPlayer();
         var player = PlayerData.Instance;
@@ -161,7 +156,7 @@ public class MenuTests
         Assert.Equal(1f, Time.timeScale);
         Assert.True(TemporaryData.Instance.IsPlayerControllable());
         Assert.True(TemporaryData.Instance.IsCanPauseMenu());
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     // 選択中のアイテムを「使う」
@@ -177,7 +172,7 @@ public class MenuTests
     [Fact]
     public void OnlyEggLetterAndKeyCanBeUsedAndEachNeedsItsCondition()
     {
-        UiScreens.Boot();
+        TestGame.Boot();
         WireMenu();
         var player = PlayerData.Instance;
         SystemData.Instance.m_switches[20] = true;
@@ -213,7 +208,7 @@ public class MenuTests
         TestGame.Wait(0.5f);
         Assert.DoesNotContain("USE", Screen());
         Assert.Equal(1, player.GetItemNum(Stone));
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     public class MessageProbe : MonoBehaviour

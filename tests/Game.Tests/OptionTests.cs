@@ -1,7 +1,5 @@
 // J7: options — change each setting, apply, save, reset a tab to defaults, discard on cancel.
 // J8: key binding — rebind an action for keyboard/mouse or pad, restore defaults, keep it saved.
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Rewired;
@@ -9,32 +7,27 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.HighDefinition;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class OptionTests : IDisposable
+public class OptionTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public OptionTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     [Fact]
     public void ChangeApplySaveResetATabToDefaultsAndDiscardOnCancel()
     {
         TestGame.Boot();
         UIOption.Instance.Show();
         TestGame.Wait(0.5f);
-        Assert.Contains("Page0/Viewport/Content/Row0/label: Language", Dialogs.Selected());
+        Assert.Contains("Page0/Viewport/Content/Row0/label: Language", TestGame.Selected());
 
         TestGame.Press("UINextTab");
         TestGame.Press("UINextTab");                            // AUDIO
         TestGame.Press("UIHorizontal", -1);                     // マスター音量 8 → 7（即時反映）
-        Assert.Contains("Page2/Viewport/Content/Row0/value: 7", Dialogs.Selected());
+        Assert.Contains("Page2/Viewport/Content/Row0/value: 7", TestGame.Selected());
         Assert.Equal(7, OptionData.Instance.m_masterVolume);
 
         TestGame.Press("UIApply");                              // 反映して保存
-        Dialogs.Answer(UIConfirm.ConfirmType.OK);
+        TestGame.Answer(UIConfirm.ConfirmType.OK);
         Assert.Equal(7, ES3.Load<int>("masterVolume", "option.sav"));
 
         TestGame.Press("UIVertical", -1);
@@ -45,12 +38,12 @@ public class OptionTests : IDisposable
         Assert.Contains("Row1/value: 8", screen);
 
         TestGame.Press("UICancel");                             // 変更を破棄して閉じる
-        Dialogs.Answer(UIConfirm.ConfirmType.YesOrNo, yes: true);
+        TestGame.Answer(UIConfirm.ConfirmType.YesOrNo, yes: true);
         TestGame.Wait(0.5f);
         Assert.False(UIOption.Instance.IsShowing);
         Assert.Equal(7, OptionData.Instance.m_masterVolume);    // 保存した値に戻る
         Assert.Equal(8, OptionData.Instance.m_voiceVolume);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -64,7 +57,7 @@ public class OptionTests : IDisposable
         option.m_fpsLimit = OptionData.FpsLimit.FPS_120;
         option.SaveOptionData();
 
-        Restart(saves);
+        TestGame.Restart(saves);
         option = OptionData.Instance;
         Assert.Equal(OptionData.Languages.JAPANESE, option.m_textLanguage);
         Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
@@ -73,11 +66,11 @@ public class OptionTests : IDisposable
         Assert.Equal(120, Application.targetFrameRate);
 
         ES3.DeleteKey("master_option_nasus", "option.sav");    // 改ざん・破損
-        Restart(saves);
+        TestGame.Restart(saves);
         Assert.Equal(OptionData.CameraFovType.FOV_80, OptionData.Instance.m_cameraFieldOfView);
         Assert.False(OptionData.Instance.m_muteLisencedMusic);
         Assert.True(ES3.KeyExists("master_option_nasus", "option.sav"));
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -129,7 +122,7 @@ public class OptionTests : IDisposable
         Assert.Equal(800, copy.targetTexture.height);
         Assert.False(copy.gameObject.activeSelf);
         Assert.Null(copy.GetComponent<AudioListener>());
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -139,27 +132,27 @@ public class OptionTests : IDisposable
         UIOption.Instance.Show();
         TestGame.Wait(0.5f);
         TestGame.Press("UIPrevTab");                            // GRAPHICS
-        for (int i = 0; i < 4; i++) TestGame.Press("UIVertical", -1);
-        Assert.Contains("Row4/label: V-Sync", Dialogs.Selected());
+        TestGame.Press("UIVertical", -1, 4);
+        Assert.Contains("Row4/label: V-Sync", TestGame.Selected());
         TestGame.Press("UIHorizontal", 1);                      // 垂直同期 ON
         TestGame.Press("UIVertical", -1);                       // フレームレートと動的解像度を飛ばす
-        Assert.Contains("Row7/label: Rendering Quality", Dialogs.Selected());
+        Assert.Contains("Row7/label: Rendering Quality", TestGame.Selected());
         TestGame.Press("UIVertical", 1);
-        Assert.Contains("Row4/label: V-Sync", Dialogs.Selected());
-        Assert.Empty(m_errors);
+        Assert.Contains("Row4/label: V-Sync", TestGame.Selected());
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void RebindAKeyboardActionAndKeepItAcrossARestart()
     {
         string saves = TestGame.Boot();
-        Dialogs.ButtonIcons();
+        ButtonIcons();
         OpenKeyBinding(pad: false);
-        Assert.Contains("KeyBindKeyboard/Viewport/Content/Bind0/label: Move Forward", Dialogs.Selected());
+        Assert.Contains("KeyBindKeyboard/Viewport/Content/Bind0/label: Move Forward", TestGame.Selected());
         UIPartsKeyBindButton action = Bind(false, 4);
         Assert.Equal("E", Key(action));
 
-        for (int i = 0; i < 4; i++) TestGame.Press("UIVertical", -1);
+        TestGame.Press("UIVertical", -1, 4);
         TestGame.Press("UISubmit");                             // 「Action」の入力待ち
         TestGame.Wait(0.2f);
         InputFeed.PressKey(KeyCode.G);
@@ -170,19 +163,19 @@ public class OptionTests : IDisposable
 
         TestGame.Press("UICancel");                             // 閉じると保存
         TestGame.Wait(0.3f);
-        Restart(saves);
+        TestGame.Restart(saves);
         Assert.True(Pressed(KeyCode.G, "Action"));
         Assert.False(Pressed(KeyCode.E, "Action"));
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void AnUnassignedActionKeepsTheBindingPageOpenAndDefaultsRestoreIt()
     {
         TestGame.Boot();
-        Dialogs.ButtonIcons();
+        ButtonIcons();
         OpenKeyBinding(pad: false);
-        for (int i = 0; i < 4; i++) TestGame.Press("UIVertical", -1);
+        TestGame.Press("UIVertical", -1, 4);
         TestGame.Press("UISubmit");
         TestGame.Wait(0.2f);
         InputFeed.PressKey(KeyCode.W);                          // 前進のキーを「Action」へ：前進が未割り当てに
@@ -190,26 +183,26 @@ public class OptionTests : IDisposable
         Assert.Equal("-", Key(Bind(false, 0)));
 
         TestGame.Press("UICancel");                             // 未割り当てがあるので閉じない
-        Dialogs.Answer(UIConfirm.ConfirmType.OK);
+        TestGame.Answer(UIConfirm.ConfirmType.OK);
         Assert.True(Bind(false, 0).transform.parent.gameObject.activeInHierarchy);
-        Assert.Contains("Bind0/label: Move Forward", Dialogs.Selected());
+        Assert.Contains("Bind0/label: Move Forward", TestGame.Selected());
 
         TestGame.Press("UIDefault");                            // 初期値に戻す
         Assert.Equal("W", Key(Bind(false, 0)));
         Assert.Equal("E", Key(Bind(false, 4)));
         TestGame.Press("UICancel");
         TestGame.Wait(0.3f);
-        Assert.Contains("Key Bindings (Keyboard / Mouse)", Dialogs.Selected());
+        Assert.Contains("Key Bindings (Keyboard / Mouse)", TestGame.Selected());
         Assert.True(Pressed(KeyCode.E, "Action"));
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void APadBindingIsKeptForTheSamePadOnly()
     {
         string saves = TestGame.Prepare();
-        Restart(saves, StandInDevices.XboxOneGuid);
-        Dialogs.ButtonIcons();
+        TestGame.Restart(saves, StandInDevices.XboxOneGuid);
+        ButtonIcons();
         OpenKeyBinding(pad: true);
         Assert.Equal("A", Key(Bind(true, 0)));
         TestGame.Press("UISubmit");                             // 「Action」の入力待ち
@@ -220,33 +213,23 @@ public class OptionTests : IDisposable
         TestGame.Press("UICancel");
         TestGame.Wait(0.3f);
 
-        Restart(saves, StandInDevices.XboxOneGuid);
+        TestGame.Restart(saves, StandInDevices.XboxOneGuid);
         Assert.True(PressedPad("Right Trigger", "Action"));
 
-        Restart(saves, StandInDevices.PlayStation4Guid);       // 別のパッドでは既定の割り当て
+        TestGame.Restart(saves, StandInDevices.PlayStation4Guid);       // 別のパッドでは既定の割り当て
         Assert.True(PressedPad("A", "Action"));
         Assert.False(PressedPad("Right Trigger", "Action"));
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     // ---- helpers ----
-
-    // The same save folder, as when the game starts again (with that pad plugged in).
-    static void Restart(string saves, Guid? pad = null)
-    {
-        GameScenes.Prepare(saves);
-        if (pad.HasValue) StandInDevices.ConnectJoystick(pad.Value);
-        SceneManager.RegisterScene("test", () => GameScenes.AddSystemLoader());
-        SceneManager.LoadScene("test");
-        FrameDriver.Run(2);
-    }
 
     static void OpenKeyBinding(bool pad)
     {
         UIOption.Instance.Show();
         TestGame.Wait(0.5f);
         TestGame.Press("UINextTab");                            // CONTROLS
-        for (int i = 0; i < (pad ? 7 : 6); i++) TestGame.Press("UIVertical", -1);
+        TestGame.Press("UIVertical", -1, pad ? 7 : 6);
         TestGame.Press("UISubmit");
         TestGame.Wait(0.2f);
     }
@@ -273,26 +256,10 @@ public class OptionTests : IDisposable
         FrameDriver.Step();
         return NsInputManager.Instance.GetButton(action);
     }
-}
-
-/// <summary>Answers to the confirm dialog, the selected lines of the screen, and the button images NsInputManager holds.</summary>
-static class Dialogs
-{
-    // The dialog's button is decided as its onClick does (no, yes, ok).
-    public static void Answer(UIConfirm.ConfirmType type, bool yes = false)
-    {
-        Assert.True(FrameDriver.RunUntil(() => UIConfirm.Instance.IsShowing, 60));
-        TestGame.Wait(0.5f);
-        UIConfirm.Instance.Decide(type == UIConfirm.ConfirmType.OK ? 2 : yes ? 1 : 0);
-        TestGame.Wait(0.5f);
-    }
-
-    public static string Selected()
-        => string.Join("\n", Program.Screen().Split('\n').Where(l => l.StartsWith("> ")));
 
     // NsInputManager's button images per device kind (MOUSE_KEYBOARD, GAMEPAD, XBOX, PLAYSTATION, PLAYSTATION5):
     // a key or element without an image cannot be bound.
-    public static void ButtonIcons()
+    static void ButtonIcons()
     {
         var keys = Enumerable.Range('A', 26).Select(c => ((char)c).ToString()).Concat(new[] { "Left Shift", "Left Control", "Tab", "Escape", "Space" });
         var pad = new[] { "A", "B", "X", "Y", "Left Shoulder", "Right Shoulder", "Left Trigger", "Right Trigger", "Back", "Start",
@@ -301,7 +268,7 @@ static class Dialogs
         {
             maps = names.Select(n =>
             {
-                Sprite s = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                Sprite s = Prefab.Sprite();
                 s.name = n;
                 return new NsInputManager.ButtonIconMapOne { identifierName = n, sprite = s };
             }).ToArray(),

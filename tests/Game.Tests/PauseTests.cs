@@ -1,73 +1,12 @@
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 // J21: pause menu (resume, checkpoint, load, options, bonus, main menu, quit, event skip).
 // J22: game over (retry, load, change difficulty, title).
 public class PauseTests
 {
-    // ボタンをカンバスグループの下に置き、クリック・選択イベントをプレハブのとおりにつなぐ
-    static NsButton[] Rows(Component screen, string group, string[] labels)
-    {
-        var parent = Prefab.Get<CanvasGroup>(screen, group).transform;
-        parent.SetParent(Prefab.Get<GameObject>(screen, "m_canvas").transform, false);
-        var buttons = Prefab.Get<NsButton[]>(screen, "m_buttons");
-        for (int i = 0; i < buttons.Length; i++)
-        {
-            buttons[i].transform.SetParent(parent, false);
-            buttons[i].navigation = new Navigation { mode = Navigation.Mode.Explicit };
-            GameScenes.Text(buttons[i].transform, "text", labels[i]);
-            buttons[i].gameObject.AddComponent<NsEventTrigger>();
-        }
-        return buttons;
-    }
-
-    // ロード画面のスロット表示(プレハブの各ボタンの中身)
-    static void WireLoadSave()
-    {
-        var buttons = Prefab.Get<NsButton[]>(UILoadSave.Instance, "m_buttons");
-        var slots = new UILoadSave.ButtonParam[buttons.Length];
-        for (int i = 0; i < buttons.Length; i++)
-        {
-            slots[i] = new UILoadSave.ButtonParam();
-            Prefab.Wire(slots[i], buttons[i].transform, 0);
-            buttons[i].navigation = new Navigation { mode = Navigation.Mode.Explicit };
-        }
-        Prefab.Set(UILoadSave.Instance, "m_buttonParams", slots);
-    }
-
-    static void WirePause()
-    {
-        WireLoadSave();
-        var buttons = Rows(UIPause.Instance, "m_canvasGroup",
-            new[] { "RESUME", "CHECKPOINT", "LOAD GAME", "OPTIONS", "BONUS CONTENTS", "MAIN MENU", "QUIT GAME", "EVENT SKIP" });
-        for (int i = 0; i < buttons.Length; i++)
-        {
-            var content = buttons[i].gameObject.AddComponent<UIPartsPauseContent>();
-            Prefab.Set(content, "m_type", (UIPause.PauseContentType)i);
-            Prefab.Set(content, "m_text", buttons[i].GetComponentInChildren<TMPro.TextMeshProUGUI>());
-            buttons[i].onClick.AddListener(content.Decide);
-            buttons[i].GetComponent<NsEventTrigger>().m_onSelect.AddListener(content.Select);
-        }
-    }
-
-    static void WireGameOver()
-    {
-        WireLoadSave();
-        var gameOver = UIGameOver.Instance;
-        var buttons = Rows(gameOver, "m_canvasGroupContents", new[] { "RETRY", "LOAD GAME", "CHANGE DIFFICULTY", "TITLE" });
-        Prefab.Get<CanvasGroup>(gameOver, "m_canvasGroupDescription").transform.SetParent(Prefab.Get<GameObject>(gameOver, "m_canvas").transform, false);
-        for (int i = 0; i < buttons.Length; i++)
-        {
-            int id = i;
-            buttons[i].onClick.AddListener(() => gameOver.Decide(id));
-            buttons[i].GetComponent<NsEventTrigger>().m_onSelect.AddListener(() => gameOver.Select(id));
-        }
-        Prefab.Set(gameOver, "m_contentsFadeTime", 0.5f);
-    }
-
     // このシーンで中断セーブ(オートセーブ)を作る: リトライ先になる
     static void SaveRetry(PlayerData.Difficulty difficulty)
     {
@@ -77,16 +16,10 @@ public class PauseTests
         PlayerData.Instance.ResetPlayerData();
     }
 
-    static string Selected()
-    {
-        foreach (string line in Program.Screen().Split('\n')) if (line.StartsWith(">")) return line;
-        return "";
-    }
-
     static void Choose(string label, string action = "UIVertical", float dir = -1f)
     {
-        for (int i = 0; i < 10 && !Selected().EndsWith(": " + label); i++) TestGame.Press(action, dir);
-        Assert.EndsWith(": " + label, Selected());
+        for (int i = 0; i < 10 && !TestGame.Selected().EndsWith(": " + label); i++) TestGame.Press(action, dir);
+        Assert.EndsWith(": " + label, TestGame.Selected());
         TestGame.Press("UISubmit");
         TestGame.Wait(0.5f);
     }
@@ -101,13 +34,12 @@ public class PauseTests
     [Fact]
     public void PauseMenuResumesOpensTheLoadWindowAndReturnsToTheTitle()
     {
-        UiScreens.Boot();
-        WirePause();
+        TestGame.Boot();
         TestGame.Press("Pause");
         TestGame.Wait(0.5f);
         Assert.True(TemporaryData.Instance.m_isPause);
         Assert.Equal(0f, Time.timeScale);
-        Assert.EndsWith("RESUME", Selected());
+        Assert.EndsWith("RESUME", TestGame.Selected());
         Assert.DoesNotContain("EVENT SKIP", Program.Screen());   // スキップ設定がない
         Choose("RESUME");
         Assert.False(UIPause.Instance.IsShowing);
@@ -121,13 +53,13 @@ public class PauseTests
         TestGame.Press("UICancel");
         TestGame.Wait(1f);
         Assert.False(UILoadSave.Instance.IsShowing);
-        Assert.EndsWith("LOAD GAME", Selected());               // ロード画面から戻ると元の項目
+        Assert.EndsWith("LOAD GAME", TestGame.Selected());      // ロード画面から戻ると元の項目
 
         Choose("MAIN MENU");
         Assert.True(UIConfirm.Instance.IsShowing);
         TestGame.Press("UISubmit");                             // いいえ
         TestGame.Wait(0.5f);
-        Assert.EndsWith("MAIN MENU", Selected());
+        Assert.EndsWith("MAIN MENU", TestGame.Selected());
         TestGame.Press("UISubmit");
         TestGame.Wait(0.5f);
         TestGame.Press("UIHorizontal", -1);                     // はい
@@ -135,14 +67,13 @@ public class PauseTests
         WaitSceneChange();
         Assert.Equal(GameScenes.TitleScene, SceneManager.GetActiveScene().name);
         Assert.False(TemporaryData.Instance.m_isPause);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void CheckpointIsOfferedOnlyWithAValidRetrySave()
     {
-        UiScreens.Boot();
-        WirePause();
+        TestGame.Boot();
         TestGame.Press("Pause");
         TestGame.Wait(0.5f);
         Choose("CHECKPOINT");                                   // 中断セーブがないので何も起きない
@@ -160,14 +91,14 @@ public class PauseTests
         WaitSceneChange();
         Assert.True(PlayerData.Instance.m_switches[150]);       // 中断セーブから再開
         Assert.Equal(PlayerData.Difficulty.HARD, PlayerData.Instance.m_difficulty);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void EventSkipIsShownWhileItsSettingsAreActiveAndSkipsTheTimelineOrChangesTheScene()
     {
         EventSkipSettings skip = null;
-        UiScreens.Boot(() =>
+        TestGame.Boot(() =>
         {
             skip = new GameObject("Skip").AddComponent<EventSkipSettings>();
             skip.m_eventSkipType = EventSkipSettings.EventSkipType.SkipTimeline;
@@ -176,7 +107,6 @@ public class PauseTests
             timeline.fixedDuration = 30;
             skip.m_playableDirector.playableAsset = timeline;
         });
-        WirePause();
         var director = skip.m_playableDirector;
         bool stopped = false;
         director.stopped += d => stopped = true;
@@ -200,21 +130,20 @@ public class PauseTests
 
         skip.m_eventSkipType = EventSkipSettings.EventSkipType.ChangeScene;   // シーンを切り替えて飛ばす
         skip.m_sceneName = "after_event";
-        SceneManager.RegisterScene("after_event", () => GameScenes.AddSystemLoader());
+        TestGame.Level("after_event");
         skip.gameObject.SetActive(true);
         TestGame.Press("Pause");
         TestGame.Wait(0.5f);
         Choose("EVENT SKIP", "UIVertical", 1f);
         Assert.True(FrameDriver.RunUntil(() => SceneManager.GetActiveScene().name == "after_event" && !TemporaryData.Instance.m_isChangeScene, 1200));
         Assert.False(UIPause.Instance.IsShowing);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void QuitSavesChangedSystemDataThenQuits()
     {
-        UiScreens.Boot();
-        WirePause();
+        TestGame.Boot();
         SystemData.Instance.m_switches[30] = true;
         TemporaryData.Instance.m_isUpdateSystemData = true;
         TestGame.Press("Pause");
@@ -225,18 +154,17 @@ public class PauseTests
         Assert.True(FrameDriver.RunUntil(() => Application.HasQuit, 120));
         SystemData.Instance.LoadSystemData();
         Assert.True(SystemData.Instance.m_switches[30]);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void GameOverRetriesFromTheRetrySaveAndOpensTheLoadWindow()
     {
-        UiScreens.Boot();
-        WireGameOver();
+        TestGame.Boot();
         SaveRetry(PlayerData.Difficulty.NORMAL);
         UIGameOver.Instance.Show();
         TestGame.Wait(1f);
-        Assert.EndsWith("RETRY", Selected());
+        Assert.EndsWith("RETRY", TestGame.Selected());
         Assert.Contains("System/GAMEOVER_RETRY", Program.Screen());
         Assert.Equal(1, SystemData.Instance.m_variables[1]);   // 命尽きた回数(ノーマル)
 
@@ -244,37 +172,35 @@ public class PauseTests
         Assert.True(UILoadSave.Instance.IsShowing);
         TestGame.Press("UICancel");
         TestGame.Wait(1f);
-        Assert.EndsWith("LOAD GAME", Selected());
+        Assert.EndsWith("LOAD GAME", TestGame.Selected());
 
         Choose("RETRY", "UIVertical", 1f);
         WaitSceneChange();
         Assert.True(PlayerData.Instance.m_switches[150]);
         Assert.False(UIGameOver.Instance.enabled);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void WithoutARetrySaveOnlyLoadAndTitleAreOffered()
     {
-        UiScreens.Boot();
-        WireGameOver();
+        TestGame.Boot();
         UIGameOver.Instance.Show();
         TestGame.Wait(1f);
         string screen = Program.Screen();
-        Assert.EndsWith("LOAD GAME", Selected());
+        Assert.EndsWith("LOAD GAME", TestGame.Selected());
         Assert.DoesNotContain("RETRY", screen);
         Assert.DoesNotContain("CHANGE DIFFICULTY", screen);
         Choose("TITLE");
         WaitSceneChange();
         Assert.Equal(GameScenes.TitleScene, SceneManager.GetActiveScene().name);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void ChangingTheDifficultyLowersItOnRetryAndIsOfferedAfterTheFifthDeath()
     {
-        UiScreens.Boot();
-        WireGameOver();
+        TestGame.Boot();
         SaveRetry(PlayerData.Difficulty.HARD);
         PlayerData.Instance.m_difficulty = PlayerData.Difficulty.HARD;
         SystemData.Instance.m_variables[2] = 4;                 // 5回目の死亡で自動的に提案される
@@ -284,18 +210,18 @@ public class PauseTests
         Assert.Contains("Lower the difficulty from Hard to Normal", Program.Screen());
         TestGame.Press("UISubmit");                             // いいえ
         TestGame.Wait(0.5f);
-        Assert.EndsWith("RETRY", Selected());
+        Assert.EndsWith("RETRY", TestGame.Selected());
 
         Choose("CHANGE DIFFICULTY");                            // 自分で選ぶ
         TestGame.Press("UIHorizontal", -1);
         TestGame.Press("UISubmit");                             // 長押しのはい
         TestGame.Wait(0.5f);
-        Assert.EndsWith("OK", Selected());
+        Assert.EndsWith("OK", TestGame.Selected());
         Assert.Contains("The difficulty was changed from Hard to Normal.", Program.Screen());
         TestGame.Press("UISubmit");
         WaitSceneChange();
         Assert.Equal(PlayerData.Difficulty.NORMAL, PlayerData.Instance.m_difficulty);
         Assert.True(PlayerData.Instance.m_switches[150]);
-        Assert.Equal(0, UiScreens.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -1,17 +1,13 @@
 using System;
-using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Xunit;
+using static EventBuilder;
 
 // J32: retro phone dialing — an event begins the phone; the dialled number ends it in variable 18.
-public class PhoneTests : IDisposable
+public class PhoneTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public PhoneTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     static PlayerData PD => PlayerData.Instance;
 
     RetroPhone m_phone;
@@ -42,14 +38,6 @@ public class PhoneTests : IDisposable
         Prefab.Set(m_phone, "m_activePhoneNumbers", new[] { new RetroPhone.PhoneNumber { m_number = number } });
     }
 
-    static EventCommand_SendMessage Send(GameObject target, string message)
-    {
-        var c = Prefab.Object(message).AddComponent<EventCommand_SendMessage>();
-        c.targetObject = target;
-        c.message = message;
-        return c;
-    }
-
     [Fact]
     public void PhoneDialsAKnownNumber()
     {
@@ -63,10 +51,7 @@ public class PhoneTests : IDisposable
             var activate = Send(m_phone.gameObject, "MesActivateMaryVolume");
             activate.valueType = EventCommand_SendMessage.SendMessageValueType.VT_Float;
             activate.floatValue = 1f;
-            var root = Prefab.Object("Begin").AddComponent<EventCommand>();
-            root.childCommands = new EventCommand[] { Send(m_phone.gameObject, "BeginPhone"), activate };
-            begin = root.gameObject.AddComponent<NS_Event>();
-            begin.eventPages = new[] { new EventPage { eventCommands = root } };
+            begin = Event("Begin", Send(m_phone.gameObject, "BeginPhone"), activate);
         });
         PD.m_variables_int[18] = 99;
         begin.ExecuteEventFromDirect(0);
@@ -95,7 +80,7 @@ public class PhoneTests : IDisposable
         Assert.False(m_holes[1].gameObject.activeSelf);
         Assert.True(mary.gameObject.activeSelf);    // メリーさんの演出
         Assert.Equal(1f, mary.weight, 2);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -113,6 +98,6 @@ public class PhoneTests : IDisposable
         m_phone.BeginPhone();
         TestGame.Press("UICancel");
         Assert.Equal(-2, PD.m_variables_int[18]);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

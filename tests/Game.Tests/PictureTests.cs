@@ -1,30 +1,19 @@
 using System;
-using System.Collections.Generic;
 using DG.Tweening;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static EventBuilder;
 
 // J27: pictures shown by events and on damage (PlayerControl shows ids 25-29 and fades them out with MovePicture).
 public class PictureTests
 {
-    // The picture pool as the UI prefab holds it.
-    static void Rig()
-    {
-        HudEvents.PresetSounds();
-        var prefab = Prefab.Object("Picture").MakeAsset();
-        prefab.AddComponent<Image>();
-        var pictures = GameScenes.UiPrefab.transform.Find("UIPicture").GetComponent<UIPicture>();
-        Prefab.Set(pictures, "m_picturePrefab", prefab);
-        Prefab.Set(pictures, "m_pictureNum", 30);
-    }
-
     static Image Picture(int id) => Prefab.Get<Transform>(UIPicture.Instance, "m_pictureParent").GetChild(id).GetComponent<Image>();
 
-    static EventCommand_ShowPicture Command(EventCommand_ShowPicture.OperationType op, Action<EventCommand_ShowPicture> set)
-        => HudEvents.Command<EventCommand_ShowPicture>(c => { c.operation = op; c.id = 3; c.scale = Vector3.one; set(c); });
+    static EventCommand_ShowPicture ShowPicture(EventCommand_ShowPicture.OperationType op, Action<EventCommand_ShowPicture> set)
+        => Command<EventCommand_ShowPicture>(c => { c.operation = op; c.id = 3; c.scale = Vector3.one; set(c); });
 
     [Fact]
     public void EventShowsMovesAndHidesAPicture()
@@ -33,25 +22,22 @@ public class PictureTests
         Sprite sprite = null;
         TestGame.Boot(() =>
         {
-            Rig();
-            sprite = HudEvents.Sprite();
-            ev = HudEvents.Make("Picture", Vector3.zero, EventTrigger.Action,
-                Command(EventCommand_ShowPicture.OperationType.Show, c =>
+            sprite = Prefab.Sprite();
+            ev = Event("Picture", Vector3.zero, EventTrigger.Action,
+                ShowPicture(EventCommand_ShowPicture.OperationType.Show, c =>
                 {
                     c.sprite = sprite; c.anchor = TextAnchor.UpperLeft; c.pos = new Vector3(10f, -20f, 0f);
                     c.size = new Vector2(100f, 50f); c.color = new Color(1f, 1f, 1f, 0.5f);
                 }),
-                Command(EventCommand_ShowPicture.OperationType.Move, c =>
+                ShowPicture(EventCommand_ShowPicture.OperationType.Move, c =>
                 {
                     c.time = 1f; c.easeType = Ease.Linear; c.waitComplete = true; c.pos = new Vector3(100f, 0f, 0f);
                     c.size = new Vector2(200f, 100f); c.color = Color.red;
                 }),
-                HudEvents.Command<EventCommand_ControlSwitches>(c => { c.switchId = 100; c.switchState = true; }),
-                HudEvents.Command<EventCommand_Wait>(c => c.waitTime = 0.5f),
-                Command(EventCommand_ShowPicture.OperationType.Hide, c => { }));
+                Switch(100),
+                Command<EventCommand_Wait>(c => c.waitTime = 0.5f),
+                ShowPicture(EventCommand_ShowPicture.OperationType.Hide, c => { }));
         });
-        var errors = new List<Exception>();
-        FrameDriver.ExceptionLogged += errors.Add;
 
         ev.ExecuteEventFromDirect(0);
         FrameDriver.Step();
@@ -73,17 +59,16 @@ public class PictureTests
         TestGame.Wait(0.6f);
         Assert.False(picture.gameObject.activeSelf);
         Assert.Null(picture.sprite);
-        FrameDriver.ExceptionLogged -= errors.Add;
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void IdsOutOfRangeUseTheEndPicturesAndSceneChangeHidesAll()
     {
-        TestGame.Boot(Rig);
-        SceneManager.RegisterScene("next", () => GameScenes.AddSystemLoader());
-        UIPicture.Instance.ShowPicture(99, HudEvents.Sprite(), TextAnchor.MiddleCenter, Vector3.zero, Vector2.one, Vector3.zero, Vector3.one, Color.white);
-        UIPicture.Instance.ShowPicture(-1, HudEvents.Sprite(), TextAnchor.MiddleCenter, Vector3.zero, Vector2.one, Vector3.zero, Vector3.one, Color.white);
+        TestGame.Boot();
+        TestGame.Level("next");
+        UIPicture.Instance.ShowPicture(99, Prefab.Sprite(), TextAnchor.MiddleCenter, Vector3.zero, Vector2.one, Vector3.zero, Vector3.one, Color.white);
+        UIPicture.Instance.ShowPicture(-1, Prefab.Sprite(), TextAnchor.MiddleCenter, Vector3.zero, Vector2.one, Vector3.zero, Vector3.one, Color.white);
         Assert.True(Picture(29).gameObject.activeSelf);
         Assert.True(Picture(0).gameObject.activeSelf);
 

@@ -16,14 +16,7 @@ public class PlayerTests
         {
             player = ActorScene.Player(Vector3.zero);
             // 調べると スイッチ300 をオンにするイベント
-            var eventObj = Prefab.Object("Event");
-            eventObj.transform.position = new Vector3(0f, 1f, 6f);
-            eventObj.AddComponent<SphereCollider>();
-            nsEvent = eventObj.AddComponent<NS_Event>();
-            var command = eventObj.AddComponent<EventCommand_ControlSwitches>();
-            command.switchId = 300;
-            command.switchState = true;
-            nsEvent.eventPages = new[] { new EventPage { eventCommands = command } };
+            nsEvent = EventBuilder.Event("Event", new Vector3(0f, 1f, 6f), EventTrigger.Action, EventBuilder.Switch(300));
         });
         PlayerData.Instance.GetItem(2, 1);   // 回復薬
         PlayerData.Instance.GetItem(5, 1);   // 懐中電灯
@@ -67,7 +60,7 @@ public class PlayerTests
         TestGame.Press("Action");
         Assert.True(PlayerData.Instance.m_switches[300]);
 
-        Assert.Empty(ActorScene.Errors);
+        Assert.Empty(TestGame.Errors);
 
         // メニュー(マップ)を開く。中身の組み立ては UIMenu の仕事(J18)
         TestGame.Press("Map");
@@ -92,7 +85,7 @@ public class PlayerTests
         Assert.True(PlayerData.Instance.IsFullStamina());
         Hold(0.2f, "MoveVertical", "Run");
         Assert.Equal(Move.RUN, player.GetGroundMoveState());
-        Assert.Empty(ActorScene.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     // 体力は次のしきい値までしか自然回復しない。通常以下の難易度では一撃死せず 1 残り、次で死亡してゲームオーバー
@@ -115,6 +108,6 @@ public class PlayerTests
         Assert.False(TemporaryData.Instance.IsPlayerControllable());
         var head = GameObject.FindWithTag("PlayerCameraTarget").transform;
         Assert.Equal(GameObject.Find("DeadDoll(Clone)").transform.Find("Head").position, head.position);
-        Assert.Empty(ActorScene.Errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -3,37 +3,14 @@ using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
+using static EventBuilder;
 
 // J31: puzzles — dial lock, karakuri box, emblem.
 // Each puzzle is begun by an event (SendMessage "BeginPuzzle"), read from Rewired's UI actions,
 // and ends by setting the switch the event waits for.
-public class PuzzleTests : IDisposable
+public class PuzzleTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public PuzzleTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     static PlayerData PD => PlayerData.Instance;
-
-    // An event whose page 0 runs the given commands (as an event object of a scene holds them).
-    static NS_Event Event(string name, params EventCommand[] commands)
-    {
-        var go = Prefab.Object(name);
-        var root = go.AddComponent<EventCommand>();
-        foreach (var c in commands) c.transform.SetParent(go.transform, false);
-        root.childCommands = commands;
-        var ev = go.AddComponent<NS_Event>();
-        ev.eventPages = new[] { new EventPage { eventCommands = root } };
-        return ev;
-    }
-
-    static EventCommand_SendMessage Send(GameObject target, string message)
-    {
-        var c = Prefab.Object("SendMessage").AddComponent<EventCommand_SendMessage>();
-        c.targetObject = target;
-        c.message = message;
-        return c;
-    }
 
     // A highlightable object (a mesh with an HDRP material).
     static HighlightObject Highlight(string name, Transform parent)
@@ -100,7 +77,7 @@ public class PuzzleTests : IDisposable
         Assert.True(PD.m_switches[211]);
         Assert.False(dial.enabled);
         Assert.False(Highlighted(dials[1]));
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -156,7 +133,7 @@ public class PuzzleTests : IDisposable
         Assert.Equal(19, PD.m_variables_int[71]);
         Assert.True(PD.m_switches[444]);
         Assert.False(box.enabled);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -225,14 +202,6 @@ public class PuzzleTests : IDisposable
         Assert.True(PD.m_switches[325]);
         Assert.True(crests[0].GetComponent<NS_Event>().enabled);
         Assert.False(emblem.enabled);
-        Assert.Empty(m_errors);
-    }
-
-    static EventCommand_ControlSwitches Switch(int id)
-    {
-        var c = Prefab.Object("Switch").AddComponent<EventCommand_ControlSwitches>();
-        c.switchId = id;
-        c.switchState = true;
-        return c;
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -1,20 +1,15 @@
 // J5: save to a slot, auto-save, load a slot back, delete a slot, retry from checkpoint.
 // J6: progress shared by all saves (system data), including the demo carry-over.
-using System;
-using System.Collections.Generic;
 using System.IO;
 using DG.Tweening;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static EventBuilder;
 
-public class SaveTests : IDisposable
+public class SaveTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public SaveTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     [Fact]
     public void AutoSaveSaveToASlotLoadItBackAndDeleteIt()
     {
@@ -34,15 +29,7 @@ public class SaveTests : IDisposable
         PlayerData.Instance.GetItem(3, 2);
 
         // セーブ場所のイベント：スイッチ → オートセーブ → セーブ画面
-        var root = Command<EventCommand>();
-        var sw = Command<EventCommand_ControlSwitches>();
-        sw.switchId = 100;
-        sw.switchState = true;
-        var window = Command<EventCommand_LoadSaveWindow>();
-        window.isSave = true;
-        root.childCommands = new EventCommand[] { sw, Command<EventCommand_RunAutoSave>(), window };
-        var saveBook = Prefab.Object("SaveBook").AddComponent<NS_Event>();
-        saveBook.eventPages = new[] { new EventPage { eventCommands = root } };
+        var saveBook = Event("SaveBook", Switch(100), Command<EventCommand_RunAutoSave>(), Command<EventCommand_LoadSaveWindow>(c => c.isSave = true));
         FrameDriver.Step();
         saveBook.ExecuteEventFromDirect(0);
         TestGame.Wait(0.5f);
@@ -54,8 +41,8 @@ public class SaveTests : IDisposable
         Assert.Contains("> UIManager(Clone)/UILoadSave/Canvas/Base/Slot1/label: SLOT 1", screen);
 
         TestGame.Press("UISubmit");
-        Dialogs.Answer(UIConfirm.ConfirmType.YesOrNo, yes: true);
-        Dialogs.Answer(UIConfirm.ConfirmType.OK);               // 「セーブしました」
+        TestGame.Answer(UIConfirm.ConfirmType.YesOrNo, yes: true);
+        TestGame.Answer(UIConfirm.ConfirmType.OK);               // 「セーブしました」
         Assert.True(File.Exists(Path.Combine(saves, "save0.sav")));
         Assert.Contains("Slot1/Exist/difficulty: Normal", Program.Screen());
         TestGame.Press("UICancel");
@@ -67,7 +54,7 @@ public class SaveTests : IDisposable
         TestGame.Wait(0.5f);
         Assert.Contains("> UIManager(Clone)/UILoadSave/Canvas/Base/Slot1/label: SLOT 1", Program.Screen());
         TestGame.Press("UISubmit");
-        Dialogs.Answer(UIConfirm.ConfirmType.YesOrNo, yes: true);
+        TestGame.Answer(UIConfirm.ConfirmType.YesOrNo, yes: true);
         Assert.True(FrameDriver.RunUntil(() => !TemporaryData.Instance.m_isChangeScene, 1200));
         Assert.True(PlayerData.Instance.m_switches[100]);
         Assert.Equal(5, PlayerData.Instance.m_variables_int[20]);
@@ -76,12 +63,12 @@ public class SaveTests : IDisposable
         UILoadSave.Instance.Show(false);
         TestGame.Wait(0.5f);
         TestGame.Press("UIDelete");                             // 長押しで削除
-        Dialogs.Answer(UIConfirm.ConfirmType.HoldYesOrNo, yes: true);
-        Dialogs.Answer(UIConfirm.ConfirmType.OK);
+        TestGame.Answer(UIConfirm.ConfirmType.HoldYesOrNo, yes: true);
+        TestGame.Answer(UIConfirm.ConfirmType.OK);
         Assert.False(File.Exists(Path.Combine(saves, "save0.sav")));
         Assert.Contains("Slot1/Empty: NO DATA", Program.Screen());
         Assert.Equal(-100, TemporaryData.Instance.m_retrySaveId);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -102,17 +89,16 @@ public class SaveTests : IDisposable
         SceneChanger.Instance.LoadGame(0, Ease.Linear, 0.5f, Color.black, true, false);
         Assert.True(FrameDriver.RunUntil(() => UIConfirm.Instance.IsShowing, 300));
         Assert.Contains("The save data may be corrupted.", Program.Screen());
-        Dialogs.Answer(UIConfirm.ConfirmType.OK);
+        TestGame.Answer(UIConfirm.ConfirmType.OK);
         Assert.True(FrameDriver.RunUntil(() => !TemporaryData.Instance.m_isChangeScene, 1200));
         Assert.Equal(GameScenes.TitleScene, SceneManager.GetActiveScene().name);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void ARetryWithAReservedChangeLowersTheSavedDifficultyUntilTheNextSave()
     {
         TestGame.Boot();
-        ItemToast();
         PlayerData player = PlayerData.Instance;
         player.m_difficulty = PlayerData.Difficulty.HARD;
         player.m_variables_int[9] = 2;
@@ -140,21 +126,16 @@ public class SaveTests : IDisposable
         Assert.True(FrameDriver.RunUntil(() => !TemporaryData.Instance.m_isChangeScene, 1200));
         Assert.False(TemporaryData.Instance.m_reserveChangeDifficulty);
         Assert.Equal(PlayerData.Difficulty.NORMAL, player.m_difficulty);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void SystemProgressIsWrittenWithAnySaveAndKeptAcrossARestart()
     {
         string saves = TestGame.Boot();
-        var cleared = Command<EventCommand_ControlSwitches>();   // イベントがシステムスイッチを変える
-        cleared.switchId = 30;
-        cleared.switchState = true;
+        var cleared = Switch(30);                               // イベントがシステムスイッチを変える
         cleared.isSystemSwitch = true;
-        var root = Command<EventCommand>();
-        root.childCommands = new EventCommand[] { cleared, Command<EventCommand_RunAutoSave>() };
-        var ev = Prefab.Object("Ending").AddComponent<NS_Event>();
-        ev.eventPages = new[] { new EventPage { eventCommands = root } };
+        var ev = Event("Ending", cleared, Command<EventCommand_RunAutoSave>());
         SystemData.Instance.m_alreadyGetFiles.Add(5);
         FrameDriver.Step();
         ev.ExecuteEventFromDirect(0);
@@ -163,15 +144,15 @@ public class SaveTests : IDisposable
 
         PlayerData.Instance.ResetPlayerData();                  // 新しいゲーム
         TemporaryData.Instance.ResetTemporaryData();
-        Restart(saves);
+        TestGame.Restart(saves);
         Assert.True(SystemData.Instance.m_switches[30]);
         Assert.True(SystemData.Instance.IsAlreadyGetFile(5));
 
         ES3.DeleteKey("master_system_dorrilix", "system.sav");  // 改ざん・破損は作り直す
-        Restart(saves);
+        TestGame.Restart(saves);
         Assert.False(SystemData.Instance.m_switches[30]);
         Assert.True(ES3.KeyExists("master_system_dorrilix", "system.sav"));
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -185,54 +166,32 @@ public class SaveTests : IDisposable
         ES3.Save("master_system_dorrilix_demo", "dummy", demo);
         ES3.Save("variables", variables, demo);
 
-        Restart(game);
+        TestGame.Restart(game);
         int[] v = SystemData.Instance.m_variables;
         Assert.Equal(new[] { 1, 2, 4 }, v[7..10]);
         Assert.Equal(7, v[16]);
 
         variables[7] = 9;
         ES3.Save("variables", variables, demo);
-        Restart(game);                                          // 2回目の起動では引き継がない
+        TestGame.Restart(game);                                 // 2回目の起動では引き継がない
         Assert.Equal(1, SystemData.Instance.m_variables[7]);
 
         ES3.DeleteKey("master_system_dorrilix_demo", demo);     // 体験版のデータでなければ引き継がない
         ES3.Save("master_system_dorrilix", "dummy", demo);
         File.Delete(Path.Combine(game, "system.sav"));
-        Restart(game);
+        TestGame.Restart(game);
         Assert.Equal(0, SystemData.Instance.m_variables[7]);
         Assert.Equal(0, SystemData.Instance.m_variables[16]);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     // ---- helpers ----
-
-    // UIItemSimple's toast prefab (Base with Icon, Name, Num), as the UI prefab holds it.
-    static void ItemToast()
-    {
-        var toast = Prefab.Object("ItemToast").MakeAsset();
-        toast.AddComponent<CanvasGroup>();
-        var item = Prefab.Object("Base", toast.transform);
-        Prefab.Object("Icon", item.transform).AddComponent<UnityEngine.UI.Image>();
-        GameScenes.Text(item.transform, "Name", "");
-        GameScenes.Text(item.transform, "Num", "");
-        Prefab.Set(UIItemSimple.Instance, "m_itemPrefab", toast);
-    }
-
-    static T Command<T>() where T : EventCommand => Prefab.Object(typeof(T).Name).AddComponent<T>();
 
     // Retry as the game-over screen does: from the retry slot, with the retry flag.
     static void Retry(bool checkPoint)
     {
         SceneChanger.Instance.LoadGame(TemporaryData.Instance.m_retrySaveId, Ease.Linear, 0.5f, Color.black, true, true, checkPoint);
         Assert.True(FrameDriver.RunUntil(() => !TemporaryData.Instance.m_isChangeScene, 1200));
-        FrameDriver.Run(2);
-    }
-
-    static void Restart(string saves)
-    {
-        GameScenes.Prepare(saves);
-        SceneManager.RegisterScene("test", () => GameScenes.AddSystemLoader());
-        SceneManager.LoadScene("test");
         FrameDriver.Run(2);
     }
 }

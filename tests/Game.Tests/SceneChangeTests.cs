@@ -1,48 +1,24 @@
-using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static EventBuilder;
 
 // J9: scene change with fade and loading indicator; return to title, with the unlocks and achievements after a clear.
 public class SceneChangeTests
 {
-    // An event object whose single page runs the given command, as a level holds it.
-    static NS_Event Event(EventCommand command)
-    {
-        var root = Prefab.Object("Event");
-        var tree = Prefab.Object("Commands", root.transform).AddComponent<EventCommand>();
-        command.transform.SetParent(tree.transform, false);
-        command.parentCommand = tree;
-        tree.childCommands = new[] { command };
-        var ev = root.AddComponent<NS_Event>();
-        ev.eventPages = new[] { new EventPage { eventCommands = tree } };
-        return ev;
-    }
-
-    static List<System.Exception> Errors()
-    {
-        var errors = new List<System.Exception>();
-        FrameDriver.ExceptionLogged += errors.Add;
-        return errors;
-    }
-
     [Fact]
     public void EventChangesSceneBehindAFadeWithTheLoadingIndicator()
     {
         NS_Event ev = null;
         TestGame.Boot(() =>
         {
-            var command = Prefab.Object("ChangeScene").AddComponent<EventCommand_ChangeScene>();
-            command.sceneName = "next";
-            command.fadeTime = 0.5f;
-            command.fadeColor = Color.black;
-            command.showIndicator = true;
-            command.stopBgm = true;
-            ev = Event(command);
+            ev = Event("Event", Command<EventCommand_ChangeScene>(c =>
+            {
+                c.sceneName = "next"; c.fadeTime = 0.5f; c.fadeColor = Color.black; c.showIndicator = true; c.stopBgm = true;
+            }));
         });
-        TitleScreens.Level("next");
-        var errors = Errors();
+        TestGame.Level("next");
         var changer = SceneChanger.Instance;
         var indicator = changer.GetComponent<CanvasGroup>();
         ev.ExecuteEventFromDirect(0);
@@ -67,7 +43,7 @@ public class SceneChangeTests
         Assert.Equal(1f, Prefab.Get<UnityEngine.UI.Image>(changer, "m_progressBarWhite").fillAmount);
         Assert.True(mixer.GetFloat("SeVolume", out se) && se > -80f);
         Assert.False(TemporaryData.Instance.m_isChangeSceneBlackOut);
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -76,13 +52,8 @@ public class SceneChangeTests
         NS_Event ev = null;
         TestGame.Boot(() =>
         {
-            var command = Prefab.Object("ReturnToTitle").AddComponent<EventCommand_ReturnToTitle>();
-            command.fadeTime = 0.5f;
-            command.fadeColor = Color.black;
-            ev = Event(command);
+            ev = Event("Event", Command<EventCommand_ReturnToTitle>(c => { c.fadeTime = 0.5f; c.fadeColor = Color.black; }));
         });
-        TitleScreens.Wire();
-        var errors = Errors();
         TemporaryData.Instance.m_isClearReturnToTitle = true;      // スタッフロールが立てる
         TemporaryData.Instance.m_isClearEndingId = 3;
         PlayerData.Instance.m_difficulty = PlayerData.Difficulty.NORMAL;
@@ -108,14 +79,13 @@ public class SceneChangeTests
         Assert.False(achieved);
         Assert.True(FadeController.Instance.IsCleared());
         Assert.False(TemporaryData.Instance.m_isClearReturnToTitle);
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void ReturnToTitleAfterANightmareClearUnlocksItsAchievementWithoutRepeatingUnlocks()
     {
         TestGame.Boot();
-        TitleScreens.Wire();
         SystemData.Instance.m_switches[30] = true;
         SystemData.Instance.m_switches[31] = true;
         TemporaryData.Instance.m_isClearReturnToTitle = true;

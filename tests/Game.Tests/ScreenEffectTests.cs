@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using DG.Tweening;
 using Host;
 using IE.RichFX;
@@ -10,12 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // J37: screen effects — blur, overlay, grey scale, tired/hide effects (VolumeController on the system object).
-public class ScreenEffectTests : IDisposable
+public class ScreenEffectTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public ScreenEffectTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     static T Effect<T>() where T : VolumeComponent
     {
         VolumeController.Instance.GetComponent<Volume>().profile.TryGet(out T c);
@@ -86,6 +80,6 @@ public class ScreenEffectTests : IDisposable
         screen.ResetAll();
         TestGame.Wait(0.1f);
         Assert.False(Effect<GrayScale>().active || screen.IsEnabledOverlay() || tired.gameObject.activeSelf);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -6,16 +5,9 @@ using Xunit;
 // J29: shop (tickets into points, buy an unlock). J30: bonus contents (enemy costume viewer, parts applied to enemies).
 public class ShopAndBonusTests
 {
-    static List<System.Exception> Errors()
-    {
-        var errors = new List<System.Exception>();
-        FrameDriver.ExceptionLogged += errors.Add;
-        return errors;
-    }
-
     static void Press(string action, float value = 1f, int times = 1)
     {
-        for (int i = 0; i < times; i++) TestGame.Press(action, value);
+        TestGame.Press(action, value, times);
         TestGame.Wait(0.5f);
     }
 
@@ -43,7 +35,6 @@ public class ShopAndBonusTests
             SystemData.Instance.m_variables[8] = 2;              // ×5
             SystemData.Instance.m_variables[9] = 1;              // ×20
         });
-        var errors = Errors();
         Assert.True(UIConfirm.Instance.IsShowing);              // 変換のお知らせ
         Assert.Equal(33, SystemData.Instance.m_variables[15]);
         Press("UISubmit");
@@ -54,7 +45,7 @@ public class ShopAndBonusTests
 
         Press("UISubmit");                                       // 一つ目の商品
         Assert.True(UIConfirm.Instance.IsShowing);
-        Press("UIHorizontal");                                   // はい
+        Press("UIHorizontal", -1);                               // はい
         Press("UISubmit");
         Assert.True(sd.m_switches[70]);
         Assert.Equal(9969, sd.m_variables[10]);
@@ -64,7 +55,7 @@ public class ShopAndBonusTests
         Assert.False(Object.FindObjectOfType<UIShop>().IsShowing);
         Assert.Equal(9969, ES3.Load<int[]>("variables", "system.sav")[10]);
         Assert.True(ES3.Load<bool[]>("switches", "system.sav")[70]);
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -89,7 +80,6 @@ public class ShopAndBonusTests
     public void BonusContentsDressesTheEnemyWithUnlockedPartsOnly()
     {
         OpenFromTitle(5, () => SystemData.Instance.m_switches[TitleScreens.HairSwitch] = true);
-        var errors = Errors();
         var sd = SystemData.Instance;
         var model = Prefab.Object("LevelEnemy");                 // シーンにいる敵
         for (int i = 0; i < 3; i++) Prefab.Object("hair" + i, model.transform);
@@ -109,6 +99,6 @@ public class ShopAndBonusTests
         Assert.False(model.transform.GetChild(0).gameObject.activeSelf);
         Assert.Equal(2, ES3.Load<int[]>("variables", "system.sav")[TitleScreens.HairVariable]);
         Assert.Contains("> UI_Title/m_canvasGroup/Button5/text: BONUS CONTENTS", Program.Screen());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

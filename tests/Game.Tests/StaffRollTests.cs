@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,7 +10,6 @@ public class StaffRollTests
     // The ending scene's staff roll: track 0 is licensed music, track 1 is not; skip needs a 1.5 s hold.
     static UIStaffRoll StaffRoll()
     {
-        HudEvents.PresetSounds();
         var roll = Prefab.Add<UIStaffRoll>(Prefab.Object("UI_StaffRoll"));
         Prefab.Set(roll, "m_skipHoldTime", 1.5f);
         Prefab.Set(roll, "m_isLicensedMusic", new[] { true, false });
@@ -33,8 +30,6 @@ public class StaffRollTests
     {
         UIStaffRoll roll = null;
         TestGame.Boot(() => roll = StaffRoll());
-        var errors = new List<Exception>();
-        FrameDriver.ExceptionLogged += errors.Add;
         OptionData.Instance.m_muteLisencedMusic = true;
         SystemData.Instance.m_switches[30] = SystemData.Instance.m_switches[31] = true;   // cleared before: no unlock dialogs
 
@@ -63,8 +58,7 @@ public class StaffRollTests
         Assert.True(FrameDriver.RunUntil(() => SceneManager.GetActiveScene().name == GameScenes.TitleScene, 600));
         Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_A", out bool ending) && ending);   // cleared with ending A
         Assert.False(TemporaryData.Instance.m_isClearReturnToTitle);
-        FrameDriver.ExceptionLogged -= errors.Add;
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]

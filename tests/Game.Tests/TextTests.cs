@@ -1,15 +1,8 @@
 // J40: text by key with [v=NNNN]/[sv=NNNN] variable tags, language switch.
-using System;
-using System.Collections.Generic;
-using UnityEngine;
 using Xunit;
 
-public class TextTests : IDisposable
+public class TextTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public TextTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     [Fact]
     public void TextByKeyFillsVariableTagsAndFollowsTheLanguageOption()
     {
@@ -28,10 +21,10 @@ public class TextTests : IDisposable
         TestGame.Press("UIHorizontal", -1);
         Assert.Equal(OptionData.Languages.JAPANESE, OptionData.Instance.m_textLanguage);
         Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
-        Assert.Contains("Row0/value: 日本語", Dialogs.Selected());
+        Assert.Contains("Row0/value: 日本語", TestGame.Selected());
         TestGame.Press("UIHorizontal", -1);                     // 端でループ
         Assert.Equal("Portuguese (Brazil)", I2.Loc.LocalizationManager.CurrentLanguage);
         Assert.Equal("Quit the game?", text.GetText(TextManager.TextCategory.System, "SYS_CONFIRM_QUIT"));   // 訳が無ければ英語
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -1,36 +1,13 @@
-using System;
-using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Xunit;
+using static EventBuilder;
 
 // J38: time scale, slow motion, pause, manual physics steps, timeline freeze (TimeController, TimelineController).
-public class TimeTests : IDisposable
+public class TimeTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public TimeTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
-    // An event whose page 0 runs the commands in order.
-    static NS_Event Event(string name, params EventCommand[] commands)
-    {
-        var root = Prefab.Object(name).AddComponent<EventCommand>();
-        foreach (var c in commands) c.transform.SetParent(root.transform, false);
-        root.childCommands = commands;
-        var ev = root.gameObject.AddComponent<NS_Event>();
-        ev.eventPages = new[] { new EventPage { eventCommands = root } };
-        return ev;
-    }
-
-    static T Command<T>(Action<T> setup) where T : EventCommand
-    {
-        var c = Prefab.Object(typeof(T).Name).AddComponent<T>();
-        setup(c);
-        return c;
-    }
-
     [Fact]
     public void EventSlowsTimeThenPausesWhileTheTimelineHolds()
     {
@@ -49,7 +26,7 @@ public class TimeTests : IDisposable
                     c.timeScale = 0.2f; c.duration = 1f; c.inTransitTime = 0.5f; c.outTransitTime = 0.5f; c.waitComplete = true;
                 }),
                 Command<EventCommand_TimeControl>(c => { c.controlType = EventCommand_TimeControl.TimeControlType.Pause; c.duration = 1f; c.waitComplete = true; }),
-                done = Command<EventCommand_ControlSwitches>(c => { c.switchId = 401; c.switchState = true; }));
+                done = Switch(401));
         });
         ev.ExecuteEventFromDirect(0);
         FrameDriver.Run(1);
@@ -75,7 +52,7 @@ public class TimeTests : IDisposable
 
         TestGame.Wait(6f);                                  // 終わったタイムラインから外れる
         Assert.Null(director.GetComponent<TimelineController>());
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -96,6 +73,6 @@ public class TimeTests : IDisposable
         end.ExecuteEventFromDirect(0);
         FrameDriver.Run(2);
         Assert.True(Physics.autoSimulation);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

@@ -1,14 +1,12 @@
 using System;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// What the title scene file and the system UI prefab hold beyond what the start builds: the title buttons'
-/// events, the new game, shop, credits and horror-face screens, the bonus contents rows with their enemy,
-/// and the confirm dialog's five buttons.
+/// What the title scene file and the system UI prefab hold beyond what the start builds: the new game, shop,
+/// credits and horror-face screens, the bonus contents rows with their enemy.
 /// </summary>
 public static class TitleScreens
 {
@@ -21,8 +19,9 @@ public static class TitleScreens
     public static void Open(Action before = null)
     {
         TestGame.Boot();
-        RegisterTitle();
-        Wire();
+        TestGame.Level(FirstScene);
+        SceneManager.RegisterScene(GameScenes.TitleScene, () => { GameScenes.AddSystemLoader(); GameScenes.BuildTitle(); BuildTitleScreens(); });
+        WireBonus();
         before?.Invoke();
         SceneManager.LoadScene(GameScenes.TitleScene);
         FrameDriver.Run(2);
@@ -31,39 +30,14 @@ public static class TitleScreens
         TestGame.Wait(2f);
     }
 
-    /// <summary>A level scene: the engine scene is not written, but every level holds the SystemLoader and a camera.</summary>
-    public static void Level(string name) => SceneManager.RegisterScene(name, () => GameScenes.AddSystemLoader());
-
-    public static void RegisterTitle()
+    // The bonus contents rows with the enemy they dress (the system UI's objects are kept across scenes).
+    static void WireBonus()
     {
-        Level(FirstScene);
-        var build = typeof(GameScenes).GetMethod("BuildTitle", BindingFlags.NonPublic | BindingFlags.Static);
-        SceneManager.RegisterScene(GameScenes.TitleScene, () => { GameScenes.AddSystemLoader(); build.Invoke(null, null); BuildTitleScreens(); });
-    }
-
-    /// <summary>The system UI's parts that the start leaves out (the objects are kept across scenes).</summary>
-    public static void Wire()
-    {
-        var se = new DataTable.AudioPlayData[8];
-        for (int i = 0; i < se.Length; i++) se[i] = new DataTable.AudioPlayData { clip = AudioClip.Create("se" + i, 0.2f) };
-        Prefab.Set(AudioManager.Instance, "m_presetSeDatas", se);
-
-        var confirm = UIConfirm.Instance;
-        var buttons = Prefab.Array<NsButton>(confirm, "m_buttons", 5);
-        Prefab.Array<TMPro.TextMeshProUGUI>(confirm, "m_buttonTexts", 5);
-        for (int i = 0; i < 5; i++)
-        {
-            int id = i == 4 ? 2 : i % 2;                         // No, Yes, hold No, hold Yes, OK
-            buttons[i].transform.localPosition = new Vector3(100f * (i % 2), 0f, 0f);
-            buttons[i].onClick.AddListener(() => confirm.Decide(id));
-        }
-        confirm.Init();
-
         var bonus = UIBonusContents.Instance;
         var enemy = Prefab.Object("Enemy", Prefab.Get<Transform>(bonus, "m_enemyParentTransform"));
         HairObjects = new[] { Prefab.Object("hair0", enemy.transform), Prefab.Object("hair1", enemy.transform), Prefab.Object("hair2", enemy.transform) };
         Prefab.Set(bonus, "m_enemyManager", Enemy(enemy));
-        Prefab.Get<CanvasGroup>(bonus, "m_canvasGroup").transform.SetParent(Prefab.Get<GameObject>(bonus, "m_canvas").transform, false);
+        GameScenes.InCanvas(bonus);
         var row = Row<UIPartsBonusContentsItem>(bonus, "Hair", 0, r => r.Select());
         Prefab.Set(row, "m_type", UIBonusContents.BonusContentsItemType.HairColor);
         Prefab.Set(row, "m_systemVariableId", HairVariable);
@@ -90,14 +64,6 @@ public static class TitleScreens
     static void BuildTitleScreens()
     {
         var title = GameObject.Find("UI_Title").GetComponent<UITitle>();
-        foreach (var button in Prefab.Get<NsButton[]>(title, "m_buttons"))
-        {
-            var content = button.GetComponent<UIPartsTitleContent>();
-            button.navigation = new Navigation { mode = Navigation.Mode.Explicit };   // UITitle links the rows
-            button.onClick.AddListener(content.Decide);
-            button.gameObject.AddComponent<NsEventTrigger>().m_onSelect.AddListener(content.Select);
-        }
-
         var newGame = Screen<UINewGame>("UI_NewGame");
         Prefab.Set(newGame, "m_newgameSceneName", FirstScene);
         Prefab.Set(newGame, "m_newgameFadeTime", 0.5f);
@@ -149,7 +115,7 @@ public static class TitleScreens
     static T Screen<T>(string name) where T : Component
     {
         var screen = Prefab.Add<T>(Prefab.Object(name));
-        Prefab.Get<CanvasGroup>(screen, "m_canvasGroup").transform.SetParent(Prefab.Get<GameObject>(screen, "m_canvas").transform, false);
+        GameScenes.InCanvas(screen);
         Prefab.Set(screen, "m_fadeTime", 0.2f);
         return screen;
     }

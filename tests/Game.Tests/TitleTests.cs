@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,23 +7,12 @@ using Xunit;
 // J4: new game: difficulty and unlocked extras, then the first scene.
 public class TitleTests
 {
-    static List<System.Exception> Errors()
-    {
-        var errors = new List<System.Exception>();
-        FrameDriver.ExceptionLogged += errors.Add;
-        return errors;
-    }
-
-    static void Down(int times)
-    {
-        for (int i = 0; i < times; i++) TestGame.Press("UIVertical", -1);
-    }
+    static void Down(int times) => TestGame.Press("UIVertical", -1, times);
 
     [Fact]
     public void CreditsOpenAndCloseThenQuitSavesAndQuits()
     {
         TitleScreens.Open();
-        var errors = Errors();
         Down(5);
         TestGame.Press("UISubmit");
         TestGame.Wait(0.5f);
@@ -48,7 +36,7 @@ public class TitleTests
         Assert.True(FrameDriver.RunUntil(() => Application.HasQuit, 120));
         Assert.True(FadeController.Instance.IsCovered());
         Assert.True(ES3.Load<bool[]>("switches", "system.sav")[5]);
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
@@ -56,19 +44,18 @@ public class TitleTests
     {
         TitleScreens.Open(() =>
         {
-            TitleScreens.Level("newest");
+            TestGame.Level("newest");
             // 年 > 月 > 日 > 時 > 分 > 秒 の順に比べる
             Save(-1, "auto", new DataTable.SaveDate { year = 2024, month = 5, day = 1, hour = 10, minute = 0, second = 0 });
             Save(0, "newest", new DataTable.SaveDate { year = 2024, month = 5, day = 1, hour = 10, minute = 0, second = 30 });
             Save(2, "older", new DataTable.SaveDate { year = 2023, month = 12, day = 31, hour = 23, minute = 59, second = 59 });
         });
-        var errors = Errors();
         Assert.Contains("> UI_Title/m_canvasGroup/Button0/text: CONTINUE", Program.Screen());
         TestGame.Press("UISubmit");
         Assert.True(FrameDriver.RunUntil(() => SceneManager.GetActiveScene().name == "newest" && !TemporaryData.Instance.m_isChangeScene, 600));
         Assert.Equal("newest", PlayerData.Instance.m_sceneName);
         Assert.True(FadeController.Instance.IsCleared());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     static void Save(int slot, string scene, DataTable.SaveDate date)
@@ -99,7 +86,6 @@ public class TitleTests
     public void HorrorFaceRunsOnceAfterTheTvFaceWasSeen()
     {
         TitleScreens.Open(() => SystemData.Instance.m_switches[37] = true);
-        var errors = Errors();
         var face = Object.FindObjectOfType<UIHorrorFace>();
         var canvas = Prefab.Get<GameObject>(face, "m_canvas");
         Assert.True(FrameDriver.RunUntil(() => canvas.activeSelf, 600));
@@ -114,14 +100,13 @@ public class TitleTests
         InputFeed.HoldAction("UICancel", 1f, 0.1f);
         FrameDriver.Step();
         Assert.True(NsInputManager.Instance.GetButton("UICancel"));
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
     public void NewGameStartsTheFirstSceneWithTheChosenDifficulty()
     {
         TitleScreens.Open();
-        var errors = Errors();
         TestGame.Press("UISubmit");                              // NEW GAME
         TestGame.Wait(0.5f);
         Assert.Contains("> UI_NewGame/m_canvas/m_canvasGroup/Difficulty/m_buttonText: NORMAL", Program.Screen());
@@ -134,7 +119,7 @@ public class TitleTests
         Assert.Equal(PlayerData.Difficulty.HARD, PlayerData.Instance.m_difficulty);
         Assert.False(PlayerData.Instance.m_switches[TitleScreens.ExtraPlayerSwitch]);
         Assert.True(FadeController.Instance.IsCleared());
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static EventBuilder;
 
 // J25: tutorials, control guides, button icons per device.
 public class TutorialTests
@@ -14,8 +15,7 @@ public class TutorialTests
     // What the prefabs hold: the input manager's icon tables, the hints with their icon prefabs, the detail pages, the guides.
     static void Rig()
     {
-        HudEvents.PresetSounds();
-        s_key = HudEvents.Sprite(); s_pad = HudEvents.Sprite(); s_padA = HudEvents.Sprite();
+        s_key = Prefab.Sprite(); s_pad = Prefab.Sprite(); s_padA = Prefab.Sprite();
         var input = GameScenes.SystemPrefab.GetComponent<NsInputManager>();
         Prefab.Set(input, "m_buttonIcons", new[] { new NsInputManager.ButtonIconParam { iconName = "Submit", mouseKeyBoardIcon = s_key, xboxIcon = s_pad, playstationIcon = s_pad } });
         var maps = new NsInputManager.ButtonIconMaps[5];
@@ -75,16 +75,14 @@ public class TutorialTests
         TestGame.Boot(() =>
         {
             Rig();
-            ev = HudEvents.Make("Tutorial", Vector3.zero, EventTrigger.Action,
-                HudEvents.Command<EventCommand_ControlUI>(c => { c.tutorialDetail = true; c.tutorialDetailType = UITutorialDetail.TutorialDetailType.Save; }),
-                HudEvents.Command<EventCommand_ControlUI>(c =>
+            ev = Event("Tutorial", Vector3.zero, EventTrigger.Action,
+                Command<EventCommand_ControlUI>(c => { c.tutorialDetail = true; c.tutorialDetailType = UITutorialDetail.TutorialDetailType.Save; }),
+                Command<EventCommand_ControlUI>(c =>
                 {
                     c.tutorialSimple = c.tutorialSimpleShowFlag = true; c.tutorialSimpleType = UITutorialSimple.TutorialSimpleType.Interact;
                     c.controlGuide = c.controlGuideShowFlag = true; c.controlGuideType = UIControlGuide.ControlGuideType.DialLock;
                 }));
         });
-        var errors = new List<Exception>();
-        FrameDriver.ExceptionLogged += errors.Add;
 
         ev.ExecuteEventFromDirect(0);
         TestGame.Wait(0.5f);
@@ -107,8 +105,7 @@ public class TutorialTests
         Assert.DoesNotContain("GUIDE Phone", screen);
         Assert.False(TemporaryData.Instance.IsCanPauseMenu());  // no pause menu over a guide
         Assert.False(ev.IsEventing());
-        FrameDriver.ExceptionLogged -= errors.Add;
-        Assert.Empty(errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     [Fact]

@@ -1,18 +1,13 @@
-using System;
-using System.Collections.Generic;
 using Host;
 using SensorToolkit;
 using UnityEngine;
 using UnityEngine.Video;
 using Xunit;
+using static EventBuilder;
 
 // J33: TV — programs, channels, captions, the horror face.
-public class TvTests : IDisposable
+public class TvTests
 {
-    readonly List<Exception> m_errors = new List<Exception>();
-    public TvTests() { FrameDriver.ExceptionLogged += m_errors.Add; }
-    public void Dispose() { FrameDriver.ExceptionLogged -= m_errors.Add; }
-
     static PlayerData PD => PlayerData.Instance;
 
     TvController m_tv;
@@ -65,13 +60,7 @@ public class TvTests : IDisposable
         TestGame.Boot(() =>
         {
             BuildTv();
-            var root = Prefab.Object("TvEvent").AddComponent<EventCommand>();
-            var send = Prefab.Object("TurnOn", root.transform).AddComponent<EventCommand_SendMessage>();
-            send.targetObject = m_tv.gameObject;
-            send.message = "TurnOn";
-            root.childCommands = new EventCommand[] { send };
-            ev = root.gameObject.AddComponent<NS_Event>();
-            ev.eventPages = new[] { new EventPage { eventCommands = root } };
+            ev = Event("TvEvent", Send(m_tv.gameObject, "TurnOn"));
         });
         var display = Prefab.Get<GameObject>(m_tv, "m_displayObj").GetComponent<Renderer>().material;
         var light = Prefab.Get<Light[]>(m_tv, "m_lights")[0];
@@ -107,7 +96,7 @@ public class TvTests : IDisposable
         Assert.False(AudioManager.Instance.IsPlaySe(null, AudioPos, ""));
         Assert.False(light.gameObject.activeSelf);
         Assert.Equal(0f, display.GetColor("_BaseColor").a, 3);
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 
     static AudioSource AudioSourceAt(Transform t) => t.GetComponentInChildren<AudioSource>();
@@ -148,6 +137,6 @@ public class TvTests : IDisposable
         TestGame.Wait(6f);
         Assert.True(displayObj.activeSelf && !faceObj.activeSelf);     // 番組に戻る
         Assert.True(AudioManager.Instance.IsPlaySe(null, AudioPos, ""));
-        Assert.Empty(m_errors);
+        Assert.Empty(TestGame.Errors);
     }
 }

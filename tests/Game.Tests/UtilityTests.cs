@@ -1,5 +1,6 @@
 using App.Utility;
 using UnityEngine;
+using VisualDesignCafe.Rendering.Nature;
 using Xunit;
 
 // J42: utilities offered to callers.
@@ -37,5 +38,17 @@ public class UtilityTests
         var light = go.AddComponent<Light>();
         Assert.Same(light, Misc.GetComponentFromObj<Light>("Target"));
         Assert.Null(Misc.GetComponentFromObj<Light>("Missing"));
+    }
+
+    [Fact]
+    public void NatureRenderersDrawForEveryCameraOnceThePipelineBeginsAFrame()
+    {
+        new GameObject("Camera").AddComponent<Camera>();
+        var nature = new GameObject("Grass").AddComponent<NatureRenderer>();
+        var hidden = new GameObject("Hidden").AddComponent<NatureRenderer>();
+        hidden.enabled = false;
+        FrameDriver.Run(2);                    // 起動時に NatureRendererSrp が描画開始に登録される
+        Assert.Equal(2, nature.StandInRenderCount);
+        Assert.Equal(0, hidden.StandInRenderCount);
     }
 }

@@ -64,6 +64,7 @@ namespace UnityEngine
             EngineCore.InFrame = true;
             try
             {
+                if (!s_RuntimeInitialized) RunRuntimeInitializers();
                 InputFeed.NextFrame();
                 Time.Advance(s_StepSeconds);
                 SceneManagement.SceneManager.ProcessPending();
@@ -147,6 +148,25 @@ namespace UnityEngine
                 if (!mb.m_Destroyed && mb.m_Awoken) EngineCore.Call(mb, "OnApplicationQuit");
         }
 
+        static bool s_RuntimeInitialized;
+
+        // As the player starts, Unity calls the [RuntimeInitializeOnLoadMethod] methods of the scripts' assemblies.
+        static void RunRuntimeInitializers()
+        {
+            s_RuntimeInitialized = true;
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm.IsDynamic || !Array.Exists(asm.GetReferencedAssemblies(), n => n.Name == "Stubs")) continue;
+                foreach (var type in asm.GetTypes())
+                    foreach (var method in type.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                        if (method.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false) && method.GetParameters().Length == 0)
+                        {
+                            try { method.Invoke(null, null); }
+                            catch (System.Reflection.TargetInvocationException e) { EngineCore.LogException(e.InnerException, method.Name); }
+                        }
+            }
+        }
+
         /// <summary>Destroys everything (also DontDestroyOnLoad objects and prefab assets), resets Time, scenes (and their
         /// registered builders), input, Application.HasQuit and logging, then raises Resetting.</summary>
         public static void Reset()
@@ -164,6 +184,7 @@ namespace UnityEngine
             s_StepSeconds = DefaultStep;
             s_QuitRequested = false;
             s_QuitDone = false;
+            s_RuntimeInitialized = false;
             Raise(Resetting, "FrameDriver.Resetting");
         }
     }
