@@ -39,6 +39,7 @@ namespace Host
             SceneManager.RegisterScene(LogoScene, () => { AddSystemLoader(); BuildLogo(); });
             SceneManager.RegisterScene(TitleScene, () => { AddSystemLoader(); BuildTitle(); });
             SceneManager.RegisterScene(LoadingScene, () => AddSystemLoader());
+            SceneManager.RegisterScene(FirstScene, () => AddSystemLoader());   // the level's own objects are not built
         }
 
         /// <summary>The SystemLoader every scene holds.</summary>
@@ -178,7 +179,7 @@ namespace Host
             BuildUseItem(root.transform);
             BuildOption(root.transform);
             Prefab.Add<UISaveIcon>(Prefab.Object("UISaveIcon", root.transform));
-            Prefab.Add<UIBonusContents>(Prefab.Object("UIBonusContents", root.transform));
+            BuildBonusContents(root.transform);
             return root;
         }
 
@@ -231,6 +232,7 @@ namespace Host
             Prefab.Set(logo, "m_fadeTime", 0.5f);
             Prefab.Set(logo, "m_textFadeTime", 0.5f);
             Prefab.Set(logo, "m_hideFadeTime", 0.5f);
+            BuildTitleScreens(title);
         }
 
         /// <summary>The scene's main camera, which carries the audio listener.</summary>

@@ -11,10 +11,13 @@ public class ShopAndBonusTests
         TestGame.Wait(0.5f);
     }
 
+    // ボーナスコンテンツの敵の髪（値ごとの部品）
+    static GameObject Hair(int value) => Prefab.Get<EnemyBonusContentsManager>(UIBonusContents.Instance, "m_enemyManager").transform.GetChild(value).gameObject;
+
     // クリア済み、チュートリアル既読のタイトルから開く
     static void OpenFromTitle(int row, System.Action before)
     {
-        TitleScreens.Open(() =>
+        TestGame.Title(() =>
         {
             SystemData.Instance.m_switches[30] = true;
             SystemData.Instance.m_switches[27] = true;
@@ -69,35 +72,35 @@ public class ShopAndBonusTests
         Press("UISubmit");
         Assert.False(UIConfirm.Instance.IsShowing);
         Press("UIVertical", -1);
-        Assert.True(TitleScreens.HairObjects[2].activeSelf);    // 商品の見本を敵に着せる
+        Assert.True(Hair(2).activeSelf);                         // 商品の見本を敵に着せる
         Press("UISubmit");                                       // 500 ポイントの商品
         Assert.False(UIConfirm.Instance.IsShowing);
-        Assert.False(SystemData.Instance.m_switches[TitleScreens.HairSwitch]);
+        Assert.False(SystemData.Instance.m_switches[GameScenes.HairSwitch]);
         Assert.Equal(100, SystemData.Instance.m_variables[10]);
     }
 
     [Fact]
     public void BonusContentsDressesTheEnemyWithUnlockedPartsOnly()
     {
-        OpenFromTitle(5, () => SystemData.Instance.m_switches[TitleScreens.HairSwitch] = true);
+        OpenFromTitle(5, () => SystemData.Instance.m_switches[GameScenes.HairSwitch] = true);
         var sd = SystemData.Instance;
         var model = Prefab.Object("LevelEnemy");                 // シーンにいる敵
         for (int i = 0; i < 3; i++) Prefab.Object("hair" + i, model.transform);
-        TitleScreens.Enemy(model);
+        GameScenes.BonusEnemy(model);
         Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Hair/m_buttonText: Item/HAIR_BLACK", Program.Screen());
 
         Press("UIHorizontal");                                   // 赤は未解放なので白へ
         Assert.Contains("Hair/m_buttonText: Item/HAIR_WHITE", Program.Screen());
-        Assert.Equal(2, sd.m_variables[TitleScreens.HairVariable]);
-        Assert.True(TitleScreens.HairObjects[2].activeSelf);
-        Assert.False(TitleScreens.HairObjects[0].activeSelf);
-        Assert.False(TitleScreens.HairObjects[1].activeSelf);
+        Assert.Equal(2, sd.m_variables[GameScenes.HairVariable]);
+        Assert.True(Hair(2).activeSelf);
+        Assert.False(Hair(0).activeSelf);
+        Assert.False(Hair(1).activeSelf);
 
         Press("UICancel");
         Assert.False(UIBonusContents.Instance.IsShowing);
         Assert.True(model.transform.GetChild(2).gameObject.activeSelf);   // 閉じるとシーンの敵にも反映
         Assert.False(model.transform.GetChild(0).gameObject.activeSelf);
-        Assert.Equal(2, ES3.Load<int[]>("variables", "system.sav")[TitleScreens.HairVariable]);
+        Assert.Equal(2, ES3.Load<int[]>("variables", "system.sav")[GameScenes.HairVariable]);
         Assert.Contains("> UI_Title/m_canvasGroup/Button5/text: BONUS CONTENTS", Program.Screen());
         Assert.Empty(TestGame.Errors);
     }

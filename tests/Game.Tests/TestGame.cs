@@ -47,6 +47,18 @@ public static class TestGame
         return saves;
     }
 
+    /// <summary>Prepares, loads the title scene as the start has it and runs until its menu can be used.</summary>
+    public static void Title(Action before = null)
+    {
+        Boot();
+        before?.Invoke();
+        SceneManager.LoadScene(GameScenes.TitleScene);
+        FrameDriver.Run(2);
+        Wait(2f);
+        Press("UISubmit");                                       // any key
+        Wait(2f);
+    }
+
     /// <summary>A level scene: the engine scene is not written, but every level holds the SystemLoader and a camera.</summary>
     public static void Level(string name) => SceneManager.RegisterScene(name, () => GameScenes.AddSystemLoader());
 

@@ -12,7 +12,7 @@ public class TitleTests
     [Fact]
     public void CreditsOpenAndCloseThenQuitSavesAndQuits()
     {
-        TitleScreens.Open();
+        TestGame.Title();
         Down(5);
         TestGame.Press("UISubmit");
         TestGame.Wait(0.5f);
@@ -42,7 +42,7 @@ public class TitleTests
     [Fact]
     public void ContinueLoadsTheNewestSave()
     {
-        TitleScreens.Open(() =>
+        TestGame.Title(() =>
         {
             TestGame.Level("newest");
             // 年 > 月 > 日 > 時 > 分 > 秒 の順に比べる
@@ -69,7 +69,7 @@ public class TitleTests
     [Fact]
     public void ShopAndBonusContentsAreLockedUntilTheGameIsCleared()
     {
-        TitleScreens.Open();
+        TestGame.Title();
         Down(3);
         Assert.Contains("> UI_Title/m_canvasGroup/Button4/text: SHOP", Program.Screen());
         Assert.Equal(Color.gray, GameObject.Find("Button4").transform.Find("text").GetComponent<TMPro.TextMeshProUGUI>().color);
@@ -85,7 +85,7 @@ public class TitleTests
     [Fact]
     public void HorrorFaceRunsOnceAfterTheTvFaceWasSeen()
     {
-        TitleScreens.Open(() => SystemData.Instance.m_switches[37] = true);
+        TestGame.Title(() => SystemData.Instance.m_switches[37] = true);
         var face = Object.FindObjectOfType<UIHorrorFace>();
         var canvas = Prefab.Get<GameObject>(face, "m_canvas");
         Assert.True(FrameDriver.RunUntil(() => canvas.activeSelf, 600));
@@ -106,7 +106,7 @@ public class TitleTests
     [Fact]
     public void NewGameStartsTheFirstSceneWithTheChosenDifficulty()
     {
-        TitleScreens.Open();
+        TestGame.Title();
         TestGame.Press("UISubmit");                              // NEW GAME
         TestGame.Wait(0.5f);
         Assert.Contains("> UI_NewGame/m_canvas/m_canvasGroup/Difficulty/m_buttonText: NORMAL", Program.Screen());
@@ -115,9 +115,9 @@ public class TitleTests
         Down(1);                                                 // 未解放の特典は飛ばす
         Assert.Contains("> UI_NewGame/m_canvas/m_canvasGroup/GameStart/m_buttonText: START", Program.Screen());
         TestGame.Press("UISubmit");
-        Assert.True(FrameDriver.RunUntil(() => SceneManager.GetActiveScene().name == TitleScreens.FirstScene && !TemporaryData.Instance.m_isChangeScene, 600));
+        Assert.True(FrameDriver.RunUntil(() => SceneManager.GetActiveScene().name == GameScenes.FirstScene && !TemporaryData.Instance.m_isChangeScene, 600));
         Assert.Equal(PlayerData.Difficulty.HARD, PlayerData.Instance.m_difficulty);
-        Assert.False(PlayerData.Instance.m_switches[TitleScreens.ExtraPlayerSwitch]);
+        Assert.False(PlayerData.Instance.m_switches[GameScenes.ExtraPlayerSwitch]);
         Assert.True(FadeController.Instance.IsCleared());
         Assert.Empty(TestGame.Errors);
     }
@@ -125,10 +125,10 @@ public class TitleTests
     [Fact]
     public void UnlockedNightmareAndExtrasCanBeChosen()
     {
-        TitleScreens.Open(() =>
+        TestGame.Title(() =>
         {
             SystemData.Instance.m_switches[31] = true;
-            SystemData.Instance.m_switches[TitleScreens.ExtraSwitch] = true;
+            SystemData.Instance.m_switches[GameScenes.ExtraSwitch] = true;
         });
         TestGame.Press("UISubmit");
         TestGame.Wait(0.5f);
@@ -140,8 +140,8 @@ public class TitleTests
         TestGame.Press("UIHorizontal");
         Down(1);
         TestGame.Press("UISubmit");
-        Assert.True(FrameDriver.RunUntil(() => SceneManager.GetActiveScene().name == TitleScreens.FirstScene, 600));
+        Assert.True(FrameDriver.RunUntil(() => SceneManager.GetActiveScene().name == GameScenes.FirstScene, 600));
         Assert.Equal(PlayerData.Difficulty.NIGHTMARE, PlayerData.Instance.m_difficulty);
-        Assert.True(PlayerData.Instance.m_switches[TitleScreens.ExtraPlayerSwitch]);
+        Assert.True(PlayerData.Instance.m_switches[GameScenes.ExtraPlayerSwitch]);
     }
 }
