@@ -87,8 +87,6 @@ public class TinyFsmBehavior : MonoBehaviour
 		}
 	}
 
-	private MonoBehaviour m_owner;
-
 	private TinyFsmState m_currentState;
 
 	// 現在のステートにENTERを送ったか
@@ -96,7 +94,6 @@ public class TinyFsmBehavior : MonoBehaviour
 
 	public void SetUp(Description desc)
 	{
-		m_owner = desc.m_owner;
 		m_currentState = desc.m_initState;
 		m_entered = false;
 	}
