@@ -68,7 +68,7 @@ namespace Host
         static GameObject BuildSystemPrefab()
         {
             var root = Prefab.Object("GameManager", null, "GameManager").MakeAsset();
-            Prefab.Add<NsInputManager>(root);
+            BuildInput(root);
             var volume = Prefab.Object("Volume", root.transform).AddComponent<UnityEngine.Rendering.Volume>();
             volume.sharedProfile = ScriptableObject.CreateInstance<UnityEngine.Rendering.VolumeProfile>();
             volume.sharedProfile.Add<IE.RichFX.Overlay>();
@@ -170,9 +170,7 @@ namespace Host
             BuildPicture(root.transform);
             BuildItemSimple(root.transform);
             Prefab.Add<UIItem>(Prefab.Object("UIItem", root.transform));
-            Prefab.Add<UITutorialSimple>(Prefab.Object("UITutorialSimple", root.transform));
-            Prefab.Add<UITutorialDetail>(Prefab.Object("UITutorialDetail", root.transform));
-            Prefab.Add<UIControlGuide>(Prefab.Object("UIControlGuide", root.transform));
+            BuildTutorials(root.transform);
             Prefab.Add<UIMenu>(Prefab.Object("UIMenu", root.transform));
             Prefab.Add<UIMap>(Prefab.Object("UIMap", root.transform));
             BuildFile(root.transform);

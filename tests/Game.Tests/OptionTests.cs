@@ -146,7 +146,6 @@ public class OptionTests
     public void RebindAKeyboardActionAndKeepItAcrossARestart()
     {
         string saves = TestGame.Boot();
-        ButtonIcons();
         OpenKeyBinding(pad: false);
         Assert.Contains("KeyBindKeyboard/Viewport/Content/Bind0/label: Move Forward", TestGame.Selected());
         UIPartsKeyBindButton action = Bind(false, 4);
@@ -173,7 +172,6 @@ public class OptionTests
     public void AnUnassignedActionKeepsTheBindingPageOpenAndDefaultsRestoreIt()
     {
         TestGame.Boot();
-        ButtonIcons();
         OpenKeyBinding(pad: false);
         TestGame.Press("UIVertical", -1, 4);
         TestGame.Press("UISubmit");
@@ -202,7 +200,6 @@ public class OptionTests
     {
         string saves = TestGame.Prepare();
         TestGame.Restart(saves, StandInDevices.XboxOneGuid);
-        ButtonIcons();
         OpenKeyBinding(pad: true);
         Assert.Equal("A", Key(Bind(true, 0)));
         TestGame.Press("UISubmit");                             // 「Action」の入力待ち
@@ -255,23 +252,5 @@ public class OptionTests
         StandInDevices.PressJoystickElement(element);
         FrameDriver.Step();
         return NsInputManager.Instance.GetButton(action);
-    }
-
-    // NsInputManager's button images per device kind (MOUSE_KEYBOARD, GAMEPAD, XBOX, PLAYSTATION, PLAYSTATION5):
-    // a key or element without an image cannot be bound.
-    static void ButtonIcons()
-    {
-        var keys = Enumerable.Range('A', 26).Select(c => ((char)c).ToString()).Concat(new[] { "Left Shift", "Left Control", "Tab", "Escape", "Space" });
-        var pad = new[] { "A", "B", "X", "Y", "Left Shoulder", "Right Shoulder", "Left Trigger", "Right Trigger", "Back", "Start",
-            "Left Stick Button", "Right Stick Button", "D-Pad Up", "D-Pad Down", "D-Pad Left", "D-Pad Right" };
-        Prefab.Set(NsInputManager.Instance, "m_buttonIconMaps", new[] { keys, pad, pad, pad, pad }.Select(names => new NsInputManager.ButtonIconMaps
-        {
-            maps = names.Select(n =>
-            {
-                Sprite s = Prefab.Sprite();
-                s.name = n;
-                return new NsInputManager.ButtonIconMapOne { identifierName = n, sprite = s };
-            }).ToArray(),
-        }).ToArray());
     }
 }

@@ -59,6 +59,12 @@ public class PlayerTests
         TestGame.Wait(0.1f);
         TestGame.Press("Action");
         Assert.True(PlayerData.Instance.m_switches[300]);
+        var rig = Object.FindObjectOfType<MainCameraControl>();        // 振り向く速さはオプションの感度
+        Hold(0.25f, "CameraHorizontal");
+        float turned = rig.m_rotY;
+        OptionData.Instance.m_cameraSensitivityMouse = 40;
+        Hold(0.25f, "CameraHorizontal");
+        Assert.True(turned > 0f && rig.m_rotY - turned > turned);
 
         Assert.Empty(TestGame.Errors);
 
