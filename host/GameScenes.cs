@@ -120,8 +120,8 @@ namespace Host
         {
             data.m_maxHealth = 100f;
             data.m_maxStamina = 100f;
-            data.m_healthThreshold = new[] { 30f, 60f };
-            data.m_actionIconDatas = new[] { new GameData.ActionIconData { m_color = Color.white } };
+            data.m_healthThreshold = new[] { 30f, 60f, 100f };
+            data.m_actionIconDatas = new[] { new GameData.ActionIconData { m_sprite = Prefab.Sprite(), m_color = Color.white } };
             data.m_difficultyData = new GameData.DifficultyData[4];
             for (int i = 0; i < data.m_difficultyData.Length; i++)
             {
@@ -132,16 +132,17 @@ namespace Host
                     m_enemyChaseAccuracyLossFix = 1f, m_enemyEnterIntervalRate = 1f,
                 };
             }
+            var model = Prefab.Object("ItemModel").MakeAsset();   // the model the menu shows (UIMenu removes them by position)
             data.m_itemDB.items = new Database_item.ItemData[150];
             for (int i = 0; i < data.m_itemDB.items.Length; i++)
             {
                 data.m_itemDB.items[i] = new Database_item.ItemData
                 {
                     nameKey = "ITEM_NAME_" + i, descriptionKey = "ITEM_DESC_" + i,
-                    icon = Prefab.Sprite(), showUseScreen = true,
+                    icon = Prefab.Sprite(), model = model, showUseScreen = true,
                 };
             }
-            data.m_fileDB.files = new Database_file.FileData[60];
+            data.m_fileDB.files = new Database_file.FileData[FileCount];
             for (int i = 0; i < data.m_fileDB.files.Length; i++)
             {
                 data.m_fileDB.files[i] = new Database_file.FileData
@@ -149,6 +150,10 @@ namespace Host
                     nameKey = "FILE_NAME_" + i, openAudio = new AudioPlayData(), pageAudio = new AudioPlayData(),
                     pages = new System.Collections.Generic.List<Database_file.PageData> { new Database_file.PageData { textKey = "FILE_TEXT_" + i } },
                 };
+                if (i % 5 != 0) continue;   // every fifth file opens on an image, with a second page
+                var first = data.m_fileDB.files[i].pages[0];
+                first.sprite = Prefab.Sprite(); first.spriteSize = new Vector2(300f, 200f); first.enableChangeMode = true; first.beginImage = true;
+                data.m_fileDB.files[i].pages.Add(new Database_file.PageData { textKey = "FILE_TEXT_" + i + "_2" });
             }
             data.m_effectDB.effects = new Database_effect.EffectData[0];
         }
@@ -166,15 +171,15 @@ namespace Host
             BuildPause(root.transform);
             BuildLoadSave(root.transform);
             BuildGameOver(root.transform);
-            Prefab.Add<UIActionIcon>(Prefab.Object("UIActionIcon", root.transform));
+            BuildActionIcon(root.transform);
             BuildPicture(root.transform);
             BuildItemSimple(root.transform);
             Prefab.Add<UIItem>(Prefab.Object("UIItem", root.transform));
             Prefab.Add<UITutorialSimple>(Prefab.Object("UITutorialSimple", root.transform));
             Prefab.Add<UITutorialDetail>(Prefab.Object("UITutorialDetail", root.transform));
             Prefab.Add<UIControlGuide>(Prefab.Object("UIControlGuide", root.transform));
-            Prefab.Add<UIMenu>(Prefab.Object("UIMenu", root.transform));
-            Prefab.Add<UIMap>(Prefab.Object("UIMap", root.transform));
+            BuildMenu(root.transform);
+            BuildMap(root.transform);
             BuildFile(root.transform);
             BuildUseItem(root.transform);
             BuildOption(root.transform);

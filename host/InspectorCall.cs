@@ -15,7 +15,7 @@ namespace Host
         /// </summary>
         public sealed class InspectorCall : MonoBehaviour
         {
-            public enum Arg { None, Int, Bool, Object }
+            public enum Arg { None, Int, Bool, Object, String }
 
             public Component source;
             public string eventName;
@@ -24,6 +24,7 @@ namespace Host
             public Arg argKind;
             public int intArg;
             public bool boolArg;
+            public string stringArg;
             public Object objectArg;
 
             private void Awake()
@@ -31,8 +32,8 @@ namespace Host
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
                 Type st = source.GetType();
                 var unityEvent = (UnityEvent)(st.GetProperty(eventName, flags)?.GetValue(source) ?? st.GetField(eventName, flags).GetValue(source));
-                Type[] types = argKind == Arg.None ? Type.EmptyTypes : new[] { argKind == Arg.Int ? typeof(int) : argKind == Arg.Bool ? typeof(bool) : objectArg.GetType() };
-                object[] args = argKind == Arg.None ? null : new[] { argKind == Arg.Int ? intArg : argKind == Arg.Bool ? boolArg : (object)objectArg };
+                Type[] types = argKind == Arg.None ? Type.EmptyTypes : new[] { argKind == Arg.Int ? typeof(int) : argKind == Arg.Bool ? typeof(bool) : argKind == Arg.String ? typeof(string) : objectArg.GetType() };
+                object[] args = argKind == Arg.None ? null : new[] { argKind == Arg.Int ? intArg : argKind == Arg.Bool ? boolArg : argKind == Arg.String ? stringArg : (object)objectArg };
                 MethodInfo mi = target.GetType().GetMethod(method, flags, null, types, null);
                 Component t = target;
                 unityEvent.AddListener(() => mi.Invoke(t, args));
@@ -41,11 +42,11 @@ namespace Host
 
         /// <summary>Adds an inspector call "target.method(arg)" to the event of the source.</summary>
         public static void Call(Component source, string eventName, Component target, string method,
-            InspectorCall.Arg kind = InspectorCall.Arg.None, int i = 0, bool b = false, Object o = null)
+            InspectorCall.Arg kind = InspectorCall.Arg.None, int i = 0, bool b = false, Object o = null, string s = null)
         {
             var call = source.gameObject.AddComponent<InspectorCall>();
             call.source = source; call.eventName = eventName; call.target = target; call.method = method;
-            call.argKind = kind; call.intArg = i; call.boolArg = b; call.objectArg = o;
+            call.argKind = kind; call.intArg = i; call.boolArg = b; call.objectArg = o; call.stringArg = s;
         }
     }
 }

@@ -8,26 +8,6 @@ using static EventBuilder;
 // J26: action icons over events (the player's ActionTrigger over NS_Event pages with trigger Action).
 public class ActionIconTests
 {
-    // The icon pool as the UI prefab holds it: sight icon when in reach, action icon on the one the button acts on.
-    static void Rig()
-    {
-        var prefab = Prefab.Object("ActionIcon").MakeAsset();
-        var part = Prefab.Add<UIPartsActionIcon>(prefab);
-        Prefab.Set(part, "m_fadeTime", 0.1f);
-        Prefab.Set(part, "m_inactiveConfig", Config(1f, 1f, 0f));
-        Prefab.Set(part, "m_activeConfig", Config(1.5f, 0f, 1f));
-        Prefab.Set(part, "m_scaleByDistance", new UIPartsActionIcon.ScaleByDistance { minScaleDistance = 1f, maxScaleDistance = 10f, minScaleFix = 1f, maxScaleFix = 0.5f });
-        var icons = GameScenes.UiPrefab.transform.Find("UIActionIcon").GetComponent<UIActionIcon>();
-        Prefab.Set(icons, "m_iconPrefab", prefab);
-        Prefab.Set(icons, "m_iconPoolNum", 3);
-    }
-
-    static UIPartsActionIcon.IconConfig Config(float scale, float sight, float action) => new UIPartsActionIcon.IconConfig
-    {
-        m_scale = scale, m_transitTime = 0.1f, m_frameColor = Color.white, m_baseColor = Color.gray,
-        m_sightIconAlpha = sight, m_sightIconFadeTime = 0.1f, m_actionIconAlpha = action, m_actionIconFadeTime = 0.1f,
-    };
-
     // The player's trigger (the camera stands where the player looks from, as MainCameraControl makes it primary).
     static ActionTrigger Player()
     {
@@ -53,7 +33,6 @@ public class ActionIconTests
         NS_Event door = null, shelf = null;
         TestGame.Boot(() =>
         {
-            Rig();
             trigger = Player();
             door = Event("Door", new Vector3(0f, 0f, 1f), EventTrigger.Action,
                 Command<EventCommand_ControlUI>(c => { c.hideActionIcons = true; c.hideActionIconImmediate = true; }),
@@ -93,7 +72,6 @@ public class ActionIconTests
         NS_Event far = null, touch = null;
         TestGame.Boot(() =>
         {
-            Rig();
             trigger = Player();
             far = Event("Far", new Vector3(0f, 0f, 2f), EventTrigger.Action);
             far.eventPages[0].actionIconSqrRange = 1f;

@@ -230,6 +230,7 @@ public class EventTests
             near.transform.position = Vector3.forward;
             far.transform.position = Vector3.forward * 2f;
         });
+        TemporaryData.Instance.m_primaryCamera = Camera.main;      // 面の MainCameraControl がする(アイコンの位置)
         var trigger = GameObject.FindWithTag("ActionTrigger");
         var actionTrigger = trigger.GetComponent<ActionTrigger>();
         trigger.SendMessage("OnTriggerEnter", far.gameObject.AddComponent<BoxCollider>());

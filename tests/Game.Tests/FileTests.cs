@@ -8,18 +8,6 @@ using static EventBuilder;
 // J20: file viewer (pages, image/text, read-all achievement).
 public class FileTests
 {
-    // 全ファイル数は2、ファイル5は画像つきのページと文字だけのページ
-    static void WireFile()
-    {
-        Prefab.Set(UIMenu.Instance, "m_fileIdList", new List<int> { 3, 5 });
-        GameData.Instance.m_fileDB.files[5].pages = new List<Database_file.PageData>
-        {
-            new Database_file.PageData { textKey = "FILE_5_PAGE_1", sprite = Prefab.Sprite(),
-                spriteSize = new Vector2(300f, 200f), enableChangeMode = true, beginImage = true },
-            new Database_file.PageData { textKey = "FILE_5_PAGE_2", alignment = TextAlignment.Center },
-        };
-    }
-
     static EventCommand View(int fileId, bool forceRead) =>
         Command<EventCommand_ViewFile>(c => { c.fileId = fileId; c.showName = true; c.forceReadComplete = forceRead; c.getFile = true; });
 
@@ -29,13 +17,14 @@ public class FileTests
         return achieved;
     }
 
-    static bool TextShown() => Program.Screen().Contains("m_fileTextBody/m_fileText: File/FILE_5_PAGE_");
+    static bool TextShown() => Program.Screen().Contains("m_fileTextBody/m_fileText: File/FILE_TEXT_5");
 
     [Fact]
     public void FileViewerTurnsPagesTogglesImageAndTextAndUnlocksTheAchievementWhenAllAreRead()
     {
         TestGame.Boot();
-        WireFile();
+        var others = Prefab.Get<List<int>>(UIMenu.Instance, "m_fileIdList").FindAll(id => id != 3 && id != 5);
+        SystemData.Instance.m_alreadyGetFiles.AddRange(others);   // ファイル3と5のほかは読んである
         Run(View(3, false));
         Assert.Contains("m_nameText: File/FILE_NAME_3", Program.Screen());
         Assert.Equal(0f, Time.timeScale);
@@ -43,7 +32,7 @@ public class FileTests
         TestGame.Wait(0.5f);
         Assert.False(UIFile.Instance.IsShowing);
         Assert.True(PlayerData.Instance.HaveFile(3));
-        Assert.False(Achieved());                               // まだ1つしか読んでいない
+        Assert.False(Achieved());                               // ファイル5はまだ読んでいない
 
         Run(View(5, true));
         var image = Prefab.Get<Image>(UIFile.Instance, "m_fileImage");
@@ -51,14 +40,14 @@ public class FileTests
         Assert.Equal(new Vector2(300f, 200f), image.rectTransform.sizeDelta);
         Assert.False(TextShown());
         TestGame.Press("UISub");
-        Assert.Contains("m_fileText: File/FILE_5_PAGE_1", Program.Screen());
+        Assert.Contains("m_fileText: File/FILE_TEXT_5\n", Program.Screen());
         TestGame.Press("UICancel");                             // 最後まで読むまで閉じられない
         TestGame.Wait(0.5f);
         Assert.True(UIFile.Instance.IsShowing);
 
         TestGame.Press("UIHorizontal", 1f);
         TestGame.Wait(0.5f);
-        Assert.Contains("m_fileText: File/FILE_5_PAGE_2", Program.Screen());
+        Assert.Contains("m_fileText: File/FILE_TEXT_5_2", Program.Screen());
         Assert.Contains("m_nowPageText: 2", Program.Screen());
         Assert.False(image.gameObject.activeSelf);
         TestGame.Press("UIHorizontal", -1f);
@@ -72,7 +61,7 @@ public class FileTests
         Assert.Equal(1f, Time.timeScale);
         Assert.True(PlayerData.Instance.HaveFile(5));
         Assert.Equal(5, PlayerData.Instance.m_latestFileId);
-        Assert.Equal(new List<int> { 3, 5 }, SystemData.Instance.m_alreadyGetFiles);
+        Assert.Contains(5, SystemData.Instance.m_alreadyGetFiles);
         Assert.True(TemporaryData.Instance.m_isUpdateSystemData);
         Assert.True(Achieved());
         Assert.Empty(TestGame.Errors);
