@@ -186,6 +186,7 @@ namespace Host
             Prefab.Set(item, "m_type", row.type);
             Prefab.Set(item, "m_button", button);
             Prefab.Set(item, "m_selectImage", Prefab.Object("select", obj.transform).AddComponent<Image>());
+            Prefab.Set(item, "m_descriptionLabel", ("OPTION_" + row.type).ToUpperInvariant());
             if (row.keyBindPad.HasValue)
             {
                 Prefab.Set(item, "m_kind", UIPartsOptionItem.OptionItemKind.Button);

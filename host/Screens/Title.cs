@@ -46,8 +46,8 @@ namespace Host
             Prefab.Set(shop, "m_itemTextColorUnavailable", Color.red);
             Prefab.Set(shop, "m_shopItemDatas", new[]
             {
-                new UIShop.ShopItemData { m_nameLabel = "SHOP_HAIR_RED", m_cost = 30, m_systemSwitchId = 70, m_useSprite = true },
-                new UIShop.ShopItemData { m_nameLabel = "SHOP_HAIR_WHITE", m_cost = 500, m_systemSwitchId = HairSwitch, m_partsId = new[] { 1 }, m_id = new[] { 2 } },
+                new UIShop.ShopItemData { m_nameLabel = "SHOP_HAIR_RED", m_descriptionLabel = "SHOP_HAIR_RED_DESC", m_cost = 30, m_systemSwitchId = 70, m_useSprite = true },
+                new UIShop.ShopItemData { m_nameLabel = "SHOP_HAIR_WHITE", m_descriptionLabel = "SHOP_HAIR_WHITE_DESC", m_cost = 500, m_systemSwitchId = HairSwitch, m_partsId = new[] { 1 }, m_id = new[] { 2 } },
             });
             Prefab.Set(title, "m_shopUI", shop);
 

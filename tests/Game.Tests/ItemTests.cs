@@ -63,7 +63,7 @@ public class ItemTests
         player.GetItem(Egg, 1);
         Run(UseItem(Stone));
         Assert.Contains("m_captionText: Game/CAP_USE", Program.Screen());
-        Assert.Contains("m_nameText: Item/ITEM_NAME_2", Program.Screen());
+        Assert.Contains("m_nameText: Pills", Program.Screen());
         TestGame.Press("UISubmit");                             // タマゴはここでは使えない
         TestGame.Wait(0.5f);
         Assert.True(UIUseItem.Instance.IsShowing);

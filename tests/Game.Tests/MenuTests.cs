@@ -112,8 +112,8 @@ public class MenuTests
         UIMenu.Instance.Show((int)UIMenu.MenuCategory.Inventory);   // PlayerControl が Menu ボタンで開く
         TestGame.Wait(1f);
         Assert.Equal(0f, Time.timeScale);
-        Assert.Contains("m_itemNameText: Item/ITEM_NAME_2", Screen());
-        Assert.Contains("m_healthText: System/HEALTH_DANGER", Screen());
+        Assert.Contains("m_itemNameText: Pills", Screen());
+        Assert.Contains("m_healthText: Danger", Screen());
         Assert.Contains("> UIManager(Clone)/UIMenu/m_canvas/m_canvasGroup/Tab0/m_categoryObj/m_itemIconParent/ItemIcon(Clone)/num/text: 2", Screen());
         TestGame.Press("UISubmit");                             // 使う/やめる
         TestGame.Wait(0.5f);
@@ -122,7 +122,7 @@ public class MenuTests
         TestGame.Wait(0.5f);
         Assert.Equal(100f, player.m_health);
         Assert.Equal(1, player.GetItemNum(Egg));
-        Assert.Contains("m_healthText: System/", Screen());
+        Assert.Contains("m_healthText: ", Screen());
         Assert.DoesNotContain("USE", Screen());
 
         TestGame.Press("UINextTab");                            // ファイル
@@ -199,7 +199,7 @@ public class MenuTests
         Steamworks.SteamUserStats.GetAchievement("ACH_E", out bool achieved);
         Assert.True(achieved);
 
-        Assert.Contains("m_itemNameText: Item/ITEM_NAME_4", Screen());
+        Assert.Contains("m_itemNameText: Egg", Screen());
         UseSelected();                                          // ソウコチカズ
         Assert.True(player.m_switches[24]);
         Assert.False(player.HaveItem(Key));

@@ -165,7 +165,7 @@ public class PauseTests
         UIGameOver.Instance.Show();
         TestGame.Wait(1f);
         Assert.EndsWith("RETRY", TestGame.Selected());
-        Assert.Contains("System/GAMEOVER_RETRY", Program.Screen());
+        Assert.Contains("Try again from your last save.", Program.Screen());
         Assert.Equal(1, SystemData.Instance.m_variables[1]);   // 命尽きた回数(ノーマル)
 
         Choose("LOAD GAME");

@@ -52,7 +52,7 @@ public class ShopAndBonusTests
         Press("UISubmit");
         Assert.True(sd.m_switches[70]);
         Assert.Equal(9969, sd.m_variables[10]);
-        Assert.Contains("SOLD", Program.Screen());
+        Assert.Contains("Purchased", Program.Screen());
 
         Press("UICancel");
         Assert.False(Object.FindObjectOfType<UIShop>().IsShowing);
@@ -87,10 +87,10 @@ public class ShopAndBonusTests
         var model = Prefab.Object("LevelEnemy");                 // シーンにいる敵
         for (int i = 0; i < 3; i++) Prefab.Object("hair" + i, model.transform);
         GameScenes.BonusEnemy(model);
-        Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Hair/m_buttonText: Item/HAIR_BLACK", Program.Screen());
+        Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Hair/m_buttonText: Black", Program.Screen());
 
         Press("UIHorizontal");                                   // 赤は未解放なので白へ
-        Assert.Contains("Hair/m_buttonText: Item/HAIR_WHITE", Program.Screen());
+        Assert.Contains("Hair/m_buttonText: White", Program.Screen());
         Assert.Equal(2, sd.m_variables[GameScenes.HairVariable]);
         Assert.True(Hair(2).activeSelf);
         Assert.False(Hair(0).activeSelf);

@@ -22,6 +22,7 @@ public class TextTests
         Assert.Equal(OptionData.Languages.JAPANESE, OptionData.Instance.m_textLanguage);
         Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
         Assert.Contains("Row0/value: 日本語", TestGame.Selected());
+        Assert.Contains("Description/text: テキストの表示言語を変更します。", Host.Program.Screen());   // 画面の説明も日本語に
         TestGame.Press("UIHorizontal", -1);                     // 端でループ
         Assert.Equal("Portuguese (Brazil)", I2.Loc.LocalizationManager.CurrentLanguage);
         Assert.Equal("Quit the game?", text.GetText(TextManager.TextCategory.System, "SYS_CONFIRM_QUIT"));   // 訳が無ければ英語
