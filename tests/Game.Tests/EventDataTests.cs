@@ -125,7 +125,7 @@ public class EventDataTests
 
         ev.ExecuteEventFromDirect(0);
         Assert.False(UIItem.Instance.IsShowing);                    // 入手済みなら待たない
-        Assert.Contains("Item/ITEM_NAME_12", Host.Program.Screen());
+        Assert.Contains("Item 12\n", Host.Program.Screen());
         Assert.False(pd.m_switches[5]);
         TestGame.Wait(0.5f);
         Assert.True(UIUseItem.Instance.IsShowing);

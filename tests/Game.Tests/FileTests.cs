@@ -17,7 +17,7 @@ public class FileTests
         return achieved;
     }
 
-    static bool TextShown() => Program.Screen().Contains("m_fileTextBody/m_fileText: File/FILE_TEXT_5");
+    static bool TextShown() => Program.Screen().Contains("m_fileTextBody/m_fileText: Text of file 5.");
 
     [Fact]
     public void FileViewerTurnsPagesTogglesImageAndTextAndUnlocksTheAchievementWhenAllAreRead()
@@ -26,7 +26,7 @@ public class FileTests
         var others = Prefab.Get<List<int>>(UIMenu.Instance, "m_fileIdList").FindAll(id => id != 3 && id != 5);
         SystemData.Instance.m_alreadyGetFiles.AddRange(others);   // ファイル3と5のほかは読んである
         Run(View(3, false));
-        Assert.Contains("m_nameText: File/FILE_NAME_3", Program.Screen());
+        Assert.Contains("m_nameText: File 3", Program.Screen());
         Assert.Equal(0f, Time.timeScale);
         TestGame.Press("UICancel");
         TestGame.Wait(0.5f);
@@ -40,14 +40,14 @@ public class FileTests
         Assert.Equal(new Vector2(300f, 200f), image.rectTransform.sizeDelta);
         Assert.False(TextShown());
         TestGame.Press("UISub");
-        Assert.Contains("m_fileText: File/FILE_TEXT_5\n", Program.Screen());
+        Assert.Contains("m_fileText: Text of file 5.\n", Program.Screen());
         TestGame.Press("UICancel");                             // 最後まで読むまで閉じられない
         TestGame.Wait(0.5f);
         Assert.True(UIFile.Instance.IsShowing);
 
         TestGame.Press("UIHorizontal", 1f);
         TestGame.Wait(0.5f);
-        Assert.Contains("m_fileText: File/FILE_TEXT_5_2", Program.Screen());
+        Assert.Contains("m_fileText: Page 2 of file 5.", Program.Screen());
         Assert.Contains("m_nowPageText: 2", Program.Screen());
         Assert.False(image.gameObject.activeSelf);
         TestGame.Press("UIHorizontal", -1f);

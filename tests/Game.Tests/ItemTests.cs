@@ -41,8 +41,8 @@ public class ItemTests
         var count = Counter(Stone);
         Run(Obtain(Stone, 1));
         Assert.True(UIItem.Instance.IsShowing);
-        Assert.Contains("m_nameText: Item/ITEM_NAME_11", Program.Screen());
-        Assert.Contains("m_descriptionText: Item/ITEM_DESC_11", Program.Screen());
+        Assert.Contains("m_nameText: Item 11", Program.Screen());
+        Assert.Contains("m_descriptionText: Description of item 11.", Program.Screen());
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal("0", count.text);                          // 閉じてから手に入る
         TestGame.Press("UICancel");
@@ -54,7 +54,7 @@ public class ItemTests
 
         Run(Obtain(Stone, 2));                        // 2回目からはトースト
         Assert.False(UIItem.Instance.IsShowing);
-        Assert.Contains("Base/Name: Item/ITEM_NAME_11", Program.Screen());
+        Assert.Contains("Base/Name: Item 11", Program.Screen());
         Assert.Contains("Base/Num: x2", Program.Screen());
         Assert.Equal("3", count.text);
         TestGame.Wait(3f);
@@ -63,13 +63,13 @@ public class ItemTests
         player.GetItem(Egg, 1);
         Run(UseItem(Stone));
         Assert.Contains("m_captionText: Game/CAP_USE", Program.Screen());
-        Assert.Contains("m_nameText: Item/ITEM_NAME_2", Program.Screen());
+        Assert.Contains("m_nameText: Pills", Program.Screen());
         TestGame.Press("UISubmit");                             // タマゴはここでは使えない
         TestGame.Wait(0.5f);
         Assert.True(UIUseItem.Instance.IsShowing);
         TestGame.Press("UIHorizontal", 1f);
         TestGame.Wait(0.5f);
-        Assert.Contains("m_nameText: Item/ITEM_NAME_11", Program.Screen());
+        Assert.Contains("m_nameText: Item 11", Program.Screen());
         TestGame.Press("UISubmit");
         TestGame.Wait(0.5f);
         Assert.False(UIUseItem.Instance.IsShowing);

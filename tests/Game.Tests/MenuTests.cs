@@ -40,8 +40,8 @@ public class MenuTests
         UIMenu.Instance.Show((int)UIMenu.MenuCategory.Inventory);   // PlayerControl が Menu ボタンで開く
         TestGame.Wait(1f);
         Assert.Equal(0f, Time.timeScale);
-        Assert.Contains("m_itemNameText: Item/ITEM_NAME_2", Screen());
-        Assert.Contains("m_healthText: System/SYS_HEALTH_DANGER", Screen());
+        Assert.Contains("m_itemNameText: Pills", Screen());
+        Assert.Contains("m_healthText: Danger", Screen());
         Assert.Contains("ItemIcon(Clone)/num/text: 2", TestGame.Selected());
         TestGame.Press("UISubmit");                             // 使う/やめる
         TestGame.Wait(0.5f);
@@ -50,17 +50,17 @@ public class MenuTests
         TestGame.Wait(0.5f);
         Assert.Equal(100f, player.m_health);
         Assert.Equal(1, player.GetItemNum(Egg));
-        Assert.Contains("m_healthText: System/SYS_HEALTH_FINE", Screen());   // しきい値の上の帯
+        Assert.Contains("m_healthText: Fine", Screen());   // しきい値の上の帯
         Assert.DoesNotContain("USE", Screen());
 
         TestGame.Press("UINextTab");                            // ファイル
         TestGame.Wait(0.5f);
         string screen = Screen();
         Assert.Contains("File(Clone)/text:  1. ---------------", screen);
-        Assert.Contains("File(Clone)/text:  2. File/FILE_NAME_1", screen);
+        Assert.Contains("File(Clone)/text:  2. File 1", screen);
         Assert.True(Prefab.Get<GameObject>(UIFile.Instance, "m_noFileObj").activeSelf);
         TestGame.Press("UIVertical", -1f);
-        Assert.Contains("m_fileText: File/FILE_TEXT_1", Screen());
+        Assert.Contains("m_fileText: Text of file 1.", Screen());
         Assert.Equal(1, player.m_latestFileId);
 
         TestGame.Press("UINextTab");                            // マップ: プレイヤーのいる2階
@@ -126,7 +126,7 @@ public class MenuTests
         Steamworks.SteamUserStats.GetAchievement("ACH_E", out bool achieved);
         Assert.True(achieved);
 
-        Assert.Contains("m_itemNameText: Item/ITEM_NAME_4", Screen());
+        Assert.Contains("m_itemNameText: Egg", Screen());
         UseSelected();                                          // ソウコチカズ
         Assert.True(player.m_switches[24]);
         Assert.False(player.HaveItem(Key));
