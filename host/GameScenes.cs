@@ -97,7 +97,7 @@ namespace Host
             }
             Prefab.Set(audio, "m_presetSeDatas", presetSe);
             FillGameData(Prefab.Add<GameData>(root));
-            Prefab.Add<EffectManager>(root);
+            FillEffects(root.GetComponent<GameData>(), Prefab.Add<EffectManager>(root));
 
             var canvas = Prefab.Object("_SYSTEM_CANVAS_", root.transform);
             canvas.AddComponent<Canvas>();
@@ -120,6 +120,11 @@ namespace Host
         {
             data.m_maxHealth = 100f;
             data.m_maxStamina = 100f;
+            data.m_healthRecoveryInterval = 0.5f;
+            data.m_healthRecoverySpeed = 50f;
+            data.m_staminaThreshold = 30f;
+            data.m_staminaDecreaseSpeed = 40f;
+            data.m_staminaRecoverySpeed = 20f;
             data.m_healthThreshold = new[] { 30f, 60f };
             data.m_actionIconDatas = new[] { new GameData.ActionIconData { m_color = Color.white } };
             data.m_difficultyData = new GameData.DifficultyData[4];
@@ -129,7 +134,8 @@ namespace Host
                 {
                     m_healthRecoveryIntervalFix = 1f, m_healthRecoverySpeedFix = 1f, m_staminaDecreaseSpeedFix = 1f,
                     m_staminaRecoverySpeedFix = 1f, m_damageFix = 1f, m_soundDetectFix = 1f, m_enemyRunSpeedFix = 1f,
-                    m_enemyChaseAccuracyLossFix = 1f, m_enemyEnterIntervalRate = 1f,
+                    m_enemyChaseAccuracyLossFix = 1f, m_enemyEnterIntervalRate = 1f, m_enemySightLength = 10f, m_enemySightFov = 90f,
+                    m_enemyNearSightSqrDistance = 36f, m_enemyOutSightTime = 2f, m_enemyFarSightDetectTime = 1f,
                 };
             }
             data.m_itemDB.items = new Database_item.ItemData[150];
@@ -150,7 +156,6 @@ namespace Host
                     pages = new System.Collections.Generic.List<Database_file.PageData> { new Database_file.PageData { textKey = "FILE_TEXT_" + i } },
                 };
             }
-            data.m_effectDB.effects = new Database_effect.EffectData[0];
         }
 
         // The system UI: every screen singleton, wired as the prefab holds it.
@@ -158,9 +163,7 @@ namespace Host
         {
             var root = Prefab.Object("UIManager", null, "UIManager").MakeAsset();
             root.AddComponent<Canvas>();
-            var sceneChanger = Prefab.Object("SceneChanger", root.transform);
-            sceneChanger.AddComponent<CanvasGroup>();
-            Prefab.Add<SceneChanger>(sceneChanger);
+            BuildSceneChanger(root.transform);
             BuildConfirm(root.transform);
             BuildCaptionAndChoices(root.transform);
             BuildPause(root.transform);
@@ -178,7 +181,7 @@ namespace Host
             BuildFile(root.transform);
             BuildUseItem(root.transform);
             BuildOption(root.transform);
-            Prefab.Add<UISaveIcon>(Prefab.Object("UISaveIcon", root.transform));
+            SavingIcon(Prefab.Add<UISaveIcon>(Prefab.Object("UISaveIcon", root.transform)));
             BuildBonusContents(root.transform);
             return root;
         }
@@ -187,14 +190,16 @@ namespace Host
         static void BuildLogo()
         {
             var logo = Prefab.Add<UILogo>(Prefab.Object("UI_Logo"));
-            var datas = new UILogo.LogoData[2];
+            string[] texts = { "NS STUDIO", "HOLLOW COCOON", "THIS GAME SAVES AUTOMATICALLY. DO NOT QUIT WHILE THE ICON IS SHOWN." };
+            var datas = new UILogo.LogoData[texts.Length];
             for (int i = 0; i < datas.Length; i++)
             {
                 var canvasGroup = Prefab.Object("Logo" + i, logo.transform).AddComponent<CanvasGroup>();
-                Text(canvasGroup.transform, "text", i == 0 ? "NS STUDIO" : "HOLLOW COCOON");
+                Text(canvasGroup.transform, "text", texts[i]);
                 datas[i] = new UILogo.LogoData { m_canvasGroup = canvasGroup, m_fadeInTime = 0.5f, m_showTime = 1.5f, m_fadeOutTime = 0.5f };
             }
             Prefab.Set(logo, "m_logoDatas", datas);
+            SavingIcon(Prefab.Add<UIAutoSaveWarningIcon>(Prefab.Object("AutoSaveWarningIcon", datas[2].m_canvasGroup.transform)));   // plays as its logo shows
             Prefab.Set(logo, "m_delay", 0.5f);
         }
 

@@ -19,6 +19,12 @@ namespace Host
             Prefab.Set(row, "m_systemVariableId", HairVariable);
             Prefab.Set(row, "m_itemDatas", new[] { BonusValue(-1, "HAIR_BLACK"), BonusValue(70, "HAIR_RED"), BonusValue(HairSwitch, "HAIR_WHITE") });
             Prefab.Set(bonus, "m_items", new[] { row });
+            Prefab.Set(bonus, "m_rotateSpeed", 90f);
+            Prefab.Set(bonus, "m_enemyPosZoomIn", new Vector3(0f, 0f, -1f));
+            Prefab.Set(bonus, "m_zoomSpeedMouse", 0.1f);
+            Prefab.Set(bonus, "m_zoomSpeedJoystick", 0.02f);
+            Prefab.Set(bonus, "m_zoomSmoothness", 10f);
+            Prefab.Set(bonus, "m_cameraResetTime", 0.3f);
             return bonus;
         }
 

@@ -21,8 +21,9 @@ namespace Host
             Prefab.Set(loadSave, "m_eventDrivenObj", Prefab.Object("EventDriven", canvas.transform));
             Prefab.Set(loadSave, "m_headerObjLoad", Text(baseObj.transform, "HeaderLoad", "LOAD").gameObject);
             Prefab.Set(loadSave, "m_headerObjSave", Text(baseObj.transform, "HeaderSave", "SAVE").gameObject);
-            Prefab.Set(loadSave, "m_commonWindowObjLoad", Text(baseObj.transform, "GuideLoad", "ENTER LOAD    DEL DELETE    ESC BACK").gameObject);
-            Prefab.Set(loadSave, "m_commonWindowObjSave", Text(baseObj.transform, "GuideSave", "ENTER SAVE    DEL DELETE    ESC BACK").gameObject);
+            var help = Prefab.Get<CanvasGroup>(Prefab.Add<UIPartsHelpParent>(Prefab.Object("Help", baseObj.transform)), "m_canvasGroup").transform;   // hidden while a confirm dialog shows
+            Prefab.Set(loadSave, "m_commonWindowObjLoad", Text(help, "GuideLoad", "ENTER LOAD    DEL DELETE    ESC BACK").gameObject);
+            Prefab.Set(loadSave, "m_commonWindowObjSave", Text(help, "GuideSave", "ENTER SAVE    DEL DELETE    ESC BACK").gameObject);
 
             string[] labels = { "AUTO SAVE", "SLOT 1", "SLOT 2", "SLOT 3", "SLOT 4" };
             var buttons = new NsButton[labels.Length];

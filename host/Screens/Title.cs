@@ -19,6 +19,7 @@ namespace Host
             Prefab.Set(newGame, "m_newgameSceneName", FirstScene);
             Prefab.Set(newGame, "m_newgameFadeTime", 0.5f);
             Prefab.Set(newGame, "m_difficultyDescriptionLabels", new[] { "DIFF_EASY", "DIFF_NORMAL", "DIFF_HARD", "DIFF_NIGHTMARE" });
+            Prefab.Get<TMPro.TextMeshProUGUI>(newGame, "m_difficultyDescriptionText").transform.SetParent(Prefab.Get<CanvasGroup>(newGame, "m_canvasGroup").transform, false);
             var items = new UIPartsNewGameItem[3];
             items[0] = NewGameRow(newGame, 0, UINewGame.NewGameItemType.Difficulty, 1, -1, -1, "EASY", "NORMAL", "HARD", "NIGHTMARE");
             items[1] = NewGameRow(newGame, 1, UINewGame.NewGameItemType.ButterflyKey, 0, ExtraSwitch, ExtraPlayerSwitch, "OFF", "ON");
@@ -39,6 +40,7 @@ namespace Host
             Prefab.Set(shop, "m_itemPrefab", item);
             Prefab.Get<Transform>(shop, "m_itemParent").SetParent(Prefab.Get<CanvasGroup>(shop, "m_canvasGroup").transform, false);
             Prefab.Get<TMPro.TextMeshProUGUI>(shop, "m_hasPointText").transform.SetParent(Prefab.Get<CanvasGroup>(shop, "m_canvasGroup").transform, false);
+            Prefab.Get<TMPro.TextMeshProUGUI>(shop, "m_itemDescriptionText").transform.SetParent(Prefab.Get<CanvasGroup>(shop, "m_canvasGroup").transform, false);
             Prefab.Set(shop, "m_pointLabel", "PT");
             Prefab.Set(shop, "m_purchasedLabel", "SOLD");
             Prefab.Set(shop, "m_itemTextColorAvailable", Color.white);
@@ -60,6 +62,9 @@ namespace Host
             Prefab.Set(face, "m_noiseSeList", new[] { AudioClip.Create("noise", 0.3f) });
             Prefab.Set(face, "m_activateProbability", 1f);
             Prefab.Set(face, "m_cameraMoveRange", new Vector2(-1f, 1f));
+
+            var systemText = Prefab.Add<UIPartsTitleSystemText>(Prefab.Object("UI_TitleSystemText"));   // hidden while the options show
+            Text(Prefab.Get<CanvasGroup>(systemText, "m_canvasGroup").transform, "text", "© NS STUDIO");
         }
 
         // A screen whose canvas group sits in its canvas, as in its prefab.
@@ -71,14 +76,17 @@ namespace Host
             return screen;
         }
 
-        // A row: its own object is the button (so its texts show as selected) and the row is told when it is selected.
+        // A row: its own object is the button (so its texts show as selected) and the canvas group that dims it when locked;
+        // the row is told when it is selected.
         static T Row<T>(Component screen, string name, int index) where T : Component
         {
             var go = Prefab.Object(name, Prefab.Get<CanvasGroup>(screen, "m_canvasGroup").transform);
             go.transform.localPosition = new Vector3(0f, -60f * index, 0f);
             var button = go.AddComponent<NsButton>();
             button.navigation = new Navigation { mode = Navigation.Mode.Explicit };
-            var row = Prefab.Add<T>(go);
+            var row = go.AddComponent<T>();
+            Prefab.Set(row, "m_canvasGroup", go.AddComponent<CanvasGroup>());
+            Prefab.Wire(row, go.transform, 0);
             Prefab.Set(row, "m_button", button);
             Call(go.AddComponent<NsEventTrigger>(), "m_onSelect", row, "Select");
             return row;

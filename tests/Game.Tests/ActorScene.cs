@@ -10,38 +10,15 @@ using UnityEngine.Rendering;
 
 /// <summary>
 /// The smallest scene objects the actors need, as the map scenes and their prefabs hold them:
-/// the player with its camera rig and action trigger, the enemy's body and the stalker, blood/spark effects.
+/// the player with its camera rig and action trigger, the enemy's body and the stalker.
 /// </summary>
 public static class ActorScene
 {
-    /// <summary>Boots a scene built by <paramref name="build"/>, with the game data the actors read tuned.</summary>
+    /// <summary>Boots a scene built by <paramref name="build"/>, with a fixed random seed.</summary>
     public static void Boot(Action build)
     {
         UnityEngine.Random.InitState(1);
-        TestGame.Boot(() =>
-        {
-            Tune(GameScenes.SystemPrefab);
-            build();
-        });
-    }
-
-    // ゲームデータ(体力・スタミナ・敵の視界)と、血(10-17)・火花(34)のエフェクト
-    static void Tune(GameObject system)
-    {
-        var data = system.GetComponent<GameData>();
-        data.m_staminaThreshold = 30f; data.m_staminaDecreaseSpeed = 40f; data.m_staminaRecoverySpeed = 20f;
-        data.m_healthRecoveryInterval = 0.5f; data.m_healthRecoverySpeed = 50f;
-        foreach (var d in data.m_difficultyData)
-        {
-            d.m_enemySightLength = 10f; d.m_enemySightFov = 90f; d.m_enemyNearSightSqrDistance = 36f;
-            d.m_enemyOutSightTime = 2f; d.m_enemyFarSightDetectTime = 1f;
-        }
-        var effect = Prefab.Object("Effect").MakeAsset();
-        effect.AddComponent<EffectController>();
-        effect.AddComponent<BFX_BloodSettings>();
-        data.m_effectDB.effects = new Database_effect.EffectData[40];
-        for (int i = 0; i < 40; i++) data.m_effectDB.effects[i] = new Database_effect.EffectData { effectPrefab = effect };
-        Prefab.Set(system.GetComponent<EffectManager>(), "m_effectPoolSize", 8);
+        TestGame.Boot(build);
     }
 
     /// <summary>Holds actions (value 1) for that long.</summary>
@@ -72,6 +49,7 @@ public static class ActorScene
         var player = Prefab.Object("Player", null, "Player");
         player.transform.position = position;
         player.AddComponent<CharacterController>();
+        player.AddComponent<NavMeshAgent>();
         player.AddComponent<Animator>();
         var footsteps = Prefab.Add<FootstepPlayer>(player);
         var step = new FootstepPlayer.FootstepData { m_audioPlayData = new List<AudioPlayDataRange> { new AudioPlayDataRange { clip = AudioClip.Create("step", 0.3f) } } };

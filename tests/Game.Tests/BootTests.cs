@@ -33,6 +33,10 @@ public class BootTests
         FrameDriver.Run(2);
         TestGame.Wait(1f);
         Assert.Contains("NS STUDIO", Program.Screen());
+        UIAutoSaveWarningIcon warning = null;                    // 最後はオートセーブの注意とアイコン
+        Assert.True(FrameDriver.RunUntil(() => (warning = Object.FindObjectOfType<UIAutoSaveWarningIcon>()) != null, 600));
+        TestGame.Wait(0.5f);
+        Assert.Equal(1f, Prefab.Get<CanvasGroup>(warning, "m_canvasGroupIcon").alpha);
 
         // ロゴが終わるとタイトルへ
         Assert.True(FrameDriver.RunUntil(() => SceneManager.GetActiveScene().name == GameScenes.TitleScene, 600));
@@ -46,5 +50,11 @@ public class BootTests
         Assert.Contains("> UI_Title/m_canvasGroup/Button1/text: NEW GAME", screen);
         Assert.DoesNotContain("CONTINUE", screen);               // セーブがないのでコンティニューはない
         Assert.DoesNotContain("PRESS ANY KEY", screen);
+        Assert.Contains("UI_TitleSystemText", screen);
+
+        TestGame.Press("UIVertical", -1, 2);
+        TestGame.Press("UISubmit");                              // OPTIONS の間は隠れる
+        TestGame.Wait(0.5f);
+        Assert.DoesNotContain("UI_TitleSystemText", Program.Screen());
     }
 }

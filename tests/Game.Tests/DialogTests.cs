@@ -16,28 +16,19 @@ public class DialogTests
     }
 
     [Fact]
-    public void ConfirmAnswersYesNoHoldAndOkWhileHelpBarsFade()
+    public void ConfirmAnswersYesNoHoldAndOk()
     {
         TestGame.Boot();
-        var helpObj = Prefab.Object("Help");
-        helpObj.SetActive(false);
-        var help = Prefab.Add<UIPartsHelpParent>(helpObj);
-        helpObj.SetActive(true);
-        var helpGroup = Prefab.Get<CanvasGroup>(help, "m_canvasGroup");
-        helpGroup.alpha = 1f;
-
         Show(UIConfirm.ConfirmType.YesOrNo);
         string screen = Program.Screen();
         Assert.Contains("> UIManager(Clone)/UIConfirm/m_canvas/m_canvasGroup/Button0/text: NO", screen);
         Assert.Contains("Button1/text: YES", screen);
         Assert.DoesNotContain("OK", screen);
-        Assert.Equal(0f, helpGroup.alpha);                      // 確認中はヘルプを隠す
         TestGame.Press("UIHorizontal", -1);
         TestGame.Press("UISubmit");
         Assert.Equal(TemporaryData.ConfirmStatus.YES, Status);
         TestGame.Wait(0.5f);
         Assert.False(UIConfirm.Instance.IsShowing);
-        Assert.Equal(1f, helpGroup.alpha);
         Assert.DoesNotContain("YES", Program.Screen());
 
         Show(UIConfirm.ConfirmType.HoldYesOrNo);

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Host;
 using UnityEngine;
@@ -8,36 +7,6 @@ using static EventBuilder;
 // J34: effects — pooled play and stop by id, parent or tag.
 public class EffectTests
 {
-    // An effect prefab: a controller over one particle system lasting `duration` seconds (looping if 0).
-    static GameObject EffectPrefab(string name, float duration)
-    {
-        var root = Prefab.Object(name);
-        var controller = Prefab.Add<EffectController>(root);
-        var ps = Prefab.Array<ParticleSystem>(controller, "m_particles", 1)[0];
-        var main = ps.main;
-        main.duration = duration > 0f ? duration : 1f;
-        main.loop = duration <= 0f;
-        main.startLifetime = 0.5f;
-        return root.MakeAsset();
-    }
-
-    // The game's effect database and the manager's pool, as the system prefab holds them (before it is instantiated).
-    static void BootWithEffects(int poolSize, Action buildScene = null)
-    {
-        TestGame.Boot(() =>
-        {
-            GameScenes.SystemPrefab.GetComponent<GameData>().m_effectDB.effects = new[]
-            {
-                new Database_effect.EffectData { effectPrefab = EffectPrefab("Smoke", 1f) },
-                new Database_effect.EffectData { effectPrefab = EffectPrefab("Fire", 0f) },
-            };
-            var manager = GameScenes.SystemPrefab.GetComponent<EffectManager>();
-            Prefab.Set(manager, "m_effectPoolSize", poolSize);
-            Prefab.Set(manager, "m_preloadEffectAmount", 1);
-            buildScene?.Invoke();
-        });
-    }
-
     static EventCommand_PlayEffect PlayEffect(bool stop, int id, Transform target, string tag) => Command<EventCommand_PlayEffect>(c =>
     {
         c.controlType = stop; c.stopType = EventCommand_PlayEffect.EffectStopType.Tag; c.effectId = id;
@@ -51,14 +20,14 @@ public class EffectTests
     {
         NS_Event play = null, stop = null;
         Transform torch = null;
-        BootWithEffects(4, () =>
+        TestGame.Boot(() =>
         {
             torch = Prefab.Object("Torch").transform;
             torch.position = new Vector3(5f, 0f, 0f);
             play = Event("PlayEvent", PlayEffect(false, 1, torch, "torch"));
             stop = Event("StopEvent", PlayEffect(true, 1, null, "torch"));
         });
-        var preloaded = Pool[1];                    // 各エフェクト1つずつ先読みされている
+        var preloaded = Pool[1];                    // 各エフェクト1つずつ先読みされている(1 はループするエフェクト)
         Assert.False(preloaded.gameObject.activeSelf);
 
         play.ExecuteEventFromDirect(0);
@@ -80,7 +49,7 @@ public class EffectTests
     [Fact]
     public void PoolStopsByIdAndParentEndsFinishedEffectsAndReplacesTheOldest()
     {
-        BootWithEffects(3);
+        TestGame.Boot();
         var manager = EffectManager.Instance;
         var a = new GameObject("A").transform;
         var fire1 = manager.PlayEffect(1, Vector3.zero, Quaternion.identity, DataTable.TimeType.GameTime, a);
@@ -92,18 +61,18 @@ public class EffectTests
         manager.StopEffectById(1);
         Assert.False(fire2.IsPlaying);
 
-        var smoke = manager.PlayEffect(0, Vector3.zero, Quaternion.identity, DataTable.TimeType.RealTime);
+        var smoke = manager.PlayEffect(10, Vector3.zero, Quaternion.identity, DataTable.TimeType.RealTime);   // 一度きりの血
         TestGame.Wait(2f);
         Assert.False(smoke.IsPlaying);              // 粒子が尽きたら自動で戻る
         Assert.False(smoke.gameObject.activeSelf);
 
         // プールが埋まったら最も古いものを捨てて作り直す
         var playing = new List<EffectController>();
-        for (int i = 0; i < 3; i++) playing.Add(manager.PlayEffect(1, Vector3.zero, Quaternion.identity));
+        for (int i = 0; i < Pool.Length; i++) playing.Add(manager.PlayEffect(1, Vector3.zero, Quaternion.identity));
         var extra = manager.PlayEffect(1, Vector3.zero, Quaternion.identity);
         FrameDriver.Run(1);
         Assert.True(playing[0] == null);
-        Assert.Same(extra, Pool[2]);
+        Assert.Same(extra, Pool[Pool.Length - 1]);
         Assert.True(extra.IsPlaying && playing[2].IsPlaying);
         Assert.Empty(TestGame.Errors);
     }

@@ -13,18 +13,8 @@ public class SaveTests
     [Fact]
     public void AutoSaveSaveToASlotLoadItBackAndDeleteIt()
     {
-        string saves = TestGame.Boot(() =>
-        {
-            var warning = Prefab.Add<UIAutoSaveWarningIcon>(Prefab.Object("AutoSaveWarning"));
-            Prefab.Set(warning, "m_iconFadeTimeIn", 0.5f);
-            Prefab.Set(warning, "m_iconStayTime", 1f);
-            Prefab.Set(warning, "m_iconFadeTimeOut", 0.5f);
-        });
-        TestGame.Wait(0.4f);
-        Assert.InRange(Prefab.Get<CanvasGroup>(UnityEngine.Object.FindObjectOfType<UIAutoSaveWarningIcon>(), "m_canvasGroupIcon").alpha, 0.5f, 1f);
+        string saves = TestGame.Boot();
         SystemData.Instance.m_switches[21] = true;              // セーブのチュートリアルは表示済み
-        Prefab.Set(UISaveIcon.Instance, "m_iconFadeTimeIn", 0.2f);
-        Prefab.Set(UISaveIcon.Instance, "m_iconStayTime", 1f);
         PlayerData.Instance.m_variables_int[20] = 5;
         PlayerData.Instance.GetItem(3, 2);
 
@@ -41,10 +31,13 @@ public class SaveTests
         Assert.Contains("> UIManager(Clone)/UILoadSave/Canvas/Base/Slot1/label: SLOT 1", screen);
 
         TestGame.Press("UISubmit");
+        TestGame.Wait(0.5f);
+        Assert.DoesNotContain("ENTER SAVE", Program.Screen());  // 確認中は操作説明を隠す
         TestGame.Answer(UIConfirm.ConfirmType.YesOrNo, yes: true);
         TestGame.Answer(UIConfirm.ConfirmType.OK);               // 「セーブしました」
         Assert.True(File.Exists(Path.Combine(saves, "save0.sav")));
         Assert.Contains("Slot1/Exist/difficulty: Normal", Program.Screen());
+        Assert.Contains("ENTER SAVE", Program.Screen());
         TestGame.Press("UICancel");
         TestGame.Wait(0.5f);
         Assert.Equal(1f, Time.timeScale);

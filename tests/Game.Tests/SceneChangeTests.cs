@@ -32,6 +32,7 @@ public class SceneChangeTests
         Assert.True(FadeController.Instance.IsCovered());
         Assert.True(Prefab.Get<GameObject>(changer, "m_iconWhite").activeSelf);
         Assert.False(Prefab.Get<GameObject>(changer, "m_iconBlack").activeSelf);
+        Assert.True(FrameDriver.RunUntil(() => Prefab.Get<GameObject[]>(changer, "m_dotIconsWhite")[0].activeSelf, 60));   // 点が順に灯る
         var mixer = AudioManager.Instance.GetAudioMixer();
         Assert.True(mixer.GetFloat("SeVolume", out float se) && se == -80f);   // 効果音も絞られている
 

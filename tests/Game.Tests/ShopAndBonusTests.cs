@@ -56,6 +56,7 @@ public class ShopAndBonusTests
 
         Press("UICancel");
         Assert.False(Object.FindObjectOfType<UIShop>().IsShowing);
+        Assert.DoesNotContain("UI_Shop", Program.Screen());
         Assert.Equal(9969, ES3.Load<int[]>("variables", "system.sav")[10]);
         Assert.True(ES3.Load<bool[]>("switches", "system.sav")[70]);
         Assert.Empty(TestGame.Errors);
@@ -95,6 +96,12 @@ public class ShopAndBonusTests
         Assert.True(Hair(2).activeSelf);
         Assert.False(Hair(0).activeSelf);
         Assert.False(Hair(1).activeSelf);
+        var viewer = Prefab.Get<Transform>(UIBonusContents.Instance, "m_enemyParentTransform");
+        InputFeed.HoldAction("UINextTab", 1f, 0.5f);            // 回して寄る
+        InputFeed.HoldAction("UIZoom", 1f, 0.5f);
+        TestGame.Wait(0.5f);
+        Assert.NotEqual(Quaternion.identity, viewer.localRotation);
+        Assert.True(viewer.localPosition.z < -0.5f);
 
         Press("UICancel");
         Assert.False(UIBonusContents.Instance.IsShowing);

@@ -112,6 +112,7 @@ public class TitleTests
         Assert.Contains("> UI_NewGame/m_canvas/m_canvasGroup/Difficulty/m_buttonText: NORMAL", Program.Screen());
         TestGame.Press("UIHorizontal");
         Assert.Contains("Difficulty/m_buttonText: HARD", Program.Screen());
+        Assert.False(GameObject.Find("ButterflyKey").GetComponent<NsButton>().IsInteractable());   // 未解放の特典は暗く押せない
         Down(1);                                                 // 未解放の特典は飛ばす
         Assert.Contains("> UI_NewGame/m_canvas/m_canvasGroup/GameStart/m_buttonText: START", Program.Screen());
         TestGame.Press("UISubmit");
@@ -130,6 +131,11 @@ public class TitleTests
             SystemData.Instance.m_switches[31] = true;
             SystemData.Instance.m_switches[GameScenes.ExtraSwitch] = true;
         });
+        TestGame.Press("UISubmit");
+        TestGame.Wait(0.5f);
+        TestGame.Press("UICancel");
+        TestGame.Wait(0.5f);
+        Assert.DoesNotContain("UI_NewGame", Program.Screen());   // 閉じると説明文も消える
         TestGame.Press("UISubmit");
         TestGame.Wait(0.5f);
         TestGame.Press("UIHorizontal", -1);
