@@ -463,7 +463,7 @@ public partial class AIEnemy : MonoBehaviour
     // アニメ関連：ジャンプ開始アニメの終了を受信
     public void AniJumpStart()
     {
-        TinyFsmEvent e = TinyFsmEvent.CreateUserEvent((int)EventId.ANI_JUMP_START);
+        TinyFsmEvent e = TinyFsmEvent.CreateUserEvent(106);
         m_fsmBehavior.Dispatch(e);
     }
 
