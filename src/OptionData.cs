@@ -458,11 +458,11 @@ public class OptionData : SingletonMonoBehaviour<OptionData>
 				}
 			}
 
-			m_muteLisencedMusic = ENABLE_MUTE_LICENCED_MUSIC;
 			SaveOptionData();
 			SaveKeyBindData();
 		}
 
+		m_muteLisencedMusic = ENABLE_MUTE_LICENCED_MUSIC;
 		ApplyOptionData();
 	}
 

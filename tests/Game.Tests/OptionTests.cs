@@ -53,7 +53,6 @@ public class OptionTests
         OptionData option = OptionData.Instance;
         option.m_textLanguage = OptionData.Languages.JAPANESE;
         option.m_cameraFieldOfView = OptionData.CameraFovType.FOV_90;
-        option.m_muteLisencedMusic = true;
         option.m_fpsLimit = OptionData.FpsLimit.FPS_120;
         option.SaveOptionData();
 
@@ -62,13 +61,11 @@ public class OptionTests
         Assert.Equal(OptionData.Languages.JAPANESE, option.m_textLanguage);
         Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
         Assert.Equal(OptionData.CameraFovType.FOV_90, option.m_cameraFieldOfView);
-        Assert.True(option.m_muteLisencedMusic);
         Assert.Equal(120, Application.targetFrameRate);
 
         ES3.DeleteKey("master_option_nasus", "option.sav");    // 改ざん・破損
         TestGame.Restart(saves);
         Assert.Equal(OptionData.CameraFovType.FOV_80, OptionData.Instance.m_cameraFieldOfView);
-        Assert.False(OptionData.Instance.m_muteLisencedMusic);
         Assert.True(ES3.KeyExists("master_option_nasus", "option.sav"));
         Assert.Empty(TestGame.Errors);
     }
