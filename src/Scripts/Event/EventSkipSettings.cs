@@ -27,17 +27,12 @@ public class EventSkipSettings : MonoBehaviour
     [Header("タイムライン")]
     public PlayableDirector m_playableDirector;
 
-    // 有効時に呼ばれる処理（システムUIより先に有効になった場合はStartで渡す）
+    // 有効時に呼ばれる処理
     private void OnEnable()
     {
         if (SingletonMonoBehaviour<UIPause>.Instance)
         {
             SingletonMonoBehaviour<UIPause>.Instance.SetEventSkipSettings(this);
         }
-    }
-
-    private void Start()
-    {
-        OnEnable();
     }
 }
