@@ -28,7 +28,6 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
     // AudioSourceの優先度（AudioSource.priorityの値）
     public enum AudioSourcePriorityType
     {
-        High = 64,
         Medium = 128,
         Low = 192,
     }

@@ -66,12 +66,7 @@ namespace DataTable
     /// </summary>
     public enum FootstepType
     {
-        Soil,       // 土
-        Grass,      // 草
-        Wood,       // 木
-        Concrete,   // コンクリート
-        Gravel,     // 砂利
-        Water,      // 水
+        Grass = 1,  // 草
     }
 
     /// <summary>

@@ -77,13 +77,10 @@ public class TinyFsmBehavior : MonoBehaviour
 {
 	public class Description
 	{
-		public MonoBehaviour m_owner;
-
 		public TinyFsmState m_initState;
 
 		public Description(MonoBehaviour owner)
 		{
-			m_owner = owner;
 		}
 	}
 

@@ -7,11 +7,8 @@ namespace PriorityAtributes
     /// </summary>
     public class DraggableAttribute : PropertyAttribute
     {
-        public readonly string operation;
-
         public DraggableAttribute(string operation)
         {
-            this.operation = operation;
         }
     }
 }

@@ -6,10 +6,7 @@ using System;
 [AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
 public class InspectorTooltipAttribute : Attribute
 {
-    public readonly string tooltip;
-
     public InspectorTooltipAttribute(string tooltip)
     {
-        this.tooltip = tooltip;
     }
 }
