@@ -13,8 +13,12 @@ public class TitleTests
     public void CreditsOpenAndCloseThenQuitSavesAndQuits()
     {
         TestGame.Title();
-        Down(5);
-        TestGame.Press("UISubmit");
+        Down(3);
+        InputFeed.PressKey(KeyCode.DownArrow);                   // キーも UI マップを通る
+        FrameDriver.Run(2);
+        InputFeed.PressKey(KeyCode.S);
+        FrameDriver.Run(2);
+        InputFeed.PressKey(KeyCode.Return);
         TestGame.Wait(0.5f);
         Assert.Contains("UI_Credits/m_canvas/m_canvasGroup/text: STAFF", Program.Screen());
         var scroll = Prefab.Get<UnityEngine.UI.Scrollbar>(Object.FindObjectOfType<UICredits>(), "m_scrollBar");
@@ -90,6 +94,9 @@ public class TitleTests
         var canvas = Prefab.Get<GameObject>(face, "m_canvas");
         Assert.True(FrameDriver.RunUntil(() => canvas.activeSelf, 600));
         TestGame.Wait(5f);
+        string selected = TestGame.Selected();
+        Down(1);
+        Assert.Equal(selected, TestGame.Selected());             // 演出中はカーソルも動かない
         InputFeed.HoldAction("UICancel", 1f, 0.1f);
         FrameDriver.Step();
         Assert.False(NsInputManager.Instance.GetButton("UICancel"));   // 演出中は操作できない

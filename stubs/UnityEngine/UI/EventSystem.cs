@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.EventSystems (uGUI): the EventSystem keeps the selected object and sends
 // select/deselect/move/submit/cancel events to the components of a GameObject that implement the handler interfaces.
-// StandaloneInputModule reads the contract's InputFeed actions (as Rewired's input module reads Rewired actions).
+// StandaloneInputModule reads the UI actions from Rewired's player 0 (as Rewired's input module does), so its maps decide.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -217,8 +217,8 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    // Unity's StandaloneInputModule, reading the InputFeed actions by name (Rewired's UI input module uses the game's
-    // UI actions, hence these defaults). Keyboard/mouse pointer events are not simulated.
+    // Unity's StandaloneInputModule, reading the actions by name from Rewired's player 0 (Rewired's UI input module uses
+    // the game's UI actions, hence these defaults). Keyboard/mouse pointer events are not simulated.
     public class StandaloneInputModule : BaseInputModule
     {
         [SerializeField] private string m_HorizontalAxis = "UIHorizontal";
@@ -241,12 +241,13 @@ namespace UnityEngine.EventSystems
 
         private static bool ButtonDown(string action)
         {
-            return !string.IsNullOrEmpty(action) && InputFeed.GetAction(action) != 0f && InputFeed.GetPreviousAction(action) == 0f;
+            Rewired.Player player = Rewired.ReInput.players.GetPlayer(0);
+            return !string.IsNullOrEmpty(action) && (player.GetButtonDown(action) || player.GetNegativeButtonDown(action));
         }
 
         private static float Axis(string action)
         {
-            return string.IsNullOrEmpty(action) ? 0f : InputFeed.GetAction(action);
+            return string.IsNullOrEmpty(action) ? 0f : Rewired.ReInput.players.GetPlayer(0).GetAxis(action);
         }
 
         public override void ActivateModule()
