@@ -62,7 +62,7 @@ public class EventPresentationTests
             Cmd<EventCommand_SetActive>(root, c => c.targetObject = wall);
             Cmd<EventCommand_SendMessage>(root, c => { c.targetObject = box; c.message = "OnSignal"; c.valueType = EventCommand_SendMessage.SendMessageValueType.VT_Switch; c.paramId = 30; });
             Cmd<EventCommand_TimelineControl>(root, c => { c.playableDirectorObj = director.gameObject; c.waitComplete = true; });
-            Cmd<EventCommand_MoveNpc>(root, c => { c.owner = npc; c.targetType = EventCommand_MoveNpc.TargetType.World; c.targetPosition = new Vector3(3f, 0f, 0f); c.moveSpeed = 4f; c.rotateSpeed = 10f; c.acceleration = 100f; });
+            Cmd<EventCommand_MoveNpc>(root, c => { c.owner = npc; c.targetType = EventCommand_MoveNpc.TargetType.World; c.targetPosition = new Vector3(3f, 0f, 0f); c.moveSpeed = 4f; c.rotateSpeed = 10f; c.acceleration = 100f; c.waitComplete = true; });
             Cmd<EventCommand_ChangeLookAtIK>(root, c => { c.owner = npc; c.target = box.transform; });
             Cmd<EventCommand_RememberAndRestore>(root, c => { c.type = EventCommand_RememberAndRestore.OperationType.LookAtTarget; c.targetNpc = npc; });
             Cmd<EventCommand_ChangeLookAtIK>(root, c => c.owner = npc);    // 注視をやめて、覚えた注視先に戻す

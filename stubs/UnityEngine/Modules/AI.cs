@@ -114,7 +114,7 @@ namespace UnityEngine.AI
         public bool SetDestination(Vector3 target)
         {
             m_Destination = target;
-            m_HasPath = true;
+            m_HasPath |= target != SimPos;   // sent where it stands after arriving: still no path
             return true;
         }
 
@@ -181,7 +181,15 @@ namespace UnityEngine.AI
             Vector3 toTarget = m_Destination - pos;
             float dist = toTarget.magnitude;
             float stopAt = Math.Max(stoppingDistance, 0f);
-            if (dist <= stopAt || dist < 1E-04f) return;
+            if (dist < 1E-04f)
+            {
+                // Arrived: on the destination exactly, and the path is done.
+                SimPos = m_Destination;
+                if (updatePosition) transform.position = m_Destination;
+                m_HasPath = false;
+                return;
+            }
+            if (dist <= stopAt) return;
 
             float step = Math.Min(speed * dt, dist - stopAt);
             Vector3 dir = toTarget / dist;
