@@ -218,6 +218,14 @@ public class EnemyTests
         PlayerData.Instance.m_switches[526] = true;
         TestGame.Wait(0.1f);
         Assert.False(Is(AIEnemyBoss.EState.PILE_COMPLETE_ROAR));
+
+        // 縄を引かれると後退し、放されると戻る
+        PlayerData.Instance.m_switches[543] = true;
+        Assert.True(FrameDriver.RunUntil(() => Is(AIEnemyBoss.EState.HANG_ROPE_BACK_STEP), 300));
+        TestGame.Wait(3f);
+        PlayerData.Instance.m_switches[543] = false;
+        TestGame.Wait(0.1f);
+        Assert.False(Is(AIEnemyBoss.EState.HANG_ROPE_BACK_STEP));
         Assert.Empty(TestGame.Errors);
     }
 
@@ -234,6 +242,7 @@ public class EnemyTests
         // アニメーションカーブが動かすパラメータ
         boss.GetComponent<Animator>().SetFloat("SpeedRatio", 1f);
         boss.GetComponent<Animator>().SetFloat("RotateRatio", 1f);
+        boss.GetComponent<Animator>().SetStateTag("IdleBattle", "Idle");     // 待機ステートのタグ
         return ai;
     }
 

@@ -1,9 +1,9 @@
 // Stand-in for Unity's animation module (UnityEngine.Animator, AnimatorStateInfo, AnimatorTransitionInfo, enums):
 // no animation data; the Animator keeps its parameters and the current state per layer, and the state's time advances
 // once a frame (Time.deltaTime * speed; each state lasts 1 s unless told otherwise with the stand-in SetStateLength).
-// Play/CrossFade switch state at once. A state's tag is its name. Stand-in AddExitTransition lets a test give a state
-// the controller's exit transition (to another state, with Unity's "user name"), which IsInTransition and
-// GetAnimatorTransitionInfo(...).IsUserName then report while it runs.
+// Play/CrossFade switch state at once. A state's tag is its name unless the stand-in SetStateTag gives it one.
+// Stand-in AddExitTransition lets a test give a state the controller's exit transition (to another state, with Unity's
+// "user name"), which IsInTransition and GetAnimatorTransitionInfo(...).IsUserName then report while it runs.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -82,6 +82,7 @@ namespace UnityEngine
         readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
         readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         readonly Dictionary<string, float> m_Lengths = new Dictionary<string, float>();
+        readonly Dictionary<string, string> m_Tags = new Dictionary<string, string>();
         readonly List<ExitTransition> m_Exits = new List<ExitTransition>();
 
         public float speed { get; set; } = 1f;
@@ -115,6 +116,7 @@ namespace UnityEngine
 
         // ---- stand-in only ----
         public void SetStateLength(string stateName, float seconds) => m_Lengths[stateName] = seconds;
+        public void SetStateTag(string stateName, string tag) => m_Tags[stateName] = tag;
         public void AddExitTransition(string fromState, string toState, string userName = "", float exitTime = 1f, float duration = 0.25f)
         {
             StringToHash(userName);
@@ -205,7 +207,7 @@ namespace UnityEngine
             {
                 m_ShortHash = StringToHash(state),
                 m_FullHash = StringToHash(LayerName(layerIndex < 0 ? 0 : layerIndex) + "." + state),
-                m_TagHash = StringToHash(state),
+                m_TagHash = StringToHash(m_Tags.TryGetValue(state, out string tag) ? tag : state),
                 m_NormalizedTime = time / len,
                 m_Length = len,
                 m_Speed = 1f,
