@@ -4,10 +4,21 @@ using UnityEngine;
 public class AudioPlayer : MonoBehaviour
 {
 	private float m_volumeRate = 1.0f;
+	private AudioSource[] m_sources;	// 持ち主の音
+	private float[] m_volumes;			// 補正前の音量
 
 	// 音量補正の設定
 	public void SetVolumeRate(float rate)
 	{
 		m_volumeRate = rate;
+		if (m_sources == null)
+		{
+			m_sources = GetComponents<AudioSource>();
+			m_volumes = System.Array.ConvertAll(m_sources, s => s.volume);
+		}
+		for (int i = 0; i < m_sources.Length; i++)
+		{
+			m_sources[i].volume = m_volumes[i] * m_volumeRate;
+		}
 	}
 }

@@ -210,6 +210,16 @@ public class EnemyTests
         TestGame.Wait(1f);
         Assert.False(pile.gameObject.activeSelf);
 
+        // 縄を引かれると後退し(音を消す)、放されると向かってくる
+        PlayerData.Instance.m_switches[543] = true;
+        Assert.True(FrameDriver.RunUntil(() => Is(AIEnemyBoss.EState.HANG_ROPE_BACK_STEP), 300));
+        Assert.Equal(0f, boss.GetComponent<AudioSource>().volume);
+        TestGame.Wait(3f);
+        PlayerData.Instance.m_switches[543] = false;
+        TestGame.Wait(0.1f);
+        Assert.True(Is(AIEnemyBoss.EState.WALK_FRONT));
+        Assert.Equal(1f, boss.GetComponent<AudioSource>().volume);
+
         // 全ての杭が壊れると後退して咆哮、終わると再び向かってくる
         PlayerData.Instance.m_switches[474] = true;
         Assert.True(FrameDriver.RunUntil(() => Is(AIEnemyBoss.EState.PILE_COMPLETE_BACK_STEP), 300));
@@ -218,14 +228,6 @@ public class EnemyTests
         PlayerData.Instance.m_switches[526] = true;
         TestGame.Wait(0.1f);
         Assert.False(Is(AIEnemyBoss.EState.PILE_COMPLETE_ROAR));
-
-        // 縄を引かれると後退し、放されると戻る
-        PlayerData.Instance.m_switches[543] = true;
-        Assert.True(FrameDriver.RunUntil(() => Is(AIEnemyBoss.EState.HANG_ROPE_BACK_STEP), 300));
-        TestGame.Wait(3f);
-        PlayerData.Instance.m_switches[543] = false;
-        TestGame.Wait(0.1f);
-        Assert.False(Is(AIEnemyBoss.EState.HANG_ROPE_BACK_STEP));
         Assert.Empty(TestGame.Errors);
     }
 
@@ -233,6 +235,7 @@ public class EnemyTests
     static AIEnemyBoss Boss(Vector3 position, out HangRopeController rope)
     {
         var boss = Body("Boss", position, out var triggers);
+        boss.AddComponent<AudioSource>();                                   // ボス自身の音
         rope = Prefab.Add<HangRopeController>(Prefab.Object("HangRope"));
         var ai = Prefab.Add<AIEnemyBoss>(boss);
         Common(ai, triggers);
