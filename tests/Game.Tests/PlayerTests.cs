@@ -33,8 +33,11 @@ public class PlayerTests
         Assert.Equal(Move.RUN, player.GetGroundMoveState());
         Assert.True(player.transform.position.z - walked > walked);     // 走りは歩きより速い
         Assert.True(PlayerData.Instance.m_stamina < GameData.Instance.m_maxStamina);
+        OptionData.Instance.m_cameraShakeStrength = 5;                  // カメラの揺れを弱めても
+        OptionData.Instance.ApplyOptionData();
         Hold(0.5f, "Crouch");
         Assert.True(player.IsCrouch());
+        Assert.Equal(0.8f, player.transform.Find("graphic/Head").localPosition.y, 3);   // しゃがんだ頭の高さはそのまま
         Assert.Equal(Move.CROUCH_IDLE, player.GetGroundMoveState());
         TestGame.Wait(0.5f);
         Assert.False(player.IsCrouch());

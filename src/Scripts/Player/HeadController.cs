@@ -1,3 +1,4 @@
+using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
@@ -9,14 +10,16 @@ public class HeadController : MonoBehaviour
     private const float DEFAULT_CAMERA_SHAKE_STRENGTH = 10.0f;   // オプションの揺れの強さ(この値で等倍)
 
     private Transform m_transform;
-    private Vector3 m_initLocalPosition;
+    private Vector3 m_restLocalPosition;    // アニメーション抜きの位置(PlayerControl が置いた位置)
+    private Vector3 m_rawLocalPosition;     // 倍率をかける前の位置
+    private Vector3 m_setLocalPosition;     // 前のフレームにこの制御が置いた位置
     private float m_shakeRate = 1.0f;       // 揺れの倍率
     private Transform m_deadHead;           // 死亡時に追従する頭
 
     private void Awake()
     {
         m_transform = transform;
-        m_initLocalPosition = m_transform.localPosition;
+        m_restLocalPosition = m_rawLocalPosition = m_setLocalPosition = m_transform.localPosition;
         UpdateCameraShakeStrength();
     }
 
@@ -29,12 +32,19 @@ public class HeadController : MonoBehaviour
             return;
         }
 
-        // アニメーションによる揺れを倍率で調整(等倍なら何もしない)
-        if (Mathf.Approximately(m_shakeRate, 1.0f))
+        // アニメーションによる揺れを倍率で調整。誰も動かしていないか Tween 中なら PlayerControl の位置なのでそのまま
+        Vector3 position = m_transform.localPosition;
+        bool moved = position != m_setLocalPosition;
+        if (moved)
         {
-            return;
+            m_rawLocalPosition = position;
         }
-        m_transform.localPosition = m_initLocalPosition + (m_transform.localPosition - m_initLocalPosition) * m_shakeRate;
+        if (!moved || DOTween.IsTweening(m_transform))
+        {
+            m_restLocalPosition = m_rawLocalPosition;
+        }
+        m_setLocalPosition = m_restLocalPosition + (m_rawLocalPosition - m_restLocalPosition) * m_shakeRate;
+        m_transform.localPosition = m_setLocalPosition;
     }
 
     /// <summary>
