@@ -9,10 +9,6 @@ namespace Cinemachine
 {
     public interface ICinemachineCamera
     {
-        string Name { get; }
-        int Priority { get; set; }
-        GameObject VirtualCameraGameObject { get; }
-        bool IsValid { get; }
     }
 
     [System.Serializable]
@@ -35,20 +31,10 @@ namespace Cinemachine
         [System.Serializable]
         public struct TransitionParams
         {
-            public bool m_InheritPosition;
             public CinemachineBrain.VcamActivatedEvent m_OnCameraLive;
         }
 
         public int m_Priority = 10;
-        public Transform m_Follow;
-        public Transform m_LookAt;
-
-        public string Name { get { return name; } }
-        public int Priority { get { return m_Priority; } set { m_Priority = value; } }
-        public GameObject VirtualCameraGameObject { get { return this != null ? gameObject : null; } }
-        public bool IsValid { get { return this != null; } }
-        public Transform Follow { get { return m_Follow; } set { m_Follow = value; } }
-        public Transform LookAt { get { return m_LookAt; } set { m_LookAt = value; } }
 
         internal abstract void RaiseCameraLive(ICinemachineCamera incoming, ICinemachineCamera outgoing);
         internal abstract LensSettings Lens { get; }
@@ -77,7 +63,6 @@ namespace Cinemachine
 
     public abstract class CinemachineComponentBase : MonoBehaviour
     {
-        public CinemachineVirtualCameraBase VirtualCamera { get { return GetComponentInParent<CinemachineVirtualCameraBase>(); } }
     }
 
     public class CinemachineBasicMultiChannelPerlin : CinemachineComponentBase
@@ -106,8 +91,6 @@ namespace Cinemachine
         public VcamActivatedEvent m_CameraActivatedEvent = new VcamActivatedEvent();
 
         private CinemachineVirtualCameraBase m_active;
-
-        public ICinemachineCamera ActiveVirtualCamera { get { return m_active != null ? m_active : null; } }
 
         // Cuts only in the stand-in.
         public bool IsBlending { get { return false; } }

@@ -22,12 +22,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
-        {
-            if (t != null && t.active && t.sequenceParent == null) { t.SetLoops(loops); t.loopType = loopType; }
-            return t;
-        }
-
         public static T SetId<T>(this T t, object id) where T : Tween
         {
             if (t != null && t.active) t.id = id;

@@ -9,9 +9,6 @@ using ES3Internal;
 public static class ES3
 {
     public enum Location { File = 0, Cache = 4 }
-
-    // ---- Save ----
-    public static void Save<T>(string key, T value) => Save(key, value, new ES3Settings());
     public static void Save<T>(string key, T value, string filePath) => Save(key, value, new ES3Settings(filePath));
     public static void Save<T>(string key, T value, string filePath, ES3Settings settings) => Save(key, value, Settings(filePath, settings));
 
@@ -22,11 +19,7 @@ public static class ES3
         file.Set(key, value, typeof(T));
         if (settings.location != Location.Cache) file.Write();
     }
-
-    // ---- Load ----
-    public static T Load<T>(string key) => Load<T>(key, new ES3Settings());
     public static T Load<T>(string key, string filePath) => Load<T>(key, new ES3Settings(filePath));
-    public static T Load<T>(string key, string filePath, ES3Settings settings) => Load<T>(key, Settings(filePath, settings));
 
     public static T Load<T>(string key, ES3Settings settings)
     {
@@ -35,21 +28,7 @@ public static class ES3
         if (!file.Has(key)) throw new KeyNotFoundException("Key \"" + key + "\" was not found in file \"" + settings.FullPath + "\".");
         return file.Get<T>(key);
     }
-
-    public static T Load<T>(string key, string filePath, T defaultValue) => Load(key, defaultValue, new ES3Settings(filePath));
-    public static T Load<T>(string key, string filePath, T defaultValue, ES3Settings settings) => Load(key, defaultValue, Settings(filePath, settings));
-
-    public static T Load<T>(string key, T defaultValue, ES3Settings settings)
-    {
-        ES3File file = ES3File.Read(settings);
-        if (file == null || !file.Has(key)) return defaultValue;
-        return file.Get<T>(key);
-    }
-
-    // ---- queries and deletion ----
-    public static bool KeyExists(string key) => KeyExists(key, new ES3Settings());
     public static bool KeyExists(string key, string filePath) => KeyExists(key, new ES3Settings(filePath));
-    public static bool KeyExists(string key, string filePath, ES3Settings settings) => KeyExists(key, Settings(filePath, settings));
 
     public static bool KeyExists(string key, ES3Settings settings)
     {
@@ -72,8 +51,6 @@ public static class ES3
         if (settings.location == Location.Cache) ES3File.Uncache(settings.FullPath);
         else if (File.Exists(settings.FullPath)) File.Delete(settings.FullPath);
     }
-
-    public static void DeleteKey(string key) => DeleteKey(key, new ES3Settings());
     public static void DeleteKey(string key, string filePath) => DeleteKey(key, new ES3Settings(filePath));
 
     public static void DeleteKey(string key, ES3Settings settings)

@@ -20,8 +20,6 @@ namespace RootMotion.FinalIK
         public float clampWeight = 0.5f;
         public float clampWeightHead = 0.5f;
         public float clampWeightEyes = 0.5f;
-
-        public void SetLookAtWeight(float weight) { IKPositionWeight = Mathf.Clamp01(weight); }
     }
 
     [System.Serializable]
@@ -31,7 +29,6 @@ namespace RootMotion.FinalIK
         public float positionWeight;
         public float rotationWeight;
         public float maintainRelativePositionWeight;
-        public Vector3 position;
         public Quaternion rotation = Quaternion.identity;
     }
 

@@ -59,7 +59,6 @@ namespace UnityEngine.Rendering.HighDefinition
 
         // HDRP exposes these as plain floats over its parameters.
         public float nearMaxBlur { get { return m_NearMaxBlur.value; } set { m_NearMaxBlur.value = value; } }
-        public float farMaxBlur { get { return m_FarMaxBlur.value; } set { m_FarMaxBlur.value = value; } }
     }
 
     public enum ShadowUpdateMode { EveryFrame = 0, OnEnable = 1, OnDemand = 2 }
@@ -75,8 +74,6 @@ namespace UnityEngine.Rendering.HighDefinition
         private int m_shadowResolutionLevel = (int)ScalableSettingLevel.Medium;
         private bool m_shadowsEnabled;
         private int m_shadowMapRequests;
-
-        public int StandInShadowResolutionLevel { get { return m_shadowResolutionLevel; } }
         public bool StandInShadowsEnabled { get { return m_shadowsEnabled; } }
         public int StandInShadowMapRequests { get { return m_shadowMapRequests; } }
 

@@ -22,12 +22,6 @@ namespace UnityEngine.Rendering
             remove { s_beginFrame -= value; }
         }
 
-        public static event Action<ScriptableRenderContext, Camera> beginCameraRendering
-        {
-            add { Hook(); s_beginCamera += value; }
-            remove { s_beginCamera -= value; }
-        }
-
         // Renders one stand-in frame: raises the events for the enabled cameras, the way HDRP does each frame.
         private static void Hook()
         {
@@ -63,9 +57,5 @@ namespace UnityEngine.Rendering
             s_scaler = scaler;
             s_policy = scalerType;
         }
-
-        // Stand-in only: the scaler's current answer (1 when none is set) and how to read it.
-        public static float StandInCurrentScale { get { return s_scaler != null ? s_scaler() : 1f; } }
-        public static DynamicResScalePolicyType StandInPolicy { get { return s_policy; } }
     }
 }

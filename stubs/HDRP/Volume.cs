@@ -57,11 +57,6 @@ namespace UnityEngine.Rendering
             return false;
         }
 
-        public void Remove<T>() where T : VolumeComponent
-        {
-            components.RemoveAll(c => c is T);
-        }
-
         public bool TryGet<T>(out T component) where T : VolumeComponent
         {
             foreach (VolumeComponent c in components)
@@ -76,8 +71,6 @@ namespace UnityEngine.Rendering
     public class Volume : MonoBehaviour
     {
         public bool isGlobal = true;
-        public float priority;
-        public float blendDistance;
         [Range(0f, 1f)] public float weight = 1f;
         public VolumeProfile sharedProfile;
 
@@ -97,7 +90,5 @@ namespace UnityEngine.Rendering
             }
             set { m_InternalProfile = value; }
         }
-
-        public bool HasInstantiatedProfile() { return m_InternalProfile != null; }
     }
 }

@@ -15,8 +15,6 @@ namespace UnityEngine.Rendering
     {
         protected T m_Value;
 
-        public VolumeParameter() : this(default(T), false) { }
-
         protected VolumeParameter(T value, bool overrideState)
         {
             m_Value = value;
@@ -24,14 +22,6 @@ namespace UnityEngine.Rendering
         }
 
         public virtual T value { get { return m_Value; } set { m_Value = value; } }
-
-        public void Override(T x)
-        {
-            overrideState = true;
-            value = x;
-        }
-
-        public static implicit operator T(VolumeParameter<T> prop) { return prop.m_Value; }
 
         public override string ToString() { return string.Format("{0} ({1})", value, overrideState); }
     }
@@ -95,12 +85,6 @@ namespace UnityEngine.Rendering
         }
 
         public override float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, min, max); } }
-    }
-
-    [System.Serializable]
-    public class Vector2Parameter : VolumeParameter<Vector2>
-    {
-        public Vector2Parameter(Vector2 value, bool overrideState = false) : base(value, overrideState) { }
     }
 
     [System.Serializable]

@@ -4,7 +4,6 @@ using UnityEngine;
 
 public class PSMeshRendererUpdater : MonoBehaviour
 {
-    public GameObject MeshObject;
     public float FadeTime = 1.5f;
     public bool IsActive = true;
 }

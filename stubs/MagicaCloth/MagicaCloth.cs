@@ -10,8 +10,6 @@ namespace MagicaCloth
 
         [SerializeField] private TeamUpdateMode updateMode = TeamUpdateMode.Normal;
 
-        public TeamUpdateMode UpdateMode { get { return updateMode; } }
-
         public void SetUpdateMode(TeamUpdateMode mode) { updateMode = mode; }
     }
 

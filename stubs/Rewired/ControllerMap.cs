@@ -12,14 +12,12 @@ namespace Rewired
     {
         public int id { get; }
         public string name { get; }
-        public InputActionType type { get; }
         public int categoryId { get; }
 
-        internal InputAction(int id, string name, InputActionType type, int categoryId)
+        internal InputAction(int id, string name, int categoryId)
         {
             this.id = id;
             this.name = name;
-            this.type = type;
             this.categoryId = categoryId;
         }
     }
@@ -88,12 +86,7 @@ namespace Rewired
 
     public class ControllerMap
     {
-        static int s_nextId;
-        internal static void ResetIds() { s_nextId = 0; }
-
         readonly List<ActionElementMap> m_maps = new List<ActionElementMap>();
-
-        public int id { get; }
         public int categoryId { get; }
         public int layoutId { get; }
         public int controllerId { get; internal set; }
@@ -103,7 +96,6 @@ namespace Rewired
 
         internal ControllerMap(ControllerType type, int controllerId, int categoryId, int layoutId, Guid hardwareGuid)
         {
-            id = s_nextId++;
             controllerType = type;
             this.controllerId = controllerId;
             this.categoryId = categoryId;

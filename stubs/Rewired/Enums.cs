@@ -1,4 +1,4 @@
-// Stand-in for Rewired's enums and small value types (ControllerType, AxisRange, Pole, InputActionType, ControllerElementType, ControllerPollingInfo).
+// Stand-in for Rewired's enums and small value types (ControllerType, AxisRange, Pole ControllerElementType, ControllerPollingInfo).
 namespace Rewired
 {
     public enum ControllerType { Keyboard = 0, Mouse = 1, Joystick = 2, Custom = 20 }
@@ -7,7 +7,6 @@ namespace Rewired
 
     public enum Pole { Positive = 0, Negative = 1 }
 
-    public enum InputActionType { Axis = 0, Button = 1 }
 
     public enum ControllerElementType { Axis = 0, Button = 1 }
 
@@ -23,13 +22,11 @@ namespace Rewired
 
     public class ControllerStatusChangedEventArgs : System.EventArgs
     {
-        public string name { get; }
         public int controllerId { get; }
         public ControllerType controllerType { get; }
 
         public ControllerStatusChangedEventArgs(string name, int controllerId, ControllerType controllerType)
         {
-            this.name = name;
             this.controllerId = controllerId;
             this.controllerType = controllerType;
         }

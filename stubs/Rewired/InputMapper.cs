@@ -36,8 +36,7 @@ namespace Rewired
 
         public class StoppedEventData
         {
-            public InputMapper inputMapper { get; }
-            internal StoppedEventData(InputMapper mapper) { inputMapper = mapper; }
+            internal StoppedEventData() { }
         }
 
         public Options options { get; set; } = new Options();
@@ -68,7 +67,7 @@ namespace Rewired
             if (status != Status.Listening) return;
             status = Status.Idle;
             s_listening.Remove(this);
-            StoppedEvent?.Invoke(new StoppedEventData(this));
+            StoppedEvent?.Invoke(new StoppedEventData());
         }
 
         internal static void UpdateAll()

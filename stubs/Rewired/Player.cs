@@ -14,7 +14,6 @@ namespace Rewired
         internal const float LongPressTime = 1.0f;      // a press held at least this long is "long"
 
         public int id { get; }
-        public string name { get; }
         public ControllerHelper controllers { get; }
 
         readonly List<ControllerMap> m_maps = new List<ControllerMap>();
@@ -30,7 +29,6 @@ namespace Rewired
         internal Player(int id, string name)
         {
             this.id = id;
-            this.name = name;
             controllers = new ControllerHelper(this);
             m_maps.AddRange(RewiredSetup.DefaultMaps(ControllerType.Keyboard, 0, Guid.Empty));
             m_maps.AddRange(RewiredSetup.DefaultMaps(ControllerType.Mouse, 0, Guid.Empty));

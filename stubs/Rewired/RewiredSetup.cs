@@ -17,40 +17,40 @@ namespace Rewired
         static InputAction[] BuildActions()
         {
             var list = new List<InputAction>();
-            void Add(string name, InputActionType type, int category)
+            void Add(string name, int category)
             {
-                list.Add(new InputAction(list.Count, name, type, category));
+                list.Add(new InputAction(list.Count, name, category));
             }
-            Add("MoveHorizontal", InputActionType.Axis, 0);
-            Add("MoveVertical", InputActionType.Axis, 0);
-            Add("CameraHorizontal", InputActionType.Axis, 0);
-            Add("CameraVertical", InputActionType.Axis, 0);
-            Add("Action", InputActionType.Button, 0);
-            Add("Run", InputActionType.Button, 0);
-            Add("Crouch", InputActionType.Button, 0);
-            Add("FlashLight", InputActionType.Button, 0);
-            Add("Menu", InputActionType.Button, 0);
-            Add("Map", InputActionType.Button, 0);
-            Add("File", InputActionType.Button, 0);
-            Add("Pause", InputActionType.Button, 0);
-            Add("Recovery", InputActionType.Button, 0);
-            Add("LookBack", InputActionType.Button, 0);
-            Add("LeanLeft", InputActionType.Button, 0);
-            Add("LeanRight", InputActionType.Button, 0);
-            Add("Focus", InputActionType.Button, 0);
-            Add("UIHorizontal", InputActionType.Axis, 1);
-            Add("UIVertical", InputActionType.Axis, 1);
-            Add("UIZoom", InputActionType.Axis, 1);
-            Add("UISubmit", InputActionType.Button, 1);
-            Add("UICancel", InputActionType.Button, 1);
-            Add("UIClick", InputActionType.Button, 1);
-            Add("UIApply", InputActionType.Button, 1);
-            Add("UIDefault", InputActionType.Button, 1);
-            Add("UIPrevTab", InputActionType.Button, 1);
-            Add("UINextTab", InputActionType.Button, 1);
-            Add("UISub", InputActionType.Button, 1);
-            Add("UISkip", InputActionType.Button, 1);
-            Add("UIDelete", InputActionType.Button, 1);
+            Add("MoveHorizontal", 0);
+            Add("MoveVertical", 0);
+            Add("CameraHorizontal", 0);
+            Add("CameraVertical", 0);
+            Add("Action", 0);
+            Add("Run", 0);
+            Add("Crouch", 0);
+            Add("FlashLight", 0);
+            Add("Menu", 0);
+            Add("Map", 0);
+            Add("File", 0);
+            Add("Pause", 0);
+            Add("Recovery", 0);
+            Add("LookBack", 0);
+            Add("LeanLeft", 0);
+            Add("LeanRight", 0);
+            Add("Focus", 0);
+            Add("UIHorizontal", 1);
+            Add("UIVertical", 1);
+            Add("UIZoom", 1);
+            Add("UISubmit", 1);
+            Add("UICancel", 1);
+            Add("UIClick", 1);
+            Add("UIApply", 1);
+            Add("UIDefault", 1);
+            Add("UIPrevTab", 1);
+            Add("UINextTab", 1);
+            Add("UISub", 1);
+            Add("UISkip", 1);
+            Add("UIDelete", 1);
             return list.ToArray();
         }
 

@@ -32,7 +32,6 @@ namespace Rewired
         static int s_nextJoystickId;
 
         public static ControllerType LastActive { get; private set; } = ControllerType.Keyboard;
-        public static void SetLastActive(ControllerType type) { LastActive = type; }
         internal static void NoteKeyboardActive() { LastActive = ControllerType.Keyboard; }
 
         // Plugs in a joystick: it joins player 0 with the default joystick maps, then ControllerConnectedEvent fires.
@@ -45,15 +44,6 @@ namespace Rewired
                 p.Maps.AddRange(RewiredSetup.DefaultMaps(ControllerType.Joystick, j.id, j.hardwareTypeGuid));
             ReInput.RaiseConnected(new ControllerStatusChangedEventArgs(j.name, j.id, ControllerType.Joystick));
             return j;
-        }
-
-        public static void DisconnectJoystick(Joystick joystick)
-        {
-            if (!Joysticks.Remove(joystick)) return;
-            foreach (Player p in ReInput.s_players)
-                p.Maps.RemoveAll(m => m.controllerType == ControllerType.Joystick && m.controllerId == joystick.id);
-            if (Joysticks.Count == 0 && LastActive == ControllerType.Joystick) LastActive = ControllerType.Keyboard;
-            ReInput.RaiseDisconnected(new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick));
         }
 
         // Joystick element input (names as in the default joystick map: "A", "B", "Left Stick Y", "D-Pad Up" ...),
@@ -118,7 +108,6 @@ namespace Rewired
             s_elementOrder.Clear();
             Vibrations.Clear();
             LastActive = ControllerType.Keyboard;
-            ControllerMap.ResetIds();
             ActionElementMap.ResetIds();
         }
     }

@@ -19,7 +19,6 @@ namespace SensorToolkit
         public bool EnableTagFilter;
         public string[] AllowedTags = new string[0];
         public LayerMask DetectsOnLayers = -1;
-        public bool RequiresLineOfSight;
         public float MinimumVisibility = 0.5f;
         public List<GameObject> IgnoreList = new List<GameObject>();
 
@@ -28,8 +27,6 @@ namespace SensorToolkit
 
         private readonly List<GameObject> m_detected = new List<GameObject>();
         private int m_pulseFrame = -1;
-
-        public List<GameObject> DetectedObjects { get { EnsurePulsed(); return m_detected; } }
 
         // The objects detected now, nearest first.
         public List<GameObject> GetDetected()
@@ -42,12 +39,6 @@ namespace SensorToolkit
         {
             EnsurePulsed();
             return m_detected.Count > 0 ? m_detected[0] : null;
-        }
-
-        public bool IsDetected(GameObject go)
-        {
-            EnsurePulsed();
-            return go != null && m_detected.Contains(go);
         }
 
         public void Pulse()

@@ -1,6 +1,5 @@
 // Stand-in for Steamworks.NET (the Steam client): SteamAPI.Init succeeds, SteamUserStats keeps the achievements that
 // were set (in memory), SteamUtils says this is no Steam Deck, SteamApps gives the game language "english".
-// Stand-in only: SteamUtils.StandInSteamDeck and SteamApps.StandInLanguage let a test play other machines.
 // Everything is cleared by FrameDriver.Resetting.
 using System.Collections.Generic;
 using UnityEngine;
@@ -26,16 +25,12 @@ namespace Steamworks
             return true;
         }
 
-        public static void RunCallbacks() { }
-
         public static void Shutdown() { s_initialized = false; }
 
         static void Reset()
         {
             s_initialized = false;
             SteamUserStats.s_achieved.Clear();
-            SteamUtils.StandInSteamDeck = false;
-            SteamApps.StandInLanguage = "english";
         }
     }
 
@@ -59,13 +54,6 @@ namespace Steamworks
             return SteamAPI.s_initialized;
         }
 
-        public static bool ClearAchievement(string pchName)
-        {
-            if (!SteamAPI.s_initialized || pchName == null) return false;
-            s_achieved.Remove(pchName);
-            return true;
-        }
-
         public static bool StoreStats() => SteamAPI.s_initialized;
 
         public static bool ResetAllStats(bool bAchievementsToo)
@@ -78,17 +66,11 @@ namespace Steamworks
 
     public static class SteamUtils
     {
-        static SteamUtils() { SteamAPI.Hook(); }
-        public static bool StandInSteamDeck { get; set; }
-
-        public static bool IsSteamRunningOnSteamDeck() => StandInSteamDeck;
+        public static bool IsSteamRunningOnSteamDeck() => false;
     }
 
     public static class SteamApps
     {
-        static SteamApps() { SteamAPI.Hook(); }
-        public static string StandInLanguage { get; set; } = "english";
-
-        public static string GetCurrentGameLanguage() => StandInLanguage;
+        public static string GetCurrentGameLanguage() => "english";
     }
 }

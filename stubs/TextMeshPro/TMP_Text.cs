@@ -40,8 +40,6 @@ namespace TMPro
         public void SetText(string sourceText) { text = sourceText; }
         public void SetText(string sourceText, bool syncTextInputBox) { text = sourceText; }
         public void SetText(string sourceText, float arg0) { text = Format(sourceText, arg0, 0f, 0f); }
-        public void SetText(string sourceText, float arg0, float arg1) { text = Format(sourceText, arg0, arg1, 0f); }
-        public void SetText(string sourceText, float arg0, float arg1, float arg2) { text = Format(sourceText, arg0, arg1, arg2); }
 
         // The text without rich-text tags (<br> becomes a line break), as TMP's GetParsedText gives it.
         public string GetParsedText()

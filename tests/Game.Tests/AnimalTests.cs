@@ -84,8 +84,7 @@ public class AnimalTests
             Hold(0.3f, "MoveVertical", "Run");
             Assert.Equal(PlayerControl.GroundMoveState.RUN, player.GetGroundMoveState());
             chicken.transform.position = player.transform.position + player.transform.forward * 0.5f;
-            player.SendMessage("OnControllerColliderHit", new ControllerColliderHit(player.GetComponent<CharacterController>(),
-                chicken.GetComponent<SphereCollider>(), chicken.transform.position, Vector3.back, Vector3.forward, 0.1f));
+            player.SendMessage("OnControllerColliderHit", new ControllerColliderHit(chicken.GetComponent<SphereCollider>()));
             Assert.Equal(kick == 0 ? AIChicken.EState.DAMAGE : AIChicken.EState.DEAD, State(chicken));
             TestGame.Wait(1.5f);
         }

@@ -18,11 +18,6 @@ namespace UnityEngine
                 return s_PersistentDataPath;
             }
         }
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
-        public static string version => "1.0";
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage => s_SystemLanguage;
 
@@ -35,9 +30,6 @@ namespace UnityEngine
             s_PersistentDataPath = Path.GetFullPath(path);
             Directory.CreateDirectory(s_PersistentDataPath);
         }
-
-        /// <summary>Stand-in only: the OS language that systemLanguage reports (default English).</summary>
-        public static void SetSystemLanguage(SystemLanguage language) { s_SystemLanguage = language; }
 
         public static void Quit() => Quit(0);
 

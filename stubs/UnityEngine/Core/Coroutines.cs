@@ -73,14 +73,12 @@ namespace UnityEngine
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
         public override bool keepWaiting => !m_Predicate();
     }
 
     public sealed class WaitWhile : CustomYieldInstruction
     {
         readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
         public override bool keepWaiting => m_Predicate();
     }
 
@@ -91,15 +89,12 @@ namespace UnityEngine
         internal bool m_IsDone;
         internal float m_Progress;
         bool m_AllowSceneActivation = true;
-
-        public bool isDone => m_IsDone;
         public float progress => m_Progress;
         public bool allowSceneActivation
         {
             get => m_AllowSceneActivation;
             set => m_AllowSceneActivation = value;
         }
-        public int priority { get; set; }
 
         internal static AsyncOperation Done()
         {

@@ -13,8 +13,6 @@ namespace UnityEngine
         internal Transform m_Transform;
         internal int m_SceneHandle;
         string m_Tag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null, true) { }
         public GameObject(string name, params Type[] components) : this(name, components, true) { }
 
@@ -40,7 +38,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_Transform;
-        public GameObject gameObject => this;
 
         public bool activeSelf => m_ActiveSelf;
 
@@ -165,27 +162,12 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (Component c in m_Components) if (c is T t) list.Add(t);
             return list.ToArray();
         }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return default;
@@ -212,8 +194,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
@@ -227,8 +207,6 @@ namespace UnityEngine
             foreach (Component c in m_Components) if (c is T t) list.Add(t);
             foreach (Transform ch in m_Transform.m_Children) ch.m_GameObject.CollectInChildren(list, includeInactive);
         }
-
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive)
         {
             for (Transform t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
@@ -240,33 +218,11 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (Transform t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
-            {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-                foreach (Component c in t.m_GameObject.m_Components) if (c is T x) list.Add(x);
-            }
-            return list.ToArray();
-        }
-
         // ---------------- messages ----------------
         public void SendMessage(string methodName) => CoreMessages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, 0);
         public void SendMessage(string methodName, object value) => CoreMessages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver, 0);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => CoreMessages.Send(this, methodName, value, true, options, 0);
         public void SendMessage(string methodName, SendMessageOptions options) => CoreMessages.Send(this, methodName, null, false, options, 0);
-
-        public void BroadcastMessage(string methodName) => CoreMessages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, 1);
-        public void BroadcastMessage(string methodName, object parameter) => CoreMessages.Send(this, methodName, parameter, true, SendMessageOptions.RequireReceiver, 1);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => CoreMessages.Send(this, methodName, parameter, true, options, 1);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => CoreMessages.Send(this, methodName, null, false, options, 1);
-
-        public void SendMessageUpwards(string methodName) => CoreMessages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, 2);
-        public void SendMessageUpwards(string methodName, object value) => CoreMessages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver, 2);
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) => CoreMessages.Send(this, methodName, value, true, options, 2);
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) => CoreMessages.Send(this, methodName, null, false, options, 2);
 
         // ---------------- find ----------------
         static bool IsFindable(GameObject g) => !g.m_Destroyed && !g.m_IsAsset && g.activeInHierarchy;

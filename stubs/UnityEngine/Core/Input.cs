@@ -6,20 +6,11 @@ namespace UnityEngine
     {
         public static bool GetKey(KeyCode key) => InputFeed.GetKey(key);
         public static bool GetKeyDown(KeyCode key) => InputFeed.GetKeyDown(key);
-        public static bool GetKeyUp(KeyCode key) => InputFeed.GetKeyUp(key);
-        public static bool anyKey => InputFeed.AnyKey;
         public static bool anyKeyDown => InputFeed.AnyKeyDown;
 
         public static bool GetMouseButton(int button) => InputFeed.GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => InputFeed.GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => InputFeed.GetKeyUp(KeyCode.Mouse0 + button);
-
-        public static Vector3 mousePosition
-        {
-            get { Vector2 p = InputFeed.MousePosition; return new Vector3(p.x, p.y, 0f); }
-        }
 
         public static float GetAxis(string axisName) => InputFeed.GetAction(axisName);
-        public static float GetAxisRaw(string axisName) => InputFeed.GetAction(axisName);
     }
 }

@@ -57,8 +57,6 @@ namespace UnityEngine
             if (label != null) s_PendingLabels.Add(label);
         }
 
-        public static void SetMousePosition(Vector2 p) { s_MousePosition = p; }
-
         // ---------------- read side ----------------
         public static bool GetKey(KeyCode k) => s_Keys.Contains(k);
         public static bool GetKeyDown(KeyCode k) => s_Keys.Contains(k) && !s_PrevKeys.Contains(k);
@@ -104,8 +102,6 @@ namespace UnityEngine
 
         /// <summary>True once if that label was clicked this frame.</summary>
         public static bool ConsumeLabel(string label) => label != null && s_Labels.Remove(label);
-
-        public static Vector2 MousePosition => s_MousePosition;
 
         public static void Clear()
         {

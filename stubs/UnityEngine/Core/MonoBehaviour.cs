@@ -12,8 +12,6 @@ namespace UnityEngine
         internal bool m_Started;
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 
-        public static void print(object message) => Debug.Log(message);
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -66,8 +64,6 @@ namespace UnityEngine
             foreach (Coroutine co in m_Coroutines.ToArray())
                 if (co.m_MethodName == methodName) CoroutineScheduler.Stop(co);
         }
-
-        public void StopAllCoroutines() => StopAllCoroutinesInternal();
 
         internal void StopAllCoroutinesInternal()
         {

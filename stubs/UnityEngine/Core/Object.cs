@@ -77,9 +77,6 @@ namespace UnityEngine
             EngineCore.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj) => EngineCore.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => EngineCore.DestroyNow(obj);
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;
@@ -118,9 +115,6 @@ namespace UnityEngine
 
         // ---- Find ----
         public static T FindObjectOfType<T>() where T : Object => (T)EngineCore.FindFirst(typeof(T), false);
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)EngineCore.FindFirst(typeof(T), includeInactive);
-        public static Object FindObjectOfType(Type type) => EngineCore.FindFirst(type, false);
-        public static Object FindObjectOfType(Type type, bool includeInactive) => EngineCore.FindFirst(type, includeInactive);
 
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
@@ -131,6 +125,5 @@ namespace UnityEngine
             return result;
         }
         public static Object[] FindObjectsOfType(Type type) => EngineCore.FindAll(type, false).ToArray();
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => EngineCore.FindAll(type, includeInactive).ToArray();
     }
 }

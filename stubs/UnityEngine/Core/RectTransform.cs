@@ -70,29 +70,5 @@ namespace UnityEngine
                 return new Rect(-m_Pivot.x * w, -m_Pivot.y * h, w, h);
             }
         }
-
-        public Vector2 offsetMin
-        {
-            get => new Vector2(m_AnchoredPosition.x - m_SizeDelta.x * m_Pivot.x, m_AnchoredPosition.y - m_SizeDelta.y * m_Pivot.y);
-            set
-            {
-                Vector2 cur = offsetMin;
-                Vector2 off = new Vector2(value.x - cur.x, value.y - cur.y);
-                m_SizeDelta = new Vector2(m_SizeDelta.x - off.x, m_SizeDelta.y - off.y);
-                m_AnchoredPosition = new Vector2(m_AnchoredPosition.x + off.x * (1f - m_Pivot.x), m_AnchoredPosition.y + off.y * (1f - m_Pivot.y));
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get => new Vector2(m_AnchoredPosition.x + m_SizeDelta.x * (1f - m_Pivot.x), m_AnchoredPosition.y + m_SizeDelta.y * (1f - m_Pivot.y));
-            set
-            {
-                Vector2 cur = offsetMax;
-                Vector2 off = new Vector2(value.x - cur.x, value.y - cur.y);
-                m_SizeDelta = new Vector2(m_SizeDelta.x + off.x, m_SizeDelta.y + off.y);
-                m_AnchoredPosition = new Vector2(m_AnchoredPosition.x + off.x * m_Pivot.x, m_AnchoredPosition.y + off.y * m_Pivot.y);
-            }
-        }
     }
 }

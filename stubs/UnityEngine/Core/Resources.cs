@@ -113,8 +113,6 @@ namespace UnityEngine
 
         public static AsyncOperation UnloadUnusedAssets() => AsyncOperation.Done();
 
-        public static void UnloadAsset(Object assetToUnload) { }
-
         internal static void ResetAll() { s_Cache.Clear(); }
     }
 

@@ -14,30 +14,7 @@ namespace UnityEngine.SceneManagement
         readonly int m_Handle;
 
         internal Scene(int handle) { m_Handle = handle; }
-
-        public int handle => m_Handle;
         public string name => SceneManager.Info(m_Handle)?.Name;
-        public int buildIndex => SceneManager.Info(m_Handle)?.BuildIndex ?? -1;
-        public bool isLoaded => SceneManager.Info(m_Handle)?.Loaded ?? false;
-        public string path => name;
-        public bool IsValid() => SceneManager.Info(m_Handle) != null;
-        public int rootCount => GetRootGameObjects().Length;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var list = new List<GameObject>();
-            GetRootGameObjects(list);
-            return list.ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            if (m_Handle == 0) return;
-            foreach (GameObject g in EngineCore.GameObjects)
-                if (!g.m_Destroyed && !g.m_IsAsset && g.m_SceneHandle == m_Handle && ReferenceEquals(g.m_Transform.m_Parent, null))
-                    rootGameObjects.Add(g);
-        }
 
         public static bool operator ==(Scene lhs, Scene rhs) => lhs.m_Handle == rhs.m_Handle;
         public static bool operator !=(Scene lhs, Scene rhs) => lhs.m_Handle != rhs.m_Handle;
@@ -94,18 +71,7 @@ namespace UnityEngine.SceneManagement
             s_Builders.Add(new KeyValuePair<string, Action>(name, build));
         }
 
-        public static int sceneCount => s_Loaded.Count;
-        public static int sceneCountInBuildSettings => s_Builders.Count;
-
         public static Scene GetActiveScene() => new Scene(s_Active.Handle);
-
-        public static Scene GetSceneByName(string name)
-        {
-            foreach (SceneInfo s in s_Loaded) if (s.Name == name) return new Scene(s.Handle);
-            return new Scene(0);
-        }
-
-        public static Scene GetSceneAt(int index) => new Scene(s_Loaded[index].Handle);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);

@@ -7,14 +7,10 @@ namespace UnityEngine
     {
         readonly byte[] m_Bytes;
         string m_Text;
-
-        public TextAsset() : this("") { }
         public TextAsset(string text) { m_Text = text ?? ""; m_Bytes = Encoding.UTF8.GetBytes(m_Text); }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
 
         public string text => m_Text ?? (m_Text = DecodeText(m_Bytes));
-        public byte[] bytes => m_Bytes;
-        public long dataSize => m_Bytes.Length;
         public override string ToString() => text;
 
         static string DecodeText(byte[] b)

@@ -13,13 +13,9 @@ namespace UnityEngine
         static float s_FixedDeltaTime = 0.02f;
         static float s_MaximumDeltaTime = 1f / 3f;
         static int s_FrameCount;
-
-        public static float time => s_InFixedStep ? (float)s_FixedTime : (float)s_Time;
         public static float deltaTime => s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime;
         public static float unscaledTime => (float)s_UnscaledTime;
         public static float unscaledDeltaTime => s_InFixedStep ? fixedUnscaledDeltaTime : s_UnscaledDeltaTime;
-        public static float smoothDeltaTime => s_DeltaTime;
-        public static float fixedTime => (float)s_FixedTime;
         public static float realtimeSinceStartup => (float)s_Realtime;
         public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoadTime);
         public static int frameCount => s_FrameCount;
@@ -45,12 +41,6 @@ namespace UnityEngine
         }
 
         public static float fixedUnscaledDeltaTime => s_TimeScale > 0f ? s_FixedDeltaTime / s_TimeScale : s_FixedDeltaTime;
-
-        public static float maximumDeltaTime
-        {
-            get => s_MaximumDeltaTime;
-            set => s_MaximumDeltaTime = Math.Max(value, s_FixedDeltaTime);
-        }
 
         internal static void Advance(float step)
         {

@@ -21,13 +21,6 @@ namespace UnityEngine.AI
         public NavMeshPath() { }
         public Vector3[] corners => (Vector3[])m_Corners.Clone();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public int GetCornersNonAlloc(Vector3[] results)
-        {
-            int n = Math.Min(results.Length, m_Corners.Length);
-            Array.Copy(m_Corners, results, n);
-            return n;
-        }
-        public void ClearCorners() { m_Corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
 
         internal void SetStraight(Vector3 from, Vector3 to)
         {
@@ -65,25 +58,15 @@ namespace UnityEngine.AI
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
-        public bool autoBraking { get; set; } = true;
-        public bool autoRepath { get; set; } = true;
         public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public float baseOffset { get; set; }
         public int areaMask { get; set; } = NavMesh.AllAreas;
-        public int avoidancePriority { get; set; } = 50;
         public bool isStopped { get; set; }
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public bool updateUpAxis { get; set; } = true;
-
-        public bool isOnNavMesh => true;
         public bool pathPending => false;
-        public bool isPathStale => false;
         public bool hasPath => m_HasPath;
-        public NavMeshPathStatus pathStatus => m_HasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
 
         Vector3 SimPos
         {
@@ -103,12 +86,6 @@ namespace UnityEngine.AI
                 SimPos = value;
                 if (updatePosition) transform.position = value;
             }
-        }
-
-        public Vector3 destination
-        {
-            get => m_HasPath ? m_Destination : SimPos;
-            set => SetDestination(value);
         }
 
         public bool SetDestination(Vector3 target)
@@ -132,11 +109,6 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public void Move(Vector3 offset)
-        {
-            nextPosition = SimPos + offset;
-        }
-
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
             => NavMesh.CalculatePath(SimPos, targetPosition, areaMask, path);
 
@@ -153,19 +125,6 @@ namespace UnityEngine.AI
                 if (value != null && value.status != NavMeshPathStatus.PathInvalid && value.m_Corners.Length > 0)
                     SetDestination(value.m_Corners[value.m_Corners.Length - 1]);
                 else ResetPath();
-            }
-        }
-
-        public float remainingDistance => m_HasPath ? Vector3.Distance(SimPos, m_Destination) : 0f;
-        public Vector3 steeringTarget => m_HasPath ? m_Destination : SimPos;
-        public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
-        public Vector3 desiredVelocity
-        {
-            get
-            {
-                if (!m_HasPath || isStopped) return Vector3.zero;
-                Vector3 d = m_Destination - SimPos;
-                return d.magnitude <= Math.Max(stoppingDistance, 1E-04f) ? Vector3.zero : d.normalized * speed;
             }
         }
 

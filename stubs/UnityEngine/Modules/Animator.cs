@@ -26,37 +26,14 @@ namespace UnityEngine
         }
         public bool IsTag(string tag) => Animator.StringToHash(tag) == m_TagHash;
         public int shortNameHash => m_ShortHash;
-        public int fullPathHash => m_FullHash;
-        public int nameHash => m_FullHash;
-        public int tagHash => m_TagHash;
         public float normalizedTime => m_NormalizedTime;
-        public float length => m_Length;
-        public float speed => m_Speed;
-        public float speedMultiplier => 1f;
-        public bool loop => m_Loop;
     }
 
     public struct AnimatorTransitionInfo
     {
         internal int m_FullHash, m_NameHash, m_UserNameHash;
         internal float m_NormalizedTime, m_Duration;
-
-        public bool IsName(string name)
-        {
-            int h = Animator.StringToHash(name);
-            return h == m_NameHash || h == m_FullHash;
-        }
         public bool IsUserName(string name) => m_UserNameHash != 0 && Animator.StringToHash(name) == m_UserNameHash;
-        public int fullPathHash => m_FullHash;
-        public int nameHash => m_NameHash;
-        public int userNameHash => m_UserNameHash;
-        public float normalizedTime => m_NormalizedTime;
-        public float duration => m_Duration;
-        public bool anyState => false;
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
     }
 
     public class Animator : Behaviour
@@ -88,12 +65,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
-        public bool isHuman => false;
-        public bool hasRootMotion => false;
-        public int layerCount => m_Layers.Count;
 
         // Unity's hash is a CRC32 of the name.
         public static int StringToHash(string name)
@@ -113,9 +84,6 @@ namespace UnityEngine
         {
             lock (s_Names) return s_Names.TryGetValue(hash, out string n) ? n : "#" + hash;
         }
-
-        // ---- stand-in only ----
-        public void SetStateLength(string stateName, float seconds) => m_Lengths[stateName] = seconds;
         public void SetStateTag(string stateName, string tag) => m_Tags[stateName] = tag;
         public void AddExitTransition(string fromState, string toState, string userName = "", float exitTime = 1f, float duration = 0.25f)
         {
@@ -135,18 +103,10 @@ namespace UnityEngine
         // ---- parameters ----
         public void SetFloat(string name, float value) => m_Floats[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => m_Floats[id] = value;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(StringToHash(name), value, dampTime, deltaTime);
-        public void SetFloat(int id, float value, float dampTime, float deltaTime)
-        {
-            float cur = GetFloat(id);
-            m_Floats[id] = dampTime > 0f ? Mathf.Lerp(cur, value, deltaTime / dampTime) : value;
-        }
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => m_Floats.TryGetValue(id, out float v) ? v : 0f;
         public void SetInteger(string name, int value) => m_Ints[StringToHash(name)] = value;
         public void SetInteger(int id, int value) => m_Ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => m_Ints.TryGetValue(id, out int v) ? v : 0;
         public void SetBool(string name, bool value) => m_Bools[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => m_Bools[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
@@ -154,13 +114,6 @@ namespace UnityEngine
         // A trigger stays set until reset (nothing consumes it here).
         public void SetTrigger(string name) => m_Bools[StringToHash(name)] = true;
         public void SetTrigger(int id) => m_Bools[id] = true;
-        public void ResetTrigger(string name) => m_Bools[StringToHash(name)] = false;
-        public void ResetTrigger(int id) => m_Bools[id] = false;
-
-        // ---- layers ----
-        public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1f : GetLayer(layerIndex).weight;
-        public void SetLayerWeight(int layerIndex, float weight) => GetLayer(layerIndex).weight = weight;
-        public string GetLayerName(int layerIndex) => LayerName(layerIndex);
 
         // ---- states ----
         void Enter(string stateName, int layer, float seconds)
@@ -180,13 +133,6 @@ namespace UnityEngine
             => Enter(stateName, layer, float.IsNegativeInfinity(fixedTime) ? 0f : fixedTime);
         public void PlayInFixedTime(int stateNameHash, int layer = -1, float fixedTime = float.NegativeInfinity)
             => PlayInFixedTime(NameOf(stateNameHash), layer, fixedTime);
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1,
-            float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f)
-            => Play(stateName, layer, normalizedTimeOffset);
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1,
-            float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f)
-            => Play(stateHashName, layer, normalizedTimeOffset);
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1,
             float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f)
             => Enter(stateName, layer, fixedTimeOffset);
@@ -195,11 +141,6 @@ namespace UnityEngine
             => Enter(NameOf(stateHashName), layer, fixedTimeOffset);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(layerIndex, GetLayer(layerIndex).state, GetLayer(layerIndex).time);
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            Layer l = GetLayer(layerIndex);
-            return l.running != null ? Info(layerIndex, l.running.to, l.transitionTime) : default;
-        }
         AnimatorStateInfo Info(int layerIndex, string state, float time)
         {
             float len = LengthOf(state);
@@ -229,8 +170,6 @@ namespace UnityEngine
                 m_NormalizedTime = l.running.duration > 0f ? l.transitionTime / l.running.duration : 1f,
             };
         }
-
-        public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
 
         // Back to the default (empty) state with default parameters.
         public void Rebind()

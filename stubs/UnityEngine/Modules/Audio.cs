@@ -18,21 +18,6 @@ namespace UnityEngine
         internal AudioClip() { }
 
         public float length => m_Length;
-        public int samples => m_Samples;
-        public int channels => m_Channels;
-        public int frequency => m_Frequency;
-
-        // Unity's signature.
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            AudioClip c = new AudioClip();
-            c.name = name;
-            c.m_Samples = lengthSamples;
-            c.m_Channels = channels;
-            c.m_Frequency = frequency;
-            c.m_Length = frequency > 0 ? (float)lengthSamples / frequency : 0f;
-            return c;
-        }
 
         // Stand-in only: a silent clip of the given length in seconds.
         public static AudioClip Create(string name, float lengthSeconds)
@@ -58,22 +43,12 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public AudioRolloffMode rolloffMode { get; set; } = AudioRolloffMode.Logarithmic;
         public int priority { get; set; } = 128;
-        public float dopplerLevel { get; set; } = 1f;
-        public float spread { get; set; }
-        public float panStereo { get; set; }
-        public float reverbZoneMix { get; set; } = 1f;
-        public bool bypassEffects { get; set; }
-        public bool bypassListenerEffects { get; set; }
-        public bool bypassReverbZones { get; set; }
         public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         // Playback position in seconds.
@@ -85,11 +60,6 @@ namespace UnityEngine
                 float len = m_Clip != null ? m_Clip.length : 0f;
                 m_Time = value < 0f ? 0f : (len > 0f && value > len ? len : value);
             }
-        }
-        public int timeSamples
-        {
-            get => m_Clip != null ? (int)(m_Time * m_Clip.frequency) : 0;
-            set => time = m_Clip != null && m_Clip.frequency > 0 ? (float)value / m_Clip.frequency : 0f;
         }
 
         public bool isPlaying
@@ -103,22 +73,6 @@ namespace UnityEngine
             m_Paused = false;
             m_Delay = 0f;
         }
-        public void Play(ulong delay)
-        {
-            Play();
-            m_Delay = (float)delay / 44100f;
-        }
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            m_Delay = delay < 0f ? 0f : delay;
-        }
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null || !isActiveAndEnabled) return;
-            m_OneShots.Add(clip.length);
-        }
         public void Stop()
         {
             m_Playing = false;
@@ -129,20 +83,6 @@ namespace UnityEngine
         }
         public void Pause() { if (m_Playing || m_OneShots.Count > 0) m_Paused = true; }
         public void UnPause() { m_Paused = false; }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-        {
-            if (clip == null) return;
-            GameObject go = new GameObject("One shot audio");
-            go.transform.position = position;
-            AudioSource source = go.AddComponent<AudioSource>();
-            source.clip = clip;
-            source.spatialBlend = 1f;
-            source.volume = volume;
-            source.Play();
-            Object.Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
-        }
 
         // Unity plays a playOnAwake source when it becomes enabled and stops a source that is disabled.
         internal override void EngineEnable()
@@ -196,22 +136,16 @@ namespace UnityEngine
     public class AudioLowPassFilter : Behaviour
     {
         public float cutoffFrequency { get; set; } = 5000f;
-        public float lowpassResonanceQ { get; set; } = 1f;
     }
 
     public class AudioHighPassFilter : Behaviour
     {
         public float cutoffFrequency { get; set; } = 5000f;
-        public float highpassResonanceQ { get; set; } = 1f;
     }
 
     public class AudioReverbFilter : Behaviour
     {
-        public float dryLevel { get; set; }
         public float room { get; set; }
-        public float roomHF { get; set; }
-        public float roomLF { get; set; }
-        public float decayTime { get; set; } = 1f;
         public float reverbLevel { get; set; }
     }
 }
@@ -225,8 +159,6 @@ namespace UnityEngine.Audio
 
         public AudioMixer() { }
 
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
-
         // Stand-in: every parameter counts as exposed; a value that was never set reads as 0.
         public bool SetFloat(string name, float value) { m_Floats[name] = value; return true; }
         public bool GetFloat(string name, out float value)
@@ -234,26 +166,10 @@ namespace UnityEngine.Audio
             if (!m_Floats.TryGetValue(name, out value)) value = 0f;
             return true;
         }
-        public bool ClearFloat(string name) => m_Floats.Remove(name);
-
-        // Stand-in: groups are made on first request, one per path.
-        public AudioMixerGroup[] FindMatchingGroups(string subPath)
-        {
-            string key = subPath ?? "";
-            if (!m_Groups.TryGetValue(key, out AudioMixerGroup g))
-            {
-                g = new AudioMixerGroup();
-                g.name = key.Length == 0 ? "Master" : key;
-                g.audioMixer = this;
-                m_Groups[key] = g;
-            }
-            return new[] { g };
-        }
     }
 
     public class AudioMixerGroup : Object
     {
         public AudioMixerGroup() { }
-        public AudioMixer audioMixer { get; internal set; }
     }
 }

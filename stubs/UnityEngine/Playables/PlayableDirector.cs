@@ -19,12 +19,8 @@ namespace UnityEngine.Playables
     {
         private readonly PlayableDirector m_director;
         internal Playable(PlayableDirector director) { m_director = director; }
-
-        public bool IsValid() { return m_director != null; }
         public double GetSpeed() { return m_director != null ? m_director.m_speed : 1.0; }
         public void SetSpeed(double value) { if (m_director != null) m_director.m_speed = value; }
-        public double GetTime() { return m_director != null ? m_director.time : 0.0; }
-        public void SetTime(double value) { if (m_director != null) m_director.time = value; }
     }
 
     public struct PlayableGraph
@@ -33,8 +29,6 @@ namespace UnityEngine.Playables
         internal PlayableGraph(PlayableDirector director) { m_director = director; }
 
         public bool IsValid() { return m_director != null; }
-        public bool IsPlaying() { return m_director != null && m_director.state == PlayState.Playing; }
-        public int GetRootPlayableCount() { return m_director != null ? 1 : 0; }
         public Playable GetRootPlayable(int index) { return new Playable(index == 0 ? m_director : null); }
     }
 
@@ -43,9 +37,6 @@ namespace UnityEngine.Playables
         public PlayableAsset playableAsset;
         public DirectorWrapMode extrapolationMode = DirectorWrapMode.None;
         public double initialTime;
-
-        public event Action<PlayableDirector> played;
-        public event Action<PlayableDirector> paused;
         public event Action<PlayableDirector> stopped;
 
         private PlayState m_state = PlayState.Paused;
@@ -70,27 +61,18 @@ namespace UnityEngine.Playables
             }
             if (m_state == PlayState.Playing) return;
             m_state = PlayState.Playing;
-            if (played != null) played(this);
-        }
-
-        public void Play(PlayableAsset asset)
-        {
-            if (!ReferenceEquals(asset, playableAsset)) { Stop(); playableAsset = asset; }
-            Play();
         }
 
         public void Pause()
         {
             if (m_state != PlayState.Playing) return;
             m_state = PlayState.Paused;
-            if (paused != null) paused(this);
         }
 
         public void Resume()
         {
             if (!m_graphBuilt || m_state == PlayState.Playing) return;
             m_state = PlayState.Playing;
-            if (played != null) played(this);
         }
 
         public void Stop()

@@ -53,8 +53,6 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
         public int pixelWidth
         {
             get { return Mathf.Max(1, Mathf.RoundToInt((targetTexture != null ? targetTexture.width : StandInScreenWidth) * rect.width)); }
@@ -65,35 +63,10 @@ namespace UnityEngine
             get { return Mathf.Max(1, Mathf.RoundToInt((targetTexture != null ? targetTexture.height : StandInScreenHeight) * rect.height)); }
         }
 
-        public Rect pixelRect
-        {
-            get
-            {
-                float w = targetTexture != null ? targetTexture.width : StandInScreenWidth;
-                float h = targetTexture != null ? targetTexture.height : StandInScreenHeight;
-                return new Rect(rect.x * w, rect.y * h, pixelWidth, pixelHeight);
-            }
-        }
-
         public float aspect
         {
             get { return m_aspect > 0f ? m_aspect : (float)pixelWidth / pixelHeight; }
             set { m_aspect = value; }
-        }
-
-        public void ResetAspect() { m_aspect = -1f; }
-
-        public void Render() { }
-
-        public void CopyFrom(Camera other)
-        {
-            if (other == null) return;
-            fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
-            cullingMask = other.cullingMask; depth = other.depth; targetTexture = other.targetTexture;
-            clearFlags = other.clearFlags; backgroundColor = other.backgroundColor; rect = other.rect;
-            orthographic = other.orthographic; orthographicSize = other.orthographicSize; m_aspect = other.m_aspect;
-            transform.position = other.transform.position;
-            transform.rotation = other.transform.rotation;
         }
 
         // Half extents of the view at distance 1 (perspective) or absolute (orthographic).
@@ -108,48 +81,6 @@ namespace UnityEngine
                 halfH = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
             }
             halfW = halfH * aspect;
-        }
-
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 d = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float halfW, halfH;
-            HalfExtents(d.z, out halfW, out halfH);
-            if (Mathf.Approximately(halfW, 0f) || Mathf.Approximately(halfH, 0f)) return new Vector3(0.5f, 0.5f, d.z);
-            return new Vector3(0.5f + 0.5f * d.x / halfW, 0.5f + 0.5f * d.y / halfH, d.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            float halfW, halfH;
-            HalfExtents(position.z, out halfW, out halfH);
-            Vector3 d = new Vector3((position.x - 0.5f) * 2f * halfW, (position.y - 0.5f) * 2f * halfH, position.z);
-            return transform.position + transform.rotation * d;
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 v = WorldToViewportPoint(position);
-            Rect pr = pixelRect;
-            return new Vector3(pr.x + v.x * pr.width, pr.y + v.y * pr.height, v.z);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            Rect pr = pixelRect;
-            return ViewportToWorldPoint(new Vector3((position.x - pr.x) / pr.width, (position.y - pr.y) / pr.height, position.z));
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            Rect pr = pixelRect;
-            return new Vector3((position.x - pr.x) / pr.width, (position.y - pr.y) / pr.height, position.z);
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            Rect pr = pixelRect;
-            return new Vector3(pr.x + position.x * pr.width, pr.y + position.y * pr.height, position.z);
         }
     }
 }

@@ -98,12 +98,6 @@ namespace UnityEngine
         {
             m_props[id] = value;
         }
-
-        public bool HasProperty(string name) { return true; }
-        public bool HasProperty(int nameID) { return true; }
-
-        public Color color { get { return GetColor(s_color); } set { SetColor(s_color, value); } }
-        public Texture mainTexture { get { return GetTexture(s_mainTex); } set { SetTexture(s_mainTex, value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset(s_mainTex); } set { SetTextureOffset(s_mainTex, value); } }
         public Vector2 mainTextureScale { get { return GetTextureScale(s_mainTex); } set { SetTextureScale(s_mainTex, value); } }
 
@@ -117,21 +111,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { Set(nameID, value); }
 
-        public int GetInt(string name) { return GetInt(Shader.PropertyToID(name)); }
-        public int GetInt(int nameID) { return Get(nameID, 0); }
-        public void SetInt(string name, int value) { SetInt(Shader.PropertyToID(name), value); }
-        public void SetInt(int nameID, int value) { Set(nameID, (float)value); }
-
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { return Get(nameID, new Vector4(0f, 0f, 0f, 0f)); }
-        public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
-        public void SetVector(int nameID, Vector4 value) { Set(nameID, value); }
-
-        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-        public Texture GetTexture(int nameID) { return Get<Texture>(nameID, null); }
-        public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-        public void SetTexture(int nameID, Texture value) { Set(nameID, value); }
-
         // Texture offset/scale are kept under "<name>_ST" as Unity does (xy = scale, zw = offset).
         private static int ST(int nameID) { return Shader.PropertyToID("@" + nameID + "_ST"); }
         public Vector2 GetTextureOffset(string name) { return GetTextureOffset(Shader.PropertyToID(name)); }
@@ -142,16 +121,5 @@ namespace UnityEngine
         public Vector2 GetTextureScale(int nameID) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); return new Vector2(st.x, st.y); }
         public void SetTextureScale(string name, Vector2 value) { SetTextureScale(Shader.PropertyToID(name), value); }
         public void SetTextureScale(int nameID, Vector2 value) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); Set(ST(nameID), new Vector4(value.x, value.y, st.z, st.w)); }
-
-        public void EnableKeyword(string keyword) { m_keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_keywords.Contains(keyword); }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            if (mat == null) return;
-            m_props = new Dictionary<int, object>(mat.m_props);
-            m_keywords = new HashSet<string>(mat.m_keywords);
-        }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public Vector3[] normals { get { return (Vector3[])m_normals.Clone(); } set { m_normals = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
         public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
         public int[] triangles { get { return (int[])m_triangles.Clone(); } set { m_triangles = value != null ? (int[])value.Clone() : new int[0]; } }
-        public int vertexCount { get { return m_vertices.Length; } }
 
         public void GetVertices(List<Vector3> vertices)
         {
@@ -26,18 +25,12 @@ namespace UnityEngine
         {
             m_vertices = inVertices != null ? inVertices.ToArray() : new Vector3[0];
         }
-
-        public void MarkDynamic() { }
-        public void RecalculateNormals() { }
-        public void RecalculateBounds() { }
     }
 
     public class MeshFilter : Component
     {
         [SerializeField] private Mesh m_Mesh;
         [System.NonSerialized] private bool m_instanced;
-
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; m_instanced = false; } }
 
         // As in Unity, reading `mesh` gives this filter its own copy of the shared mesh (an empty one if none).
         public Mesh mesh

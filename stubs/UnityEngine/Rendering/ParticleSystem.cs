@@ -20,11 +20,6 @@ namespace UnityEngine
             public float constantMax;
 
             public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; constantMin = constant; constantMax = constant; }
-            public MinMaxCurve(float min, float max) { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; }
-
-            public float constant { get { return constantMax; } set { constantMax = value; constantMin = value; } }
-
-            public float Evaluate(float time) { return constantMax; }
 
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
@@ -37,9 +32,6 @@ namespace UnityEngine
             public Color colorMax;
 
             public MinMaxGradient(Color color) { mode = ParticleSystemGradientMode.Color; colorMin = color; colorMax = color; }
-            public MinMaxGradient(Color min, Color max) { mode = ParticleSystemGradientMode.TwoColors; colorMin = min; colorMax = max; }
-
-            public Color color { get { return colorMax; } set { colorMax = value; colorMin = value; } }
 
             public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
         }
@@ -52,24 +44,13 @@ namespace UnityEngine
 
             public float duration { get { return m_ps.m_duration; } set { m_ps.m_duration = Mathf.Max(0.05f, value); } }
             public bool loop { get { return m_ps.m_loop; } set { m_ps.m_loop = value; } }
-            public float simulationSpeed { get { return m_ps.m_simulationSpeed; } set { m_ps.m_simulationSpeed = value; } }
             public MinMaxCurve startLifetime { get { return m_ps.m_startLifetime; } set { m_ps.m_startLifetime = value; } }
-            public MinMaxCurve startDelay { get { return m_ps.m_startDelay; } set { m_ps.m_startDelay = value; } }
-            public MinMaxCurve startSpeed { get { return m_ps.m_startSpeed; } set { m_ps.m_startSpeed = value; } }
-            public MinMaxCurve startSize { get { return m_ps.m_startSize; } set { m_ps.m_startSize = value; } }
-            public MinMaxGradient startColor { get { return m_ps.m_startColor; } set { m_ps.m_startColor = value; } }
-            public bool playOnAwake { get { return m_ps.m_playOnAwake; } set { m_ps.m_playOnAwake = value; } }
-            public bool useUnscaledTime { get { return m_ps.m_useUnscaledTime; } set { m_ps.m_useUnscaledTime = value; } }
-            public int maxParticles { get { return m_ps.m_maxParticles; } set { m_ps.m_maxParticles = value; } }
         }
 
         public struct EmissionModule
         {
             private readonly ParticleSystem m_ps;
             internal EmissionModule(ParticleSystem ps) { m_ps = ps; }
-
-            public bool enabled { get { return m_ps.m_emissionEnabled; } set { m_ps.m_emissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return m_ps.m_rateOverTime; } set { m_ps.m_rateOverTime = value; } }
         }
 
         // Unity's defaults for a new particle system.
@@ -94,14 +75,6 @@ namespace UnityEngine
         [System.NonSerialized] private float m_particlesLeft; // seconds the last emitted particles still live after emission ended
 
         public MainModule main { get { return new MainModule(this); } }
-        public EmissionModule emission { get { return new EmissionModule(this); } }
-
-        public float time { get { return m_time; } set { m_time = Mathf.Clamp(value, 0f, m_duration); } }
-        public bool isPlaying { get { return m_playing && !m_paused; } }
-        public bool isPaused { get { return m_paused; } }
-        public bool isEmitting { get { return m_playing && m_emitting && !m_paused; } }
-        public bool isStopped { get { return !m_playing && !m_paused; } }
-        public int particleCount { get { return IsAliveSelf() && m_emissionEnabled ? 1 : 0; } }
 
         private float Lifetime { get { return Mathf.Max(m_startLifetime.constantMin, m_startLifetime.constantMax); } }
 
@@ -125,7 +98,6 @@ namespace UnityEngine
         }
 
         public void Stop() { Stop(true, ParticleSystemStopBehavior.StopEmitting); }
-        public void Stop(bool withChildren) { Stop(withChildren, ParticleSystemStopBehavior.StopEmitting); }
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
             foreach (ParticleSystem ps in Targets(withChildren)) ps.StopSelf(stopBehavior);
@@ -141,22 +113,6 @@ namespace UnityEngine
             if (!m_playing) m_time = 0f;
         }
 
-        public void Pause() { Pause(true); }
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Targets(withChildren)) ps.m_paused = true;
-        }
-
-        public void Clear() { Clear(true); }
-        public void Clear(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Targets(withChildren))
-            {
-                ps.m_particlesLeft = 0f;
-                if (!ps.m_emitting) ps.m_playing = false;
-            }
-        }
-
         public bool IsAlive() { return IsAlive(true); }
         public bool IsAlive(bool withChildren)
         {
@@ -165,10 +121,6 @@ namespace UnityEngine
         }
 
         private bool IsAliveSelf() { return m_playing && (m_emitting || m_particlesLeft > 0f); }
-
-        // Fast-forwards by t seconds and leaves the system paused, as Unity does.
-        public void Simulate(float t) { Simulate(t, true, true, true); }
-        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true, true); }
         public void Simulate(float t, bool withChildren, bool restart) { Simulate(t, withChildren, restart, true); }
         public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
         {

@@ -14,14 +14,9 @@ namespace UnityEngine
         public bool enabled = true;
         public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
         public bool receiveShadows = true;
-        public int sortingOrder;
 
         [SerializeField] private Material[] m_Materials = new Material[0];
         [System.NonSerialized] private bool m_instanced;
-
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
         public Material sharedMaterial
         {
@@ -64,12 +59,6 @@ namespace UnityEngine
         {
             m.Clear();
             m.AddRange(materials);
-        }
-
-        public void GetSharedMaterials(List<Material> m)
-        {
-            m.Clear();
-            m.AddRange(m_Materials);
         }
 
         private void Instance()

@@ -21,14 +21,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-            : this(width, height)
-        {
-            format = textureFormat;
-        }
-
-        public void Apply() { }
     }
 
     public class RenderTexture : Texture
@@ -48,22 +40,6 @@ namespace UnityEngine
             this.height = height;
             this.depth = depth;
             this.format = format;
-        }
-
-        public static RenderTexture active { get { return s_active; } set { s_active = value; } }
-
-        public bool Create() { m_created = true; return true; }
-        public void Release() { m_created = false; }
-        public bool IsCreated() { return m_created; }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0)
-        {
-            return new RenderTexture(width, height, depthBuffer);
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-            if (temp != null) temp.Release();
         }
     }
 

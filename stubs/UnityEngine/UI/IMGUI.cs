@@ -9,8 +9,6 @@ namespace UnityEngine
     {
         public string name { get; set; } = "";
         public int fontSize { get; set; }
-
-        public GUIStyle() { }
         public GUIStyle(GUIStyle other) { if (other != null) { name = other.name; fontSize = other.fontSize; } }
 
         internal GUIStyle(string name) { this.name = name; }
@@ -19,11 +17,6 @@ namespace UnityEngine
     public sealed class GUISkin : ScriptableObject
     {
         public GUIStyle box { get; set; } = new GUIStyle("box");
-        public GUIStyle label { get; set; } = new GUIStyle("label");
-        public GUIStyle button { get; set; } = new GUIStyle("button");
-        public GUIStyle toggle { get; set; } = new GUIStyle("toggle");
-        public GUIStyle textField { get; set; } = new GUIStyle("textfield");
-        public GUIStyle window { get; set; } = new GUIStyle("window");
     }
 
     public sealed class GUILayoutOption
@@ -53,8 +46,6 @@ namespace UnityEngine
             if (func != null) func(id);
             return clientRect;
         }
-
-        public static void DragWindow() { }
         public static void DragWindow(Rect position) { }
 
         public abstract class Scope : IDisposable
@@ -108,7 +99,6 @@ namespace UnityEngine
 
         public class VerticalScope : GUI.Scope
         {
-            public VerticalScope(params GUILayoutOption[] options) { }
             public VerticalScope(GUIStyle style, params GUILayoutOption[] options) { }
             protected override void CloseScope() { }
         }

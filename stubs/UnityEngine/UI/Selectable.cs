@@ -69,8 +69,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : UIBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler,
-        IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    public class Selectable : UIBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
@@ -83,9 +82,7 @@ namespace UnityEngine.UI
         private bool m_HasSelection;
 
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
-        public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
         public bool interactable
         {
@@ -119,8 +116,6 @@ namespace UnityEngine.UI
             return true;
         }
 
-        protected bool hasSelection { get { return m_HasSelection; } }
-
         public virtual void Select()
         {
             EventSystem es = EventSystem.current;
@@ -130,12 +125,6 @@ namespace UnityEngine.UI
 
         public virtual void OnSelect(BaseEventData eventData) { m_HasSelection = true; }
         public virtual void OnDeselect(BaseEventData eventData) { m_HasSelection = false; }
-
-        // No pointer here; kept so subclasses can override them as in Unity (they only track state there).
-        public virtual void OnPointerDown(PointerEventData eventData) { }
-        public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void OnPointerEnter(PointerEventData eventData) { }
-        public virtual void OnPointerExit(PointerEventData eventData) { }
 
         public virtual void OnMove(AxisEventData eventData)
         {
@@ -208,7 +197,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, ISubmitHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -225,12 +214,6 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || !IsInteractable()) return;
             onClick.Invoke();
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
-            Press();
         }
 
         public virtual void OnSubmit(BaseEventData eventData) { Press(); }

@@ -18,12 +18,6 @@ namespace UnityEngine.Events
 
         protected void AddCall(Delegate call) { if (call != null) Calls.Add(call); }
 
-        protected void RemoveCall(Delegate call)
-        {
-            if (call == null) return;
-            Calls.RemoveAll(c => c.Equals(call));
-        }
-
         // A snapshot, so listeners may add or remove listeners while the event runs.
         protected Delegate[] GetCalls() { return Calls.ToArray(); }
 
@@ -34,7 +28,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke()
         {
             foreach (Delegate d in GetCalls()) ((UnityAction)d)();
@@ -44,8 +37,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in GetCalls()) ((UnityAction<T0>)d)(arg0);
@@ -56,7 +47,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (Delegate d in GetCalls()) ((UnityAction<T0, T1>)d)(arg0, arg1);

@@ -7,9 +7,6 @@ namespace UnityEngine.Video
     {
         public double length;
         public double frameRate = 30.0;
-        public ulong frameCount { get { return (ulong)System.Math.Round(length * frameRate); } }
-
-        public VideoClip() { }
 
         // Stand-in only: a blank clip of the given length, for hosts and tests.
         public VideoClip(string name, double length)
@@ -21,9 +18,6 @@ namespace UnityEngine.Video
 
     public class VideoPlayer : Behaviour
     {
-        public delegate void EventHandler(VideoPlayer source);
-
-        public event EventHandler loopPointReached;
 
         private VideoClip m_clip;
         private double m_time;
@@ -46,10 +40,7 @@ namespace UnityEngine.Video
         }
 
         public bool isPlaying { get { return m_playing && !m_paused; } }
-        public bool isPaused { get { return m_paused; } }
         public double length { get { return m_clip != null ? m_clip.length : 0.0; } }
-        public double frameRate { get { return m_clip != null ? m_clip.frameRate : 0.0; } }
-        public long frame { get { return (long)(m_time * frameRate); } set { if (frameRate > 0) time = value / frameRate; } }
 
         public double time
         {
@@ -96,7 +87,6 @@ namespace UnityEngine.Video
                     m_time = length;
                     m_playing = false;
                 }
-                if (loopPointReached != null) loopPointReached(this);
             }
         }
     }
