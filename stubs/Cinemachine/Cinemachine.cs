@@ -15,14 +15,13 @@ namespace Cinemachine
     public struct LensSettings
     {
         public float FieldOfView;
-        public float OrthographicSize;
         public float NearClipPlane;
         public float FarClipPlane;
         public float Dutch;
 
         public static LensSettings Default
         {
-            get { return new LensSettings { FieldOfView = 40f, OrthographicSize = 10f, NearClipPlane = 0.1f, FarClipPlane = 5000f, Dutch = 0f }; }
+            get { return new LensSettings { FieldOfView = 40f, NearClipPlane = 0.1f, FarClipPlane = 5000f, Dutch = 0f }; }
         }
     }
 
@@ -71,23 +70,10 @@ namespace Cinemachine
         public float m_FrequencyGain = 1f;
     }
 
-    [System.Serializable]
-    public struct CinemachineBlendDefinition
-    {
-        public enum Style { Cut, EaseInOut, EaseIn, EaseOut, HardIn, HardOut, Linear, Custom }
-
-        public Style m_Style;
-        public float m_Time;
-
-        public CinemachineBlendDefinition(Style style, float time) { m_Style = style; m_Time = time; }
-    }
-
     public class CinemachineBrain : MonoBehaviour
     {
         [System.Serializable]
         public class VcamActivatedEvent : UnityEvent<ICinemachineCamera, ICinemachineCamera> { }
-
-        public CinemachineBlendDefinition m_DefaultBlend = new CinemachineBlendDefinition(CinemachineBlendDefinition.Style.EaseInOut, 2f);
         public VcamActivatedEvent m_CameraActivatedEvent = new VcamActivatedEvent();
 
         private CinemachineVirtualCameraBase m_active;
@@ -122,8 +108,6 @@ namespace Cinemachine
                 if (cam != null)
                 {
                     cam.fieldOfView = lens.FieldOfView;
-                    cam.nearClipPlane = lens.NearClipPlane;
-                    cam.farClipPlane = lens.FarClipPlane;
                 }
             }
         }

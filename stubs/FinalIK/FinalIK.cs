@@ -29,7 +29,6 @@ namespace RootMotion.FinalIK
         public float positionWeight;
         public float rotationWeight;
         public float maintainRelativePositionWeight;
-        public Quaternion rotation = Quaternion.identity;
     }
 
     [System.Serializable]

@@ -17,7 +17,6 @@ namespace UnityEngine.Rendering.HighDefinition
 
     public sealed class LiftGammaGain : VolumeComponent
     {
-        public Vector4Parameter lift = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
         public Vector4Parameter gamma = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
         public Vector4Parameter gain = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
     }
@@ -42,17 +41,8 @@ namespace UnityEngine.Rendering.HighDefinition
         public MinFloatParameter intensity = new MinFloatParameter(0f, 0f);
     }
 
-    public enum DepthOfFieldMode { Off = 0, UsePhysicalCamera = 1, Manual = 2 }
-
-    public sealed class DepthOfFieldModeParameter : VolumeParameter<DepthOfFieldMode>
-    {
-        public DepthOfFieldModeParameter(DepthOfFieldMode value, bool overrideState = false) : base(value, overrideState) { }
-    }
-
     public sealed class DepthOfField : VolumeComponentWithQuality
     {
-        public DepthOfFieldModeParameter focusMode = new DepthOfFieldModeParameter(DepthOfFieldMode.Off);
-        public MinFloatParameter nearFocusStart = new MinFloatParameter(0f, 0f);
 
         [SerializeField] private ClampedFloatParameter m_NearMaxBlur = new ClampedFloatParameter(4f, 0f, 8f);
         [SerializeField] private ClampedFloatParameter m_FarMaxBlur = new ClampedFloatParameter(8f, 0f, 16f);
@@ -68,7 +58,6 @@ namespace UnityEngine.Rendering.HighDefinition
     {
         public bool affectsVolumetric = true;
         public float volumetricDimmer = 1f;
-        public float lightDimmer = 1f;
         public ShadowUpdateMode shadowUpdateMode = ShadowUpdateMode.EveryFrame;
 
         private int m_shadowResolutionLevel = (int)ScalableSettingLevel.Medium;
@@ -82,8 +71,6 @@ namespace UnityEngine.Rendering.HighDefinition
         public void EnableShadows(bool enabled)
         {
             m_shadowsEnabled = enabled;
-            Light l = GetComponent<Light>();
-            if (l != null) l.shadows = enabled ? LightShadows.Hard : LightShadows.None;
         }
 
         public void SetShadowUpdateMode(ShadowUpdateMode updateMode) { shadowUpdateMode = updateMode; }

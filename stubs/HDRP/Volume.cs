@@ -9,7 +9,6 @@ namespace UnityEngine.Rendering
     public class VolumeComponent : ScriptableObject
     {
         public bool active = true;
-        public string displayName = "";
 
         // The parameter fields of this component, in declaration order.
         public IReadOnlyList<VolumeParameter> parameters
@@ -70,7 +69,6 @@ namespace UnityEngine.Rendering
 
     public class Volume : MonoBehaviour
     {
-        public bool isGlobal = true;
         [Range(0f, 1f)] public float weight = 1f;
         public VolumeProfile sharedProfile;
 

@@ -10,6 +10,5 @@ public class PSMeshRendererUpdater : MonoBehaviour
 
 public class BFX_BloodSettings : MonoBehaviour
 {
-    public float AnimationSpeed = 1f;
     public float GroundHeight;
 }

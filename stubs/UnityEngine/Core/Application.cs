@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Application: paths (persistentDataPath settable by the host/tests), Quit (sets HasQuit and
-// calls OnApplicationQuit on the scripts), targetFrameRate, systemLanguage, platform.
+// calls OnApplicationQuit on the scripts), targetFrameRate, systemLanguage.
 using System;
 using System.IO;
 
@@ -45,12 +45,6 @@ namespace UnityEngine
             HasQuit = false;
             targetFrameRate = -1;
         }
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, PS4 = 25, XboxOne = 27, Switch = 32, GameCoreXboxSeries = 36, PS5 = 38
     }
 
     public enum SystemLanguage

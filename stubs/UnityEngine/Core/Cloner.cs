@@ -63,7 +63,6 @@ namespace UnityEngine
             go.m_ActiveSelf = src.m_ActiveSelf;
             go.tag = src.tag;
             go.layer = src.layer;
-            go.hideFlags = src.hideFlags;
             map[src] = go;
             Transform t = go.m_Transform;
             map[st] = t;
@@ -103,7 +102,6 @@ namespace UnityEngine
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance) { { original, copy } };
             CoreSerializer.CopyFields(original, copy, map, 0);
             copy.m_Name = original.name + "(Clone)";
-            copy.hideFlags = original.hideFlags;
             copy.m_IsAsset = false;
             if (copy is ScriptableObject so) ScriptableObject.Wake(so);
             return copy;

@@ -37,8 +37,6 @@ namespace UnityEngine
         internal virtual string GetNameInternal() => m_Name ?? "";
         internal virtual void SetNameInternal(string value) { m_Name = value; }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => m_InstanceID;
 
         public override int GetHashCode() => m_InstanceID;

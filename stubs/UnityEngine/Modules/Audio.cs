@@ -1,4 +1,4 @@
-// Stand-in for Unity's audio module (UnityEngine.AudioClip, AudioSource, AudioListener, audio filters, AudioRolloffMode):
+// Stand-in for Unity's audio module (UnityEngine.AudioClip, AudioSource, AudioListener, audio filters):
 // no sound; an AudioSource "plays" for its clip's length at its pitch, its clock advanced once a frame by the frame driver
 // in unscaled time (as in Unity, audio ignores Time.timeScale; AudioListener.pause and Pause() stop it).
 using System.Collections.Generic;
@@ -6,7 +6,6 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
 
     public sealed class AudioClip : Object
     {
@@ -129,8 +128,7 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static bool pause { get; set; }
-        public static float volume { get; set; } = 1f;
-        internal static void ResetAll() { pause = false; volume = 1f; }
+        internal static void ResetAll() { pause = false; }
     }
 
     public class AudioLowPassFilter : Behaviour

@@ -25,7 +25,6 @@ namespace UnityEngine
 
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
         public static Resolution[] resolutions => (Resolution[])s_Resolutions.Clone();
 
         public static void SetResolution(int width, int height, bool fullscreen)
@@ -34,9 +33,8 @@ namespace UnityEngine
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreenMode = fullscreenMode;
         }
-        internal static void ResetAll() { width = 1920; height = 1080; fullScreenMode = FullScreenMode.FullScreenWindow; }
+        internal static void ResetAll() { width = 1920; height = 1080; }
     }
 
     public static class Cursor

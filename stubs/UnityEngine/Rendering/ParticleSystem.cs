@@ -6,20 +6,15 @@ namespace UnityEngine
 {
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
 
-    public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
-
-    public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
-
     public class ParticleSystem : Component
     {
         [System.Serializable]
         public struct MinMaxCurve
         {
-            public ParticleSystemCurveMode mode;
             public float constantMin;
             public float constantMax;
 
-            public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; constantMin = constant; constantMax = constant; }
+            public MinMaxCurve(float constant) { constantMin = constant; constantMax = constant; }
 
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
@@ -27,11 +22,8 @@ namespace UnityEngine
         [System.Serializable]
         public struct MinMaxGradient
         {
-            public ParticleSystemGradientMode mode;
-            public Color colorMin;
-            public Color colorMax;
 
-            public MinMaxGradient(Color color) { mode = ParticleSystemGradientMode.Color; colorMin = color; colorMax = color; }
+            public MinMaxGradient(Color color) { }
 
             public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
         }

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
-        public bool receiveShadows = true;
 
         [SerializeField] private Material[] m_Materials = new Material[0];
         [System.NonSerialized] private bool m_instanced;

@@ -4,8 +4,6 @@ namespace UnityEngine
 {
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, DefaultHDR = 9, R8 = 16 }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
     public class Texture : Object
     {
         public virtual int width { get; set; }
@@ -14,7 +12,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public TextureFormat format = TextureFormat.RGBA32;
 
         public Texture2D(int width, int height)
         {
@@ -26,9 +23,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         private static RenderTexture s_active;
-
-        public int depth;
-        public RenderTextureFormat format;
         private bool m_created;
 
         public RenderTexture(int width, int height, int depth)
@@ -38,25 +32,15 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
-            this.format = format;
         }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             var s = new Sprite();
-            s.texture = texture;
-            s.rect = rect;
-            s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-            s.pixelsPerUnit = pixelsPerUnit;
             if (texture != null) s.name = texture.name;
             return s;
         }

@@ -40,7 +40,6 @@ namespace UnityEngine.EventSystems
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveDir = MoveDirection.None; }
     }
@@ -269,7 +268,6 @@ namespace UnityEngine.EventSystems
                 }
             }
             var axisEventData = new AxisEventData(es);
-            axisEventData.moveVector = movement;
             axisEventData.moveDir = DetermineMoveDirection(movement.x, movement.y, 0.6f);
             if (axisEventData.moveDir == MoveDirection.None)
             {

@@ -1,12 +1,11 @@
 // Stand-in for Unity's UnityEngine.Video (VideoPlayer, VideoClip): no frames are decoded; the player keeps
 // Unity's clock: it plays its clip for the clip's length at playbackSpeed in real (unscaled) time, as Unity's
-// default DSP-time player does, loops or stops at the end, and raises loopPointReached. Advances in EngineUpdate.
+// default DSP-time player does, and loops or stops at the end. Advances in EngineUpdate.
 namespace UnityEngine.Video
 {
     public class VideoClip : Object
     {
         public double length;
-        public double frameRate = 30.0;
 
         // Stand-in only: a blank clip of the given length, for hosts and tests.
         public VideoClip(string name, double length)
