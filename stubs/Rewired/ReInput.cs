@@ -18,7 +18,6 @@ namespace Rewired
         internal static readonly List<Player> s_players = new List<Player>();
 
         internal static void RaiseConnected(ControllerStatusChangedEventArgs args) => ControllerConnectedEvent?.Invoke(args);
-        internal static void RaiseDisconnected(ControllerStatusChangedEventArgs args) => ControllerDisconnectedEvent?.Invoke(args);
 
         internal static void Clear()
         {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Debug and ILogger: messages go to the console only while Debug.unityLogger.logEnabled
-// (Log/LogWarning to stdout, LogError/LogException/failed Assert to stderr); DrawLine/DrawRay draw nothing.
+// (Log/LogWarning to stdout, LogError to stderr).
 using System;
 
 namespace UnityEngine
@@ -13,10 +13,6 @@ namespace UnityEngine
     {
         public bool logEnabled { get; set; } = true;
         public void Log(object message) { if (logEnabled) Console.Out.WriteLine(Str(message)); }
-        public void Log(string tag, object message) { if (logEnabled) Console.Out.WriteLine(tag + ": " + Str(message)); }
-        public void LogWarning(string tag, object message) { if (logEnabled) Console.Out.WriteLine("[Warning] " + tag + ": " + Str(message)); }
-        public void LogError(string tag, object message) { if (logEnabled) Console.Error.WriteLine("[Error] " + tag + ": " + Str(message)); }
-        public void LogException(Exception exception) { if (logEnabled) Console.Error.WriteLine("[Exception] " + exception); }
         internal void Warning(object message) { if (logEnabled) Console.Out.WriteLine("[Warning] " + Str(message)); }
         internal void Error(object message) { if (logEnabled) Console.Error.WriteLine("[Error] " + Str(message)); }
         static string Str(object o) => o == null ? "Null" : o.ToString();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.SceneManagement (SceneManager, Scene, LoadSceneMode). A scene is built by a builder the
+// Stand-in for Unity's UnityEngine.SceneManagement (SceneManager, Scene). A scene is built by a builder the
 // host or a test registered (SceneManager.RegisterScene); loading destroys every root object that is not DontDestroyOnLoad,
 // then runs the builder with Awake/OnEnable held back until it returns (as a scene file's objects wake together).
 // LoadScene takes effect at the start of the next frame; LoadSceneAsync reports progress over 3 frames, then activates.
@@ -7,8 +7,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
-
     public struct Scene : IEquatable<Scene>
     {
         readonly int m_Handle;
@@ -29,15 +27,12 @@ namespace UnityEngine.SceneManagement
         {
             public int Handle;
             public string Name;
-            public int BuildIndex;
-            public bool Loaded = true;
         }
 
         sealed class PendingLoad
         {
             public string Name;
             public int BuildIndex;
-            public LoadSceneMode Mode;
             public AsyncOperation Op;   // null for LoadScene
         }
 
@@ -73,33 +68,9 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => new Scene(s_Active.Handle);
 
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode, false);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            string n = NameOf(sceneBuildIndex);
-            if (n != null) Queue(n, mode, false);
-        }
+        public static void LoadScene(string sceneName) => Queue(sceneName, false);
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode, true);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            string n = NameOf(sceneBuildIndex);
-            return n == null ? null : Queue(n, mode, true);
-        }
-
-        static string NameOf(int index)
-        {
-            if (index < 0 || index >= s_Builders.Count)
-            {
-                Debug.LogError("Cannot load scene: invalid scene build index " + index);
-                return null;
-            }
-            return s_Builders[index].Key;
-        }
+        public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(sceneName, true);
 
         static int IndexOf(string name)
         {
@@ -107,9 +78,9 @@ namespace UnityEngine.SceneManagement
             return -1;
         }
 
-        static AsyncOperation Queue(string name, LoadSceneMode mode, bool async)
+        static AsyncOperation Queue(string name, bool async)
         {
-            var p = new PendingLoad { Name = name, BuildIndex = IndexOf(name), Mode = mode, Op = async ? new AsyncOperation() : null };
+            var p = new PendingLoad { Name = name, BuildIndex = IndexOf(name), Op = async ? new AsyncOperation() : null };
             s_Pending.Add(p);
             return p.Op;
         }
@@ -130,28 +101,22 @@ namespace UnityEngine.SceneManagement
                     if (!p.Op.allowSceneActivation) return;
                 }
                 s_Pending.RemoveAt(0);
-                DoLoad(p.Name, p.BuildIndex, p.Mode);
+                DoLoad(p.Name, p.BuildIndex);
                 if (p.Op != null) { p.Op.m_Progress = 1f; p.Op.m_IsDone = true; }
                 if (p.Op != null) return;   // one async activation per frame
             }
         }
 
-        static void DoLoad(string name, int buildIndex, LoadSceneMode mode)
+        static void DoLoad(string name, int buildIndex)
         {
-            if (mode == LoadSceneMode.Single)
-            {
-                foreach (GameObject g in EngineCore.GameObjects.ToArray())
-                    if (!g.m_Destroyed && !g.m_IsAsset && g.m_SceneHandle != DontDestroyHandle && ReferenceEquals(g.m_Transform.m_Parent, null))
-                        EngineCore.DestroyNow(g);
-                s_Loaded.Clear();
-            }
-            var info = new SceneInfo { Handle = s_NextHandle++, Name = name, BuildIndex = buildIndex };
+            foreach (GameObject g in EngineCore.GameObjects.ToArray())
+                if (!g.m_Destroyed && !g.m_IsAsset && g.m_SceneHandle != DontDestroyHandle && ReferenceEquals(g.m_Transform.m_Parent, null))
+                    EngineCore.DestroyNow(g);
+            s_Loaded.Clear();
+            var info = new SceneInfo { Handle = s_NextHandle++, Name = name };
             s_Loaded.Add(info);
-            if (mode == LoadSceneMode.Single)
-            {
-                s_Active = info;
-                Time.s_LevelLoadTime = Time.s_Time;
-            }
+            s_Active = info;
+            Time.s_LevelLoadTime = Time.s_Time;
             Action build = buildIndex >= 0 ? s_Builders[buildIndex].Value : null;
             s_BuildHandle = info.Handle;
             EngineCore.DeferDepth++;
@@ -180,8 +145,8 @@ namespace UnityEngine.SceneManagement
             s_Pending.Clear();
             s_Builders.Clear();
             s_BuildHandle = 0;
-            s_DontDestroy = new SceneInfo { Handle = DontDestroyHandle, Name = "DontDestroyOnLoad", BuildIndex = -1 };
-            s_Active = new SceneInfo { Handle = s_NextHandle++, Name = "Default", BuildIndex = -1 };
+            s_DontDestroy = new SceneInfo { Handle = DontDestroyHandle, Name = "DontDestroyOnLoad" };
+            s_Active = new SceneInfo { Handle = s_NextHandle++, Name = "Default" };
             s_Loaded.Add(s_Active);
         }
     }

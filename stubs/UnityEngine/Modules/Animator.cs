@@ -15,8 +15,7 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal int m_ShortHash, m_FullHash, m_TagHash;
-        internal float m_NormalizedTime, m_Length, m_Speed;
-        internal bool m_Loop;
+        internal float m_NormalizedTime;
 
         public bool IsName(string name)
         {
@@ -30,8 +29,7 @@ namespace UnityEngine
 
     public struct AnimatorTransitionInfo
     {
-        internal int m_FullHash, m_NameHash, m_UserNameHash;
-        internal float m_NormalizedTime, m_Duration;
+        internal int m_UserNameHash;
         public bool IsUserName(string name) => m_UserNameHash != 0 && Animator.StringToHash(name) == m_UserNameHash;
     }
 
@@ -142,16 +140,12 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(layerIndex, GetLayer(layerIndex).state, GetLayer(layerIndex).time);
         AnimatorStateInfo Info(int layerIndex, string state, float time)
         {
-            float len = LengthOf(state);
             return new AnimatorStateInfo
             {
                 m_ShortHash = StringToHash(state),
                 m_FullHash = StringToHash(LayerName(layerIndex < 0 ? 0 : layerIndex) + "." + state),
                 m_TagHash = StringToHash(m_Tags.TryGetValue(state, out string tag) ? tag : state),
-                m_NormalizedTime = time / len,
-                m_Length = len,
-                m_Speed = 1f,
-                m_Loop = false,
+                m_NormalizedTime = time / LengthOf(state),
             };
         }
         public bool IsInTransition(int layerIndex) => GetLayer(layerIndex).running != null;
@@ -159,14 +153,9 @@ namespace UnityEngine
         {
             Layer l = GetLayer(layerIndex);
             if (l.running == null) return default;
-            string name = l.running.from + " -> " + l.running.to;
             return new AnimatorTransitionInfo
             {
-                m_NameHash = StringToHash(name),
-                m_FullHash = StringToHash(LayerName(layerIndex < 0 ? 0 : layerIndex) + "." + name),
                 m_UserNameHash = l.running.userName.Length > 0 ? StringToHash(l.running.userName) : 0,
-                m_Duration = l.running.duration,
-                m_NormalizedTime = l.running.duration > 0f ? l.transitionTime / l.running.duration : 1f,
             };
         }
 

@@ -10,9 +10,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         float m_Length;
-        int m_Samples;
-        int m_Channels = 1;
-        int m_Frequency = 44100;
 
         internal AudioClip() { }
 
@@ -24,7 +21,6 @@ namespace UnityEngine
             AudioClip c = new AudioClip();
             c.name = name;
             c.m_Length = lengthSeconds < 0f ? 0f : lengthSeconds;
-            c.m_Samples = (int)(c.m_Length * c.m_Frequency);
             return c;
         }
     }

@@ -39,12 +39,6 @@ namespace UnityEngine
             public MinMaxCurve startLifetime { get { return m_ps.m_startLifetime; } set { m_ps.m_startLifetime = value; } }
         }
 
-        public struct EmissionModule
-        {
-            private readonly ParticleSystem m_ps;
-            internal EmissionModule(ParticleSystem ps) { m_ps = ps; }
-        }
-
         // Unity's defaults for a new particle system.
         [SerializeField] private float m_duration = 5f;
         [SerializeField] private bool m_loop = true;

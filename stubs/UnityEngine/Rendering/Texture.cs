@@ -22,9 +22,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        private static RenderTexture s_active;
-        private bool m_created;
-
         public RenderTexture(int width, int height, int depth)
             : this(width, height, depth, RenderTextureFormat.Default) { }
 

@@ -71,15 +71,9 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
-        [SerializeField] private Transition m_Transition = Transition.ColorTint;
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private Graphic m_TargetGraphic;
-
-        private bool m_HasSelection;
 
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
@@ -123,8 +117,8 @@ namespace UnityEngine.UI
             es.SetSelectedGameObject(gameObject);
         }
 
-        public virtual void OnSelect(BaseEventData eventData) { m_HasSelection = true; }
-        public virtual void OnDeselect(BaseEventData eventData) { m_HasSelection = false; }
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
 
         public virtual void OnMove(AxisEventData eventData)
         {
