@@ -127,17 +127,38 @@ namespace Host
             data.m_staminaRecoverySpeed = 20f;
             data.m_healthThreshold = new[] { 30f, 60f, 100f };
             data.m_actionIconDatas = new[] { new GameData.ActionIconData { m_sprite = Prefab.Sprite(), m_color = Color.white } };
-            data.m_difficultyData = new GameData.DifficultyData[4];
-            for (int i = 0; i < data.m_difficultyData.Length; i++)
+            // EASY, NORMAL, HARD, NIGHTMARE: gentler for EASY, harsher for HARD and NIGHTMARE
+            data.m_difficultyData = new[]
             {
-                data.m_difficultyData[i] = new GameData.DifficultyData
+                new GameData.DifficultyData
                 {
-                    m_healthRecoveryIntervalFix = 1f, m_healthRecoverySpeedFix = 1f, m_staminaDecreaseSpeedFix = 1f,
-                    m_staminaRecoverySpeedFix = 1f, m_damageFix = 1f, m_soundDetectFix = 1f, m_enemyRunSpeedFix = 1f,
-                    m_enemyChaseAccuracyLossFix = 1f, m_enemyEnterIntervalRate = 1f, m_enemySightLength = 10f, m_enemySightFov = 90f,
-                    m_enemyNearSightSqrDistance = 36f, m_enemyOutSightTime = 2f, m_enemyFarSightDetectTime = 1f,
-                };
-            }
+                    m_healthRecoveryIntervalFix = 0.7f, m_healthRecoverySpeedFix = 1.5f, m_staminaDecreaseSpeedFix = 0.7f, m_staminaRecoverySpeedFix = 1.3f,
+                    m_damageFix = 0.5f, m_soundDetectFix = 0.7f, m_enemyRunSpeedFix = 0.85f, m_enemySightLength = 8f, m_enemySightFov = 70f,
+                    m_enemySightAccurate = 0.7f, m_enemyChaseAccuracyLossFix = 0.7f, m_enemyOutSightTime = 1.5f, m_enemyInstantDeathAttackRatio = 0.1f,
+                    m_enemyEnterIntervalRate = 1.5f, m_enemyActionProbabilityAdd = -0.05f, m_enemyNearSightSqrDistance = 25f, m_enemyFarSightDetectTime = 1.5f,
+                },
+                new GameData.DifficultyData
+                {
+                    m_healthRecoveryIntervalFix = 1f, m_healthRecoverySpeedFix = 1f, m_staminaDecreaseSpeedFix = 1f, m_staminaRecoverySpeedFix = 1f,
+                    m_damageFix = 1f, m_soundDetectFix = 1f, m_enemyRunSpeedFix = 1f, m_enemySightLength = 10f, m_enemySightFov = 90f,
+                    m_enemySightAccurate = 0.5f, m_enemyChaseAccuracyLossFix = 1f, m_enemyOutSightTime = 2f, m_enemyInstantDeathAttackRatio = 0.3f,
+                    m_enemyEnterIntervalRate = 1f, m_enemyActionProbabilityAdd = 0f, m_enemyNearSightSqrDistance = 36f, m_enemyFarSightDetectTime = 1f,
+                },
+                new GameData.DifficultyData
+                {
+                    m_healthRecoveryIntervalFix = 1.3f, m_healthRecoverySpeedFix = 0.8f, m_staminaDecreaseSpeedFix = 1.2f, m_staminaRecoverySpeedFix = 0.9f,
+                    m_damageFix = 1.5f, m_soundDetectFix = 1.3f, m_enemyRunSpeedFix = 1.1f, m_enemySightLength = 12f, m_enemySightFov = 110f,
+                    m_enemySightAccurate = 0.4f, m_enemyChaseAccuracyLossFix = 1.3f, m_enemyOutSightTime = 3f, m_enemyInstantDeathAttackRatio = 0.5f,
+                    m_enemyEnterIntervalRate = 0.8f, m_enemyActionProbabilityAdd = 0.1f, m_enemyNearSightSqrDistance = 49f, m_enemyFarSightDetectTime = 0.7f,
+                },
+                new GameData.DifficultyData
+                {
+                    m_healthRecoveryIntervalFix = 1.6f, m_healthRecoverySpeedFix = 0.6f, m_staminaDecreaseSpeedFix = 1.4f, m_staminaRecoverySpeedFix = 0.8f,
+                    m_damageFix = 2f, m_soundDetectFix = 1.6f, m_enemyRunSpeedFix = 1.2f, m_enemySightLength = 14f, m_enemySightFov = 120f,
+                    m_enemySightAccurate = 0.3f, m_enemyChaseAccuracyLossFix = 1.6f, m_enemyOutSightTime = 4f, m_enemyInstantDeathAttackRatio = 1f,
+                    m_enemyEnterIntervalRate = 0.6f, m_enemyActionProbabilityAdd = 0.2f, m_enemyNearSightSqrDistance = 64f, m_enemyFarSightDetectTime = 0.5f,
+                },
+            };
             var model = Prefab.Object("ItemModel").MakeAsset();   // the model the menu shows (UIMenu removes them by position)
             data.m_itemDB.items = new Database_item.ItemData[150];
             for (int i = 0; i < data.m_itemDB.items.Length; i++)

@@ -5,7 +5,7 @@ namespace Host
 {
     public static partial class GameScenes
     {
-        /// <summary>UICaptionAndChoices as its prefab holds it, with the choice row prefab (a button with UIPartsChoice).</summary>
+        /// <summary>UICaptionAndChoices as its prefab holds it, with the choice row prefab (a button with UIPartsChoice) and the cancel prompt.</summary>
         static UICaptionAndChoices BuildCaptionAndChoices(Transform parent)
         {
             var captions = Prefab.Add<UICaptionAndChoices>(Prefab.Object("UICaptionAndChoices", parent));
@@ -13,6 +13,7 @@ namespace Host
             choice.AddComponent<NsButton>().navigation = new Navigation { mode = Navigation.Mode.Explicit };
             Prefab.Add<UIPartsChoice>(choice);
             Prefab.Set(captions, "m_choicePrefab", choice);
+            Help(captions, "m_cancelButton", "UICancel", "CANCEL", "m_choiceCanvasGroup");
             return captions;
         }
     }

@@ -7,7 +7,7 @@ namespace Host
     public static partial class GameScenes
     {
         /// <summary>UIConfirm as its prefab holds it: header, description and five buttons in the canvas group
-        /// (0/1 = no/yes, 2/3 = hold no/yes, 4 = OK, "yes" left of "no"); a button decides its answer.</summary>
+        /// (0/1 = no/yes, 2/3 = hold no/yes, 4 = OK, "yes" left of "no"); a button decides its answer; its help prompts.</summary>
         static UIConfirm BuildConfirm(Transform parent)
         {
             var confirm = Prefab.Add<UIConfirm>(Prefab.Object("UIConfirm", parent));
@@ -31,6 +31,8 @@ namespace Host
             Prefab.Set(confirm, "m_buttons", buttons);
             Prefab.Set(confirm, "m_buttonTexts", texts);
             Prefab.Set(confirm, "m_fadeTime", 0.1f);
+            Help(confirm, "m_selectButton", "UIHorizontal", "SELECT");
+            Help(confirm, "m_closeButton", "UICancel", "CLOSE");
             return confirm;
         }
     }

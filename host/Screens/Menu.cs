@@ -91,7 +91,7 @@ namespace Host
             return menu;
         }
 
-        /// <summary>UIMap as its prefab holds it: the first level's two-floor map with its floor labels, and the marker.</summary>
+        /// <summary>UIMap as its prefab holds it: the first level's two-floor map with its floor labels, the marker and the floor prompt.</summary>
         static UIMap BuildMap(Transform parent)
         {
             var map = Prefab.Object("UIMap", parent).AddComponent<UIMap>();
@@ -118,6 +118,7 @@ namespace Host
             } });
             Prefab.Wire(map, map.transform, 0);
             Prefab.Get<Image>(map, "m_mapImage").transform.SetParent(InCanvas(map), false);
+            Help(map, "m_floorButton", "UIApply", "FLOOR");
             return map;
         }
     }

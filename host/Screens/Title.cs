@@ -24,6 +24,9 @@ namespace Host
             items[0] = NewGameRow(newGame, 0, UINewGame.NewGameItemType.Difficulty, 1, -1, -1, "EASY", "NORMAL", "HARD", "NIGHTMARE");
             items[1] = NewGameRow(newGame, 1, UINewGame.NewGameItemType.ButterflyKey, 0, ExtraSwitch, ExtraPlayerSwitch, "OFF", "ON");
             items[2] = NewGameRow(newGame, 2, UINewGame.NewGameItemType.GameStart, 0, -1, -1, "START");
+            Text(Prefab.Get<GameObject>(items[0], "m_headerObj").transform, "label", "Difficulty");
+            Text(Prefab.Get<GameObject>(items[1], "m_headerObj").transform, "label", "Butterfly Key");   // its name shows after a clear
+            Text(Prefab.Get<GameObject>(items[1], "m_headerUnknownObj").transform, "label", "???");
             Prefab.Set(items[2], "m_kind", UIPartsNewGameItem.NewGameItemKind.Button);
             Prefab.Get<TMPro.TextMeshProUGUI>(items[2], "m_buttonText").text = "START";
             Call(items[2].GetSelectable(), "onClick", newGame, nameof(UINewGame.PressGameStart));

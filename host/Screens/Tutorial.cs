@@ -127,5 +127,13 @@ namespace Host
             Text(obj.transform, "text", row.label);
             return obj;
         }
+
+        // A help prompt that a screen shows by its own rules: a guide row in the screen's canvas group, saved hidden.
+        static void Help(Component screen, string field, string icon, string label, string group = "m_canvasGroup")
+        {
+            var prompt = GuideRow(Prefab.Get<CanvasGroup>(screen, group).transform, label, ("", icon, label));
+            prompt.SetActive(false);
+            Prefab.Set(screen, field, new[] { prompt });
+        }
     }
 }

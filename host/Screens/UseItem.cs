@@ -5,7 +5,7 @@ namespace Host
 {
     public static partial class GameScenes
     {
-        /// <summary>UIUseItem as its prefab holds it: the carousel's seven icons, two arrows each way (the second an image).</summary>
+        /// <summary>UIUseItem as its prefab holds it: the carousel's seven icons, two arrows each way (the second an image), the use prompt.</summary>
         static UIUseItem BuildUseItem(Transform parent)
         {
             var useItem = Prefab.Add<UIUseItem>(Prefab.Object("UIUseItem", parent));
@@ -16,6 +16,7 @@ namespace Host
                 pair[1].AddComponent<Image>();
                 Prefab.Set(useItem, arrows, pair);
             }
+            Help(useItem, "m_useButton", "UISubmit", "USE");
             return useItem;
         }
     }

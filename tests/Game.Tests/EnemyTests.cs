@@ -88,6 +88,30 @@ public class EnemyTests
         Assert.Empty(TestGame.Errors);
     }
 
+    // 掴んだ時の体力が難易度の割合(ノーマル 0.3)以下なら、とどめの投げになる
+    [Fact]
+    public void GrabAtLowHealthEndsInTheFinishingThrow()
+    {
+        PlayerControl player = null;
+        AIEnemy enemy = null;
+        ActorScene.Boot(() =>
+        {
+            player = Player(Vector3.zero);
+            enemy = Enemy(new Vector3(0f, 0f, 20f));
+        });
+        enemy.transform.SetPositionAndRotation(new Vector3(0f, 0f, 1f), Quaternion.Euler(0f, 180f, 0f));
+        enemy.SendMessage("ForceSetEnabled", true);
+        PlayerData.Instance.m_health = 35f;
+        enemy.m_fsmBehavior.ChangeState(enemy.m_states[(int)S.THROW_ATTACK]);
+        enemy.SendMessage("AniEnableAttackTrigger", (object)0);
+        enemy.transform.Find("AttackTrigger0").SendMessage("OnTriggerEnter", player.transform.Find("DamageTrigger").GetComponent<Collider>());
+        Assert.Equal(25f, PlayerData.Instance.m_health);
+        Assert.True(Is(enemy, S.THROW_HOLD));
+        TestGame.Wait(4.1f);
+        Assert.True(Is(enemy, S.THROW_FINISH));
+        Assert.Empty(TestGame.Errors);
+    }
+
     // お札(光は使う時まで消えている)
     static OfudaController Ofuda()
     {

@@ -19,6 +19,8 @@ public class FileTests
 
     static bool TextShown() => Program.Screen().Contains("m_fileTextBody/m_fileText: Text of file 5.");
 
+    static bool CloseShown() => Program.Screen().Contains("UIFile/m_canvasGroup/CLOSE/text: CLOSE");
+
     [Fact]
     public void FileViewerTurnsPagesTogglesImageAndTextAndUnlocksTheAchievementWhenAllAreRead()
     {
@@ -27,6 +29,7 @@ public class FileTests
         SystemData.Instance.m_alreadyGetFiles.AddRange(others);   // ファイル3と5のほかは読んである
         Run(View(3, false));
         Assert.Contains("m_nameText: File 3", Program.Screen());
+        Assert.True(CloseShown());
         Assert.Equal(0f, Time.timeScale);
         TestGame.Press("UICancel");
         TestGame.Wait(0.5f);
@@ -44,11 +47,13 @@ public class FileTests
         TestGame.Press("UICancel");                             // 最後まで読むまで閉じられない
         TestGame.Wait(0.5f);
         Assert.True(UIFile.Instance.IsShowing);
+        Assert.False(CloseShown());
 
         TestGame.Press("UIHorizontal", 1f);
         TestGame.Wait(0.5f);
         Assert.Contains("m_fileText: Page 2 of file 5.", Program.Screen());
         Assert.Contains("m_nowPageText: 2", Program.Screen());
+        Assert.True(CloseShown());                              // 最後のページで閉じられる
         Assert.False(image.gameObject.activeSelf);
         TestGame.Press("UIHorizontal", -1f);
         TestGame.Wait(0.5f);

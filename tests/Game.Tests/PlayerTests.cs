@@ -97,6 +97,24 @@ public class PlayerTests
         Assert.Empty(TestGame.Errors);
     }
 
+    // 同じ攻撃でも難易度の係数でダメージが変わる(ハードはノーマルより痛い)
+    [Fact]
+    public void TheDifficultyScalesTheDamageOfTheSameHit()
+    {
+        PlayerControl player = null;
+        ActorScene.Boot(() => player = ActorScene.Player(Vector3.zero));
+        float Hit(PlayerData.Difficulty difficulty)
+        {
+            PlayerData.Instance.m_difficulty = difficulty;
+            PlayerData.Instance.m_health = 100f;
+            player.ApplyDamage(20f, Vector3.back);
+            return 100f - PlayerData.Instance.m_health;
+        }
+        Assert.Equal(20f, Hit(PlayerData.Difficulty.NORMAL));
+        Assert.True(Hit(PlayerData.Difficulty.HARD) > 20f);
+        Assert.Empty(TestGame.Errors);
+    }
+
     // 体力は次のしきい値までしか自然回復しない。通常以下の難易度では一撃死せず 1 残り、次で死亡してゲームオーバー
     [Fact]
     public void HealthRecoversToTheNextThresholdAndTheLastHitKills()

@@ -11,8 +11,8 @@ public class ShopAndBonusTests
         TestGame.Wait(0.5f);
     }
 
-    // ボーナスコンテンツの敵の髪（値ごとの部品）
-    static GameObject Hair(int value) => Prefab.Get<EnemyBonusContentsManager>(UIBonusContents.Instance, "m_enemyManager").transform.GetChild(value).gameObject;
+    // ボーナスコンテンツの敵の部品(子 0～2 が髪、3 が頭巾)
+    static GameObject Part(int index) => Prefab.Get<EnemyBonusContentsManager>(UIBonusContents.Instance, "m_enemyManager").transform.GetChild(index).gameObject;
 
     // クリア済み、チュートリアル既読のタイトルから開く
     static void OpenFromTitle(int row, System.Action before)
@@ -73,7 +73,7 @@ public class ShopAndBonusTests
         Press("UISubmit");
         Assert.False(UIConfirm.Instance.IsShowing);
         Press("UIVertical", -1);
-        Assert.True(Hair(2).activeSelf);                         // 商品の見本を敵に着せる
+        Assert.True(Part(2).activeSelf);                         // 商品の見本を敵に着せる
         Press("UISubmit");                                       // 500 ポイントの商品
         Assert.False(UIConfirm.Instance.IsShowing);
         Assert.False(SystemData.Instance.m_switches[GameScenes.HairSwitch]);
@@ -86,16 +86,15 @@ public class ShopAndBonusTests
         OpenFromTitle(5, () => SystemData.Instance.m_switches[GameScenes.HairSwitch] = true);
         var sd = SystemData.Instance;
         var model = Prefab.Object("LevelEnemy");                 // シーンにいる敵
-        for (int i = 0; i < 3; i++) Prefab.Object("hair" + i, model.transform);
         GameScenes.BonusEnemy(model);
         Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Hair/m_buttonText: Black", Program.Screen());
 
         Press("UIHorizontal");                                   // 赤は未解放なので白へ
         Assert.Contains("Hair/m_buttonText: White", Program.Screen());
         Assert.Equal(2, sd.m_variables[GameScenes.HairVariable]);
-        Assert.True(Hair(2).activeSelf);
-        Assert.False(Hair(0).activeSelf);
-        Assert.False(Hair(1).activeSelf);
+        Assert.True(Part(2).activeSelf);
+        Assert.False(Part(0).activeSelf);
+        Assert.False(Part(1).activeSelf);
         var viewer = Prefab.Get<Transform>(UIBonusContents.Instance, "m_enemyParentTransform");
         InputFeed.HoldAction("UINextTab", 1f, 0.5f);            // 回して寄る
         InputFeed.HoldAction("UIZoom", 1f, 0.5f);
@@ -103,10 +102,17 @@ public class ShopAndBonusTests
         Assert.NotEqual(Quaternion.identity, viewer.localRotation);
         Assert.True(viewer.localPosition.z < -0.5f);
 
+        Press("UIVertical", -1);                                 // 頭巾は髪を隠し、髪の項目は選べなくなる
+        Press("UIHorizontal");
+        Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Head/m_buttonText: Hood", Program.Screen());
+        Assert.False(Prefab.Get<UIPartsBonusContentsItem[]>(UIBonusContents.Instance, "m_items")[0].IsEnableSelected());
+        Assert.False(Part(2).activeSelf);
+        Assert.True(Part(3).activeSelf);
+
         Press("UICancel");
         Assert.False(UIBonusContents.Instance.IsShowing);
-        Assert.True(model.transform.GetChild(2).gameObject.activeSelf);   // 閉じるとシーンの敵にも反映
-        Assert.False(model.transform.GetChild(0).gameObject.activeSelf);
+        Assert.True(model.transform.Find("hood").gameObject.activeSelf);   // 閉じるとシーンの敵にも反映
+        Assert.False(model.transform.Find("hair2").gameObject.activeSelf);
         Assert.Equal(2, ES3.Load<int[]>("variables", "system.sav")[GameScenes.HairVariable]);
         Assert.Contains("> UI_Title/m_canvasGroup/Button5/text: BONUS CONTENTS", Program.Screen());
         Assert.Empty(TestGame.Errors);
