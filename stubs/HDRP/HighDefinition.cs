@@ -2,8 +2,6 @@
 // game sets and reads, with HDRP's default values; they keep their values and render nothing.
 namespace UnityEngine.Rendering.HighDefinition
 {
-    public enum ScalableSettingLevel { Low = 0, Medium = 1, High = 2 }
-
     // HDRP's quality level parameter (an int: 0 Low, 1 Medium, 2 High, 3 custom).
     public sealed class ScalableSettingLevelParameter : IntParameter
     {
@@ -12,7 +10,7 @@ namespace UnityEngine.Rendering.HighDefinition
 
     public abstract class VolumeComponentWithQuality : VolumeComponent
     {
-        public ScalableSettingLevelParameter quality = new ScalableSettingLevelParameter((int)ScalableSettingLevel.Medium, false);
+        public ScalableSettingLevelParameter quality = new ScalableSettingLevelParameter(1, false);   // Medium
     }
 
     public sealed class LiftGammaGain : VolumeComponent
@@ -43,11 +41,9 @@ namespace UnityEngine.Rendering.HighDefinition
 
     public sealed class DepthOfField : VolumeComponentWithQuality
     {
-
         [SerializeField] private ClampedFloatParameter m_NearMaxBlur = new ClampedFloatParameter(4f, 0f, 8f);
-        [SerializeField] private ClampedFloatParameter m_FarMaxBlur = new ClampedFloatParameter(8f, 0f, 16f);
 
-        // HDRP exposes these as plain floats over its parameters.
+        // HDRP exposes this as a plain float over its parameter.
         public float nearMaxBlur { get { return m_NearMaxBlur.value; } set { m_NearMaxBlur.value = value; } }
     }
 
@@ -60,13 +56,12 @@ namespace UnityEngine.Rendering.HighDefinition
         public float volumetricDimmer = 1f;
         public ShadowUpdateMode shadowUpdateMode = ShadowUpdateMode.EveryFrame;
 
-        private int m_shadowResolutionLevel = (int)ScalableSettingLevel.Medium;
         private bool m_shadowsEnabled;
         private int m_shadowMapRequests;
         public bool StandInShadowsEnabled { get { return m_shadowsEnabled; } }
         public int StandInShadowMapRequests { get { return m_shadowMapRequests; } }
 
-        public void SetShadowResolutionLevel(int level) { m_shadowResolutionLevel = level; }
+        public void SetShadowResolutionLevel(int level) { }
 
         public void EnableShadows(bool enabled)
         {

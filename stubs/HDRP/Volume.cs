@@ -69,7 +69,7 @@ namespace UnityEngine.Rendering
 
     public class Volume : MonoBehaviour
     {
-        [Range(0f, 1f)] public float weight = 1f;
+        public float weight = 1f;
         public VolumeProfile sharedProfile;
 
         private VolumeProfile m_InternalProfile;

@@ -1,4 +1,5 @@
-// Stand-in for Rewired's enums and small value types (ControllerType, AxisRange, Pole ControllerElementType, ControllerPollingInfo).
+// Stand-in for Rewired's enums and small value types (ControllerType, AxisRange, Pole, ControllerElementType,
+// ControllerPollingInfo, ControllerStatusChangedEventArgs).
 namespace Rewired
 {
     public enum ControllerType { Keyboard = 0, Mouse = 1, Joystick = 2, Custom = 20 }
@@ -6,7 +7,6 @@ namespace Rewired
     public enum AxisRange { Full = 0, Positive = 1, Negative = 2 }
 
     public enum Pole { Positive = 0, Negative = 1 }
-
 
     public enum ControllerElementType { Axis = 0, Button = 1 }
 
@@ -25,7 +25,7 @@ namespace Rewired
         public int controllerId { get; }
         public ControllerType controllerType { get; }
 
-        public ControllerStatusChangedEventArgs(string name, int controllerId, ControllerType controllerType)
+        public ControllerStatusChangedEventArgs(int controllerId, ControllerType controllerType)
         {
             this.controllerId = controllerId;
             this.controllerType = controllerType;

@@ -13,7 +13,6 @@ namespace Rewired
         internal const float ShortPressMaxTime = 0.5f;  // a press held shorter than this is "short"
         internal const float LongPressTime = 1.0f;      // a press held at least this long is "long"
 
-        public int id { get; }
         public ControllerHelper controllers { get; }
 
         readonly List<ControllerMap> m_maps = new List<ControllerMap>();
@@ -26,9 +25,8 @@ namespace Rewired
         float m_prevTickTime;
         float m_tickTime;
 
-        internal Player(int id, string name)
+        internal Player()
         {
-            this.id = id;
             controllers = new ControllerHelper(this);
             m_maps.AddRange(RewiredSetup.DefaultMaps(ControllerType.Keyboard, 0, Guid.Empty));
             m_maps.AddRange(RewiredSetup.DefaultMaps(ControllerType.Mouse, 0, Guid.Empty));
@@ -170,12 +168,11 @@ namespace Rewired
             return false;
         }
 
-        // ---- vibration (recorded in StandInDevices.Vibrations) ----
+        // ---- vibration ----
         public void SetVibration(int motorIndex, float motorLevel) => SetVibration(motorIndex, motorLevel, 0f);
 
         public void SetVibration(int motorIndex, float motorLevel, float duration)
         {
-            StandInDevices.Vibrations.Add(new StandInDevices.VibrationCall(id, motorIndex, motorLevel, duration, false));
             if (motorIndex < 0 || motorIndex >= m_motors.Length) return;
             m_motors[motorIndex] = motorLevel;
             m_motorEnd[motorIndex] = duration > 0f ? Time.unscaledTime + duration : float.PositiveInfinity;
@@ -189,7 +186,6 @@ namespace Rewired
 
         public void StopVibration()
         {
-            StandInDevices.Vibrations.Add(new StandInDevices.VibrationCall(id, -1, 0f, 0f, true));
             for (int i = 0; i < m_motors.Length; i++) { m_motors[i] = 0f; m_motorEnd[i] = 0f; }
         }
 
@@ -210,14 +206,7 @@ namespace Rewired
             public Controller GetLastActiveController()
             {
                 m_player.Tick();    // this frame's input counts, as Rewired updates before the scripts
-                switch (StandInDevices.LastActive)
-                {
-                    case ControllerType.Joystick:
-                        if (StandInDevices.Joysticks.Count > 0) return StandInDevices.Joysticks[0];
-                        return StandInDevices.Keyboard;
-                    case ControllerType.Mouse: return StandInDevices.Mouse;
-                    default: return StandInDevices.Keyboard;
-                }
+                return StandInDevices.LastActive == ControllerType.Joystick ? StandInDevices.Joysticks[0] : StandInDevices.Keyboard;
             }
 
             public class MapHelper

@@ -18,6 +18,7 @@ namespace Rewired
         internal static readonly List<Player> s_players = new List<Player>();
 
         internal static void RaiseConnected(ControllerStatusChangedEventArgs args) => ControllerConnectedEvent?.Invoke(args);
+        internal static void RaiseDisconnected(ControllerStatusChangedEventArgs args) => ControllerDisconnectedEvent?.Invoke(args);
 
         internal static void Clear()
         {
@@ -30,12 +31,12 @@ namespace Rewired
         {
             internal PlayerHelper() { }
 
-            // The game has one player (id 0, "Player0").
+            // The game has one player (id 0).
             public Player GetPlayer(int playerId)
             {
                 StandInDevices.Hook();
                 if (playerId != 0) return null;
-                if (s_players.Count == 0) s_players.Add(new Player(0, "Player0"));
+                if (s_players.Count == 0) s_players.Add(new Player());
                 return s_players[0];
             }
         }

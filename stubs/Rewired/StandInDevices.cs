@@ -1,5 +1,6 @@
-// Stand-in only (not in Rewired): the pretend hardware behind the Rewired stand-in. Hosts and tests connect a
-// joystick, press its elements, choose the last active controller and read the vibration calls here.
+// Stand-in only (not in Rewired): the pretend hardware behind the Rewired stand-in. Tests connect and disconnect a
+// joystick and press its elements here. The last active controller is the joystick after one of its elements was
+// pressed, the keyboard after a key went down or the last joystick was unplugged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,39 +12,33 @@ namespace Rewired
         public static readonly Guid XboxOneGuid = new Guid("19002688-7406-4f4a-8340-8d25335406c8");
         public static readonly Guid PlayStation4Guid = new Guid("cd9718bf-a87a-44bc-8716-60a0def28a9f");
 
-        public sealed class VibrationCall
-        {
-            public readonly int playerId, motorIndex;
-            public readonly float motorLevel, duration;
-            public readonly bool stop;
-            internal VibrationCall(int playerId, int motorIndex, float motorLevel, float duration, bool stop)
-            {
-                this.playerId = playerId; this.motorIndex = motorIndex; this.motorLevel = motorLevel;
-                this.duration = duration; this.stop = stop;
-            }
-        }
-
-        // Every Player.SetVibration / StopVibration call, in order.
-        public static readonly List<VibrationCall> Vibrations = new List<VibrationCall>();
-
         internal static readonly Keyboard Keyboard = new Keyboard();
-        internal static readonly Mouse Mouse = new Mouse();
         internal static readonly List<Joystick> Joysticks = new List<Joystick>();
         static int s_nextJoystickId;
 
-        public static ControllerType LastActive { get; private set; } = ControllerType.Keyboard;
+        internal static ControllerType LastActive { get; private set; } = ControllerType.Keyboard;
         internal static void NoteKeyboardActive() { LastActive = ControllerType.Keyboard; }
 
         // Plugs in a joystick: it joins player 0 with the default joystick maps, then ControllerConnectedEvent fires.
-        public static Joystick ConnectJoystick(Guid hardwareTypeGuid, string name = "Xbox One Controller")
+        public static Joystick ConnectJoystick(Guid hardwareTypeGuid)
         {
             Hook();
-            var j = new Joystick(s_nextJoystickId++, name, hardwareTypeGuid);
+            var j = new Joystick(s_nextJoystickId++, hardwareTypeGuid);
             Joysticks.Add(j);
             foreach (Player p in ReInput.s_players)
                 p.Maps.AddRange(RewiredSetup.DefaultMaps(ControllerType.Joystick, j.id, j.hardwareTypeGuid));
-            ReInput.RaiseConnected(new ControllerStatusChangedEventArgs(j.name, j.id, ControllerType.Joystick));
+            ReInput.RaiseConnected(new ControllerStatusChangedEventArgs(j.id, ControllerType.Joystick));
             return j;
+        }
+
+        // Unplugs it: its maps leave the players, then ControllerDisconnectedEvent fires.
+        public static void DisconnectJoystick(Joystick joystick)
+        {
+            if (!Joysticks.Remove(joystick)) return;
+            foreach (Player p in ReInput.s_players)
+                p.Maps.RemoveAll(m => m.controllerType == ControllerType.Joystick && m.controllerId == joystick.id);
+            if (Joysticks.Count == 0) LastActive = ControllerType.Keyboard;
+            ReInput.RaiseDisconnected(new ControllerStatusChangedEventArgs(joystick.id, ControllerType.Joystick));
         }
 
         // Joystick element input (names as in the default joystick map: "A", "B", "Left Stick Y", "D-Pad Up" ...),
@@ -106,7 +101,6 @@ namespace Rewired
             s_nextJoystickId = 0;
             s_elements.Clear();
             s_elementOrder.Clear();
-            Vibrations.Clear();
             LastActive = ControllerType.Keyboard;
             ActionElementMap.ResetIds();
         }

@@ -56,7 +56,7 @@ public class InputTests
         Assert.Equal(NsInputManager.ControllerKind.GAMEPAD, input.GetControllerKind());
         OptionData.Instance.m_enableVibration = false;
         input.PlayVibration(1f, 0f);
-        Assert.Empty(StandInDevices.Vibrations);
+        Assert.False(input.IsVibrated());
         OptionData.Instance.m_enableVibration = true;
         input.PlayVibration(1f, 0f, NsInputManager.VibrationMotorType.LEFT);   // 0秒は止めるまで続く
         TestGame.Wait(1f);

@@ -1,6 +1,6 @@
-// Stand-in for Unity's inspector and scripting attributes (SerializeField, Header, Range, RequireComponent ...,
-// RuntimeInitializeOnLoadMethod, UnityEngine.Serialization.FormerlySerializedAs). They only mark code; SerializeField and
-// FormerlySerializedAs are read by the stand-in serializer, RequireComponent by AddComponent.
+// Stand-in for Unity's inspector and scripting attributes (SerializeField, Header, Space, HideInInspector, RequireComponent,
+// RuntimeInitializeOnLoadMethod). They only mark code; SerializeField is read by the stand-in serializer, RequireComponent
+// by AddComponent, RuntimeInitializeOnLoadMethod by FrameDriver, which calls those methods before the first frame.
 using System;
 
 namespace UnityEngine
@@ -22,12 +22,6 @@ namespace UnityEngine
         public HeaderAttribute(string header) { }
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class RangeAttribute : PropertyAttribute
-    {
-        public RangeAttribute(float min, float max) { }
-    }
-
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Class | AttributeTargets.Struct, Inherited = true, AllowMultiple = true)]
     public class SpaceAttribute : PropertyAttribute
     {
@@ -38,24 +32,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        internal readonly Type m_Type;
+        public RequireComponent(Type requiredComponent) { m_Type = requiredComponent; }
     }
 
-    /// <summary>Marks a static method Unity calls at start-up. The stand-in does not call it by itself.</summary>
+    /// <summary>Marks a static method Unity calls at start-up; FrameDriver calls it before the first frame.</summary>
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
-    }
-}
-
-namespace UnityEngine.Serialization
-{
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
-    public class FormerlySerializedAsAttribute : Attribute
-    {
-        public string oldName { get; }
     }
 }

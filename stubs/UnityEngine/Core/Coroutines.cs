@@ -1,5 +1,5 @@
-// Stand-in for Unity's coroutine machinery: Coroutine, YieldInstruction, WaitForSeconds (scaled), WaitForSecondsRealtime,
-// WaitUntil, WaitWhile, WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction, AsyncOperation, nested IEnumerators.
+// Stand-in for Unity's coroutine machinery: Coroutine, YieldInstruction and the yields the game makes: null,
+// WaitForSeconds (scaled), WaitForSecondsRealtime (a CustomYieldInstruction) and nested IEnumerators; AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,10 +17,7 @@ namespace UnityEngine
         internal bool m_Finished;
         internal CoroutineScheduler.WaitKind m_Wait;
         internal int m_WaitFrame;
-        internal int m_WaitPass;
         internal double m_WaitUntil;
-        internal object m_WaitObject;
-        internal List<Coroutine> m_Waiters;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
         {
@@ -36,10 +33,6 @@ namespace UnityEngine
         internal float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -70,47 +63,22 @@ namespace UnityEngine
         public override void Reset() { m_WaitUntilTime = -1; }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public override bool keepWaiting => m_Predicate();
-    }
-
     /// <summary>Scene loads (SceneManager.LoadSceneAsync) and Resources.UnloadUnusedAssets. Progress rises over a few
-    /// frames to 0.9; the load completes (isDone, progress 1) on the next frame once allowSceneActivation is true.</summary>
+    /// frames to 0.9; the load completes (progress 1) on the next frame once allowSceneActivation is true.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        internal bool m_IsDone;
         internal float m_Progress;
-        bool m_AllowSceneActivation = true;
         public float progress => m_Progress;
-        public bool allowSceneActivation
-        {
-            get => m_AllowSceneActivation;
-            set => m_AllowSceneActivation = value;
-        }
+        public bool allowSceneActivation { get; set; } = true;
 
-        internal static AsyncOperation Done()
-        {
-            var op = new AsyncOperation();
-            op.m_IsDone = true;
-            op.m_Progress = 1f;
-            return op;
-        }
+        internal static AsyncOperation Done() => new AsyncOperation { m_Progress = 1f };
     }
 
     internal static class CoroutineScheduler
     {
-        internal enum WaitKind { None, NextFrame, Seconds, EndOfFrame, FixedUpdate, Coroutine, Async }
+        internal enum WaitKind { NextFrame, Seconds }
 
         static readonly List<Coroutine> s_All = new List<Coroutine>();
-        static int s_Pass;   // counts end-of-frame / fixed-step passes: a yield made during a pass waits for the next one
 
         internal static void Clear() { s_All.Clear(); }
 
@@ -128,21 +96,9 @@ namespace UnityEngine
             s_All.Remove(co);
         }
 
-        static void Finish(Coroutine co)
-        {
-            Stop(co);
-            List<Coroutine> waiters = co.m_Waiters;
-            co.m_Waiters = null;
-            if (waiters == null) return;
-            foreach (Coroutine w in waiters)
-                if (!w.m_Finished && w.m_Wait == WaitKind.Coroutine && ReferenceEquals(w.m_WaitObject, co)) Advance(w);
-        }
-
         // Runs the coroutine until its next yield (nested IEnumerators run inline; a finished one resumes its parent at once).
         static void Advance(Coroutine co)
         {
-            co.m_Wait = WaitKind.None;
-            co.m_WaitObject = null;
             int guard = 0;
             while (!co.m_Finished)
             {
@@ -152,20 +108,20 @@ namespace UnityEngine
                 catch (Exception e)
                 {
                     EngineCore.LogException(e, "coroutine " + (co.m_MethodName ?? top.GetType().Name) + " on '" + SafeName(co.m_Owner) + "'");
-                    Finish(co);
+                    Stop(co);
                     return;
                 }
                 if (co.m_Finished) return;   // stopped from inside (StopCoroutine, object deactivated or destroyed)
                 if (!moved)
                 {
                     co.m_Stack.Pop();
-                    if (co.m_Stack.Count == 0) { Finish(co); return; }
+                    if (co.m_Stack.Count == 0) { Stop(co); return; }
                     continue;
                 }
                 object y = top.Current;
                 if (y is IEnumerator nested)
                 {
-                    if (++guard > 100000) { Console.Error.WriteLine("[Coroutine] nesting loop aborted"); Finish(co); return; }
+                    if (++guard > 100000) { Console.Error.WriteLine("[Coroutine] nesting loop aborted"); Stop(co); return; }
                     co.m_Stack.Push(nested);
                     continue;
                 }
@@ -176,40 +132,15 @@ namespace UnityEngine
 
         static string SafeName(Object o) { try { return o.name; } catch { return "?"; } }
 
+        // WaitForSeconds waits in scaled time; anything else (null) waits for the next frame.
         static void SetWait(Coroutine co, object y)
         {
             co.m_WaitFrame = Time.frameCount;
-            co.m_WaitPass = s_Pass;
-            switch (y)
-            {
-                case WaitForSeconds w:
-                    co.m_Wait = WaitKind.Seconds;
-                    co.m_WaitUntil = Time.s_Time + w.m_Seconds;
-                    break;
-                case WaitForEndOfFrame _:
-                    co.m_Wait = WaitKind.EndOfFrame;
-                    break;
-                case WaitForFixedUpdate _:
-                    co.m_Wait = WaitKind.FixedUpdate;
-                    break;
-                case Coroutine other:
-                    if (other.m_Finished) { co.m_Wait = WaitKind.NextFrame; break; }
-                    co.m_Wait = WaitKind.Coroutine;
-                    co.m_WaitObject = other;
-                    if (other.m_Waiters == null) other.m_Waiters = new List<Coroutine>();
-                    other.m_Waiters.Add(co);
-                    break;
-                case AsyncOperation op:
-                    co.m_Wait = WaitKind.Async;
-                    co.m_WaitObject = op;
-                    break;
-                default:
-                    co.m_Wait = WaitKind.NextFrame;
-                    break;
-            }
+            if (y is WaitForSeconds w) { co.m_Wait = WaitKind.Seconds; co.m_WaitUntil = Time.s_Time + w.m_Seconds; }
+            else co.m_Wait = WaitKind.NextFrame;
         }
 
-        // After all Updates: yield null, WaitForSeconds, AsyncOperation.
+        // After all Updates: yield null, WaitForSeconds.
         internal static void RunMain()
         {
             if (s_All.Count == 0) return;
@@ -226,20 +157,8 @@ namespace UnityEngine
                     case WaitKind.Seconds:
                         if (Time.s_Time >= co.m_WaitUntil - 1e-6) Advance(co);
                         break;
-                    case WaitKind.Async:
-                        if (((AsyncOperation)co.m_WaitObject).m_IsDone) Advance(co);
-                        break;
                 }
             }
-        }
-
-        internal static void RunKind(WaitKind kind)
-        {
-            s_Pass++;
-            if (s_All.Count == 0) return;
-            Coroutine[] snapshot = s_All.ToArray();
-            foreach (Coroutine co in snapshot)
-                if (!co.m_Finished && co.m_Wait == kind && co.m_WaitPass < s_Pass) Advance(co);
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in only (no Unity counterpart): the frame driver that plays Unity's player loop with a fixed time step, used by
-// the host and the tests. Frame order: input feed -> Time -> scene loads -> Start -> FixedUpdate steps (+WaitForFixedUpdate)
+// the host and the tests. Frame order: input feed -> Time -> scene loads -> Start -> FixedUpdate steps
 // -> Start -> EngineUpdate hooks -> Update -> coroutines -> Updating -> LateUpdate -> LateUpdating -> OnGUI
-// -> WaitForEndOfFrame -> pending Destroys (-> OnApplicationQuit after Application.Quit).
+// -> pending Destroys (-> OnApplicationQuit after Application.Quit).
 using System;
 using System.Collections.Generic;
 
@@ -78,7 +78,6 @@ namespace UnityEngine
                 RunMessage("LateUpdate");
                 Raise(LateUpdating, "FrameDriver.LateUpdating");
                 RunMessage("OnGUI");
-                CoroutineScheduler.RunKind(CoroutineScheduler.WaitKind.EndOfFrame);
                 EngineCore.ProcessPendingDestroys();
                 if (s_QuitRequested && !s_QuitDone) DoQuit();
                 EngineCore.Compact();
@@ -94,11 +93,7 @@ namespace UnityEngine
             {
                 Time.s_FixedTime += fdt;
                 Time.s_InFixedStep = true;
-                try
-                {
-                    RunMessage("FixedUpdate");
-                    CoroutineScheduler.RunKind(CoroutineScheduler.WaitKind.FixedUpdate);
-                }
+                try { RunMessage("FixedUpdate"); }
                 finally { Time.s_InFixedStep = false; }
             }
         }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.GameObject: active state, tag, layer, scene, components (AddComponent gives the
-// serializer's defaults), Find/FindWithTag, SendMessage/BroadcastMessage. Stand-in only: MakeAsset() turns it into a prefab asset.
+// serializer's defaults), Find/FindWithTag, SendMessage. Stand-in only: MakeAsset() turns it into a prefab asset.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -109,12 +109,8 @@ namespace UnityEngine
                 Debug.LogError("A GameObject can only contain one 'Transform' component.");
                 return null;
             }
-            foreach (object a in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                var rc = (RequireComponent)a;
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
-            }
+            foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(rc.m_Type) == null) AddComponent(rc.m_Type);
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.m_GameObject = this;
             m_Components.Add(c);
@@ -219,10 +215,10 @@ namespace UnityEngine
         }
 
         // ---------------- messages ----------------
-        public void SendMessage(string methodName) => CoreMessages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, 0);
-        public void SendMessage(string methodName, object value) => CoreMessages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver, 0);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => CoreMessages.Send(this, methodName, value, true, options, 0);
-        public void SendMessage(string methodName, SendMessageOptions options) => CoreMessages.Send(this, methodName, null, false, options, 0);
+        public void SendMessage(string methodName) => CoreMessages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => CoreMessages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => CoreMessages.Send(this, methodName, value, true, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => CoreMessages.Send(this, methodName, null, false, options);
 
         // ---------------- find ----------------
         static bool IsFindable(GameObject g) => !g.m_Destroyed && !g.m_IsAsset && g.activeInHierarchy;

@@ -1,5 +1,5 @@
-// Stand-in for Unity's legacy UnityEngine.Input: keys, mouse buttons (KeyCode.Mouse0..6), mouse position and axes, all
-// read from InputFeed. GetAxis/GetAxisRaw(name) return the value fed for an action of that name (e.g. "Mouse ScrollWheel").
+// Stand-in for Unity's legacy UnityEngine.Input: keys, mouse buttons (KeyCode.Mouse0..6) and axes, all read from
+// InputFeed. GetAxis(name) returns the value fed for an action of that name (e.g. "Mouse ScrollWheel").
 namespace UnityEngine
 {
     public static class Input

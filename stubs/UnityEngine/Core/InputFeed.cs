@@ -1,5 +1,5 @@
-// Stand-in only (no Unity counterpart): the input device. The host's script and the tests feed keys, Rewired actions,
-// IMGUI label clicks and the mouse position here; Input, Rewired and GUI stand-ins read it. What is fed now takes effect
+// Stand-in only (no Unity counterpart): the input device. The host's script and the tests feed keys, Rewired actions
+// and IMGUI label clicks here; Input, Rewired and GUI stand-ins read it. What is fed now takes effect
 // from the next frame (FrameDriver.Step advances the feed first thing).
 using System;
 using System.Collections.Generic;
@@ -21,8 +21,6 @@ namespace UnityEngine
 
         static readonly HashSet<string> s_PendingLabels = new HashSet<string>();
         static readonly HashSet<string> s_Labels = new HashSet<string>();
-
-        static Vector2 s_MousePosition;
 
         static int FramesFor(float seconds) => Math.Max(1, (int)Math.Ceiling(seconds / FrameDriver.StepSeconds - 1e-4));
 
@@ -108,7 +106,6 @@ namespace UnityEngine
             s_KeyFrames.Clear(); s_PendingKeys.Clear(); s_Keys.Clear(); s_PrevKeys.Clear();
             s_Actions.Clear(); s_PendingActions.Clear(); s_Values.Clear(); s_PrevValues.Clear();
             s_PendingLabels.Clear(); s_Labels.Clear();
-            s_MousePosition = Vector2.zero;
         }
 
         // Called by the frame driver at the start of each frame.

@@ -1,5 +1,5 @@
-// Stand-in for Unity's SendMessage/BroadcastMessage/SendMessageUpwards (internal): calls the method of that name (no parameter,
-// or one parameter that accepts the value) on every MonoBehaviour of the object (also disabled ones), as Unity does.
+// Stand-in for Unity's SendMessage (internal): calls the method of that name (no parameter, or one parameter that
+// accepts the value) on every MonoBehaviour of the object (also disabled ones), as Unity does.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -23,29 +23,19 @@ namespace UnityEngine
             return arr;
         }
 
-        // mode: 0 = this object, 1 = this object and all children, 2 = this object and all parents.
-        internal static void Send(GameObject go, string methodName, object value, bool hasValue, SendMessageOptions options, int mode)
+        internal static void Send(GameObject go, string methodName, object value, bool hasValue, SendMessageOptions options)
         {
             if (!Object.IsAlive(go)) return;
-            var targets = new List<GameObject>();
-            if (mode == 1) EngineCore.Collect(go, targets);
-            else if (mode == 2) for (Transform t = go.transform; !ReferenceEquals(t, null); t = t.m_Parent) targets.Add(t.m_GameObject);
-            else targets.Add(go);
-
             bool received = false;
-            foreach (GameObject g in targets)
+            foreach (Component c in go.m_Components.ToArray())
             {
-                if (g.m_Destroyed) continue;
-                foreach (Component c in g.m_Components.ToArray())
-                {
-                    if (!(c is MonoBehaviour) || c.m_Destroyed) continue;
-                    MethodInfo m = Pick(Candidates(c.GetType(), methodName), value, hasValue);
-                    if (m == null) continue;
-                    received = true;
-                    object[] args = m.GetParameters().Length == 1 ? new[] { value } : null;
-                    try { m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null); }
-                    catch (Exception e) { EngineCore.LogException(e, "SendMessage " + c.GetType().Name + "." + methodName + " on '" + g.name + "'"); }
-                }
+                if (!(c is MonoBehaviour) || c.m_Destroyed) continue;
+                MethodInfo m = Pick(Candidates(c.GetType(), methodName), value, hasValue);
+                if (m == null) continue;
+                received = true;
+                object[] args = m.GetParameters().Length == 1 ? new[] { value } : null;
+                try { m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null); }
+                catch (Exception e) { EngineCore.LogException(e, "SendMessage " + c.GetType().Name + "." + methodName + " on '" + go.name + "'"); }
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Object: instance ids, fake-null after destruction, Destroy (end of frame),
-// DestroyImmediate, Instantiate (deep copy of a hierarchy, references inside the copy remapped), DontDestroyOnLoad, FindObject(s)OfType.
+// Stand-in for Unity's UnityEngine.Object: instance ids, fake-null after destruction, Destroy (end of frame, or after a delay),
+// Instantiate (deep copy of a hierarchy, references inside the copy remapped), DontDestroyOnLoad, FindObject(s)OfType.
 using System;
 using System.Collections.Generic;
 

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text.Json;
-using UnityEngine.Serialization;
 
 namespace UnityEngine
 {
@@ -122,9 +121,6 @@ namespace UnityEngine
         internal static FieldInfo FindField(FieldInfo[] fields, string name)
         {
             foreach (FieldInfo f in fields) if (f.Name == name) return f;
-            foreach (FieldInfo f in fields)
-                foreach (FormerlySerializedAsAttribute a in f.GetCustomAttributes(typeof(FormerlySerializedAsAttribute), false))
-                    if (a.oldName == name) return f;
             foreach (FieldInfo f in fields) if (string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)) return f;
             return null;
         }

@@ -102,7 +102,7 @@ namespace UnityEngine.SceneManagement
                 }
                 s_Pending.RemoveAt(0);
                 DoLoad(p.Name, p.BuildIndex);
-                if (p.Op != null) { p.Op.m_Progress = 1f; p.Op.m_IsDone = true; }
+                if (p.Op != null) p.Op.m_Progress = 1f;
                 if (p.Op != null) return;   // one async activation per frame
             }
         }

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public static class Random
     {
-
         static uint s0, s1, s2, s3;
 
         static Random() { InitState(0); }

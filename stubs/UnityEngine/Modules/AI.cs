@@ -50,7 +50,6 @@ namespace UnityEngine.AI
         Vector3 m_SimPos;
         bool m_HasPath;
         Vector3 m_Destination;
-        Vector3 m_Velocity;
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
@@ -91,11 +90,7 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public void ResetPath()
-        {
-            m_HasPath = false;
-            m_Velocity = Vector3.zero;
-        }
+        public void ResetPath() { m_HasPath = false; }
 
         public bool Warp(Vector3 newPosition)
         {
@@ -129,7 +124,6 @@ namespace UnityEngine.AI
             // With updatePosition the agent follows where its transform was put.
             if (updatePosition) SimPos = transform.position;
             float dt = Time.deltaTime;
-            m_Velocity = Vector3.zero;
             if (!m_HasPath || isStopped || dt <= 0f) return;
 
             Vector3 pos = SimPos;
@@ -149,7 +143,6 @@ namespace UnityEngine.AI
             float step = Math.Min(speed * dt, dist - stopAt);
             Vector3 dir = toTarget / dist;
             Vector3 next = pos + dir * step;
-            m_Velocity = dir * (step / dt);
             SimPos = next;
             if (updatePosition) transform.position = next;
 

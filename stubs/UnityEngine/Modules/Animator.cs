@@ -1,6 +1,6 @@
 // Stand-in for Unity's animation module (UnityEngine.Animator, AnimatorStateInfo, AnimatorTransitionInfo, enums):
 // no animation data; the Animator keeps its parameters and the current state per layer, and the state's time advances
-// once a frame (Time.deltaTime * speed; each state lasts 1 s unless told otherwise with the stand-in SetStateLength).
+// once a frame (Time.deltaTime * speed; every state lasts 1 s).
 // Play/CrossFade switch state at once. A state's tag is its name unless the stand-in SetStateTag gives it one.
 // Stand-in AddExitTransition lets a test give a state the controller's exit transition (to another state, with Unity's
 // "user name"), which IsInTransition and GetAnimatorTransitionInfo(...).IsUserName then report while it runs.
@@ -39,7 +39,6 @@ namespace UnityEngine
         {
             public string state = "";
             public float time;          // seconds in the current state
-            public float weight = 1f;
             public ExitTransition running;  // exit transition in progress
             public float transitionTime;
         }
@@ -55,7 +54,6 @@ namespace UnityEngine
         readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
         readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
         readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
-        readonly Dictionary<string, float> m_Lengths = new Dictionary<string, float>();
         readonly Dictionary<string, string> m_Tags = new Dictionary<string, string>();
         readonly List<ExitTransition> m_Exits = new List<ExitTransition>();
 
@@ -94,7 +92,6 @@ namespace UnityEngine
             while (m_Layers.Count <= layer) m_Layers.Add(new Layer());
             return m_Layers[layer];
         }
-        float LengthOf(string state) => m_Lengths.TryGetValue(state, out float l) && l > 0f ? l : 1f;
         static string LayerName(int layer) => layer == 0 ? "Base Layer" : "Layer " + layer;
 
         // ---- parameters ----
@@ -123,7 +120,7 @@ namespace UnityEngine
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-            => Enter(stateName, layer, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * LengthOf(stateName));
+            => Enter(stateName, layer, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
             => Play(NameOf(stateNameHash), layer, normalizedTime);
         public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity)
@@ -145,7 +142,7 @@ namespace UnityEngine
                 m_ShortHash = StringToHash(state),
                 m_FullHash = StringToHash(LayerName(layerIndex < 0 ? 0 : layerIndex) + "." + state),
                 m_TagHash = StringToHash(m_Tags.TryGetValue(state, out string tag) ? tag : state),
-                m_NormalizedTime = time / LengthOf(state),
+                m_NormalizedTime = time,
             };
         }
         public bool IsInTransition(int layerIndex) => GetLayer(layerIndex).running != null;
@@ -191,7 +188,7 @@ namespace UnityEngine
                 }
                 foreach (ExitTransition e in m_Exits)
                 {
-                    if (e.from == l.state && l.time / LengthOf(l.state) >= e.exitTime)
+                    if (e.from == l.state && l.time >= e.exitTime)
                     {
                         l.running = e;
                         l.transitionTime = 0f;

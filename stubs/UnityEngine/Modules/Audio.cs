@@ -6,7 +6,6 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-
     public sealed class AudioClip : Object
     {
         float m_Length;
@@ -29,10 +28,8 @@ namespace UnityEngine
     {
         AudioClip m_Clip;
         float m_Time;
-        bool m_Playing;      // started (possibly still waiting for its delay)
+        bool m_Playing;
         bool m_Paused;
-        float m_Delay;
-        readonly List<float> m_OneShots = new List<float>();  // remaining seconds of each PlayOneShot
 
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public float volume { get; set; } = 1f;
@@ -58,7 +55,7 @@ namespace UnityEngine
         }
 
         public bool isPlaying
-            => isActiveAndEnabled && !m_Paused && ((m_Playing && m_Clip != null) || m_OneShots.Count > 0);
+            => isActiveAndEnabled && !m_Paused && m_Playing && m_Clip != null;
 
         public void Play()
         {
@@ -66,17 +63,14 @@ namespace UnityEngine
             if (m_Playing) m_Time = 0f;
             m_Playing = true;
             m_Paused = false;
-            m_Delay = 0f;
         }
         public void Stop()
         {
             m_Playing = false;
             m_Paused = false;
             m_Time = 0f;
-            m_Delay = 0f;
-            m_OneShots.Clear();
         }
-        public void Pause() { if (m_Playing || m_OneShots.Count > 0) m_Paused = true; }
+        public void Pause() { if (m_Playing) m_Paused = true; }
         public void UnPause() { m_Paused = false; }
 
         // Unity plays a playOnAwake source when it becomes enabled and stops a source that is disabled.
@@ -94,23 +88,9 @@ namespace UnityEngine
             if (m_Paused || (AudioListener.pause && !ignoreListenerPause)) return;
             float dt = Time.unscaledDeltaTime;   // Unity's audio does not follow Time.timeScale
             if (dt <= 0f) return;
-            float rate = pitch < 0f ? -pitch : pitch;
-
-            for (int i = m_OneShots.Count - 1; i >= 0; i--)
-            {
-                m_OneShots[i] -= dt * rate;
-                if (m_OneShots[i] <= 0f) m_OneShots.RemoveAt(i);
-            }
-
             if (!m_Playing) return;
             if (m_Clip == null) { m_Playing = false; return; }
-            if (m_Delay > 0f)
-            {
-                m_Delay -= dt;
-                if (m_Delay > 0f) return;
-                dt = -m_Delay;
-                m_Delay = 0f;
-            }
+            float rate = pitch < 0f ? -pitch : pitch;
             float len = m_Clip.length;
             m_Time += dt * rate;
             if (m_Time >= len - 1E-04f)
@@ -149,7 +129,6 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        readonly Dictionary<string, AudioMixerGroup> m_Groups = new Dictionary<string, AudioMixerGroup>();
 
         public AudioMixer() { }
 

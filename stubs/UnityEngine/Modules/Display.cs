@@ -1,8 +1,7 @@
-// Stand-in for Unity's Screen, Resolution, FullScreenMode, Cursor, CursorLockMode, QualitySettings, AnisotropicFiltering
+// Stand-in for Unity's Screen, Resolution, Cursor, CursorLockMode, QualitySettings, AnisotropicFiltering
 // and Gizmos: a 1920x1080 display that keeps what is set on it; gizmo drawing does nothing.
 namespace UnityEngine
 {
-    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
     public enum AnisotropicFiltering { Disable = 0, Enable = 1, ForceEnable = 2 }
 
@@ -28,8 +27,6 @@ namespace UnityEngine
         public static Resolution[] resolutions => (Resolution[])s_Resolutions.Clone();
 
         public static void SetResolution(int width, int height, bool fullscreen)
-            => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
-        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
         {
             Screen.width = width;
             Screen.height = height;
@@ -46,13 +43,12 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static int s_Level = 3;
         public static int vSyncCount { get; set; } = 1;
         public static int masterTextureLimit { get; set; }
         public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
         internal static void ResetAll()
         {
-            s_Level = 3; vSyncCount = 1; masterTextureLimit = 0; anisotropicFiltering = AnisotropicFiltering.Enable;
+            vSyncCount = 1; masterTextureLimit = 0; anisotropicFiltering = AnisotropicFiltering.Enable;
         }
     }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;

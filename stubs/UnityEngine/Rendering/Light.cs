@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Light (engine module): keeps the values set on it; lights nothing.
 namespace UnityEngine
 {
-
     public class Light : Behaviour
     {
         public Color color = Color.white;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Material and UnityEngine.Shader: a material keeps the properties set on it
-// (by name or by Shader.PropertyToID id) and its keywords; a few HDRP/Lit defaults answer unset reads.
+// (by name or by Shader.PropertyToID id); a few HDRP/Lit defaults answer unset reads.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -46,25 +46,15 @@ namespace UnityEngine
     public class Material : Object
     {
         private Dictionary<int, object> m_props = new Dictionary<int, object>();
-        private HashSet<string> m_keywords = new HashSet<string>();
 
-        public Shader shader;
-        public int renderQueue = -1;
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {
             if (source != null)
             {
                 name = source.name;
-                shader = source.shader;
-                renderQueue = source.renderQueue;
                 m_props = new Dictionary<int, object>(source.m_props);
-                m_keywords = new HashSet<string>(source.m_keywords);
             }
         }
 
@@ -83,14 +73,7 @@ namespace UnityEngine
         private T Get<T>(int id, T fallback)
         {
             object v;
-            if (m_props.TryGetValue(id, out v) || (v = Default(id)) != null)
-            {
-                if (v is T) return (T)v;
-                if (typeof(T) == typeof(float) && v is int) return (T)(object)(float)(int)v;
-                if (typeof(T) == typeof(int) && v is float) return (T)(object)(int)(float)v;
-                if (typeof(T) == typeof(Vector4) && v is Color) { Color c = (Color)v; return (T)(object)new Vector4(c.r, c.g, c.b, c.a); }
-                if (typeof(T) == typeof(Color) && v is Vector4) { Vector4 c = (Vector4)v; return (T)(object)new Color(c.x, c.y, c.z, c.w); }
-            }
+            if ((m_props.TryGetValue(id, out v) || (v = Default(id)) != null) && v is T) return (T)v;
             return fallback;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Mesh and MeshFilter: a mesh keeps the vertex data set on it; nothing is drawn.
+// Stand-in for Unity's UnityEngine.Mesh and MeshFilter: a mesh keeps the vertices set on it; nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,14 +6,8 @@ namespace UnityEngine
     public class Mesh : Object
     {
         private Vector3[] m_vertices = new Vector3[0];
-        private Vector3[] m_normals = new Vector3[0];
-        private Vector2[] m_uv = new Vector2[0];
-        private int[] m_triangles = new int[0];
 
         public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
-        public Vector3[] normals { get { return (Vector3[])m_normals.Clone(); } set { m_normals = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
-        public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
-        public int[] triangles { get { return (int[])m_triangles.Clone(); } set { m_triangles = value != null ? (int[])value.Clone() : new int[0]; } }
 
         public void GetVertices(List<Vector3> vertices)
         {
@@ -41,7 +35,7 @@ namespace UnityEngine
                 if (!m_instanced)
                 {
                     Mesh src = m_Mesh;
-                    m_Mesh = new Mesh { name = src.name + " Instance", vertices = src.vertices, normals = src.normals, uv = src.uv, triangles = src.triangles };
+                    m_Mesh = new Mesh { name = src.name + " Instance", vertices = src.vertices };
                     m_instanced = true;
                 }
                 return m_Mesh;

@@ -1,31 +1,18 @@
 // Stand-in for Unity's UnityEngine.ParticleSystem (engine module): no particles are drawn, but the system keeps
 // Unity's clock: it emits for main.duration (wrapping when looping), its particles live main.startLifetime
-// after emission ends, then it stops. Time advances in EngineUpdate (scaled, or unscaled with useUnscaledTime);
-// playOnAwake starts it when its GameObject becomes active, and deactivating the object stops and clears it.
+// after emission ends, then it stops. Time advances in EngineUpdate (scaled time); it starts when its GameObject
+// becomes active (play on awake), and deactivating the object stops and clears it. Play, Stop, IsAlive and Simulate
+// act on the child systems too.
 namespace UnityEngine
 {
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
-
     public class ParticleSystem : Component
     {
         [System.Serializable]
         public struct MinMaxCurve
         {
-            public float constantMin;
-            public float constantMax;
+            internal float m_Constant;
 
-            public MinMaxCurve(float constant) { constantMin = constant; constantMax = constant; }
-
-            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
-        }
-
-        [System.Serializable]
-        public struct MinMaxGradient
-        {
-
-            public MinMaxGradient(Color color) { }
-
-            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
+            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve { m_Constant = constant }; }
         }
 
         // The modules are views onto the system, as in Unity: `var m = ps.main; m.loop = false;` changes the system.
@@ -42,17 +29,7 @@ namespace UnityEngine
         // Unity's defaults for a new particle system.
         [SerializeField] private float m_duration = 5f;
         [SerializeField] private bool m_loop = true;
-        [SerializeField] private float m_simulationSpeed = 1f;
         [SerializeField] private MinMaxCurve m_startLifetime = 5f;
-        [SerializeField] private MinMaxCurve m_startDelay = 0f;
-        [SerializeField] private MinMaxCurve m_startSpeed = 5f;
-        [SerializeField] private MinMaxCurve m_startSize = 1f;
-        [SerializeField] private MinMaxGradient m_startColor = Color.white;
-        [SerializeField] private bool m_playOnAwake = true;
-        [SerializeField] private bool m_useUnscaledTime;
-        [SerializeField] private int m_maxParticles = 1000;
-        [SerializeField] private bool m_emissionEnabled = true;
-        [SerializeField] private MinMaxCurve m_rateOverTime = 10f;
 
         [System.NonSerialized] private bool m_playing;        // started and not stopped (emitting or its particles still alive)
         [System.NonSerialized] private bool m_paused;
@@ -62,17 +39,16 @@ namespace UnityEngine
 
         public MainModule main { get { return new MainModule(this); } }
 
-        private float Lifetime { get { return Mathf.Max(m_startLifetime.constantMin, m_startLifetime.constantMax); } }
+        private float Lifetime { get { return m_startLifetime.m_Constant; } }
 
         private ParticleSystem[] Targets(bool withChildren)
         {
             return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
         }
 
-        public void Play() { Play(true); }
-        public void Play(bool withChildren)
+        public void Play()
         {
-            foreach (ParticleSystem ps in Targets(withChildren)) ps.PlaySelf();
+            foreach (ParticleSystem ps in Targets(true)) ps.PlaySelf();
         }
 
         private void PlaySelf()
@@ -83,32 +59,29 @@ namespace UnityEngine
             m_emitting = true;
         }
 
-        public void Stop() { Stop(true, ParticleSystemStopBehavior.StopEmitting); }
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
+        // Stops emitting; the particles already emitted live on.
+        public void Stop()
         {
-            foreach (ParticleSystem ps in Targets(withChildren)) ps.StopSelf(stopBehavior);
+            foreach (ParticleSystem ps in Targets(true)) ps.StopSelf();
         }
 
-        private void StopSelf(ParticleSystemStopBehavior stopBehavior)
+        private void StopSelf()
         {
             if (m_emitting) m_particlesLeft = Lifetime;
             m_emitting = false;
             m_paused = false;
-            if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) m_particlesLeft = 0f;
             m_playing = m_particlesLeft > 0f;
             if (!m_playing) m_time = 0f;
         }
 
-        public bool IsAlive() { return IsAlive(true); }
-        public bool IsAlive(bool withChildren)
+        public bool IsAlive()
         {
-            foreach (ParticleSystem ps in Targets(withChildren)) if (ps.IsAliveSelf()) return true;
+            foreach (ParticleSystem ps in Targets(true)) if (ps.IsAliveSelf()) return true;
             return false;
         }
 
         private bool IsAliveSelf() { return m_playing && (m_emitting || m_particlesLeft > 0f); }
-        public void Simulate(float t, bool withChildren, bool restart) { Simulate(t, withChildren, restart, true); }
-        public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
+        public void Simulate(float t, bool withChildren, bool restart)
         {
             foreach (ParticleSystem ps in Targets(withChildren))
             {
@@ -153,10 +126,10 @@ namespace UnityEngine
             }
         }
 
-        // playOnAwake: the system starts when its GameObject becomes active; deactivating it stops and clears it.
+        // Play on awake: the system starts when its GameObject becomes active; deactivating it stops and clears it.
         internal override void EngineEnable()
         {
-            if (m_playOnAwake) PlaySelf();
+            PlaySelf();
         }
 
         internal override void EngineDisable()
@@ -171,7 +144,7 @@ namespace UnityEngine
         internal override void EngineUpdate()
         {
             if (m_paused) return;
-            Advance((m_useUnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * m_simulationSpeed);
+            Advance(Time.deltaTime);
         }
     }
 }

@@ -1,9 +1,7 @@
 // Stand-in for Unity's UnityEngine.Texture, Texture2D, RenderTexture and Sprite: blank images that keep their
-// size and settings; no pixels are stored or drawn.
+// size; no pixels are stored or drawn.
 namespace UnityEngine
 {
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, DefaultHDR = 9, R8 = 16 }
-
     public class Texture : Object
     {
         public virtual int width { get; set; }
@@ -12,7 +10,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-
         public Texture2D(int width, int height)
         {
             this.width = width;
@@ -23,9 +20,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth)
-            : this(width, height, depth, RenderTextureFormat.Default) { }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             this.width = width;
             this.height = height;
@@ -34,7 +28,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             var s = new Sprite();

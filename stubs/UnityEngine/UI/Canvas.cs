@@ -3,7 +3,6 @@
 // against the stand-in Screen size.
 namespace UnityEngine
 {
-
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {

@@ -1,5 +1,5 @@
-// Stand-in for Unity's uGUI Slider, Scrollbar, ScrollRect and LayoutElement: they keep their values (clamped as in
-// Unity) and raise onValueChanged when the value changes; there is no layout or drawing.
+// Stand-in for Unity's uGUI Slider, Scrollbar, ScrollRect and LayoutElement: they keep their values (a slider's and a
+// scrollbar's clamped to 0..1) and raise onValueChanged when the value changes; there is no layout or drawing.
 using System;
 using UnityEngine.Events;
 
@@ -9,9 +9,6 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        [SerializeField] private float m_MinValue = 0f;
-        [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -25,8 +22,7 @@ namespace UnityEngine.UI
 
         protected virtual void Set(float input, bool sendCallback)
         {
-            float v = m_MinValue < m_MaxValue ? Mathf.Clamp(input, m_MinValue, m_MaxValue) : Mathf.Clamp(input, m_MaxValue, m_MinValue);
-            if (m_WholeNumbers) v = Mathf.Round(v);
+            float v = Mathf.Clamp01(input);
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) onValueChanged.Invoke(v);
@@ -38,7 +34,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
         [SerializeField] private float m_Value;
-        [SerializeField] private float m_Size = 0.2f;
         [SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
 
         public ScrollEvent onValueChanged
@@ -69,14 +64,11 @@ namespace UnityEngine.UI
         [SerializeField] private RectTransform m_Viewport;
         [SerializeField] private bool m_Horizontal = true;
         [SerializeField] private bool m_Vertical = true;
-        [SerializeField] private Scrollbar m_HorizontalScrollbar;
-        [SerializeField] private Scrollbar m_VerticalScrollbar;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         // Plain values: with no layout, the normalized position is what was last set (as in Unity, vertical 1 is
         // the top and horizontal 0 the left; it starts at the top left).
         private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
-        private Vector2 m_Velocity;
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
@@ -96,13 +88,12 @@ namespace UnityEngine.UI
             {
                 if (m_NormalizedPosition == value) return;
                 m_NormalizedPosition = value;
-                if (m_HorizontalScrollbar != null) m_HorizontalScrollbar.value = value.x;
-                if (m_VerticalScrollbar != null) m_VerticalScrollbar.value = value.y;
                 onValueChanged.Invoke(value);
             }
         }
 
-        public virtual void StopMovement() { m_Velocity = Vector2.zero; }
+        // No inertia here: nothing to stop.
+        public virtual void StopMovement() { }
     }
 
     [RequireComponent(typeof(RectTransform))]

@@ -17,7 +17,6 @@ namespace UnityEngine.Video
 
     public class VideoPlayer : Behaviour
     {
-
         private VideoClip m_clip;
         private double m_time;
         private bool m_playing;
