@@ -216,6 +216,23 @@ public class OptionTests
         Assert.Empty(TestGame.Errors);
     }
 
+    [Fact]
+    public void UnpluggingThePadOnItsBindingPageWarnsAndFallsBackToTheKeyboard()
+    {
+        TestGame.Boot();
+        Joystick pad = StandInDevices.ConnectJoystick(StandInDevices.XboxOneGuid);
+        Assert.True(PressedPad("A", "Action"));
+        OpenKeyBinding(pad: true);
+        Assert.Equal(NsInputManager.ControllerKind.XBOX, NsInputManager.Instance.GetControllerKind());
+        StandInDevices.DisconnectJoystick(pad);                 // 割り当て画面でパッドを抜く
+        TestGame.Wait(0.5f);
+        Assert.Contains("The controller was disconnected.", Program.Screen());
+        TestGame.Answer(UIConfirm.ConfirmType.OK);
+        TestGame.Press("UIVertical", -1);                       // 次の入力はキーボード扱い
+        Assert.Equal(NsInputManager.ControllerKind.MOUSE_KEYBOARD, NsInputManager.Instance.GetControllerKind());
+        Assert.Empty(TestGame.Errors);
+    }
+
     // ---- helpers ----
 
     static void OpenKeyBinding(bool pad)
