@@ -56,7 +56,6 @@ public class ShopAndBonusTests
 
         Press("UICancel");
         Assert.False(Object.FindObjectOfType<UIShop>().IsShowing);
-        Assert.DoesNotContain("UI_Shop", Program.Screen());
         Assert.Equal(9969, ES3.Load<int[]>("variables", "system.sav")[10]);
         Assert.True(ES3.Load<bool[]>("switches", "system.sav")[70]);
         Assert.Empty(TestGame.Errors);

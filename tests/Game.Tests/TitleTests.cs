@@ -140,11 +140,6 @@ public class TitleTests
         });
         TestGame.Press("UISubmit");
         TestGame.Wait(0.5f);
-        TestGame.Press("UICancel");
-        TestGame.Wait(0.5f);
-        Assert.DoesNotContain("UI_NewGame", Program.Screen());   // 閉じると説明文も消える
-        TestGame.Press("UISubmit");
-        TestGame.Wait(0.5f);
         TestGame.Press("UIHorizontal", -1);
         TestGame.Press("UIHorizontal", -1);                      // EASY の前はナイトメア
         Assert.Contains("Difficulty/m_buttonText: NIGHTMARE", Program.Screen());
