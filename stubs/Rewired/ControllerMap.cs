@@ -81,7 +81,6 @@ namespace Rewired
             }
             return axisContribution == Pole.Negative ? -raw : raw;
         }
-
     }
 
     public class ControllerMap
