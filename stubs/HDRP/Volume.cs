@@ -43,17 +43,10 @@ namespace UnityEngine.Rendering
 
         public T Add<T>(bool overrides = false) where T : VolumeComponent
         {
-            if (Has<T>()) throw new InvalidOperationException("Component already exists in the volume");
             T c = CreateInstance<T>();
             c.SetAllOverridesTo(overrides);
             components.Add(c);
             return c;
-        }
-
-        public bool Has<T>() where T : VolumeComponent
-        {
-            foreach (VolumeComponent c in components) if (c is T) return true;
-            return false;
         }
 
         public bool TryGet<T>(out T component) where T : VolumeComponent
@@ -86,7 +79,6 @@ namespace UnityEngine.Rendering
                 }
                 return m_InternalProfile;
             }
-            set { m_InternalProfile = value; }
         }
     }
 }

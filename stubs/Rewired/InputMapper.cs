@@ -39,7 +39,7 @@ namespace Rewired
             internal StoppedEventData() { }
         }
 
-        public Options options { get; set; } = new Options();
+        public Options options { get; } = new Options();
         public Status status { get; private set; } = Status.Idle;
 
         public event Action<InputMappedEventData> InputMappedEvent;

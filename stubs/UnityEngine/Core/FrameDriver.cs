@@ -9,17 +9,11 @@ namespace UnityEngine
 {
     public static class FrameDriver
     {
-        const float DefaultStep = 1f / 60f;
-        static float s_StepSeconds = DefaultStep;
         static bool s_QuitRequested;
         static bool s_QuitDone;
 
-        /// <summary>Unscaled seconds one frame lasts (default 1/60).</summary>
-        public static float StepSeconds
-        {
-            get => s_StepSeconds;
-            set => s_StepSeconds = value > 0f ? value : DefaultStep;
-        }
+        /// <summary>Unscaled seconds one frame lasts.</summary>
+        public const float StepSeconds = 1f / 60f;
 
         /// <summary>Raised by Reset after everything was destroyed: plug-ins clear their static state here.</summary>
         public static event Action Resetting;
@@ -42,7 +36,7 @@ namespace UnityEngine
         /// <summary>Runs frames until at least the given unscaled seconds have passed.</summary>
         public static void RunSeconds(float seconds)
         {
-            int frames = (int)Math.Ceiling(seconds / s_StepSeconds - 1e-4);
+            int frames = (int)Math.Ceiling(seconds / StepSeconds - 1e-4);
             Run(Math.Max(0, frames));
         }
 
@@ -66,7 +60,7 @@ namespace UnityEngine
             {
                 if (!s_RuntimeInitialized) RunRuntimeInitializers();
                 InputFeed.NextFrame();
-                Time.Advance(s_StepSeconds);
+                Time.Advance(StepSeconds);
                 SceneManagement.SceneManager.ProcessPending();
                 EngineCore.RunStarts();
                 RunFixedSteps();
@@ -176,7 +170,6 @@ namespace UnityEngine
             InputFeed.Clear();
             Application.ResetAll();
             Debug.ResetAll();
-            s_StepSeconds = DefaultStep;
             s_QuitRequested = false;
             s_QuitDone = false;
             s_RuntimeInitialized = false;

@@ -10,10 +10,9 @@ namespace UnityEngine
         internal static float s_DeltaTime, s_UnscaledDeltaTime;
         internal static bool s_InFixedStep;
         static float s_TimeScale = 1f;
-        static float s_FixedDeltaTime = 0.02f;
-        static float s_MaximumDeltaTime = 1f / 3f;
+        const float MaximumDeltaTime = 1f / 3f;
         static int s_FrameCount;
-        public static float deltaTime => s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime;
+        public static float deltaTime => s_InFixedStep ? fixedDeltaTime : s_DeltaTime;
         public static float unscaledTime => (float)s_UnscaledTime;
         public static float unscaledDeltaTime => s_InFixedStep ? fixedUnscaledDeltaTime : s_UnscaledDeltaTime;
         public static float realtimeSinceStartup => (float)s_Realtime;
@@ -34,13 +33,9 @@ namespace UnityEngine
             }
         }
 
-        public static float fixedDeltaTime
-        {
-            get => s_FixedDeltaTime;
-            set => s_FixedDeltaTime = Math.Max(0.0001f, value);
-        }
+        public static float fixedDeltaTime => 0.02f;
 
-        public static float fixedUnscaledDeltaTime => s_TimeScale > 0f ? s_FixedDeltaTime / s_TimeScale : s_FixedDeltaTime;
+        public static float fixedUnscaledDeltaTime => s_TimeScale > 0f ? fixedDeltaTime / s_TimeScale : fixedDeltaTime;
 
         internal static void Advance(float step)
         {
@@ -48,7 +43,7 @@ namespace UnityEngine
             s_UnscaledDeltaTime = step;
             s_UnscaledTime += step;
             s_Realtime += step;
-            s_DeltaTime = Math.Min(step, s_MaximumDeltaTime) * s_TimeScale;
+            s_DeltaTime = Math.Min(step, MaximumDeltaTime) * s_TimeScale;
             s_Time += s_DeltaTime;
         }
 
@@ -58,8 +53,6 @@ namespace UnityEngine
             s_DeltaTime = s_UnscaledDeltaTime = 0f;
             s_InFixedStep = false;
             s_TimeScale = 1f;
-            s_FixedDeltaTime = 0.02f;
-            s_MaximumDeltaTime = 1f / 3f;
             s_FrameCount = 0;
         }
     }

@@ -52,11 +52,7 @@ namespace UnityEngine.AI
         Vector3 m_Destination;
 
         public float speed { get; set; } = 3.5f;
-        public float angularSpeed { get; set; } = 120f;
-        public float stoppingDistance { get; set; }
         public float radius { get; set; } = 0.5f;
-        public int areaMask { get; set; } = NavMesh.AllAreas;
-        public bool isStopped { get; set; }
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public bool updateUpAxis { get; set; } = true;
@@ -101,7 +97,7 @@ namespace UnityEngine.AI
         }
 
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
-            => NavMesh.CalculatePath(SimPos, targetPosition, areaMask, path);
+            => NavMesh.CalculatePath(SimPos, targetPosition, NavMesh.AllAreas, path);
 
         public NavMeshPath path
         {
@@ -111,12 +107,6 @@ namespace UnityEngine.AI
                 if (m_HasPath) p.SetStraight(SimPos, m_Destination);
                 return p;
             }
-            set
-            {
-                if (value != null && value.status != NavMeshPathStatus.PathInvalid && value.m_Corners.Length > 0)
-                    SetDestination(value.m_Corners[value.m_Corners.Length - 1]);
-                else ResetPath();
-            }
         }
 
         internal override void EngineUpdate()
@@ -124,12 +114,11 @@ namespace UnityEngine.AI
             // With updatePosition the agent follows where its transform was put.
             if (updatePosition) SimPos = transform.position;
             float dt = Time.deltaTime;
-            if (!m_HasPath || isStopped || dt <= 0f) return;
+            if (!m_HasPath || dt <= 0f) return;
 
             Vector3 pos = SimPos;
             Vector3 toTarget = m_Destination - pos;
             float dist = toTarget.magnitude;
-            float stopAt = Math.Max(stoppingDistance, 0f);
             if (dist < 1E-04f)
             {
                 // Arrived: on the destination exactly, and the path is done.
@@ -138,9 +127,8 @@ namespace UnityEngine.AI
                 m_HasPath = false;
                 return;
             }
-            if (dist <= stopAt) return;
 
-            float step = Math.Min(speed * dt, dist - stopAt);
+            float step = Math.Min(speed * dt, dist);
             Vector3 dir = toTarget / dist;
             Vector3 next = pos + dir * step;
             SimPos = next;
@@ -152,7 +140,7 @@ namespace UnityEngine.AI
                 if (flat.sqrMagnitude > 1E-08f)
                 {
                     Quaternion look = Quaternion.LookRotation(flat);
-                    transform.rotation = Quaternion.RotateTowards(transform.rotation, look, angularSpeed * dt);
+                    transform.rotation = Quaternion.RotateTowards(transform.rotation, look, 120f * dt);
                 }
             }
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's animation module (UnityEngine.Animator, AnimatorStateInfo, AnimatorTransitionInfo, enums):
+// Stand-in for Unity's animation module (UnityEngine.Animator, AnimatorStateInfo, AnimatorTransitionInfo):
 // no animation data; the Animator keeps its parameters and the current state per layer, and the state's time advances
 // once a frame (Time.deltaTime * speed; every state lasts 1 s).
 // Play/CrossFade switch state at once. A state's tag is its name unless the stand-in SetStateTag gives it one.
@@ -10,8 +10,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-
     public struct AnimatorStateInfo
     {
         internal int m_ShortHash, m_FullHash, m_TagHash;
@@ -59,7 +57,6 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
 
         // Unity's hash is a CRC32 of the name.
         public static int StringToHash(string name)
@@ -200,8 +197,7 @@ namespace UnityEngine
 
         internal override void EngineUpdate()
         {
-            float dt = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-            Advance(dt * speed);
+            Advance(Time.deltaTime * speed);
         }
     }
 }

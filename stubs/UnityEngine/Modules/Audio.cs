@@ -40,7 +40,6 @@ namespace UnityEngine
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
         public int priority { get; set; } = 128;
-        public bool ignoreListenerPause { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         // Playback position in seconds.
@@ -85,7 +84,7 @@ namespace UnityEngine
 
         internal override void EngineUpdate()
         {
-            if (m_Paused || (AudioListener.pause && !ignoreListenerPause)) return;
+            if (m_Paused || AudioListener.pause) return;
             float dt = Time.unscaledDeltaTime;   // Unity's audio does not follow Time.timeScale
             if (dt <= 0f) return;
             if (!m_Playing) return;

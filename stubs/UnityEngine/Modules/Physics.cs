@@ -44,8 +44,8 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
+        public Vector3 normal => Vector3.zero;
+        public float distance => 0f;
     }
 
     public class Collider : Component
@@ -77,21 +77,14 @@ namespace UnityEngine
     {
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
         public Vector3 velocity { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
         public CollisionDetectionMode collisionDetectionMode { get; set; }
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
-            float m = mass > 0f ? mass : 1f;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / m * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / m; break;
-                case ForceMode.VelocityChange: velocity += force; break;
-            }
+            // Mass 1: a force acts as an acceleration, an impulse as a velocity change.
+            velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
         }
     }
 

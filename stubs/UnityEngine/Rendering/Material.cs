@@ -96,13 +96,9 @@ namespace UnityEngine
 
         // Texture offset/scale are kept under "<name>_ST" as Unity does (xy = scale, zw = offset).
         private static int ST(int nameID) { return Shader.PropertyToID("@" + nameID + "_ST"); }
-        public Vector2 GetTextureOffset(string name) { return GetTextureOffset(Shader.PropertyToID(name)); }
         public Vector2 GetTextureOffset(int nameID) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); return new Vector2(st.z, st.w); }
-        public void SetTextureOffset(string name, Vector2 value) { SetTextureOffset(Shader.PropertyToID(name), value); }
         public void SetTextureOffset(int nameID, Vector2 value) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); Set(ST(nameID), new Vector4(st.x, st.y, value.x, value.y)); }
-        public Vector2 GetTextureScale(string name) { return GetTextureScale(Shader.PropertyToID(name)); }
         public Vector2 GetTextureScale(int nameID) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); return new Vector2(st.x, st.y); }
-        public void SetTextureScale(string name, Vector2 value) { SetTextureScale(Shader.PropertyToID(name), value); }
         public void SetTextureScale(int nameID, Vector2 value) { Vector4 st = Get(ST(nameID), new Vector4(1f, 1f, 0f, 0f)); Set(ST(nameID), new Vector4(value.x, value.y, st.z, st.w)); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Renderer / MeshRenderer (engine module): keeps enabled, materials and
-// shadow settings; draws nothing. `material`/`materials` give this renderer's own copies, as in Unity.
+// shadow settings; draws nothing. `material`/GetMaterials give this renderer's own copies, as in Unity.
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
@@ -29,13 +29,7 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; m_instanced = false; }
-        }
-
-        // Unity copies the shared materials the first time `material(s)` is read. A renderer with no
+        // Unity copies the shared materials the first time `material` or GetMaterials reads them. A renderer with no
         // material gets a plain default one here (a real mesh always has one).
         public Material material
         {
@@ -45,19 +39,13 @@ namespace UnityEngine
                 Instance();
                 return m_Materials[0];
             }
-            set { sharedMaterial = value; }
-        }
-
-        public Material[] materials
-        {
-            get { Instance(); return (Material[])m_Materials.Clone(); }
-            set { sharedMaterials = value; m_instanced = true; }
         }
 
         public void GetMaterials(List<Material> m)
         {
             m.Clear();
-            m.AddRange(materials);
+            Instance();
+            m.AddRange(m_Materials);
         }
 
         private void Instance()

@@ -15,7 +15,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged ?? (m_OnValueChanged = new SliderEvent()); }
-            set { m_OnValueChanged = value; }
         }
 
         public virtual float value { get { return m_Value; } set { Set(value, true); } }
@@ -39,7 +38,6 @@ namespace UnityEngine.UI
         public ScrollEvent onValueChanged
         {
             get { return m_OnValueChanged ?? (m_OnValueChanged = new ScrollEvent()); }
-            set { m_OnValueChanged = value; }
         }
 
         public float value
@@ -63,7 +61,6 @@ namespace UnityEngine.UI
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private RectTransform m_Viewport;
         [SerializeField] private bool m_Horizontal = true;
-        [SerializeField] private bool m_Vertical = true;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         // Plain values: with no layout, the normalized position is what was last set (as in Unity, vertical 1 is
@@ -73,12 +70,11 @@ namespace UnityEngine.UI
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
+        public bool vertical => true;
 
         public ScrollRectEvent onValueChanged
         {
             get { return m_OnValueChanged ?? (m_OnValueChanged = new ScrollRectEvent()); }
-            set { m_OnValueChanged = value; }
         }
 
         public Vector2 normalizedPosition

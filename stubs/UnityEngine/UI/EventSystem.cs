@@ -18,30 +18,13 @@ namespace UnityEngine.EventSystems
 
     public enum MoveDirection { Left, Up, Right, Down, None }
 
-    public abstract class AbstractEventData
+    public class BaseEventData
     {
-        protected bool m_Used;
-        public virtual void Reset() { m_Used = false; }
-        public virtual bool used { get { return m_Used; } }
-    }
-
-    public class BaseEventData : AbstractEventData
-    {
-        private readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-
-        public GameObject selectedObject
-        {
-            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-        }
     }
 
     public class AxisEventData : BaseEventData
     {
-        public MoveDirection moveDir { get; set; }
-        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveDir = MoveDirection.None; }
+        public MoveDirection moveDir { get; set; } = MoveDirection.None;
     }
 
     public interface IEventSystemHandler { }
@@ -83,12 +66,8 @@ namespace UnityEngine.EventSystems
     {
         private static EventSystem s_Current;
 
-        [SerializeField] private GameObject m_FirstSelected;
-        [SerializeField] private bool m_sendNavigationEvents = true;
-
         private GameObject m_CurrentSelected;
         private bool m_SelectionGuard;
-        private BaseInputModule m_CurrentInputModule;
 
         // Unity keeps a list of enabled EventSystems and current is the first; here: the last one enabled,
         // else any active one in the scene.
@@ -100,17 +79,12 @@ namespace UnityEngine.EventSystems
                     s_Current = Object.FindObjectOfType<EventSystem>();
                 return s_Current;
             }
-            set { s_Current = value; }
         }
 
-        public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
-        public bool sendNavigationEvents { get { return m_sendNavigationEvents; } set { m_sendNavigationEvents = value; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
         public bool alreadySelecting { get { return m_SelectionGuard; } }
 
-        public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        public void SetSelectedGameObject(GameObject selected)
         {
             if (m_SelectionGuard)
             {
@@ -118,6 +92,7 @@ namespace UnityEngine.EventSystems
                 return;
             }
             m_SelectionGuard = true;
+            BaseEventData pointer = new BaseEventData();
             try
             {
                 if ((object)selected == (object)m_CurrentSelected) return;
@@ -136,11 +111,6 @@ namespace UnityEngine.EventSystems
 
         protected override void OnDisable()
         {
-            if (m_CurrentInputModule != null)
-            {
-                m_CurrentInputModule.DeactivateModule();
-                m_CurrentInputModule = null;
-            }
             if (s_Current == this) s_Current = null;
             base.OnDisable();
         }
@@ -149,18 +119,10 @@ namespace UnityEngine.EventSystems
         internal override void EngineUpdate()
         {
             if (current != this) return;
-            BaseInputModule module = null;
             foreach (BaseInputModule m in GetComponents<BaseInputModule>())
             {
-                if (m != null && m.isActiveAndEnabled) { module = m; break; }
+                if (m != null && m.isActiveAndEnabled) { m.Process(); break; }
             }
-            if (module != m_CurrentInputModule)
-            {
-                if (m_CurrentInputModule != null) m_CurrentInputModule.DeactivateModule();
-                m_CurrentInputModule = module;
-                if (module != null) module.ActivateModule();
-            }
-            if (module != null) module.Process();
         }
     }
 
@@ -171,9 +133,6 @@ namespace UnityEngine.EventSystems
 
         public abstract void Process();
 
-        public virtual void ActivateModule() { }
-        public virtual void DeactivateModule() { }
-
         protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone)
         {
             if (x * x + y * y < deadZone * deadZone) return MoveDirection.None;
@@ -183,22 +142,15 @@ namespace UnityEngine.EventSystems
     }
 
     // Unity's StandaloneInputModule, reading the actions by name from Rewired's player 0 (Rewired's UI input module uses
-    // the game's UI actions, hence these defaults). Keyboard/mouse pointer events are not simulated.
+    // the game's UI actions, hence these names). Keyboard/mouse pointer events are not simulated.
     public class StandaloneInputModule : BaseInputModule
     {
-        [SerializeField] private string m_HorizontalAxis = "UIHorizontal";
-        [SerializeField] private string m_VerticalAxis = "UIVertical";
-        [SerializeField] private string m_SubmitButton = "UISubmit";
-        [SerializeField] private string m_CancelButton = "UICancel";
-        [SerializeField] private float m_InputActionsPerSecond = 10f;
-        [SerializeField] private float m_RepeatDelay = 0.5f;
-
-        public string horizontalAxis { get { return m_HorizontalAxis; } set { m_HorizontalAxis = value; } }
-        public string verticalAxis { get { return m_VerticalAxis; } set { m_VerticalAxis = value; } }
-        public string submitButton { get { return m_SubmitButton; } set { m_SubmitButton = value; } }
-        public string cancelButton { get { return m_CancelButton; } set { m_CancelButton = value; } }
-        public float inputActionsPerSecond { get { return m_InputActionsPerSecond; } set { m_InputActionsPerSecond = value; } }
-        public float repeatDelay { get { return m_RepeatDelay; } set { m_RepeatDelay = value; } }
+        private const string HorizontalAxis = "UIHorizontal";
+        private const string VerticalAxis = "UIVertical";
+        private const string SubmitButton = "UISubmit";
+        private const string CancelButton = "UICancel";
+        private const float InputActionsPerSecond = 10f;
+        private const float RepeatDelay = 0.5f;
 
         private float m_PrevActionTime = float.NegativeInfinity;
         private Vector2 m_LastMoveVector;
@@ -207,79 +159,68 @@ namespace UnityEngine.EventSystems
         private static bool ButtonDown(string action)
         {
             Rewired.Player player = Rewired.ReInput.players.GetPlayer(0);
-            return !string.IsNullOrEmpty(action) && (player.GetButtonDown(action) || player.GetNegativeButtonDown(action));
+            return player.GetButtonDown(action) || player.GetNegativeButtonDown(action);
         }
 
         private static float Axis(string action)
         {
-            return string.IsNullOrEmpty(action) ? 0f : Rewired.ReInput.players.GetPlayer(0).GetAxis(action);
-        }
-
-        public override void ActivateModule()
-        {
-            EventSystem es = eventSystem;
-            if (es == null) return;
-            GameObject toSelect = es.currentSelectedGameObject;
-            if (toSelect == null) toSelect = es.firstSelectedGameObject;
-            es.SetSelectedGameObject(toSelect, new BaseEventData(es));
+            return Rewired.ReInput.players.GetPlayer(0).GetAxis(action);
         }
 
         public override void Process()
         {
             EventSystem es = eventSystem;
-            if (es == null || !es.sendNavigationEvents) return;
-            bool used = SendMoveEventToSelectedObject(es);
-            if (!used) SendSubmitEventToSelectedObject(es);
+            if (es == null) return;
+            SendMoveEventToSelectedObject(es);
+            SendSubmitEventToSelectedObject(es);
         }
 
-        private bool SendSubmitEventToSelectedObject(EventSystem es)
+        private void SendSubmitEventToSelectedObject(EventSystem es)
         {
-            if (es.currentSelectedGameObject == null) return false;
-            var data = new BaseEventData(es);
-            if (ButtonDown(submitButton)) ExecuteEvents.Execute(es.currentSelectedGameObject, data, ExecuteEvents.submitHandler);
-            if (ButtonDown(cancelButton)) ExecuteEvents.Execute(es.currentSelectedGameObject, data, ExecuteEvents.cancelHandler);
-            return data.used;
+            if (es.currentSelectedGameObject == null) return;
+            var data = new BaseEventData();
+            if (ButtonDown(SubmitButton)) ExecuteEvents.Execute(es.currentSelectedGameObject, data, ExecuteEvents.submitHandler);
+            if (ButtonDown(CancelButton)) ExecuteEvents.Execute(es.currentSelectedGameObject, data, ExecuteEvents.cancelHandler);
         }
 
-        private bool SendMoveEventToSelectedObject(EventSystem es)
+        private void SendMoveEventToSelectedObject(EventSystem es)
         {
             float time = Time.unscaledTime;
-            Vector2 movement = new Vector2(Axis(horizontalAxis), Axis(verticalAxis));
+            Vector2 movement = new Vector2(Axis(HorizontalAxis), Axis(VerticalAxis));
             bool pressedNow = false;
-            if (ButtonDown(horizontalAxis)) { movement.x = movement.x < 0 ? -1f : 1f; pressedNow = true; }
-            if (ButtonDown(verticalAxis)) { movement.y = movement.y < 0 ? -1f : 1f; pressedNow = true; }
+            if (ButtonDown(HorizontalAxis)) { movement.x = movement.x < 0 ? -1f : 1f; pressedNow = true; }
+            if (ButtonDown(VerticalAxis)) { movement.y = movement.y < 0 ? -1f : 1f; pressedNow = true; }
             if (Mathf.Approximately(movement.x, 0f) && Mathf.Approximately(movement.y, 0f))
             {
                 m_ConsecutiveMoveCount = 0;
-                return false;
+                return;
             }
             // A fresh press always moves (so scripted presses a few frames apart all count); a held axis repeats
-            // after repeatDelay, then inputActionsPerSecond times a second, as in Unity.
+            // after RepeatDelay, then InputActionsPerSecond times a second, as in Unity.
             bool similarDir = Vector2.Dot(movement, m_LastMoveVector) > 0;
             if (!pressedNow)
             {
                 if (similarDir && m_ConsecutiveMoveCount == 1)
                 {
-                    if (time <= m_PrevActionTime + repeatDelay) return false;
+                    if (time <= m_PrevActionTime + RepeatDelay) return;
                 }
-                else if (time <= m_PrevActionTime + 1f / inputActionsPerSecond)
+                else if (time <= m_PrevActionTime + 1f / InputActionsPerSecond)
                 {
-                    return false;
+                    return;
                 }
             }
-            var axisEventData = new AxisEventData(es);
+            var axisEventData = new AxisEventData();
             axisEventData.moveDir = DetermineMoveDirection(movement.x, movement.y, 0.6f);
             if (axisEventData.moveDir == MoveDirection.None)
             {
                 m_ConsecutiveMoveCount = 0;
-                return false;
+                return;
             }
             ExecuteEvents.Execute(es.currentSelectedGameObject, axisEventData, ExecuteEvents.moveHandler);
             if (!similarDir) m_ConsecutiveMoveCount = 0;
             m_ConsecutiveMoveCount++;
             m_PrevActionTime = time;
             m_LastMoveVector = movement;
-            return axisEventData.used;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public sealed class GUISkin : ScriptableObject
     {
-        public GUIStyle box { get; set; } = new GUIStyle("box");
+        public GUIStyle box { get; } = new GUIStyle("box");
     }
 
     public sealed class GUILayoutOption
@@ -37,7 +37,6 @@ namespace UnityEngine
         public static GUISkin skin
         {
             get { if (s_Skin == null) s_Skin = ScriptableObject.CreateInstance<GUISkin>(); return s_Skin; }
-            set { s_Skin = value; }
         }
 
         // Runs the window's contents now (Unity queues them for the same frame).

@@ -14,14 +14,12 @@ namespace UnityEngine.UI
         public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
 
         [SerializeField] private Mode m_Mode;
-        [SerializeField] private bool m_WrapAround;
         [SerializeField] private Selectable m_SelectOnUp;
         [SerializeField] private Selectable m_SelectOnDown;
         [SerializeField] private Selectable m_SelectOnLeft;
         [SerializeField] private Selectable m_SelectOnRight;
 
         public Mode mode { get { return m_Mode; } set { m_Mode = value; } }
-        public bool wrapAround { get { return m_WrapAround; } set { m_WrapAround = value; } }
         public Selectable selectOnUp { get { return m_SelectOnUp; } set { m_SelectOnUp = value; } }
         public Selectable selectOnDown { get { return m_SelectOnDown; } set { m_SelectOnDown = value; } }
         public Selectable selectOnLeft { get { return m_SelectOnLeft; } set { m_SelectOnLeft = value; } }
@@ -92,20 +90,17 @@ namespace UnityEngine.UI
             }
         }
 
-        // Unity also asks the CanvasGroups above (until one with ignoreParentGroups).
+        // Unity also asks the CanvasGroups above.
         public virtual bool IsInteractable()
         {
             if (!m_Interactable) return false;
             for (Transform t = transform; t != null; t = t.parent)
             {
-                bool stop = false;
                 foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
                 {
                     if (g == null || !g.enabled) continue;
                     if (!g.interactable) return false;
-                    if (g.ignoreParentGroups) stop = true;
                 }
-                if (stop) break;
             }
             return true;
         }
@@ -124,16 +119,17 @@ namespace UnityEngine.UI
         {
             switch (eventData.moveDir)
             {
-                case MoveDirection.Right: Navigate(eventData, FindSelectableOnRight()); break;
-                case MoveDirection.Up: Navigate(eventData, FindSelectableOnUp()); break;
-                case MoveDirection.Left: Navigate(eventData, FindSelectableOnLeft()); break;
-                case MoveDirection.Down: Navigate(eventData, FindSelectableOnDown()); break;
+                case MoveDirection.Right: Navigate(FindSelectableOnRight()); break;
+                case MoveDirection.Up: Navigate(FindSelectableOnUp()); break;
+                case MoveDirection.Left: Navigate(FindSelectableOnLeft()); break;
+                case MoveDirection.Down: Navigate(FindSelectableOnDown()); break;
             }
         }
 
-        private void Navigate(AxisEventData eventData, Selectable sel)
+        private void Navigate(Selectable sel)
         {
-            if (sel != null && sel.IsActive()) eventData.selectedObject = sel.gameObject;
+            EventSystem es = EventSystem.current;
+            if (sel != null && sel.IsActive() && es != null) es.SetSelectedGameObject(sel.gameObject);
         }
 
         public virtual Selectable FindSelectableOnLeft()
@@ -165,13 +161,13 @@ namespace UnityEngine.UI
         }
 
         // Automatic navigation by the objects' positions (there are no rects to measure): the nearest selectable
-        // in that direction, scored as Unity does (dot / squared distance); wrapAround picks the farthest behind.
+        // in that direction, scored as Unity does (dot / squared distance).
         public Selectable FindSelectable(Vector3 dir)
         {
             dir = dir.normalized;
             Vector3 pos = transform.position;
-            Selectable best = null, farthest = null;
-            float maxScore = float.NegativeInfinity, maxFar = float.NegativeInfinity;
+            Selectable best = null;
+            float maxScore = float.NegativeInfinity;
             foreach (Selectable sel in Object.FindObjectsOfType<Selectable>())
             {
                 if (sel == null || sel == this || !sel.IsInteractable() || sel.navigation.mode == Navigation.Mode.None) continue;
@@ -182,12 +178,8 @@ namespace UnityEngine.UI
                     float score = dot / v.sqrMagnitude;
                     if (score > maxScore) { maxScore = score; best = sel; }
                 }
-                else if (m_Navigation.wrapAround && -dot > maxFar)
-                {
-                    maxFar = -dot; farthest = sel;
-                }
             }
-            return best != null ? best : farthest;
+            return best;
         }
     }
 
@@ -201,7 +193,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick ?? (m_OnClick = new ButtonClickedEvent()); }
-            set { m_OnClick = value; }
         }
 
         private void Press()
