@@ -128,6 +128,7 @@ namespace Host
             data.m_healthThreshold = new[] { 30f, 60f, 100f };
             data.m_actionIconDatas = new[] { new GameData.ActionIconData { m_sprite = Prefab.Sprite(), m_color = Color.white } };
             // EASY, NORMAL, HARD, NIGHTMARE: gentler for EASY, harsher for HARD and NIGHTMARE
+            // (the finishing throw's ratio stays at or under m_healthThreshold[0] / m_maxHealth where the last endure holds, EASY to HARD)
             data.m_difficultyData = new[]
             {
                 new GameData.DifficultyData
@@ -148,7 +149,7 @@ namespace Host
                 {
                     m_healthRecoveryIntervalFix = 1.3f, m_healthRecoverySpeedFix = 0.8f, m_staminaDecreaseSpeedFix = 1.2f, m_staminaRecoverySpeedFix = 0.9f,
                     m_damageFix = 1.5f, m_soundDetectFix = 1.3f, m_enemyRunSpeedFix = 1.1f, m_enemySightLength = 12f, m_enemySightFov = 110f,
-                    m_enemySightAccurate = 0.4f, m_enemyChaseAccuracyLossFix = 1.3f, m_enemyOutSightTime = 3f, m_enemyInstantDeathAttackRatio = 0.5f,
+                    m_enemySightAccurate = 0.4f, m_enemyChaseAccuracyLossFix = 1.3f, m_enemyOutSightTime = 3f, m_enemyInstantDeathAttackRatio = 0.3f,
                     m_enemyEnterIntervalRate = 0.8f, m_enemyActionProbabilityAdd = 0.1f, m_enemyNearSightSqrDistance = 49f, m_enemyFarSightDetectTime = 0.7f,
                 },
                 new GameData.DifficultyData

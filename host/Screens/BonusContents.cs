@@ -8,22 +8,22 @@ namespace Host
         /// the head's value (its hood, free, hides the hair).</summary>
         public const int HairVariable = 50, HairSwitch = 71, HeadVariable = 51;
 
-        /// <summary>UIBonusContents as its prefab holds it: the hair and head rows and the enemy model they dress.</summary>
+        /// <summary>UIBonusContents as its prefab holds it: the head and hair rows and the enemy model they dress.</summary>
         static UIBonusContents BuildBonusContents(Transform parent)
         {
             var bonus = Screen<UIBonusContents>("UIBonusContents", parent);
             Prefab.Set(bonus, "m_enemyManager", BonusEnemy(Prefab.Object("Enemy", Prefab.Get<Transform>(bonus, "m_enemyParentTransform"))));
-            var row = Row<UIPartsBonusContentsItem>(bonus, "Hair", 0);
-            Prefab.Set(row, "m_type", UIBonusContents.BonusContentsItemType.HairColor);
-            Prefab.Set(row, "m_systemVariableId", HairVariable);
-            Prefab.Set(row, "m_itemDatas", new[] { BonusValue(-1, "HAIR_BLACK"), BonusValue(70, "HAIR_RED"), BonusValue(HairSwitch, "HAIR_WHITE") });
-            var head = Row<UIPartsBonusContentsItem>(bonus, "Head", 1);
+            var head = Row<UIPartsBonusContentsItem>(bonus, "Head", 0);
             Prefab.Set(head, "m_type", UIBonusContents.BonusContentsItemType.Head);
             Prefab.Set(head, "m_systemVariableId", HeadVariable);
             var hood = BonusValue(-1, "HEAD_HOOD");
             hood.m_disableItemTypes = new[] { UIBonusContents.BonusContentsItemType.HairColor };
             Prefab.Set(head, "m_itemDatas", new[] { BonusValue(-1, "HEAD_NONE"), hood });
-            Prefab.Set(bonus, "m_items", new[] { row, head });
+            var row = Row<UIPartsBonusContentsItem>(bonus, "Hair", 1);
+            Prefab.Set(row, "m_type", UIBonusContents.BonusContentsItemType.HairColor);
+            Prefab.Set(row, "m_systemVariableId", HairVariable);
+            Prefab.Set(row, "m_itemDatas", new[] { BonusValue(-1, "HAIR_BLACK"), BonusValue(70, "HAIR_RED"), BonusValue(HairSwitch, "HAIR_WHITE") });
+            Prefab.Set(bonus, "m_items", new[] { head, row });   // in BonusContentsItemType's order (the screen opens on the first)
             Prefab.Set(bonus, "m_rotateSpeed", 90f);
             Prefab.Set(bonus, "m_enemyPosZoomIn", new Vector3(0f, 0f, -1f));
             Prefab.Set(bonus, "m_zoomSpeedMouse", 0.1f);

@@ -7,7 +7,7 @@ namespace Host
     public static partial class GameScenes
     {
         // The UI actions whose button images the screens show (UIPartsButtonIcon, the fallback of UIPartsActionButtonIcon).
-        static readonly string[] UiIconNames = { "UISubmit", "UICancel", "UIHorizontal", "UIVertical", "UIPrevTab", "UINextTab", "UIApply", "UIDefault" };
+        static readonly string[] UiIconNames = { "UISubmit", "UICancel", "UIHorizontal", "UIVertical", "UIPrevTab", "UINextTab", "UIApply", "UIDefault", "UISub" };
 
         // The pad's elements (Rewired's names; every pad kind has the Xbox-style layout here).
         static readonly string[] PadElements =

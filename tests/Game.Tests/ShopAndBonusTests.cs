@@ -86,8 +86,10 @@ public class ShopAndBonusTests
         var sd = SystemData.Instance;
         var model = Prefab.Object("LevelEnemy");                 // シーンにいる敵
         GameScenes.BonusEnemy(model);
-        Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Hair/m_buttonText: Black", Program.Screen());
+        Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Head/m_buttonText: None", Program.Screen());
 
+        Press("UIVertical", -1);
+        Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Hair/m_buttonText: Black", Program.Screen());
         Press("UIHorizontal");                                   // 赤は未解放なので白へ
         Assert.Contains("Hair/m_buttonText: White", Program.Screen());
         Assert.Equal(2, sd.m_variables[GameScenes.HairVariable]);
@@ -101,10 +103,10 @@ public class ShopAndBonusTests
         Assert.NotEqual(Quaternion.identity, viewer.localRotation);
         Assert.True(viewer.localPosition.z < -0.5f);
 
-        Press("UIVertical", -1);                                 // 頭巾は髪を隠し、髪の項目は選べなくなる
+        Press("UIVertical");                                     // 頭巾は髪を隠し、髪の項目は選べなくなる
         Press("UIHorizontal");
         Assert.Contains("> UIManager(Clone)/UIBonusContents/m_canvas/m_canvasGroup/Head/m_buttonText: Hood", Program.Screen());
-        Assert.False(Prefab.Get<UIPartsBonusContentsItem[]>(UIBonusContents.Instance, "m_items")[0].IsEnableSelected());
+        Assert.False(Prefab.Get<UIPartsBonusContentsItem[]>(UIBonusContents.Instance, "m_items")[1].IsEnableSelected());
         Assert.False(Part(2).activeSelf);
         Assert.True(Part(3).activeSelf);
 
