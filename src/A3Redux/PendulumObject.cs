@@ -63,9 +63,9 @@ public class PendulumObject : MonoBehaviour
             m_timer = 0;
             m_transform.rotation = m_prevRot;
 
-            float angleX = m_transform.localRotation.eulerAngles.x;
-            float angleY = m_transform.localRotation.eulerAngles.y;
-            float angleZ = m_transform.localRotation.eulerAngles.z;
+            float angleX = Mathf.DeltaAngle(0f, m_transform.localRotation.eulerAngles.x);
+            float angleY = Mathf.DeltaAngle(0f, m_transform.localRotation.eulerAngles.y);
+            float angleZ = Mathf.DeltaAngle(0f, m_transform.localRotation.eulerAngles.z);
 
             float maxRate = 0;
             if (angleX >= 0)
