@@ -59,9 +59,9 @@ public class RotationObject : MonoBehaviour
         {
             float deltaTime = Time.deltaTime;
 
-            float x = m_transform.localRotation.eulerAngles.x;
-            float y = m_transform.localRotation.eulerAngles.y;
-            float z = m_transform.localRotation.eulerAngles.z;
+            float x = 0f;
+            float y = 0f;
+            float z = 0f;
 
             if (m_enableAxisX)
             {
@@ -76,7 +76,7 @@ public class RotationObject : MonoBehaviour
                 z += m_rotateSpeedZ * deltaTime;
             }
 
-            m_transform.localRotation = Quaternion.Euler(x, y, z);
+            m_transform.localRotation = m_transform.localRotation * Quaternion.Euler(x, y, z);
         }
     }
 
