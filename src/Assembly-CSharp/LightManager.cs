@@ -82,6 +82,11 @@ public class LightManager : SingletonMonoBehaviour<LightManager>
         {
             //フレームでカリングするライト
             int cullingLight = m_volumeCullingNumPerFrame * m_volumeCullingFrameCount;
+            if (cullingLight >= m_volumeCullingLightList.Count)
+            {
+                m_volumeCullingFrameCount = 0;
+                cullingLight = 0;
+            }
 
             //フレームで処理するライト数が、現在のライトリストの個数を超えていた時
             for (int i = cullingLight, len = (cullingLight + m_volumeCullingNumPerFrame); i < len; ++i)
@@ -172,6 +177,10 @@ public class LightManager : SingletonMonoBehaviour<LightManager>
             }
 
             //開始位置
+            if (m_distributeShadowUpdateCount >= m_distributeShadowUpdateLightList.Count)
+            {
+                m_distributeShadowUpdateCount = 0;
+            }
             int startPos = m_distributeShadowUpdateCount;
 
             for (int i = 0; i < m_distributeShadowUpdateNumPerFrame;)
