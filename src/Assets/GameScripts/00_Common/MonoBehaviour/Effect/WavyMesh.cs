@@ -86,6 +86,15 @@ public class WavyMesh : MonoBehaviour
     /// <param name="transitTime">補間時間</param>
     public void StopWaveAnimation(float transitTime)
     {
+        if (transitTime == 0.0f)
+        {
+            m_isPlaying = false;
+            if (m_mesh != null)
+            {
+                m_mesh.SetVertices(m_vertices);
+            }
+            return;
+        }
         m_transitTime = -transitTime;
         m_transitTimer = 0.0f;
     }
