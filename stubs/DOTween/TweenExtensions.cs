@@ -28,6 +28,12 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            if (t != null && t.active) t.target = target;
+            return t;
+        }
+
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
         {
             if (t != null && t.active) t.isIndependentUpdate = isIndependentUpdate;

@@ -55,6 +55,39 @@ public class AudioManagerTests
         TestGame.Wait(0.6f);
         audio.GetAudioMixer().GetFloat("BgmVolume", out bgm);
         Assert.Equal(20f * Mathf.Log10(0.5f), bgm, 3);
+
+        audio.FadeOutAudioMixerVolumeRatio(false, false, true, false, false, false, 2f);
+        TestGame.Wait(0.5f);
+        audio.FadeInAudioMixerVolumeRatio(false, false, true, false, false, false, 0.5f);   // 長いフェードアウトの途中で戻す
+        TestGame.Wait(2f);
+        audio.GetAudioMixer().GetFloat("BgmVolume", out bgm);
+        Assert.Equal(20f * Mathf.Log10(0.5f), bgm, 3);
+    }
+
+    [Fact]
+    public void MusicAskedForAgainWhileFadingOutPlaysOnAndAReplacedIntroLeavesNoLoop()
+    {
+        TestGame.Boot();
+        var audio = AudioManager.Instance;
+        var theme = AudioClip.Create("theme", 30f);
+        bool Playing(AudioClip clip) => System.Array.Exists(audio.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip == clip);
+
+        audio.PlayBgm(theme, 1f, 1f, 0f, 0f, 0f, false, null);
+        FrameDriver.Run(1);
+        audio.StopBgm(1f, 0f);
+        TestGame.Wait(0.5f);
+        audio.PlayBgm(theme, 1f, 1f, 0f, 0f, 0f, false, null);   // フェードアウト中に同じ曲
+        TestGame.Wait(1f);
+        Assert.True(Playing(theme));
+
+        var intro = AudioClip.Create("intro", 5f);
+        var loop = AudioClip.Create("loop", 30f);
+        audio.PlayBgm(loop, 1f, 1f, 0f, 0f, 0f, false, intro);
+        FrameDriver.Run(1);
+        audio.PlayBgm(theme, 1f, 1f, 0f, 0f, 1f, false, null);   // イントロ中に遅れて別の曲へ
+        TestGame.Wait(2f);
+        Assert.True(Playing(theme));
+        Assert.False(Playing(loop));
     }
 
     [Fact]

@@ -57,6 +57,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
         public int current;
         public AudioClip loopClip;
         public Coroutine coroutine;
+        public bool isStopping;
     }
 
     [Header("オーディオミキサー")]
@@ -205,7 +206,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
     private void _PlayMusic(MusicChannel channel, AudioClip clip, float volume, float pitch, float fadeInTime, float fadeOutTime, float delayTime, bool fadeBlend, AudioClip introClip)
     {
         AudioSource current = channel.sources[channel.current];
-        if (current.isPlaying && (current.clip == clip || current.clip == introClip) && channel.coroutine == null)
+        if (current.isPlaying && (current.clip == clip || current.clip == introClip) && channel.coroutine == null && !channel.isStopping)
         {
             return;     // 同じ曲は再生し直さない
         }
@@ -220,6 +221,8 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
     {
         // 再生中の曲をフェードアウト（ブレンドしない場合は終わるのを待つ）
         AudioSource old = channel.sources[channel.current];
+        channel.loopClip = null;
+        channel.isStopping = false;
         if (old.isPlaying)
         {
             _FadeOutAndStop(old, fadeOutTime);
@@ -257,6 +260,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
             channel.coroutine = null;
         }
         channel.loopClip = null;
+        channel.isStopping = true;
         AudioSource source = channel.sources[channel.current];
         if (delayTime > 0.0f)
         {
@@ -614,8 +618,9 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
             if (flags[i])
             {
                 int group = i;
+                DOTween.Kill(MIXER_PARAM_NAMES[group]);
                 DOTween.To(() => m_volumeRatios[group], x => m_volumeRatios[group] = x, ratio, time)
-                    .SetId(m_audioMixer).SetUpdate(true).OnUpdate(UpdateAudioMixerVolume).OnComplete(UpdateAudioMixerVolume);
+                    .SetId(MIXER_PARAM_NAMES[group]).SetTarget(m_audioMixer).SetUpdate(true).OnUpdate(UpdateAudioMixerVolume).OnComplete(UpdateAudioMixerVolume);
             }
         }
     }
