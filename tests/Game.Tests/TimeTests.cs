@@ -52,6 +52,13 @@ public class TimeTests
 
         TestGame.Wait(6f);                                  // 終わったタイムラインから外れる
         Assert.Null(director.GetComponent<TimelineController>());
+
+        TimeController.Instance.ChangeTimeScale(0.2f, 0.5f);
+        TimeController.Instance.Pause(1f);                  // 遷移の途中で一時停止
+        TestGame.Wait(0.6f);
+        Assert.Equal(0f, Time.timeScale);
+        TestGame.Wait(0.5f);
+        Assert.Equal(1f, Time.timeScale);
         Assert.Empty(TestGame.Errors);
     }
 

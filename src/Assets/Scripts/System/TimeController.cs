@@ -40,6 +40,7 @@ public class TimeController : SingletonMonoBehaviour<TimeController>
      */
     public void ChangeTimeScale(float timeScale, float transitTime)
     {
+        DOTween.Kill(this);
         if(Mathf.Approximately(transitTime, 0.0f))
         {
             _EndChangeTimeScale(timeScale);
@@ -48,7 +49,7 @@ public class TimeController : SingletonMonoBehaviour<TimeController>
 
         m_tmpTimeScale = Time.timeScale;
 
-        DOTween.To(() => m_tmpTimeScale, x => m_tmpTimeScale = x, timeScale, transitTime).SetEase(Ease.Linear).SetUpdate(true).OnComplete(() =>
+        DOTween.To(() => m_tmpTimeScale, x => m_tmpTimeScale = x, timeScale, transitTime).SetTarget(this).SetEase(Ease.Linear).SetUpdate(true).OnComplete(() =>
         {
             _EndChangeTimeScale(timeScale);
         });
@@ -133,7 +134,7 @@ public class TimeController : SingletonMonoBehaviour<TimeController>
         if(m_isSimulateRigidbody)
         {
             m_simulateTime += Time.unscaledDeltaTime;
-            if(m_simulateTime > Time.fixedDeltaTime)
+            while(m_simulateTime > Time.fixedDeltaTime)
             {
                 Physics.Simulate(Time.fixedDeltaTime);
                 m_simulateTime -= Time.fixedDeltaTime;
