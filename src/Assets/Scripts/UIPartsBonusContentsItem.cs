@@ -266,6 +266,7 @@ public class UIPartsBonusContentsItem : MonoBehaviour
     public void SetEnableSelected(bool enabled)
     {
         m_isEnableSelected = enabled;
+        if (!m_canvasGroup) return;
         if (enabled)
         {
             m_canvasGroup.alpha = 1f;
