@@ -45,9 +45,10 @@ public class EventCollider : MonoBehaviour
     // タグ名を指定し、トリガー内にあるか判定
     public bool IsInsideObject(string tag)
     {
+        m_insideObjects.RemoveAll(go => go == null);
         if(tag == "")
         {
-            if(m_insideObjects.Count > 0)
+            if(m_insideObjects.Exists(go => go.activeInHierarchy))
             {
                 return true;
             }
@@ -56,7 +57,7 @@ public class EventCollider : MonoBehaviour
         {
             foreach(GameObject go in m_insideObjects)
             {
-                if(go.CompareTag(tag) == true)
+                if(go.activeInHierarchy && go.CompareTag(tag) == true)
                 {
                     return true;
                 }

@@ -206,6 +206,13 @@ public class EventTests
         Assert.True(M(new Conditions { type = ConditionType.EventCollider, eventCollider = zone, tagName = "Player" }));
         Assert.True(M(new Conditions { type = ConditionType.EventCollider, eventCollider = zone, tagName = "Enemy", boolValue = false }));
         Assert.True(M(new Conditions { type = ConditionType.EventCollider, eventCollider = zone }));
+        zone.ResetEventCollider();
+        var box = Prefab.Object("Box", null, "Enemy");
+        zone.AddObject(box);
+        Object.Destroy(box);                                            // 中で壊れたものは数えない
+        FrameDriver.Run(1);
+        Assert.True(M(new Conditions { type = ConditionType.EventCollider, eventCollider = zone, boolValue = false }));
+        Assert.True(M(new Conditions { type = ConditionType.EventCollider, eventCollider = zone, tagName = "Enemy", boolValue = false }));
 
         // 画面とゲームの状態
         Assert.True(M(new Conditions { type = ConditionType.Caption, boolValue = false }));
