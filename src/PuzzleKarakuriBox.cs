@@ -306,7 +306,7 @@ public class PuzzleKarakuriBox : MonoBehaviour
 							}
 							break;
 						}
-						if (otherFace)
+						if (otherFace && i == 5)
 						{
 							m_captionId = -1;
 							SingletonMonoBehaviour<UICaptionAndChoices>.Instance.HideObjectCaption();
