@@ -1143,7 +1143,7 @@ public class UIMenu : SingletonMonoBehaviour<UIMenu>
                     {
                         PlayerData.Instance.GetItem(PlayerData.Instance.m_items[m_selectedItemIconId].Key, -1);
                         Destroy(m_itemIconParent.GetChild(m_selectedItemIconId).gameObject);
-                        if (!m_itemMode2D) Destroy(m_itemModelParent.GetChild(m_selectedItemIconId).gameObject);
+                        if (!m_itemMode2D && m_menuItemIcons[m_selectedItemIconId].m_itemModel) Destroy(m_menuItemIcons[m_selectedItemIconId].m_itemModel);
                         m_menuItemIcons.RemoveAt(m_selectedItemIconId);
                         if (m_selectedItemIconId >= m_menuItemIcons.Count)
                         {
