@@ -1,4 +1,4 @@
-// Stand-in for DOTween's static DOTween class (DG.Tweening): To, Sequence, Kill, KillAll, IsTweening, Pause, Play, ClearCachedTweens.
+// Stand-in for DOTween's static DOTween class (DG.Tweening): To, Sequence, Kill (by target or id, or by both), KillAll, IsTweening, Pause, Play, ClearCachedTweens.
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 
@@ -17,6 +17,9 @@ namespace DG.Tweening
         public static Sequence Sequence() { return new Sequence(); }
 
         public static int Kill(object targetOrId, bool complete = false) { return TweenManager.Kill(targetOrId, complete); }
+
+        // Kills the tweens that have both this target and this id.
+        public static int Kill(object target, object id, bool complete = false) { return TweenManager.Kill(target, id, complete); }
 
         public static int KillAll(bool complete = false) { return TweenManager.Kill(null, complete, true); }
 

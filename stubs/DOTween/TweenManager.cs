@@ -61,8 +61,18 @@ namespace DG.Tweening
         internal static int Kill(object targetOrId, bool complete, bool all = false)
         {
             if (targetOrId == null && !all) return 0;
+            return KillTweens(Filter(targetOrId, all), complete, all);
+        }
+
+        internal static int Kill(object target, object id, bool complete)
+        {
+            return KillTweens(Filter(target).FindAll(t => ReferenceEquals(target, t.target) && Equals(id, t.id)), complete, false);
+        }
+
+        static int KillTweens(List<Tween> found, bool complete, bool all)
+        {
             int n = 0;
-            foreach (Tween t in Filter(targetOrId, all))
+            foreach (Tween t in found)
             {
                 if (!t.active) continue;
                 if (complete) t.DoComplete();

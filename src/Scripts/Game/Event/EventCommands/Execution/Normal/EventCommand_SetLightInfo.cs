@@ -34,32 +34,38 @@ public class EventCommand_SetLightInfo : EventCommand
         
         if (changeIntensity)
         {
-            DOTween.Kill(targetLight.intensity);
+            DOTween.Kill(targetLight, "intensity");
             targetLight.DOIntensity(intensity, changeTime)
+                .SetId("intensity")
                 .SetEase(easeType)
                 .SetUpdate(timeType);
         }
 
         if (changeRange)
         {
-            DOTween.Kill(targetLight.range);
+            DOTween.Kill(targetLight, "range");
             DOTween.To(() => targetLight.range, num => targetLight.range = num, range, changeTime)
+                .SetTarget(targetLight)
+                .SetId("range")
                 .SetEase(easeType)
                 .SetUpdate(timeType);
         }
 
         if (changeSpotAngle)
         {
-            DOTween.Kill(targetLight.spotAngle);
+            DOTween.Kill(targetLight, "spotAngle");
             DOTween.To(() => targetLight.spotAngle, num => targetLight.spotAngle = num, spotAngle, changeTime)
+                .SetTarget(targetLight)
+                .SetId("spotAngle")
                 .SetEase(easeType)
                 .SetUpdate(timeType);
         }
 
         if (changeColor)
         {
-            DOTween.Kill(targetLight.color);
+            DOTween.Kill(targetLight, "color");
             targetLight.DOColor(color, changeTime)
+                .SetId("color")
                 .SetEase(easeType)
                 .SetUpdate(timeType);
         }
