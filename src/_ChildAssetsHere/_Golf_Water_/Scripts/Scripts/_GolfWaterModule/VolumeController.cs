@@ -73,6 +73,8 @@ public class VolumeController : SingletonMonoBehaviour<VolumeController>
     // 画面を画像で覆う
     public void SetOverlay(Texture2D texture, Overlay.BlendMode blendMode, float opacity, Color color, Texture2D maskTexture = null, float maskValue = 0f, float maskThreshold = 0.5f)
     {
+        DOTween.Kill("OverlayOpacity");
+        DOTween.Kill("OverlayMaskValue");
         m_overlay.texture.value = texture;
         m_overlay.blendMode.value = blendMode;
         m_overlay.opacity.value = opacity;
@@ -89,6 +91,8 @@ public class VolumeController : SingletonMonoBehaviour<VolumeController>
 
     public void ResetOverlay()
     {
+        DOTween.Kill("OverlayOpacity");
+        DOTween.Kill("OverlayMaskValue");
         m_overlay.texture.value = null;
         m_overlay.opacity.value = 0;
         m_overlay.color.value = Color.white;
