@@ -57,12 +57,12 @@ public partial class AIEnemy : MonoBehaviour
                 {
                     if (PlayerData.Instance.GetHealthRatio() <= GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyInstantDeathAttackRatio)
                     {
-                        ChangeState(m_states[VOICE_SYSTEM_VARIABLE_ID]);
+                        ChangeState(m_states[(int)EState.THROW_FINISH]);
                     }
                     else
                     {
                         // とどめ(短い)へ
-                        ChangeState(m_states[SQR_DISTANCE_VARIABLE_ID]);
+                        ChangeState(m_states[(int)EState.THROW]);
                     }
                 }
                 break;
@@ -115,7 +115,7 @@ public partial class AIEnemy : MonoBehaviour
             case TinyFsmSignal.UPDATE:
                 if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("ThrowToIdleBattle"))
                 {
-                    ChangeState(m_states[HEIGHT_DIFFERENCE_VARIABLE_ID]);
+                    ChangeState(m_states[(int)EState.THROW_ROAR]);
                 }
                 break;
 
@@ -152,12 +152,12 @@ public partial class AIEnemy : MonoBehaviour
             case TinyFsmSignal.UPDATE:
                 if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
                 {
-                    ChangeState(m_states[27]);
+                    ChangeState(m_states[(int)EState.WALK_FRONT]);
                 }
                 break;
 
             case (int)EventId.VOMIT_START:
-                ChangeState(m_states[30]);  // プレイヤー発見
+                ChangeState(m_states[(int)EState.VOMIT]);  // プレイヤー発見
                 break;
 
             // シグナルを無視
@@ -216,7 +216,7 @@ public partial class AIEnemy : MonoBehaviour
                 m_transform.rotation = Quaternion.Lerp(m_transform.rotation, targetRot, m_throwFinishRotateSpeed * speedRatio * deltaTime);
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ThrowFinishToIdleBattle"))
                 {
-                    ChangeState(m_states[HEIGHT_DIFFERENCE_VARIABLE_ID]);
+                    ChangeState(m_states[(int)EState.THROW_ROAR]);
                 }
                 break;
 
@@ -241,7 +241,7 @@ public partial class AIEnemy : MonoBehaviour
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
                 m_animator.applyRootMotion = true;
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine, false);
-                if(m_prevState == m_states[49])
+                if(m_prevState == m_states[(int)EState.PEEK_DOWN])
                 {
                     m_animator.CrossFadeInFixedTime("TurnL", 0.7f);
                 }
@@ -267,30 +267,30 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         if (Random.value < 0.5f)
                         {
-                            ChangeState(m_states[16]);
+                            ChangeState(m_states[(int)EState.CHASE_JUMP]);
                         }
                         else
                         {
-                            ChangeState(m_states[15]);
+                            ChangeState(m_states[(int)EState.CHASE_RUN]);
                         }
                     }
                     else if (Random.value < 0.25f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                     {
-                        ChangeState(m_states[29]); // 対峙(歩きF)
+                        ChangeState(m_states[(int)EState.ROAR]); // 対峙(歩きF)
                     }
                     else if (Random.value < 0.75f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                     {
-                        ChangeState(m_states[27]);
+                        ChangeState(m_states[(int)EState.WALK_FRONT]);
                     }
                     else
                     {
-                        ChangeState(m_states[28]);
+                        ChangeState(m_states[(int)EState.BACK_STEP]);
                     }
                 }
                 break;
 
             case (int)EventId.AVOID_LIGHT_REQUEST:
-                ChangeState(m_states[31]);  // 見つかる
+                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // 見つかる
                 break;
 
             // シグナルを無視
@@ -317,7 +317,7 @@ public partial class AIEnemy : MonoBehaviour
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
                 m_animator.applyRootMotion = true;
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine, false);
-                if (m_prevState == m_states[49])
+                if (m_prevState == m_states[(int)EState.PEEK_DOWN])
                 {
                     m_animator.CrossFadeInFixedTime("TurnR", 0.7f);
                 }
@@ -343,30 +343,30 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         if (Random.value < 0.5f)
                         {
-                            ChangeState(m_states[16]);
+                            ChangeState(m_states[(int)EState.CHASE_JUMP]);
                         }
                         else
                         {
-                            ChangeState(m_states[15]);
+                            ChangeState(m_states[(int)EState.CHASE_RUN]);
                         }
                     }
                     else if (Random.value < 0.25f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                     {
-                        ChangeState(m_states[29]); // 対峙(歩きF)
+                        ChangeState(m_states[(int)EState.ROAR]); // 対峙(歩きF)
                     }
                     else if (Random.value < 0.75f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                     {
-                        ChangeState(m_states[27]);
+                        ChangeState(m_states[(int)EState.WALK_FRONT]);
                     }
                     else
                     {
-                        ChangeState(m_states[28]);
+                        ChangeState(m_states[(int)EState.BACK_STEP]);
                     }
                 }
                 break;
 
             case (int)EventId.AVOID_LIGHT_REQUEST:
-                ChangeState(m_states[31]);  // 見つかる
+                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // 見つかる
                 break;
 
             // シグナルを無視
@@ -438,7 +438,7 @@ public partial class AIEnemy : MonoBehaviour
                 // 内部で移動してるのに変わらない時は機能を停止してidlingに遷移
                 else if (_CheckStuck(fsmEvent.GetDeltaTime))
                 {
-                    ChangeState(m_states[4]);
+                    ChangeState(m_states[(int)EState.LOOK_AROUND]);
                 }
 
                 // 内部で移動してるとき
@@ -465,11 +465,11 @@ public partial class AIEnemy : MonoBehaviour
                         {
                             if (Random.value < 0.1f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                             {
-                                ChangeState(m_states[20]);  // ひっかき(その場)
+                                ChangeState(m_states[(int)EState.THROW_ATTACK]);  // ひっかき(その場)
                             }
                             else
                             {
-                                ChangeState(m_states[18]);  // ひっかき(追跡)
+                                ChangeState(m_states[(int)EState.ATTACK]);  // ひっかき(追跡)
                             }
                             break;
                         }
@@ -483,27 +483,27 @@ public partial class AIEnemy : MonoBehaviour
                         // 遠いひっかき攻撃
                         if (foundSignal && _CheckAttackHeight() && Vector3.Distance(m_playerTransform.position, m_transform.position) < m_jumpAttackDist && Random.value < 0.3f && !PlayerData.Instance.m_switches[DENY_JUMP_ATTACK_SWITCH_ID])
                         {
-                            ChangeState(m_states[19]);
+                            ChangeState(m_states[(int)EState.JUMP_ATTACK]);
                         }
                         else
                         {
                             // 一定確率で対峙行動に遷移
                             float rnd = Random.value;
-                            if(rnd < 0.2f && m_prevState != m_states[23])
+                            if(rnd < 0.2f && m_prevState != m_states[(int)EState.THROW_ROAR])
                             {
-                                ChangeState(m_states[29]);  // 対峙(歩き前進)ステート
+                                ChangeState(m_states[(int)EState.ROAR]);  // 対峙(歩き前進)ステート
                             }
                             else if (rnd < 0.525f)
                             {
-                                ChangeState(m_states[16]);  // 対峙(立ち)ステート
+                                ChangeState(m_states[(int)EState.CHASE_JUMP]);  // 対峙(立ち)ステート
                             }
                             else if(rnd < 0.85f)
                             {
-                                ChangeState(m_states[15]);  // 対峙(屈み)ステート
+                                ChangeState(m_states[(int)EState.CHASE_RUN]);  // 対峙(屈み)ステート
                             }
                             else
                             {
-                                ChangeState(m_states[17]);  // 対峙(隠れ)ステート
+                                ChangeState(m_states[(int)EState.DASH_JUMP]);  // 対峙(隠れ)ステート
                             }
                         }
                     }
@@ -551,7 +551,7 @@ public partial class AIEnemy : MonoBehaviour
                         // 意味のないIdlingは停止
                         else
                         {
-                            ChangeState(m_states[4]);
+                            ChangeState(m_states[(int)EState.LOOK_AROUND]);
                         }
                     }
                 }
@@ -559,7 +559,7 @@ public partial class AIEnemy : MonoBehaviour
 
             // シグナルに部屋を感知した場合
             case (int)EventId.CLOSET_KNOW_REQUEST:
-                ChangeState(m_states[33]);  // ドアを開けて追跡
+                ChangeState(m_states[(int)EState.HIDE_RESEARCH]);  // ドアを開けて追跡
                 break;
 
             // シグナルにプレイヤー隠れ作業中を感知した場合
@@ -568,32 +568,32 @@ public partial class AIEnemy : MonoBehaviour
                 {
                     if(m_hideObjType == 0)
                     {
-                        ChangeState(m_states[36]);  // 隠れ場所コロー見つける
+                        ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);  // 隠れ場所コロー見つける
                     }
                     else
                     {
-                        ChangeState(m_states[37]);  // 隠れ場所カーテン見つける
+                        ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CABINET]);  // 隠れ場所カーテン見つける
                     }
                 }
                 else
                 {
-                    ChangeState(m_states[35]);  // 隠れ場所ドア開いて隠れ確認
+                    ChangeState(m_states[(int)EState.HIDE_FOUND]);  // 隠れ場所ドア開いて隠れ確認
                 }
                 break;
 
             // シグナルにプレイヤー発見を感知した場合
             case (int)EventId.VOMIT_START:
-                ChangeState(m_states[30]);  // シグナルにプレイヤー発見を感知した場合
+                ChangeState(m_states[(int)EState.VOMIT]);  // シグナルにプレイヤー発見を感知した場合
                 break;
 
             // シグナルにプレイヤー見つかっちゃう感知した場合
             case (int)EventId.AVOID_LIGHT_REQUEST:
-                ChangeState(m_states[31]);  // 見つかっちゃう
+                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // 見つかっちゃう
                 break;
 
             // 追跡(Idling)
             case (int)EventId.PLAYER_DEAD_EVENT:
-                ChangeState(m_states[4]);
+                ChangeState(m_states[(int)EState.LOOK_AROUND]);
                 break;
 
             // シグナルを無視
@@ -651,7 +651,7 @@ public partial class AIEnemy : MonoBehaviour
                             {
                                 if (Random.value < 0.1f)
                                 {
-                                    ChangeState(m_states[17]);  // 対峙_隠れステート
+                                    ChangeState(m_states[(int)EState.DASH_JUMP]);  // 対峙_隠れステート
                                 }
                                 else
                                 {
@@ -664,11 +664,11 @@ public partial class AIEnemy : MonoBehaviour
                             {
                                 if (Random.value < 0.7f - GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
                                 {
-                                    ChangeState(m_states[27]);
+                                    ChangeState(m_states[(int)EState.WALK_FRONT]);
                                 }
                                 else
                                 {
-                                    ChangeState(m_states[15]);
+                                    ChangeState(m_states[(int)EState.CHASE_RUN]);
                                 }
                             }
                             break;
@@ -714,16 +714,16 @@ public partial class AIEnemy : MonoBehaviour
             case TinyFsmSignal.UPDATE:
                 if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
                 {
-                    ChangeState(m_states[16]);
+                    ChangeState(m_states[(int)EState.CHASE_JUMP]);
                 }
                 break;
 
             case (int)EventId.VOMIT_START:
-                ChangeState(m_states[30]);  // プレイヤー発見
+                ChangeState(m_states[(int)EState.VOMIT]);  // プレイヤー発見
                 break;
 
             case (int)EventId.AVOID_LIGHT_REQUEST:
-                ChangeState(m_states[31]);  // プレイヤー見つかっちゃう
+                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // プレイヤー見つかっちゃう
                 break;
 
             // シグナルを無視
@@ -765,11 +765,11 @@ public partial class AIEnemy : MonoBehaviour
                 {
                     if(PlayerData.Instance.m_switches[1])
                     {
-                        ChangeState(m_states[15]);  // 対峙(屈み)ステート
+                        ChangeState(m_states[(int)EState.CHASE_RUN]);  // 対峙(屈み)ステート
                     }
                     else
                     {
-                        ChangeState(m_states[3]);   // 歩きステート
+                        ChangeState(m_states[(int)EState.IDLE]);   // 歩きステート
                     }
                 }
                 break;
@@ -815,7 +815,7 @@ public partial class AIEnemy : MonoBehaviour
                 _UpdateBreath(deltaTime, false, 1.0f);
                 if(!m_avoidLightReserveFlag)
                 {
-                    ChangeState(m_states[41]);  // お札嫌がり
+                    ChangeState(m_states[(int)EState.EXIT_RUN]);  // お札嫌がり
                 }
                 break;
         }
@@ -881,7 +881,7 @@ public partial class AIEnemy : MonoBehaviour
                             {
                                 PlayerData.Instance.m_switches[ESCAPE_SUCCESS_ONCE_SWITCH_ID] = true;
                             }
-                            ChangeState(m_states[41]);
+                            ChangeState(m_states[(int)EState.EXIT_RUN]);
                         }
                         break;
                 }

@@ -617,9 +617,9 @@ public partial class AIEnemy : MonoBehaviour
 		if (m_fsmBehavior != null)
 		{
 			TinyFsmBehavior.Description description = new TinyFsmBehavior.Description(this);
-			description.m_initState = m_states[0];
+			description.m_initState = m_states[(int)EState.INIT];
 			m_fsmBehavior.SetUp(description);
-			m_prevState = m_states[0];
+			m_prevState = m_states[(int)EState.INIT];
 		}
 	}
 

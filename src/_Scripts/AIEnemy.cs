@@ -60,7 +60,7 @@ public partial class AIEnemy : MonoBehaviour {
 							if (random < 0.1f) {
 								ChangeState(m_states[(int)EState.BACK_STEP]);
 							} else if (random < 0.2f) {
-								ChangeState(m_states[PLAYER_HIDE_SWITCH_ID]);
+								ChangeState(m_states[(int)EState.DASH_JUMP]);
 							} else {
 								ChangeState(m_states[(int)EState.CHASE_RUN]);
 							}
@@ -173,7 +173,7 @@ public partial class AIEnemy : MonoBehaviour {
 								if (UnityEngine.Random.value < 0.1f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
 									ChangeState(m_states[(int)EState.THROW_ATTACK]);
 								} else {
-									ChangeState(m_states[PLAYER_CHASE_HIDE_SWITCH_ID]);
+									ChangeState(m_states[(int)EState.ATTACK]);
 								}
 								break;
 							}
@@ -185,7 +185,7 @@ public partial class AIEnemy : MonoBehaviour {
 							} else if (UnityEngine.Random.value < 0.5f) {
 								ChangeState(m_states[(int)EState.CHASE_JUMP]);
 							} else {
-								ChangeState(m_states[PLAYER_HIDE_SWITCH_ID]);
+								ChangeState(m_states[(int)EState.DASH_JUMP]);
 							}
 						} else {
 							float moveSpeedFix = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyRunSpeedFix;
@@ -312,14 +312,14 @@ public partial class AIEnemy : MonoBehaviour {
 								if (UnityEngine.Random.value < 0.25f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
 									ChangeState(m_states[(int)EState.THROW_ATTACK]);
 								} else {
-									ChangeState(m_states[PLAYER_CHASE_HIDE_SWITCH_ID]);
+									ChangeState(m_states[(int)EState.ATTACK]);
 								}
 								break;
 							} else if (distance < m_jumpAttackDist && !SingletonMonoBehaviour<PlayerData>.Instance.m_switches[DENY_JUMP_ATTACK_SWITCH_ID]) {
 								Vector3 direction = m_playerTransform.position - m_transform.position;
 								direction.y = 0.0f;
 								if (Vector3.Angle(m_transform.forward, direction) <= m_jumpAttackAngle) {
-									ChangeState(m_states[HIDE_FOUND_SURPRISE_SWITCH_ID_CLOSET]);
+									ChangeState(m_states[(int)EState.JUMP_ATTACK]);
 									break;
 								}
 							}
@@ -445,7 +445,7 @@ public partial class AIEnemy : MonoBehaviour {
 								} else if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("DashJumpToStandup")) {
 									if (UnityEngine.Random.value < 0.5f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd
 										&& _IsNeedTurn(45.0f, m_playerTransform.position) < 0) {
-										ChangeState(m_states[EXIST_SWITCH_ID]);
+										ChangeState(m_states[(int)EState.CHASE_RUN]);
 									} else {
 										++m_stateId;
 									}
@@ -502,7 +502,7 @@ public partial class AIEnemy : MonoBehaviour {
 					m_transform.rotation = Quaternion.Lerp(m_transform.rotation, rotation, m_attackRotateSpeed * m_animator.GetFloat("RotateRatio") * fsmEvent.GetDeltaTime);
 					if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("AttackToIdleBattle")) {
 						if (UnityEngine.Random.value < 0.25f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
-							ChangeState(m_states[EXIST_SWITCH_ID]);
+							ChangeState(m_states[(int)EState.CHASE_RUN]);
 						} else if (UnityEngine.Random.value < 0.75f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
 							ChangeState(m_states[(int)EState.WALK_FRONT]);
 						} else {
@@ -595,7 +595,7 @@ public partial class AIEnemy : MonoBehaviour {
 					m_transform.rotation = Quaternion.Lerp(m_transform.rotation, rotation, m_throwAttackRotateSpeed * m_animator.GetFloat("RotateRatio") * fsmEvent.GetDeltaTime);
 					if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ThrowAttackToIdleBattle")) {
 						if (UnityEngine.Random.value < 0.25f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
-							ChangeState(m_states[EXIST_SWITCH_ID]);
+							ChangeState(m_states[(int)EState.CHASE_RUN]);
 						} else if (UnityEngine.Random.value < 0.75f + SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyActionProbabilityAdd) {
 							ChangeState(m_states[(int)EState.WALK_FRONT]);
 						} else {

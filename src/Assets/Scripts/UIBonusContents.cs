@@ -451,14 +451,14 @@ public class UIBonusContents : SingletonMonoBehaviour<UIBonusContents>
 
                 // ガード状態であれば
                 AIEnemy aiEnemy = enemy.GetComponent<AIEnemy>();
-                if (aiEnemy && aiEnemy.m_fsmBehavior!.GetCurrentState() == aiEnemy.m_states[2])
+                if (aiEnemy && aiEnemy.m_fsmBehavior!.GetCurrentState() == aiEnemy.m_states[(int)AIEnemy.EState.HIDE])
                 {
                     enemy.ResetBonusContents();
                 }
 
                 // ガード状態であれば
                 AIEnemyBoss aiEnemyBoss = enemy.GetComponent<AIEnemyBoss>();
-                if (aiEnemyBoss && aiEnemyBoss.m_fsmBehavior!.GetCurrentState() == aiEnemyBoss.m_states[2])
+                if (aiEnemyBoss && aiEnemyBoss.m_fsmBehavior!.GetCurrentState() == aiEnemyBoss.m_states[(int)AIEnemyBoss.EState.HIDE])
                 {
                     enemy.ResetBonusContents();
                 }

@@ -38,10 +38,10 @@ public partial class AIEnemy : MonoBehaviour
     {
         var stateCurrent = m_fsmBehavior.GetCurrentState();
         if (
-            stateCurrent == m_states[PLAYER_CHASE_HIDE_SWITCH_ID] ||
-            stateCurrent == m_states[HIDE_FOUND_SURPRISE_SWITCH_ID_CLOSET] ||
+            stateCurrent == m_states[(int)EState.ATTACK] ||
+            stateCurrent == m_states[(int)EState.JUMP_ATTACK] ||
             stateCurrent == m_states[(int)EState.THROW_ATTACK] ||
-            stateCurrent == m_states[PLAYER_HIDE_SWITCH_ID] ||
+            stateCurrent == m_states[(int)EState.DASH_JUMP] ||
             stateCurrent == m_states[(int)EState.ENTER] ||
             stateCurrent == m_states[(int)EState.JUMP_TO_GAMEOBJECT] ||
             stateCurrent == m_states[(int)EState.THROUGH_HOLE] ||
@@ -312,7 +312,7 @@ public partial class AIEnemy : MonoBehaviour
                 m_grabAudioPlayData.clip, m_grabAudioPlayData.volume, m_grabAudioPlayData.pitch, null,
                 4.0f, 4.0f + 4.0f * 7, false, "",
                 AudioManager.AudioSourcePriorityType.Medium, false, false, 0.0f, false);
-            ChangeState(m_states[EVENT_MODE_VARIABLE_ID]);
+            ChangeState(m_states[(int)EState.THROW_HOLD]);
         }
         else if (stateCurrent == m_states[(int)EState.ENTER]
               || stateCurrent == m_states[(int)EState.EXIT]
@@ -340,9 +340,9 @@ public partial class AIEnemy : MonoBehaviour
         if (stateCurrent == m_states[(int)EState.INIT]
          || stateCurrent == m_states[(int)EState.INACTIVE]
          || stateCurrent == m_states[(int)EState.HIDE]
-         || stateCurrent == m_states[EVENT_MODE_VARIABLE_ID]
-         || stateCurrent == m_states[SQR_DISTANCE_VARIABLE_ID]
-         || stateCurrent == m_states[VOICE_SYSTEM_VARIABLE_ID]
+         || stateCurrent == m_states[(int)EState.THROW_HOLD]
+         || stateCurrent == m_states[(int)EState.THROW]
+         || stateCurrent == m_states[(int)EState.THROW_FINISH]
          || stateCurrent == m_states[(int)EState.HIDE_RESEARCH]
          || stateCurrent == m_states[(int)EState.HIDE_FOUND]
          || stateCurrent == m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]
@@ -538,7 +538,7 @@ public partial class AIEnemy : MonoBehaviour
             break;
         case 1:
             // 抑え込み後の状態に移行
-            ChangeState(m_states[EVENT_MODE_VARIABLE_ID]);
+            ChangeState(m_states[(int)EState.THROW_HOLD]);
             break;
         }
     }
@@ -547,7 +547,7 @@ public partial class AIEnemy : MonoBehaviour
     public void AniThrowRelease()
     {
         var stateCurrent = m_fsmBehavior.GetCurrentState();
-        if (stateCurrent == m_states[VOICE_SYSTEM_VARIABLE_ID])
+        if (stateCurrent == m_states[(int)EState.THROW_FINISH])
         {
             SingletonMonoBehaviour<TemporaryData>.Instance.m_playerControl.BeginExternalThrow(true, m_throwAttackDamage);
         }
