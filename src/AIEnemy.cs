@@ -32,7 +32,7 @@ public partial class AIEnemy : MonoBehaviour
                     m_npcUtil.TurnToPointByTime(m_playerTransform.position, 0.5f, Ease.OutSine, false);
                 }
                 m_animator.CrossFadeInFixedTime("ThrowHold", 0.5f, 0, Random.Range(0.0f, 12.0f));
-                m_animator.CrossFadeInFixedTime("Empty", 0.1f, 2);
+                m_animator.CrossFadeInFixedTime("Empty", 0.1f, FACIAL_LAYER_ID);
                 StartCoroutine(_PlayStrangleSound());
                 // ポストエフェクト
                 m_throwHoldVolume.weight = 0.0f;
@@ -139,8 +139,8 @@ public partial class AIEnemy : MonoBehaviour
                 m_npcUtil.StopNpc();
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic, false);
                 m_animator.CrossFadeInFixedTime("Roar", 0.25f);
-                m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, 2);
-                m_animator.Play("Empty", 3);
+                m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
+                m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
 
             // 終了処理
@@ -566,7 +566,7 @@ public partial class AIEnemy : MonoBehaviour
             case (int)EventId.BED_KNOW_REQUEST:
                 if(_CheckHideFoundSurprise())
                 {
-                    if(m_hideObjType == 0)
+                    if(m_hideObjType == (int)HideType.CLOSET)
                     {
                         ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);  // 隠れ場所コロー見つける
                     }
@@ -701,8 +701,8 @@ public partial class AIEnemy : MonoBehaviour
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic, false);
                 m_npcUtil.DeleteLookAtTarget(0.25f);
                 m_animator.CrossFadeInFixedTime("Roar", 0.25f);
-                m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, 2);
-                m_animator.Play("Empty", 3);
+                m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
+                m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
 
             // 終了処理
@@ -749,8 +749,8 @@ public partial class AIEnemy : MonoBehaviour
                 m_npcUtil.StopNpc();
                 m_animator.applyRootMotion = true;
                 m_animator.CrossFadeInFixedTime("Vomit", 0.5f);
-                m_animator.Play("F_Vomit", 2);
-                m_animator.Play("Empty", 3);
+                m_animator.Play("F_Vomit", FACIAL_LAYER_ID);
+                m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
 
             // 終了処理
@@ -763,7 +763,7 @@ public partial class AIEnemy : MonoBehaviour
             case TinyFsmSignal.UPDATE:
                 if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("VomitToIdle"))
                 {
-                    if(PlayerData.Instance.m_switches[1])
+                    if(PlayerData.Instance.m_switches[CHASE_SWITCH_ID])
                     {
                         ChangeState(m_states[(int)EState.CHASE_RUN]);  // 対峙(屈み)ステート
                     }
@@ -800,8 +800,8 @@ public partial class AIEnemy : MonoBehaviour
                 m_npcUtil.TurnToPointByTime(m_avoidLightEventObj.transform.position, 1.2f, Ease.OutCubic, false);
                 m_npcUtil.DeleteLookAtTarget(0.25f);
                 m_animator.CrossFadeInFixedTime("Roar", 0.25f);
-                m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, 2);
-                m_animator.Play("Empty", 3);
+                m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
+                m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
 
             // 終了処理

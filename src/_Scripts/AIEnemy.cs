@@ -14,11 +14,11 @@ public partial class AIEnemy : MonoBehaviour {
 		switch (signal) {
 			case (int)TinyFsmSignal.ENTER: {
 					SingletonMonoBehaviour<AudioManager>.Instance.StopAllBgmSe(2.0f);
-					if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1]) {
+					if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID]) {
 						m_chaseDuration = 0.0f;
 					}
 					m_outSightTimer = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyOutSightTime;
-					SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1] = true;
+					SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = true;
 					SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
 					m_fovCollider.Length = 100.0f;
 					m_rangeSensor.gameObject.SetActive(false);
@@ -30,9 +30,9 @@ public partial class AIEnemy : MonoBehaviour {
 					m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.0f, Ease.OutSine, false);
 					m_npcUtil.DeleteLookAtTarget(0.25f);
 					m_animator.CrossFadeInFixedTime("Shout", 0.25f);
-					m_animator.CrossFadeInFixedTime("ContactLowerBody", 0.2f, 5);
-					m_animator.Play("F_Shout", 2);
-					m_animator.Play("Empty", 3);
+					m_animator.CrossFadeInFixedTime("ContactLowerBody", 0.2f, LOWER_BODY_LAYER_ID);
+					m_animator.Play("F_Shout", FACIAL_LAYER_ID);
+					m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
 					Vector3 cross = Vector3.Cross(m_transform.forward, m_playerTransform.position - m_transform.position);
 					float angle = Vector3.Angle(m_transform.forward, m_playerTransform.position - m_transform.position) * (cross.y < 0.0f ? -1 : 1) / 180.0f;
 					m_animator.SetFloat("MoveAngle", angle);
@@ -80,7 +80,7 @@ public partial class AIEnemy : MonoBehaviour {
 			case (int)TinyFsmSignal.ENTER: {
 					m_chaseDuration = 0.0f;
 					m_outSightTimer = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyOutSightTime;
-					SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1] = true;
+					SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = true;
 					SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
 					m_fovCollider.Length = 100.0f;
 					m_rangeSensor.gameObject.SetActive(false);
@@ -91,8 +91,8 @@ public partial class AIEnemy : MonoBehaviour {
 					m_npcUtil.StopNpc();
 					m_npcUtil.DeleteLookAtTarget(0.25f);
 					m_animator.CrossFadeInFixedTime("Shout", 0.25f, 0, 0.475f);
-					m_animator.PlayInFixedTime("F_Shout", 2, 0.475f);
-					m_animator.Play("Empty", 3);
+					m_animator.PlayInFixedTime("F_Shout", FACIAL_LAYER_ID, 0.475f);
+					m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
 					break;
 				}
 			case (int)TinyFsmSignal.EXIT: {
@@ -233,7 +233,7 @@ public partial class AIEnemy : MonoBehaviour {
 				}
 			case (int)EventId.BED_KNOW_REQUEST: {
 					if (_CheckHideFoundSurprise()) {
-						if (m_hideObjType == 0) {
+						if (m_hideObjType == (int)HideType.CLOSET) {
 							ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);
 						} else {
 							ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CABINET]);
@@ -368,7 +368,7 @@ public partial class AIEnemy : MonoBehaviour {
 				}
 			case (int)EventId.BED_KNOW_REQUEST: {
 					if (_CheckHideFoundSurprise()) {
-						if (m_hideObjType == 0) {
+						if (m_hideObjType == (int)HideType.CLOSET) {
 							ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);
 						} else {
 							ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CABINET]);
@@ -484,8 +484,8 @@ public partial class AIEnemy : MonoBehaviour {
 					m_animator.applyRootMotion = true;
 					m_npcUtil.StopNpc();
 					m_animator.CrossFadeInFixedTime("Attack", 0.1f);
-					m_animator.CrossFadeInFixedTime("F_Attack", 0.1f, 2);
-					m_animator.Play("Empty", 3);
+					m_animator.CrossFadeInFixedTime("F_Attack", 0.1f, FACIAL_LAYER_ID);
+					m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
 					m_attackTriggers[0].SetAttackData(m_attackDataClaw);
 					m_attackTriggers[1].SetAttackData(m_attackDataClaw);
 					break;
@@ -526,8 +526,8 @@ public partial class AIEnemy : MonoBehaviour {
 					m_npcUtil.StopNpc();
 					m_animator.applyRootMotion = true;
 					m_animator.CrossFadeInFixedTime("JumpAttack", 0.1f);
-					m_animator.CrossFadeInFixedTime("F_JumpAttack", 0.1f, 2);
-					m_animator.Play("Empty", 3);
+					m_animator.CrossFadeInFixedTime("F_JumpAttack", 0.1f, FACIAL_LAYER_ID);
+					m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
 					m_attackTriggers[1].SetAttackData(m_attackDataJumpClaw);
 					float distance = Vector3.Distance(m_playerTransform.position, m_transform.position);
 					m_moveSpeedFix = Mathf.Clamp01(Mathf.Max(MathExtension.Percentile(distance, 0.0f, m_jumpAttackDist), 0.3f) + 0.1f);
@@ -573,8 +573,8 @@ public partial class AIEnemy : MonoBehaviour {
 					m_animator.applyRootMotion = true;
 					m_npcUtil.StopNpc();
 					m_animator.CrossFadeInFixedTime("ThrowAttack", 0.25f);
-					m_animator.CrossFadeInFixedTime("F_ThrowAttack", 0.1f, 2);
-					m_animator.Play("Empty", 3);
+					m_animator.CrossFadeInFixedTime("F_ThrowAttack", 0.1f, FACIAL_LAYER_ID);
+					m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
 					m_attackTriggers[0].SetOwner(this.gameObject);
 					m_attackTriggers[1].SetOwner(this.gameObject);
 					m_attackTriggers[0].SetAttackData(m_attackDataThrow);

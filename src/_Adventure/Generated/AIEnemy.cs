@@ -15,7 +15,7 @@ public partial class AIEnemy : MonoBehaviour
                 {
                     var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
                     playerData.m_variables_int[EVENT_MODE_VARIABLE_ID] = (int)e_EventMode.StepInRoom;
-                    playerData.m_switches[1] = false;
+                    playerData.m_switches[CHASE_SWITCH_ID] = false;
                     playerData.m_switches[EXIST_SWITCH_ID] = true;
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)playerData.m_difficulty].m_enemySightLength;
                     m_rangeSensor.gameObject.SetActive(true);
@@ -55,7 +55,7 @@ public partial class AIEnemy : MonoBehaviour
                 {
                     var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
                     playerData.m_variables_int[EVENT_MODE_VARIABLE_ID] = (int)e_EventMode.StepInRoom_CanNotice;
-                    playerData.m_switches[1] = false;
+                    playerData.m_switches[CHASE_SWITCH_ID] = false;
                     playerData.m_switches[EXIST_SWITCH_ID] = true;
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)playerData.m_difficulty].m_enemySightLength;
                     m_rangeSensor.gameObject.SetActive(true);
@@ -102,7 +102,7 @@ public partial class AIEnemy : MonoBehaviour
             case (int)TinyFsmSignal.ENTER:
                 {
                     var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
-                    playerData.m_switches[1] = false;
+                    playerData.m_switches[CHASE_SWITCH_ID] = false;
                     playerData.m_switches[EXIST_SWITCH_ID] = true;
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)playerData.m_difficulty].m_enemySightLength;
                     m_rangeSensor.gameObject.SetActive(true);
@@ -136,7 +136,7 @@ public partial class AIEnemy : MonoBehaviour
 		case (int)TinyFsmSignal.ENTER:
 		{
 			var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
-			playerData.m_switches[1] = false;
+			playerData.m_switches[CHASE_SWITCH_ID] = false;
 			playerData.m_switches[EXIST_SWITCH_ID] = true;
 			m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
 			m_rangeSensor.gameObject.SetActive(value: true);
@@ -169,8 +169,8 @@ public partial class AIEnemy : MonoBehaviour
     {
         if (m_fsmBehavior.GetCurrentState() == m_states[(int)EState.HIDE])
         {
-            SingletonMonoBehaviour<PlayerData>.Instance.m_switches[9] = true;
-            SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[1] = -1f;
+            SingletonMonoBehaviour<PlayerData>.Instance.m_switches[APPEAR_PERMIT_SWITCH_ID] = true;
+            SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[APPEAR_TIMER_VARIABLE_ID] = -1f;
             ChangeState(m_states[(int)EState.ENTER]);
         }
     }
@@ -196,8 +196,8 @@ public partial class AIEnemy : MonoBehaviour
     {
         if (enabled)
         {
-            SingletonMonoBehaviour<PlayerData>.Instance.m_switches[9] = true;
-            SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[1] = -1f;
+            SingletonMonoBehaviour<PlayerData>.Instance.m_switches[APPEAR_PERMIT_SWITCH_ID] = true;
+            SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[APPEAR_TIMER_VARIABLE_ID] = -1f;
             m_patrolGroupId = 0;
             m_patrolGroupIdPrev = 0;
             m_patrolPointId = 0;
@@ -212,7 +212,7 @@ public partial class AIEnemy : MonoBehaviour
             {
                 SingletonMonoBehaviour<AudioManager>.Instance.StopVoice(null, null, "Enemy", 0.5f);
             }
-            SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1] = false;
+            SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
             SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = false;
             ChangeState(m_states[(int)EState.HIDE]);
         }
@@ -226,8 +226,8 @@ public partial class AIEnemy : MonoBehaviour
         {
             case 0:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[9] = true;
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[1] = -1f;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[APPEAR_PERMIT_SWITCH_ID] = true;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[APPEAR_TIMER_VARIABLE_ID] = -1f;
 
                     m_patrolReverseFlag = Random.value < 0.5f;
                     m_patrolGroupId = 7;
@@ -250,8 +250,8 @@ public partial class AIEnemy : MonoBehaviour
                 break;
             case 3:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[9] = true;
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[1] = -1f;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[APPEAR_PERMIT_SWITCH_ID] = true;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[APPEAR_TIMER_VARIABLE_ID] = -1f;
 
                     m_patrolReverseFlag = false;
                     m_patrolGroupId = 2;
@@ -274,7 +274,7 @@ public partial class AIEnemy : MonoBehaviour
                 break;
             case 5:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[9] = false;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[APPEAR_PERMIT_SWITCH_ID] = false;
                     ChangeState(m_states[(int)EState.HIDE]);
                 }
                 break;
@@ -304,8 +304,8 @@ public partial class AIEnemy : MonoBehaviour
                 break;
             case 10:
                 {
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[9] = true;
-                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[1] = -1f;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_switches[APPEAR_PERMIT_SWITCH_ID] = true;
+                    SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[APPEAR_TIMER_VARIABLE_ID] = -1f;
                     m_patrolReverseFlag = Random.value < 0.5f;
                     m_patrolGroupId = 20;
                     m_patrolGroupIdPrev = 20;
@@ -330,7 +330,7 @@ public partial class AIEnemy : MonoBehaviour
                     m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                     m_callTimer = Random.Range(m_voiceCallInterval.x, m_voiceCallInterval.y);
                     m_breathTimer = Random.Range(m_voiceBreathIdleInterval.x, m_voiceBreathIdleInterval.y);
-                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[6] == 3)
+                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == (int)CMN.CHICK_VAR.CHILD_ON_ENEMY)
                     {
                         m_chickObj.SetActive(true);
                     }
@@ -416,7 +416,7 @@ public partial class AIEnemy : MonoBehaviour
             {
                 m_animator.CrossFadeInFixedTime("WalkFront", 0.5f);
             }
-            if (!m_chickObj.activeInHierarchy && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[6] == 3)
+            if (!m_chickObj.activeInHierarchy && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == (int)CMN.CHICK_VAR.CHILD_ON_ENEMY)
             {
                 m_chickObj.SetActive(true);
             }
@@ -630,7 +630,7 @@ public partial class AIEnemy : MonoBehaviour
         if (m_stuckTimer < 0f)
         {
             float distance = Vector3.Distance(m_transform.position, m_stuckPos);
-            m_stuckTimer = 5f;
+            m_stuckTimer = STUCK_CHECK_INTERVAL;
             m_stuckPos = m_transform.position;
             if (distance < STUCK_CHECK_DISTANCE)
             {
@@ -717,7 +717,7 @@ public partial class AIEnemy : MonoBehaviour
                 }
             }
         }
-        else if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1])
+        else if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID])
         {
             GameObject sightNearest = null;
             GameObject chaseNearest = null;
@@ -780,7 +780,7 @@ public partial class AIEnemy : MonoBehaviour
         }
         m_sightSensor.gameObject.SetActive(visible);
         if (SingletonMonoBehaviour<PlayerData>.Instance &&
-            SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1])
+            SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID])
         {
             m_rangeSensor.gameObject.SetActive(!visible);
             m_chaseRangeSensor.gameObject.SetActive(visible);

@@ -556,7 +556,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.enabled = true;
                 _SetVisible(true);
                 // ひよこ生成
-                if (SingletonMonoBehaviour<PlayerData>.Instance && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == 3)
+                if (SingletonMonoBehaviour<PlayerData>.Instance && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == (int)CMN.CHICK_VAR.CHILD_ON_ENEMY)
                 {
                     m_chickObj.SetActive(true);
                 }
@@ -593,7 +593,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.SetBool("OnBattle", true);
                 _SetVisible(true);
                 // ひよこ生成
-                if (SingletonMonoBehaviour<PlayerData>.Instance && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == 3)
+                if (SingletonMonoBehaviour<PlayerData>.Instance && SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == (int)CMN.CHICK_VAR.CHILD_ON_ENEMY)
                 {
                     m_chickObj.SetActive(true);
                 }
@@ -1581,7 +1581,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
                 m_animator.applyRootMotion = true;
-                m_animator.CrossFadeInFixedTime("BackStep", CHASE_SET_DESTINATION_INTERVAL);
+                m_animator.CrossFadeInFixedTime("BackStep", 0.25f);
                 m_stateId = 0;
                 break;
             case (int)TinyFsmSignal.EXIT:
@@ -1742,7 +1742,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
                 m_animator.applyRootMotion = true;
-                m_animator.CrossFadeInFixedTime("BackStep", CHASE_SET_DESTINATION_INTERVAL);
+                m_animator.CrossFadeInFixedTime("BackStep", 0.25f);
                 m_audioPlayer.SetVolumeRate(0.0f);
                 break;
             case (int)TinyFsmSignal.EXIT:
@@ -1791,7 +1791,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
                 m_animator.applyRootMotion = true;
-                m_animator.CrossFadeInFixedTime("BackStep", CHASE_SET_DESTINATION_INTERVAL);
+                m_animator.CrossFadeInFixedTime("BackStep", 0.25f);
                 m_audioPlayer.SetVolumeRate(0.0f);
                 break;
             case (int)TinyFsmSignal.EXIT:

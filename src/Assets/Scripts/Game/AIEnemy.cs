@@ -209,7 +209,7 @@ public partial class AIEnemy : MonoBehaviour
     bool _CheckHideFoundSurprise()
     {
         // ロッカーの場合、中央付近を通過時に発見する
-        if (m_hideObjType == 0)
+        if (m_hideObjType == (int)HideType.CLOSET)
         {
             // まだ反応していない場合は分岐イベント参照のみ
             if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[HIDE_FOUND_SURPRISE_SWITCH_ID_CLOSET] == false)
@@ -261,7 +261,7 @@ public partial class AIEnemy : MonoBehaviour
     public void MesSoundDetection(Vector3 point)
     {
         // 追跡中・潜伏中は反応しない
-        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1] == true
+        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] == true
          || SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_HIDE_SWITCH_ID] == true)
         {
             return;
@@ -373,7 +373,7 @@ public partial class AIEnemy : MonoBehaviour
         if (m_hideEventObj.name.Contains("Closet"))
         {
             // ロッカー
-            m_hideObjType = 0;
+            m_hideObjType = (int)HideType.CLOSET;
         }
         else
         {
@@ -382,7 +382,7 @@ public partial class AIEnemy : MonoBehaviour
         }
 
         // 追跡中ならプレイヤが潜んだことで一時的に追跡演出モードに移行する
-        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[1] == true)
+        if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] == true)
         {
             SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID] = true;
             if (CheckInsight() >= 1 || m_outSightTimer > 0.0f)
@@ -463,7 +463,7 @@ public partial class AIEnemy : MonoBehaviour
     // アニメ関連：ジャンプ開始アニメの終了を受信
     public void AniJumpStart()
     {
-        TinyFsmEvent e = TinyFsmEvent.CreateUserEvent(106);
+        TinyFsmEvent e = TinyFsmEvent.CreateUserEvent((int)EventId.ANI_JUMP_START);
         m_fsmBehavior.Dispatch(e);
     }
 
@@ -728,7 +728,7 @@ public partial class AIEnemy : MonoBehaviour
                                 1.0f, 4.0f + 4.0f * 2,
                                 false, "Enemy",
                                 AudioManager.AudioSourcePriorityType.Medium,
-                                false, true, 0, 0.0f);
+                                false, true, (int)VoicePriority.BREATH, 0.0f);
                             m_animator.CrossFadeInFixedTime("F_Breath", 0.5f, FACIAL_BREATH_LAYER_ID);
                         }
                     }

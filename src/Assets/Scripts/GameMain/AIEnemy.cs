@@ -788,7 +788,7 @@ public partial class AIEnemy : MonoBehaviour
                 {
                     m_npcUtil.DeleteLookAtTarget(2f);
                     m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 0.5f);
-                    m_transform.gameObject.layer = EVENT_MODE_VARIABLE_ID;
+                    m_transform.gameObject.layer = 21;
                     m_insightObj.SetActive(true);
                     break;
                 }

@@ -178,7 +178,7 @@ public partial class AIEnemy : MonoBehaviour
                 var radius = Mathf.Lerp(0.0f, 0.9f, percent) + Mathf.Sin(m_shoutTimer * 100.0f) * 0.1f * percent;
                 m_radialBlur.intensity.value = intensity;
                 m_radialBlur.radius.value = radius;
-                m_motionBlur.intensity.value = Mathf.Lerp(1.0f, HIDE_AFTER_ACTION_LIMIT_TIME, percent);
+                m_motionBlur.intensity.value = Mathf.Lerp(1.0f, 20.0f, percent);
 
                 m_shoutGrassInteraction.transform.localScale = Vector3.one * Mathf.Max(30.0f * percent, 0.1f);
             }
@@ -208,11 +208,11 @@ public partial class AIEnemy : MonoBehaviour
             if (m_blinkTimer < 0.0f)
             {
                 m_blinkTimer = UnityEngine.Random.Range(m_blinkInterval.x, m_blinkInterval.y);
-                if (!m_animator.IsInTransition(4))
+                if (!m_animator.IsInTransition(FACIAL_BLINK_LAYER_ID))
                 {
-                    if (m_animator.GetCurrentAnimatorStateInfo(4).IsName("Empty"))
+                    if (m_animator.GetCurrentAnimatorStateInfo(FACIAL_BLINK_LAYER_ID).IsName("Empty"))
                     {
-                        m_animator.CrossFadeInFixedTime("F_Blink", STUCK_CHECK_DISTANCE, 4);
+                        m_animator.CrossFadeInFixedTime("F_Blink", 0.05f, FACIAL_BLINK_LAYER_ID);
                     }
                 }
             }
@@ -306,7 +306,7 @@ public partial class AIEnemy : MonoBehaviour
                         if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID])
                         {
                             _SetVisible(true);
-                            if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == 3)
+                            if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == (int)CMN.CHICK_VAR.CHILD_ON_ENEMY)
                             {
                                 m_chickObj.SetActive(true);
                             }
@@ -333,12 +333,12 @@ public partial class AIEnemy : MonoBehaviour
 
                             // イベントモードによって敵の初期行動を変える
                             var mode = SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[EVENT_MODE_VARIABLE_ID];
-                            if (mode == 1)
+                            if (mode == (int)e_EventMode.StepInRoom)
                             {
                                 // イベント1の時はシャワー待機行動
                                 ChangeState(m_states[(int)EState.EVENT_IDLE]);
                             }
-                            else if (mode == 2)
+                            else if (mode == (int)e_EventMode.StepInRoom_CanNotice)
                             {
                                 // イベント2の時は庭待機行動
                                 ChangeState(m_states[(int)EState.EVENT_IDLE_CAN_NOTICE]);
@@ -388,7 +388,7 @@ public partial class AIEnemy : MonoBehaviour
                     _SetVisible(true);
                     if (SingletonMonoBehaviour<PlayerData>.Instance)
                     {
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == 3)
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == (int)CMN.CHICK_VAR.CHILD_ON_ENEMY)
                         {
                             m_chickObj.SetActive(true);
                         }
@@ -444,7 +444,7 @@ public partial class AIEnemy : MonoBehaviour
                     _SetVisible(true);
                     if (SingletonMonoBehaviour<PlayerData>.Instance)
                     {
-                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == 3)
+                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID] == (int)CMN.CHICK_VAR.CHILD_ON_ENEMY)
                         {
                             m_chickObj.SetActive(true);
                         }
@@ -612,7 +612,7 @@ public partial class AIEnemy : MonoBehaviour
                     m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
 
                     m_npcUtil.StopNpc();
-                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID] && (int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty <= 1 && m_hideEventObj)
+                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID] && SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty <= PlayerData.Difficulty.NORMAL && m_hideEventObj)
                     {
                         var status = m_hideEventObj.GetComponent<HideObjectStatus>();
                         if (status)
@@ -728,7 +728,7 @@ public partial class AIEnemy : MonoBehaviour
                                     if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[ESCAPE_SUCCESS_ONCE_SWITCH_ID])
                                     {
                                         SingletonMonoBehaviour<PlayerData>.Instance.m_switches[ESCAPE_SUCCESS_ONCE_SWITCH_ID] = true;
-                                        if ((int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty <= 1)
+                                        if (SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty <= PlayerData.Difficulty.NORMAL)
                                         {
                                             escape = true;
                                         }

@@ -171,7 +171,7 @@ public partial class AIEnemy : MonoBehaviour
           //プレイヤーを探す
           if (_CheckHideFoundSurprise())
           {
-            if (m_hideObjType == 0)
+            if (m_hideObjType == (int)HideType.CLOSET)
             {
               ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);
             }
@@ -738,7 +738,7 @@ public partial class AIEnemy : MonoBehaviour
         m_npcUtil.SetLookAtWeights(0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
 
         //保持アニメーション
-        if (m_hideObjType == 0)
+        if (m_hideObjType == (int)HideType.CLOSET)
         {
           m_animator.CrossFadeInFixedTime("HoldCloset", 0.5f);
         }

@@ -516,7 +516,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             case TinyFsmSignal.ENTER:
-                PlayVoice(8);
+                PlayVoice((int)AfterSnapVoiceId.CONFUSION);
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[SOUND_DETECT_SWITCH_ID] = true;
                 //徘徊情報を破棄して
                 //プレイヤー視界発見中は全ての処理を中断してその場に留まる
@@ -548,7 +548,7 @@ public partial class AIEnemy : MonoBehaviour
                 //アニメーションが終わったら難易度に応じて走りか歩きで探査
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("NoticeToWalkFront"))
                 {
-                    if ((int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty >= 2)
+                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty >= PlayerData.Difficulty.HARD)
                         ChangeState(m_states[(int)EState.SOUND_RESEARCH_RUN]);
                     else
                         ChangeState(m_states[(int)EState.SOUND_RESEARCH_WALK]);
@@ -586,7 +586,7 @@ public partial class AIEnemy : MonoBehaviour
         switch (fsmEvent.Signal)
         {
             case TinyFsmSignal.ENTER:
-                PlayVoice(8);
+                PlayVoice((int)AfterSnapVoiceId.CONFUSION);
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[SOUND_DETECT_SWITCH_ID] = true;
                 //徘徊情報を破棄して
                 //プレイヤー発見中は全ての処理を中断してその場に留まる
@@ -624,7 +624,7 @@ public partial class AIEnemy : MonoBehaviour
                 //アニメーションが終わったら難易度に応じて走りか歩きで探査
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("NoticeToWalkFront"))
                 {
-                    if ((int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty >= 2)
+                    if (SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty >= PlayerData.Difficulty.HARD)
                         ChangeState(m_states[(int)EState.SOUND_RESEARCH_RUN]);
                     else
                         ChangeState(m_states[(int)EState.SOUND_RESEARCH_WALK]);
