@@ -326,7 +326,7 @@ public class OptionData : SingletonMonoBehaviour<OptionData>
 		m_fpsDeltaTime += unscalDeltaTime;
 		m_fpsFrameCount++;
 
-		if(m_fpsDeltaTime > 0.25f) //1秒に4回計測
+		if(m_fpsDeltaTime > 1.0f / FPS_UPDATE_RATE) //1秒に4回計測
         {
             m_currentFrameRate = m_fpsFrameCount / m_fpsDeltaTime;
             m_fpsFrameCount = 0;
@@ -373,7 +373,7 @@ public class OptionData : SingletonMonoBehaviour<OptionData>
 			if(m_scaleRaiseCounter >= ScaleRaiseCounterLimit){
 				m_scaleRaiseCounter = 0;
 				float headroomFactor = (Mathf.Clamp((float)(deltaTime / frameRateGoal), ScaleHeadroomClampMin, ScaleHeadroomClampMax) - ScaleHeadroomClampMin) / (ScaleHeadroomClampMax - ScaleHeadroomClampMin);
-				var scaleIncrease = ScaleIncreaseBasis * Mathf.Lerp(ScaleHeadroomClampMin, ScaleHeadroomClampMax, headroomFactor);
+				var scaleIncrease = ScaleIncreaseBasis * Mathf.Lerp(ScaleIncreaseSmallFactor, ScaleIncreaseBigFactor, headroomFactor);
 				m_dynamicResolutionScaleGoal = Mathf.Clamp01(m_dynamicResolutionScaleGoal + scaleIncrease);
 			}
 		}

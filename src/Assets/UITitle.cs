@@ -315,13 +315,13 @@ public class UITitle : MonoBehaviour
         // カーソル移動情報更新
         _UpdateCursorMove();
 
-        if ( m_buttons[0].gameObject.activeInHierarchy == true )
+        if ( m_buttons[(int)TitleContentType.Continue].gameObject.activeInHierarchy == true )
         {
-            EventSystem.current.SetSelectedGameObject(m_buttons[0].gameObject);
+            EventSystem.current.SetSelectedGameObject(m_buttons[(int)TitleContentType.Continue].gameObject);
         }
         else
         {
-            EventSystem.current.SetSelectedGameObject(m_buttons[1].gameObject);
+            EventSystem.current.SetSelectedGameObject(m_buttons[(int)TitleContentType.NewGame].gameObject);
         }
     }
 

@@ -265,8 +265,8 @@ public class NpcUtility : MonoBehaviour
     public bool GeneratePath(Vector3 position)
     {
         // Sample the navigation mesh at the start and the destination.
-        if (NavMesh.SamplePosition(m_transform.position, out m_hit, m_agent.radius, -1) &&
-            NavMesh.SamplePosition(position, out m_hit, m_agent.radius, -1))
+        if (NavMesh.SamplePosition(m_transform.position, out m_hit, m_agent.radius, NavMesh.AllAreas) &&
+            NavMesh.SamplePosition(position, out m_hit, m_agent.radius, NavMesh.AllAreas))
         {
             // Move the NavMeshAgent.
             m_agent.Warp(m_transform.position);
@@ -295,8 +295,8 @@ public class NpcUtility : MonoBehaviour
         bool useBrake = true, float brakeDistance = 0.1f, bool useGravity = true, bool updateAnimator = false, bool useStop = false, float stopDistance = 0.0f)
     {
         // Sample the navigation mesh at the start and the destination.
-        if (NavMesh.SamplePosition(m_transform.position, out m_hit, Mathf.Max(m_agent.radius, 0.1f), -1) &&
-            NavMesh.SamplePosition(position, out m_hit, DESTINATION_SAMPLE_RADIUS, -1))
+        if (NavMesh.SamplePosition(m_transform.position, out m_hit, Mathf.Max(m_agent.radius, 0.1f), NavMesh.AllAreas) &&
+            NavMesh.SamplePosition(position, out m_hit, DESTINATION_SAMPLE_RADIUS, NavMesh.AllAreas))
         {
             // Move the NavMeshAgent.
             m_agent.Warp(m_transform.position);

@@ -1009,8 +1009,8 @@ public class UIMenu : SingletonMonoBehaviour<UIMenu>
         m_itemContextMenuObj.SetActive(true);
 
         //位置セット
-        int x = m_selectedItemIconId % 4;
-        int y = m_selectedItemIconId / 4;
+        int x = m_selectedItemIconId % ITEM_ROW_COUNT;
+        int y = m_selectedItemIconId / ITEM_ROW_COUNT;
         Vector2 menuBasePos = GetItemContextBasePosition();
         m_itemContextMenuRectTransform.anchoredPosition3D = new Vector3(menuBasePos.x + ITEM_CONTEXT_MENU_MOVE_DIST * x, menuBasePos.y - ITEM_CONTEXT_MENU_MOVE_DIST * y, 0);
 

@@ -1055,7 +1055,7 @@ public class UIOption : SingletonMonoBehaviour<UIOption>
 			SingletonMonoBehaviour<OptionData>.Instance.m_fpsLimit = (OptionData.FpsLimit)item.GetValue();
 
 			// フレームレートが無制限になると垂直同期を使用できないため、垂直同期のフラグを変更する
-			if (item.GetValue() == 3)
+			if (item.GetValue() == (int)OptionData.FpsLimit.FPS_UNLIMITED)
 			{
 				SingletonMonoBehaviour<OptionData>.Instance.ApplyRenderingQuality();
 			}
@@ -1141,7 +1141,7 @@ public class UIOption : SingletonMonoBehaviour<UIOption>
 	}
 	public bool IsFpsUnlimited()
 	{
-		if (m_fpsLimitItem.GetValue() != 3) return false;
+		if (m_fpsLimitItem.GetValue() != (int)OptionData.FpsLimit.FPS_UNLIMITED) return false;
 		return true;
 	}
 	public bool IsEnabledDynamicResolution()

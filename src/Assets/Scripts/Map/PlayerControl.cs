@@ -2260,7 +2260,7 @@ public class PlayerControl : MonoBehaviour
         bool aboveHeathThreshold = (PlayerData.Instance.m_health >= GameData.Instance.m_healthThreshold[0]);
 
         PlayerData.Instance.AddHealth(-damage);
-        if((ignoreLastEndure == false) && (Mathf.Approximately(PlayerData.Instance.m_health, 0.0f) == true) && (aboveHeathThreshold == true) && ((int)PlayerData.Instance.m_difficulty <= 2))
+        if((ignoreLastEndure == false) && (Mathf.Approximately(PlayerData.Instance.m_health, 0.0f) == true) && (aboveHeathThreshold == true) && (PlayerData.Instance.m_difficulty <= PlayerData.Difficulty.HARD))
         {
             PlayerData.Instance.AddHealth(1.0f);
         }
@@ -2720,7 +2720,7 @@ public class PlayerControl : MonoBehaviour
         Vector3 recoveryPos = m_recoveryPos;
 
         NavMeshHit navMeshHit;
-        if(NavMesh.SamplePosition(m_recoveryPos, out navMeshHit, 5.0f, -1) == true)
+        if(NavMesh.SamplePosition(m_recoveryPos, out navMeshHit, 5.0f, NavMesh.AllAreas) == true)
         {
             recoveryPos = navMeshHit.position;
         }

@@ -52,21 +52,21 @@ public class UITutorialSimple : SingletonMonoBehaviour<UITutorialSimple>
             {
                 case TutorialSimpleType.Inventry:
                     if ((SingletonMonoBehaviour<UIMenu>.Instance.IsShowing) &&
-                        (SingletonMonoBehaviour<UIMenu>.Instance.GetCategoryId() == 0))
+                        (SingletonMonoBehaviour<UIMenu>.Instance.GetCategoryId() == (int)UIMenu.MenuCategory.Inventory))
                     {
                         HideFast();
                     }
                     break;
                 case TutorialSimpleType.File:
                     if ((SingletonMonoBehaviour<UIMenu>.Instance.IsShowing) &&
-                        (SingletonMonoBehaviour<UIMenu>.Instance.GetCategoryId() == 1))
+                        (SingletonMonoBehaviour<UIMenu>.Instance.GetCategoryId() == (int)UIMenu.MenuCategory.File))
                     {
                         HideFast();
                     }
                     break;
                 case TutorialSimpleType.Map:
                     if ((SingletonMonoBehaviour<UIMenu>.Instance.IsShowing) &&
-                        (SingletonMonoBehaviour<UIMenu>.Instance.GetCategoryId() == 2))
+                        (SingletonMonoBehaviour<UIMenu>.Instance.GetCategoryId() == (int)UIMenu.MenuCategory.Map))
                     {
                         HideFast();
                     }

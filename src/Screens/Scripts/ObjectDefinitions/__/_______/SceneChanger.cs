@@ -510,21 +510,21 @@ public class SceneChanger : SingletonMonoBehaviour<SceneChanger> {
 					switch (difficulty) {
 						case PlayerData.Difficulty.NORMAL://ノーマル→イージー
 							PlayerData.Instance.m_difficulty = PlayerData.Difficulty.EASY;
-							PlayerData.Instance.m_variables_int[DIFFICULTY_VARIABLE_ID] = 0;
+							PlayerData.Instance.m_variables_int[DIFFICULTY_VARIABLE_ID] = (int)PlayerData.Difficulty.EASY;
 							for (int j = TALISMAN_VARIABLE_ID_BEGIN; j <= TALISMAN_VARIABLE_ID_END; j++) {
 								PlayerData.Instance.m_variables_int[j] = 2;
 							}
 							break;
 						case PlayerData.Difficulty.HARD://ハード→ノーマル
 							PlayerData.Instance.m_difficulty = PlayerData.Difficulty.NORMAL;
-							PlayerData.Instance.m_variables_int[DIFFICULTY_VARIABLE_ID] = 1;
+							PlayerData.Instance.m_variables_int[DIFFICULTY_VARIABLE_ID] = (int)PlayerData.Difficulty.NORMAL;
 							for (int j = TALISMAN_VARIABLE_ID_BEGIN; j <= TALISMAN_VARIABLE_ID_END; j++) {
 								PlayerData.Instance.m_variables_int[j] = 1;
 							}
 							break;
 						case PlayerData.Difficulty.NIGHTMARE://ナイトメア→ハード
 							PlayerData.Instance.m_difficulty = PlayerData.Difficulty.HARD;
-							PlayerData.Instance.m_variables_int[DIFFICULTY_VARIABLE_ID] = 2;
+							PlayerData.Instance.m_variables_int[DIFFICULTY_VARIABLE_ID] = (int)PlayerData.Difficulty.HARD;
 							for (int j = TALISMAN_VARIABLE_ID_BEGIN; j <= TALISMAN_VARIABLE_ID_END; j++) {
 								PlayerData.Instance.m_variables_int[j] = 1;
 							}
