@@ -453,7 +453,7 @@ public class NpcUtility : MonoBehaviour
         return m_lookAtTarget;
     }
 
-    #region Gr
+    #region LookAt target
     /// <summary>
     /// Sets the look-at target.
     /// </summary>
@@ -518,7 +518,7 @@ public class NpcUtility : MonoBehaviour
     }
     #endregion
 
-    #region Gr
+    #region LookAt weights
     /// <summary>
     /// Changes the LookAtIK weights.
     /// </summary>
@@ -1063,7 +1063,7 @@ public class NpcUtility : MonoBehaviour
         }
     }
 
-    #region Gr
+    #region Remember/restore look-at target
     /// <summary>
     /// Remembers the current look-at target so it can be restored with RestoreLookAtTarget.
     /// </summary>

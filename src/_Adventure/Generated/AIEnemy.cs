@@ -397,20 +397,20 @@ public partial class AIEnemy : MonoBehaviour
     private void _BeginPatrol()
     {
         m_timer = Random.Range(m_idleInterval.x, m_idleInterval.y);
-        float num = Random.Range(0f, 6.28318548f);
-        Vector3 vector = new Vector3(m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_radius * Mathf.Cos(num), 0f, m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_radius * Mathf.Sin(num));
-        vector += m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_point.position;
-        if (NavMesh.SamplePosition(vector, out m_hit, 2f, NavMesh.AllAreas))
+        float angle = Random.Range(0f, 6.28318548f);
+        Vector3 destination = new Vector3(m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_radius * Mathf.Cos(angle), 0f, m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_radius * Mathf.Sin(angle));
+        destination += m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_point.position;
+        if (NavMesh.SamplePosition(destination, out m_hit, 2f, NavMesh.AllAreas))
         {
-            vector = m_hit.position;
+            destination = m_hit.position;
         }
         else
         {
-            vector = m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_point.position;
+            destination = m_patrolGroups[m_patrolGroupId].m_points[m_patrolPointId].m_point.position;
         }
         if (Vector3.SqrMagnitude(m_playerTransform.position - m_transform.position) >= m_farSqrDist)
         {
-            if (m_npcUtil.MoveNpc(vector, m_walkFrontParam.m_speed, m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration))
+            if (m_npcUtil.MoveNpc(destination, m_walkFrontParam.m_speed, m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration))
                 m_recoveryPos = m_transform.position;
             if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("WalkFront"))
             {
@@ -423,7 +423,7 @@ public partial class AIEnemy : MonoBehaviour
         }
         else if (m_volumeRate < 0.75f || m_hideEndTimer > 0f || Random.value <= m_fastWalkProbability || m_prevState == m_states[(int)EState.ENTER])
         {
-            if (m_npcUtil.MoveNpc(vector, m_walkFrontParam.m_speed, m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration))
+            if (m_npcUtil.MoveNpc(destination, m_walkFrontParam.m_speed, m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration))
                 m_recoveryPos = m_transform.position;
             if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("WalkFront"))
             {
@@ -432,7 +432,7 @@ public partial class AIEnemy : MonoBehaviour
         }
         else
         {
-            if (m_npcUtil.MoveNpc(vector, m_walkParam.m_speed, m_walkParam.m_rotateSpeed, m_walkParam.m_acceleration))
+            if (m_npcUtil.MoveNpc(destination, m_walkParam.m_speed, m_walkParam.m_rotateSpeed, m_walkParam.m_acceleration))
                 m_recoveryPos = m_transform.position;
             if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("Walk"))
             {
@@ -451,7 +451,7 @@ public partial class AIEnemy : MonoBehaviour
             m_patrolPointId++;
             if (m_patrolPointId >= m_patrolGroups[m_patrolGroupId].m_points.Length)
             {
-                bool flag2;
+                bool found;
                 do
                 {
                     if (m_patrolGroupId == m_patrolGroupIdPrev
@@ -467,28 +467,28 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         m_patrolGroupId = 0;
                     }
-                    bool flag = true;
+                    bool usable = true;
                     if (m_patrolGroups[m_patrolGroupId].m_skipRatio > Mathf.Clamp(Random.value, 0.01f, 1f))
                     {
-                        flag = false;
+                        usable = false;
                     }
                     if (m_patrolGroups[m_patrolGroupId].m_activeSwitchId >= 0 &&
                         !SingletonMonoBehaviour<PlayerData>.Instance.m_switches[m_patrolGroups[m_patrolGroupId].m_activeSwitchId])
                     {
-                        flag = false;
+                        usable = false;
                     }
                     if (m_patrolGroups[m_patrolGroupId].m_skipSwitchId >= 0 &&
                         SingletonMonoBehaviour<PlayerData>.Instance.m_switches[m_patrolGroups[m_patrolGroupId].m_skipSwitchId])
                     {
-                        flag = false;
+                        usable = false;
                     }
                     if (m_patrolGroups[m_patrolGroupId].m_useFarSkip && Vector3.SqrMagnitude(m_playerTransform.position - m_transform.position) >= m_farSqrDist)
                     {
-                        flag = false;
+                        usable = false;
                     }
-                    flag2 = flag;
+                    found = usable;
                 }
-                while (!flag2);
+                while (!found);
                 if (m_patrolGroups[m_patrolGroupId].m_onSwitchId >= 0)
                 {
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[m_patrolGroups[m_patrolGroupId].m_onSwitchId] = true;
@@ -519,7 +519,7 @@ public partial class AIEnemy : MonoBehaviour
             m_patrolPointId--;
             if (m_patrolPointId < 0)
             {
-                var flag2 = false;
+                var found = false;
                 do
                 {
                     m_patrolGroupId--;
@@ -527,28 +527,28 @@ public partial class AIEnemy : MonoBehaviour
                     {
                         m_patrolGroupId = m_patrolGroups.Length - 1;
                     }
-                    var flag = true;
+                    var usable = true;
                     if (m_patrolGroups[m_patrolGroupId].m_skipRatio > Mathf.Clamp(Random.value, 0.01f, 1f))
                     {
-                        flag = false;
+                        usable = false;
                     }
                     if (m_patrolGroups[m_patrolGroupId].m_activeSwitchId >= 0 &&
                         !SingletonMonoBehaviour<PlayerData>.Instance.m_switches[m_patrolGroups[m_patrolGroupId].m_activeSwitchId])
                     {
-                        flag = false;
+                        usable = false;
                     }
                     if (m_patrolGroups[m_patrolGroupId].m_skipSwitchId >= 0 &&
                         SingletonMonoBehaviour<PlayerData>.Instance.m_switches[m_patrolGroups[m_patrolGroupId].m_skipSwitchId])
                     {
-                        flag = false;
+                        usable = false;
                     }
                     if (m_patrolGroups[m_patrolGroupId].m_useFarSkip && Vector3.SqrMagnitude(m_playerTransform.position - m_transform.position) >= m_farSqrDist)
                     {
-                        flag = false;
+                        usable = false;
                     }
-                    flag2 = flag;
+                    found = usable;
                 }
-                while (!flag2);
+                while (!found);
                 if (m_patrolGroups[m_patrolGroupId].m_onSwitchId >= 0)
                 {
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[m_patrolGroups[m_patrolGroupId].m_onSwitchId] = true;
@@ -642,22 +642,22 @@ public partial class AIEnemy : MonoBehaviour
 
     private void _StuckCommonAction()
     {
-        int num = _IsNeedTurn(45f, m_playerTransform.position);
-        if (num == 0)
+        int turn = _IsNeedTurn(45f, m_playerTransform.position);
+        if (turn == 0)
         {
             ChangeState(m_states[(int)EState.TURN_LEFT]);
             return;
         }
-        if (num == 1)
+        if (turn == 1)
         {
             ChangeState(m_states[(int)EState.TURN_RIGHT]);
             return;
         }
-        int num2 = CheckInsight();
-        if (num2 >= 1 && _CheckAttackHeight() && Random.value < 0.75f)
+        int insight = CheckInsight();
+        if (insight >= 1 && _CheckAttackHeight() && Random.value < 0.75f)
         {
-            float num3 = Vector3.Distance(m_playerTransform.position, m_transform.position);
-            if (num3 < m_attackDist)
+            float distance = Vector3.Distance(m_playerTransform.position, m_transform.position);
+            if (distance < m_attackDist)
             {
                 if (Random.value < 0.25f)
                 {
@@ -667,7 +667,7 @@ public partial class AIEnemy : MonoBehaviour
                 ChangeState(m_states[(int)EState.ATTACK]);
                 return;
             }
-            if (num3 < m_jumpAttackDist && !SingletonMonoBehaviour<PlayerData>.Instance.m_switches[DENY_JUMP_ATTACK_SWITCH_ID])
+            if (distance < m_jumpAttackDist && !SingletonMonoBehaviour<PlayerData>.Instance.m_switches[DENY_JUMP_ATTACK_SWITCH_ID])
             {
                 Vector3 to = m_playerTransform.position - m_transform.position;
                 to.y = 0f;
@@ -814,27 +814,27 @@ public partial class AIEnemy : MonoBehaviour
     // 次の目的地にオブジェクトがあれば、ドアを空ける
     private void _CheckOpenDoor(float checkDist)
     {
-        Vector3 vector = m_controller.velocity;
+        Vector3 direction = m_controller.velocity;
         if (m_npcUtil.GetNavMeshAgent().hasPath)
         {
             if (m_npcUtil.GetNowMoveSpeed() < 0.1f)
             {
                 return;
             }
-            vector = m_npcUtil.GetMoveNextPosition() - m_transform.position;
+            direction = m_npcUtil.GetMoveNextPosition() - m_transform.position;
         }
-        else if (vector.sqrMagnitude < 0.01f)
+        else if (direction.sqrMagnitude < 0.01f)
         {
             return;
         }
-        vector.y = 0f;
-        vector.Normalize();
-        Vector3 vector2 = m_transform.position + Vector3.up * 0.5f;
-        Vector3 b = vector2 + vector * checkDist;
-        int num = Physics.OverlapCapsuleNonAlloc(vector2, b, 0.1f, m_doorOpenColliders, m_doorOpenLayerMask);
-        if (num > 0)
+        direction.y = 0f;
+        direction.Normalize();
+        Vector3 capsuleStart = m_transform.position + Vector3.up * 0.5f;
+        Vector3 capsuleEnd = capsuleStart + direction * checkDist;
+        int hitCount = Physics.OverlapCapsuleNonAlloc(capsuleStart, capsuleEnd, 0.1f, m_doorOpenColliders, m_doorOpenLayerMask);
+        if (hitCount > 0)
         {
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < hitCount; i++)
             {
                 if (m_doorOpenColliders[i].transform.gameObject.CompareTag("Door"))
                 {
@@ -846,14 +846,14 @@ public partial class AIEnemy : MonoBehaviour
 
     private int _IsNeedTurn(float needAngle, Vector3 pos)
     {
-        float num = needAngle / 180f;
-        Vector3 lhs = Vector3.Cross(m_transform.forward, pos - m_transform.position);
-        float num2 = Vector3.Angle(m_transform.forward, pos - m_transform.position) * (float)((lhs.y < 0f)? -1: 1) / 180f;
-        if (num2 <= -num)
+        float threshold = needAngle / 180f;
+        Vector3 cross = Vector3.Cross(m_transform.forward, pos - m_transform.position);
+        float signedAngle = Vector3.Angle(m_transform.forward, pos - m_transform.position) * (float)((cross.y < 0f)? -1: 1) / 180f;
+        if (signedAngle <= -threshold)
         {
             return 0;
         }
-        if (num2 >= num)
+        if (signedAngle >= threshold)
         {
             return 1;
         }

@@ -396,8 +396,8 @@ public class UIOption : SingletonMonoBehaviour<UIOption>
 						for (int index = 0; index < m_categoryParams[m_selectedCategoryId].m_items.Length; index++)
 						{
 							// 選択できない項目は飛ばす
-							UnityEngine.UI.Selectable selectable1 = null;
-							UnityEngine.UI.Selectable selectable2 = null;
+							UnityEngine.UI.Selectable selectableUp = null;
+							UnityEngine.UI.Selectable selectableDown = null;
 							int loopCount = 0;
 							while (loopCount < m_categoryParams[m_selectedCategoryId].m_items.Length - 1)
 							{
@@ -409,7 +409,7 @@ public class UIOption : SingletonMonoBehaviour<UIOption>
 								}
 								if (m_categoryParams[m_selectedCategoryId].m_items[nowIndex].IsEnableSelected())
 								{
-									selectable1 = m_categoryParams[m_selectedCategoryId].m_items[nowIndex].GetSelectable();
+									selectableUp = m_categoryParams[m_selectedCategoryId].m_items[nowIndex].GetSelectable();
 									break;
 								}
 							}
@@ -425,14 +425,14 @@ public class UIOption : SingletonMonoBehaviour<UIOption>
 								}
 								if (m_categoryParams[m_selectedCategoryId].m_items[nowIndex].IsEnableSelected())
 								{
-									selectable2 = m_categoryParams[m_selectedCategoryId].m_items[nowIndex].GetSelectable();
+									selectableDown = m_categoryParams[m_selectedCategoryId].m_items[nowIndex].GetSelectable();
 									break;
 								}
 							}
 
 							UnityEngine.UI.Navigation nav = m_categoryParams[m_selectedCategoryId].m_items[index].GetSelectable().navigation;
-							nav.selectOnUp = selectable1;
-							nav.selectOnDown = selectable2;
+							nav.selectOnUp = selectableUp;
+							nav.selectOnDown = selectableDown;
 							m_categoryParams[m_selectedCategoryId].m_items[index].GetSelectable().navigation = nav;
 						}
 					}
@@ -959,11 +959,11 @@ public class UIOption : SingletonMonoBehaviour<UIOption>
 		m_resetToDefaultFlag = true;
 		foreach (UIPartsOptionItem item in m_categoryParams[m_selectedCategoryId].m_items)
 		{
-			int nowValue = item.GetDefaultValue();
-			if (nowValue >= 0)
+			int defaultValue = item.GetDefaultValue();
+			if (defaultValue >= 0)
 			{
 				m_skipCursorSeFlag = true;
-				item.SetValue(nowValue);
+				item.SetValue(defaultValue);
 			}
 		}
 		m_skipCursorSeFlag = false;

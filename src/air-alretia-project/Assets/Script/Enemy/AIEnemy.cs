@@ -831,8 +831,8 @@ public partial class AIEnemy : MonoBehaviour
             break;
 
           //近くにいたらすぐ見つかる
-          var fix = PlayerData.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID];
-          if (fix > GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyNearSightSqrDistance)
+          var sqrDistance = PlayerData.Instance.m_variables_float[SQR_DISTANCE_VARIABLE_ID];
+          if (sqrDistance > GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyNearSightSqrDistance)
             break;
 
           ChangeState(m_states[(int)EState.CONTACT]);

@@ -341,13 +341,13 @@ public class UIGameOver : SingletonMonoBehaviour<UIGameOver>
         for (int i = 0; i < m_buttons.Length; i++)
         {
             Selectable upSelectable = null; ;
-            Selectable downDelectable = null;
+            Selectable downSelectable = null;
 
             switch (i)
             {
                 case 0:
                     upSelectable = m_buttons[m_buttons.Length - 1];
-                    downDelectable = m_buttons[1];
+                    downSelectable = m_buttons[1];
                     break;
 
                 case 1:
@@ -362,17 +362,17 @@ public class UIGameOver : SingletonMonoBehaviour<UIGameOver>
 
                     if (m_buttons[2].gameObject.activeSelf)
                     {
-                        downDelectable = m_buttons[2];
+                        downSelectable = m_buttons[2];
                     }
                     else
                     {
-                        downDelectable = m_buttons[3];
+                        downSelectable = m_buttons[3];
                     }
                     break;
 
                 case 2:
                     upSelectable = m_buttons[1];
-                    downDelectable = m_buttons[3];
+                    downSelectable = m_buttons[3];
                     break;
 
                 case 3:
@@ -387,11 +387,11 @@ public class UIGameOver : SingletonMonoBehaviour<UIGameOver>
 
                     if (m_buttons[0].gameObject.activeSelf)
                     {
-                        downDelectable = m_buttons[0];
+                        downSelectable = m_buttons[0];
                     }
                     else
                     {
-                        downDelectable = m_buttons[1];
+                        downSelectable = m_buttons[1];
                     }
                     break;
             }
@@ -399,7 +399,7 @@ public class UIGameOver : SingletonMonoBehaviour<UIGameOver>
             // Navigation更新
             Navigation navigation = m_buttons[i].navigation;
             navigation.selectOnUp = upSelectable;
-            navigation.selectOnDown = downDelectable;
+            navigation.selectOnDown = downSelectable;
             m_buttons[i].navigation = navigation;
         }
 
