@@ -372,7 +372,7 @@ public class OptionData : SingletonMonoBehaviour<OptionData>
 			
 			if(m_scaleRaiseCounter >= ScaleRaiseCounterLimit){
 				m_scaleRaiseCounter = 0;
-				float headroomFactor = (Mathf.Clamp((float)(deltaTime / frameRateGoal), ScaleHeadroomClampMin, ScaleHeadroomClampMax) - ScaleHeadroomClampMin) / (ScaleHeadroomClampMax - ScaleHeadroomClampMin);
+				float headroomFactor = (Mathf.Clamp(deltaTime / frameRateGoal, ScaleHeadroomClampMin, ScaleHeadroomClampMax) - ScaleHeadroomClampMin) / (ScaleHeadroomClampMax - ScaleHeadroomClampMin);
 				var scaleIncrease = ScaleIncreaseBasis * Mathf.Lerp(ScaleIncreaseSmallFactor, ScaleIncreaseBigFactor, headroomFactor);
 				m_dynamicResolutionScaleGoal = Mathf.Clamp01(m_dynamicResolutionScaleGoal + scaleIncrease);
 			}

@@ -633,7 +633,7 @@ public partial class AIEnemy : MonoBehaviour
 		m_doorOpenColliders = new Collider[10];
 		m_soundDetectTransform = new GameObject("EnemySoundDetect").transform;
 		m_path = new NavMeshPath();
-		m_fovCollider = ((Component)m_sightSensor).GetComponent<FOVCollider>();
+		m_fovCollider = m_sightSensor.GetComponent<FOVCollider>();
 		m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
 		m_fovCollider.FOVAngle = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightFov;
 		m_sightSensor.MinimumVisibility = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightAccurate;

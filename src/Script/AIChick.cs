@@ -226,7 +226,7 @@ public class AIChick : MonoBehaviour
 		int sig = fsmEvent.Signal;
 		switch (sig)
 		{
-			case (int)TinyFsmSignal.UPDATE:
+			case TinyFsmSignal.UPDATE:
 				{
 					//持ち主の状態で処理を分岐
 					switch(SingletonMonoBehaviour<PlayerData>.Instance.m_variables_int[CHICK_STATE_VARIABLE_ID])
@@ -262,9 +262,9 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmSignal.ENTER:
+			case TinyFsmSignal.ENTER:
 				break;
-			case (int)TinyFsmSignal.EXIT:
+			case TinyFsmSignal.EXIT:
 				break;
 			case (int)UserEvent.CATCH:
 				break;
@@ -279,11 +279,11 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmSignal.ENTER:
+			case TinyFsmSignal.ENTER:
 				//見た目を不可視化
 				m_graphicObj.SetActive(false);
 				break;
-			case (int)TinyFsmSignal.UPDATE:
+			case TinyFsmSignal.UPDATE:
 				//卵を持っていたら
 				if (SingletonMonoBehaviour<PlayerData>.Instance.HaveItem(EGG_ITEM_ID))
 				{
@@ -318,7 +318,7 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmSignal.EXIT:
+			case TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -328,16 +328,16 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmSignal.ENTER:
+			case TinyFsmSignal.ENTER:
 				//見た目を不可視化
 				m_graphicObj.SetActive(false);
 
 				break;
-			case (int)TinyFsmSignal.UPDATE:
+			case TinyFsmSignal.UPDATE:
 			case (int)UserEvent.CATCH:
 			case (int)UserEvent.THROW:
 			case (int)UserEvent.HIT:
-			case (int)TinyFsmSignal.EXIT:
+			case TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -348,7 +348,7 @@ public class AIChick : MonoBehaviour
 		int sig = fsmEvent.Signal;
 		switch (sig)
 		{
-			case (int)TinyFsmSignal.ENTER:
+			case TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 					m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
@@ -361,7 +361,7 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmSignal.UPDATE:
+			case TinyFsmSignal.UPDATE:
 				{
 					float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -410,7 +410,7 @@ public class AIChick : MonoBehaviour
 			case (int)UserEvent.CATCH:
 			case (int)UserEvent.THROW:
 			case (int)UserEvent.HIT:
-			case (int)TinyFsmSignal.EXIT:
+			case TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -420,7 +420,7 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmSignal.ENTER:
+			case TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 					//プレイヤーが居る方を向く
@@ -428,7 +428,7 @@ public class AIChick : MonoBehaviour
 					m_animator.CrossFadeInFixedTime("Jump", 0.05f);
 				}
 				break;
-			case (int)TinyFsmSignal.UPDATE:
+			case TinyFsmSignal.UPDATE:
 				{
 					AnimatorStateInfo info = m_animator.GetCurrentAnimatorStateInfo(0);
 					if (!m_animator.IsInTransition(0) &&
@@ -444,7 +444,7 @@ public class AIChick : MonoBehaviour
 			case (int)UserEvent.CATCH:
 			case (int)UserEvent.THROW:
 			case (int)UserEvent.HIT:
-			case (int)TinyFsmSignal.EXIT:
+			case TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -455,7 +455,7 @@ public class AIChick : MonoBehaviour
 		int sig = fsmEvent.Signal;
 		switch (sig)
 		{
-			case (int)TinyFsmSignal.ENTER:
+			case TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 					//プレイヤーが居る方を向く
@@ -463,7 +463,7 @@ public class AIChick : MonoBehaviour
 					m_animator.CrossFadeInFixedTime("Jump", 0.05f);
 				}
 				break;
-			case (int)TinyFsmSignal.UPDATE:
+			case TinyFsmSignal.UPDATE:
 				{
 					float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -494,7 +494,7 @@ public class AIChick : MonoBehaviour
 			case (int)UserEvent.CATCH:
 			case (int)UserEvent.THROW:
 			case (int)UserEvent.HIT:
-			case (int)TinyFsmSignal.EXIT:
+			case TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -504,7 +504,7 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmSignal.ENTER:
+			case TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 
@@ -522,7 +522,7 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmSignal.UPDATE:
+			case TinyFsmSignal.UPDATE:
 				{
 					//ナビメッシュに乗れなかったらジャンプ
 					if (m_navMeshStuckFlag)
@@ -582,7 +582,7 @@ public class AIChick : MonoBehaviour
 			case (int)UserEvent.CATCH:
 			case (int)UserEvent.THROW:
 			case (int)UserEvent.HIT:
-			case (int)TinyFsmSignal.EXIT:
+			case TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -592,7 +592,7 @@ public class AIChick : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-			case (int)TinyFsmSignal.ENTER:
+			case TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 
@@ -610,7 +610,7 @@ public class AIChick : MonoBehaviour
 					}
 				}
 				break;
-			case (int)TinyFsmSignal.UPDATE:
+			case TinyFsmSignal.UPDATE:
 				{
 					//ナビメッシュに乗れなかったらジャンプ
 					if (m_navMeshStuckFlag)
@@ -666,7 +666,7 @@ public class AIChick : MonoBehaviour
 			case (int)UserEvent.CATCH:
 			case (int)UserEvent.THROW:
 			case (int)UserEvent.HIT:
-			case (int)TinyFsmSignal.EXIT:
+			case TinyFsmSignal.EXIT:
 				break;
 		}
 		return TinyFsmState.End();
@@ -677,7 +677,7 @@ public class AIChick : MonoBehaviour
 		int sig = fsmEvent.Signal;
 		switch (sig)
 		{
-			case (int)TinyFsmSignal.ENTER:
+			case TinyFsmSignal.ENTER:
 				{
 					m_npcUtil.StopNpc();
 					//プレイヤーを見つめるのを解除
@@ -687,11 +687,11 @@ public class AIChick : MonoBehaviour
 					m_animator.CrossFadeInFixedTime("SleepBegin", 0.2f);
 				}
 				break;
-			case (int)TinyFsmSignal.EXIT:
+			case TinyFsmSignal.EXIT:
 				//睡眠サインを出した後に再度更新を始めるため、時間を０にして更新を始める
 				m_sleepTimer = 0;
 				break;
-			case (int)TinyFsmSignal.UPDATE:
+			case TinyFsmSignal.UPDATE:
 				{
 					switch (m_stateId)
 					{

@@ -12,7 +12,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateContact(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)TinyFsmSignal.ENTER: {
+			case TinyFsmSignal.ENTER: {
 					SingletonMonoBehaviour<AudioManager>.Instance.StopAllBgmSe(2.0f);
 					if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID]) {
 						m_chaseDuration = 0.0f;
@@ -38,7 +38,7 @@ public partial class AIEnemy : MonoBehaviour {
 					m_animator.SetFloat("MoveAngle", angle);
 					break;
 				}
-			case (int)TinyFsmSignal.EXIT: {
+			case TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					m_npcUtil.DeleteLookAtTarget(0.5f);
 					if (m_isShouting)
@@ -48,7 +48,7 @@ public partial class AIEnemy : MonoBehaviour {
 					}
 					break;
 				}
-			case (int)TinyFsmSignal.UPDATE: {
+			case TinyFsmSignal.UPDATE: {
 					Vector3 cross = Vector3.Cross(m_transform.forward, m_playerTransform.position - m_transform.position);
 					float angle = Vector3.Angle(m_transform.forward, m_playerTransform.position - m_transform.position) * (cross.y < 0.0f ? -1 : 1) / 180.0f;
 					m_animator.SetFloat("MoveAngle", Mathf.Lerp(m_animator.GetFloat("MoveAngle"), angle, 4.0f * fsmEvent.GetDeltaTime));
@@ -77,7 +77,7 @@ public partial class AIEnemy : MonoBehaviour {
 	/// </summary>
 	public TinyFsmState StateContactShort(TinyFsmEvent fsmEvent) {
 		switch (fsmEvent.Signal) {
-			case (int)TinyFsmSignal.ENTER: {
+			case TinyFsmSignal.ENTER: {
 					m_chaseDuration = 0.0f;
 					m_outSightTimer = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyOutSightTime;
 					SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = true;
@@ -95,7 +95,7 @@ public partial class AIEnemy : MonoBehaviour {
 					m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
 					break;
 				}
-			case (int)TinyFsmSignal.EXIT: {
+			case TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					m_npcUtil.DeleteLookAtTarget(0.5f);
 					if (m_isShouting)
@@ -105,7 +105,7 @@ public partial class AIEnemy : MonoBehaviour {
 					}
 					break;
 				}
-			case (int)TinyFsmSignal.UPDATE: {
+			case TinyFsmSignal.UPDATE: {
 					if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ShoutToIdleBattle")) {
 						if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_BLOW_OFF_SWITCH_ID]) {
 							ChangeState(m_states[(int)EState.WALK_FRONT]);
@@ -125,7 +125,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateChaseRun(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)TinyFsmSignal.ENTER: {
+			case TinyFsmSignal.ENTER: {
 					//プレイヤーに注目.
 					m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
 					m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
@@ -147,12 +147,12 @@ public partial class AIEnemy : MonoBehaviour {
 					}
 					break;
 				}
-			case (int)TinyFsmSignal.EXIT: {
+			case TinyFsmSignal.EXIT: {
 					m_npcUtil.DeleteLookAtTarget(0.5f);
 					m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
 					break;
 				}
-			case (int)TinyFsmSignal.UPDATE: {
+			case TinyFsmSignal.UPDATE: {
 					if (m_navMeshStuckFlag) {
 						m_navMeshStuckFlag = false;
 						_StuckCommonAction();
@@ -265,7 +265,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateChaseJump(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)TinyFsmSignal.ENTER: {
+			case TinyFsmSignal.ENTER: {
 					//プレイヤーに注目.
 					m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
 					m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
@@ -286,12 +286,12 @@ public partial class AIEnemy : MonoBehaviour {
 					}
 					break;
 				}
-			case (int)TinyFsmSignal.EXIT: {
+			case TinyFsmSignal.EXIT: {
 					m_npcUtil.DeleteLookAtTarget(0.5f);
 					m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
 					break;
 				}
-			case (int)TinyFsmSignal.UPDATE: {
+			case TinyFsmSignal.UPDATE: {
 					if (m_navMeshStuckFlag) {
 						m_navMeshStuckFlag = false;
 						_StuckCommonAction();
@@ -400,7 +400,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateDashJump(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)TinyFsmSignal.ENTER: {
+			case TinyFsmSignal.ENTER: {
 					if (m_prevState != m_states[(int)EState.BACK_STEP]) {
 						PlayVoice((int)AfterSnapVoiceId.BACK_STEP);
 					}
@@ -411,13 +411,13 @@ public partial class AIEnemy : MonoBehaviour {
 					m_stateId = 0;
 					break;
 				}
-			case (int)TinyFsmSignal.EXIT: {
+			case TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					m_animator.SetBool("DashJumpAttack", false);
 					_DisableAllAttackTriggers();
 					break;
 				}
-			case (int)TinyFsmSignal.UPDATE: {
+			case TinyFsmSignal.UPDATE: {
 					float deltaTime = fsmEvent.GetDeltaTime;
 					m_controller.Move(m_transform.forward * m_dashJumpSpeed * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
 					Vector3 direction = m_playerTransform.position - m_transform.position;
@@ -480,7 +480,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateAttack(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)TinyFsmSignal.ENTER: {
+			case TinyFsmSignal.ENTER: {
 					m_animator.applyRootMotion = true;
 					m_npcUtil.StopNpc();
 					m_animator.CrossFadeInFixedTime("Attack", 0.1f);
@@ -490,12 +490,12 @@ public partial class AIEnemy : MonoBehaviour {
 					m_attackTriggers[1].SetAttackData(m_attackDataClaw);
 					break;
 				}
-			case (int)TinyFsmSignal.EXIT: {
+			case TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					_DisableAllAttackTriggers();
 					break;
 				}
-			case (int)TinyFsmSignal.UPDATE: {
+			case TinyFsmSignal.UPDATE: {
 					Vector3 direction = m_playerTransform.position - m_transform.position;
 					direction.y = 0.0f;
 					Quaternion rotation = Quaternion.LookRotation(direction);
@@ -521,7 +521,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateJumpAttack(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)TinyFsmSignal.ENTER: {
+			case TinyFsmSignal.ENTER: {
 					PlayVoice((int)AfterSnapVoiceId.ATTACK);
 					m_npcUtil.StopNpc();
 					m_animator.applyRootMotion = true;
@@ -533,12 +533,12 @@ public partial class AIEnemy : MonoBehaviour {
 					m_moveSpeedFix = Mathf.Clamp01(Mathf.Max(MathExtension.Percentile(distance, 0.0f, m_jumpAttackDist), 0.3f) + 0.1f);
 					break;
 				}
-			case (int)TinyFsmSignal.EXIT: {
+			case TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					_DisableAllAttackTriggers();
 					break;
 				}
-			case (int)TinyFsmSignal.UPDATE: {
+			case TinyFsmSignal.UPDATE: {
 					float deltaTime = fsmEvent.GetDeltaTime;
 					m_controller.Move(m_transform.forward * m_jumpAttackSpeed * m_moveSpeedFix * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
 					Vector3 direction = m_playerTransform.position - m_transform.position;
@@ -569,7 +569,7 @@ public partial class AIEnemy : MonoBehaviour {
 	public TinyFsmState StateThrowAttack(TinyFsmEvent fsmEvent) {
 		int signal = fsmEvent.Signal;
 		switch (signal) {
-			case (int)TinyFsmSignal.ENTER: {
+			case TinyFsmSignal.ENTER: {
 					m_animator.applyRootMotion = true;
 					m_npcUtil.StopNpc();
 					m_animator.CrossFadeInFixedTime("ThrowAttack", 0.25f);
@@ -581,12 +581,12 @@ public partial class AIEnemy : MonoBehaviour {
 					m_attackTriggers[1].SetAttackData(m_attackDataThrow);
 					break;
 				}
-			case (int)TinyFsmSignal.EXIT: {
+			case TinyFsmSignal.EXIT: {
 					m_animator.applyRootMotion = false;
 					_DisableAllAttackTriggers();
 					break;
 				}
-			case (int)TinyFsmSignal.UPDATE: {
+			case TinyFsmSignal.UPDATE: {
 					float deltaTime = fsmEvent.GetDeltaTime;
 					_UpdateBreath(deltaTime, false, 1.0f);
 					Vector3 direction = m_playerTransform.position - m_transform.position;

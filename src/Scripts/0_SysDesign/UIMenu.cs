@@ -314,7 +314,7 @@ public class UIMenu : SingletonMonoBehaviour<UIMenu>
             //ヘルスのアニメーション
             if (m_state == MenuState.Inventory || m_state == MenuState.ItemContextMenu)
             {
-                for (int i = 0; i < (int)GameData.Instance.m_healthThreshold.Length; i++)
+                for (int i = 0; i < GameData.Instance.m_healthThreshold.Length; i++)
                 {
                     if (PlayerData.Instance.m_health <= GameData.Instance.m_healthThreshold[i])
                     {
@@ -433,7 +433,7 @@ public class UIMenu : SingletonMonoBehaviour<UIMenu>
                         if (i == PlayerData.Instance.m_latestItemId) break;
                     }
                 }
-                if (overCount > 0) m_selectedItemIconId = (int)PlayerData.Instance.m_items.Count + overCount - 1;
+                if (overCount > 0) m_selectedItemIconId = PlayerData.Instance.m_items.Count + overCount - 1;
                 else m_selectedItemIconId = 0;
             }
             else
@@ -563,7 +563,7 @@ public class UIMenu : SingletonMonoBehaviour<UIMenu>
             m_categoryParams[i].m_categoryButtonCanvasGroup.DOKill();
             m_categoryParams[i].m_categoryTextCanvasGroup.DOKill();
             m_categoryParams[i].m_categoryText.DOKill();
-            if (i == (int)id)
+            if (i == id)
             {
                 ColorBlock colorsNomal = new ColorBlock
                 {
@@ -1177,7 +1177,7 @@ public class UIMenu : SingletonMonoBehaviour<UIMenu>
     /// </summary>
     private void _UpdateHealth()
     {
-        for (int i = 0; i < (int)GameData.Instance.m_healthThreshold.Length; i++)
+        for (int i = 0; i < GameData.Instance.m_healthThreshold.Length; i++)
         {
             if (PlayerData.Instance.m_health <= GameData.Instance.m_healthThreshold[i])
             {

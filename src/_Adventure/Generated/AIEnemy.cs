@@ -11,7 +11,7 @@ public partial class AIEnemy : MonoBehaviour
 	{
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
                     playerData.m_variables_int[EVENT_MODE_VARIABLE_ID] = (int)e_EventMode.StepInRoom;
@@ -26,7 +26,7 @@ public partial class AIEnemy : MonoBehaviour
                     if (!m_animator.GetCurrentAnimatorStateInfo(0).IsTag("Idle")) m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     if (SingletonMonoBehaviour<PlayerData>.Instance)
                     {
@@ -36,7 +36,7 @@ public partial class AIEnemy : MonoBehaviour
                     m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_INSIDE_SECRET_ROOM_SWITCH_ID]) _UpdateBreath(deltaTime);
@@ -51,7 +51,7 @@ public partial class AIEnemy : MonoBehaviour
 	{
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
                     playerData.m_variables_int[EVENT_MODE_VARIABLE_ID] = (int)e_EventMode.StepInRoom_CanNotice;
@@ -66,7 +66,7 @@ public partial class AIEnemy : MonoBehaviour
                     if (!m_animator.GetCurrentAnimatorStateInfo(0).IsTag("Idle")) m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     if (SingletonMonoBehaviour<PlayerData>.Instance)
                     {
@@ -76,7 +76,7 @@ public partial class AIEnemy : MonoBehaviour
                     m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PLAYER_INSIDE_SECRET_ROOM_SWITCH_ID]) _UpdateBreath(deltaTime);
@@ -99,7 +99,7 @@ public partial class AIEnemy : MonoBehaviour
 	{
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
                     playerData.m_switches[CHASE_SWITCH_ID] = false;
@@ -113,13 +113,13 @@ public partial class AIEnemy : MonoBehaviour
                     if (!m_animator.GetCurrentAnimatorStateInfo(0).IsTag("Idle")) m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     m_lookBackTimer = Random.Range(m_lookBackInterval.x, m_lookBackInterval.y);
                     m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime, volumeFix: 1);
@@ -133,7 +133,7 @@ public partial class AIEnemy : MonoBehaviour
 	{
 		switch (fsmEvent.Signal)
 		{
-		case (int)TinyFsmSignal.ENTER:
+		case TinyFsmSignal.ENTER:
 		{
 			var playerData = SingletonMonoBehaviour<PlayerData>.Instance;
 			playerData.m_switches[CHASE_SWITCH_ID] = false;
@@ -147,7 +147,7 @@ public partial class AIEnemy : MonoBehaviour
 			m_animator.CrossFadeInFixedTime("IdleBattle", 0.5f);
 			break;
 		}
-		case (int)TinyFsmSignal.EXIT:
+		case TinyFsmSignal.EXIT:
 			m_lookBackTimer = Random.Range(m_lookBackInterval.x, m_lookBackInterval.y);
 			m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
 			break;

@@ -518,17 +518,17 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (!SingletonMonoBehaviour<TemporaryData>.Instance.m_isChangeSceneBlackOut)
                 {
                     m_vomitTimer = UnityEngine.Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                     ChangeState(m_states[(int)EState.HIDE]);
                 }
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 break;
             default:
                 break;
@@ -541,7 +541,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.GetNavMeshAgent().enabled = false;
                 m_controller.enabled = false;
@@ -550,7 +550,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_chickObj.SetActive(false);
                 m_bonusContentsManager.ResetBonusContents();
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.GetNavMeshAgent().enabled = true;
                 m_controller.enabled = true;
                 m_animator.enabled = true;
@@ -562,7 +562,7 @@ public class AIEnemyBoss : MonoBehaviour
                 }
                 m_bonusContentsManager.UpdateBonusContents();
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 break;
             default:
                 break;
@@ -575,7 +575,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                 m_npcUtil.StopNpc();
                 m_npcUtil.GetNavMeshAgent().enabled = false;
@@ -586,7 +586,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_chickObj.SetActive(false);
                 m_bonusContentsManager.ResetBonusContents();
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.GetNavMeshAgent().enabled = true;
                 m_controller.enabled = true;
                 m_animator.enabled = true;
@@ -599,7 +599,7 @@ public class AIEnemyBoss : MonoBehaviour
                 }
                 m_bonusContentsManager.UpdateBonusContents();
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[BATTLE_SWITCH_ID])
                 {
                     ChangeState(m_states[(int)EState.EVENT_IDLE_NO_SAVE]);
@@ -614,7 +614,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = true;
                 m_animator.applyRootMotion = false;
                 m_npcUtil.StopNpc();
@@ -624,7 +624,7 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.Play("F_Shout", FACIAL_LAYER_ID);
                 m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 if (m_isShouting)
@@ -633,7 +633,7 @@ public class AIEnemyBoss : MonoBehaviour
                     m_shoutTimer = 0.0f;
                 }
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ShoutToIdleBattle"))
                 {
                     ChangeState(m_states[(int)EState.IMPACT_ATTACK]);
@@ -648,7 +648,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
                 float enemyRunSpeedFixForEnter = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyRunSpeedFix;
@@ -668,11 +668,11 @@ public class AIEnemyBoss : MonoBehaviour
                     m_navMeshStuckFlag = true;
                 }
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (m_navMeshStuckFlag)
                 {
                     m_navMeshStuckFlag = false;
@@ -764,7 +764,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
                 float enemyRunSpeedFixForEnter = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemyRunSpeedFix;
@@ -783,11 +783,11 @@ public class AIEnemyBoss : MonoBehaviour
                     m_navMeshStuckFlag = true;
                 }
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (m_navMeshStuckFlag)
                 {
                     m_navMeshStuckFlag = false;
@@ -872,7 +872,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 if (m_prevState != m_states[(int)EState.BACK_STEP])
                 {
                     PlayVoice(4);
@@ -883,12 +883,12 @@ public class AIEnemyBoss : MonoBehaviour
                 m_attackTriggers[0].SetAttackData(m_attackDataClaw);
                 m_stateId = 0;
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_animator.SetBool("DashJumpAttack", false);
                 _DisableAllAttackTriggers();
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     m_controller.Move(m_transform.forward * m_dashJumpSpeed * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
@@ -981,7 +981,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_animator.applyRootMotion = true;
                 m_npcUtil.StopNpc();
                 m_animator.CrossFadeInFixedTime("Attack", 0.1f);
@@ -990,11 +990,11 @@ public class AIEnemyBoss : MonoBehaviour
                 m_attackTriggers[0].SetAttackData(m_attackDataClaw);
                 m_attackTriggers[1].SetAttackData(m_attackDataClaw);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 _DisableAllAttackTriggers();
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     // 対象方向へ旋回
                     Vector3 dirToTarget = m_playerTransform.position - m_transform.position;
@@ -1027,7 +1027,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 PlayVoice(3);
                 m_npcUtil.StopNpc();
                 m_animator.applyRootMotion = true;
@@ -1038,11 +1038,11 @@ public class AIEnemyBoss : MonoBehaviour
                 float d = Vector3.Distance(m_playerTransform.position, m_transform.position);
                 m_moveSpeedFix = Mathf.Clamp01(Mathf.Max(MathExtension.Percentile(d, 0.0f, m_jumpAttackDist), 0.30f) + 0.1f);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 _DisableAllAttackTriggers();
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     m_controller.Move(m_transform.forward * m_jumpAttackSpeed * m_moveSpeedFix * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
@@ -1086,7 +1086,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 PlayVoice(6);
                 m_npcUtil.StopNpc();
                 m_animator.CrossFadeInFixedTime("AttackBreakBegin", 0.1f);
@@ -1102,7 +1102,7 @@ public class AIEnemyBoss : MonoBehaviour
                     m_pileTransform = null;
                 }
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 _DisableAllAttackTriggers();
                 m_pileFlag = false;
                 if (SingletonMonoBehaviour<PlayerData>.Instance)
@@ -1110,7 +1110,7 @@ public class AIEnemyBoss : MonoBehaviour
                     m_impactAttackTimer = UnityEngine.Random.Range(m_impactAttackInterval[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].x, m_impactAttackInterval[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].y);
                 }
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     m_controller.Move(m_transform.forward * m_impactAttackSpeed * m_moveSpeedFix * m_animator.GetFloat("SpeedRatio") * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
@@ -1161,7 +1161,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_animator.applyRootMotion = true;
                 m_npcUtil.StopNpc();
                 m_animator.CrossFadeInFixedTime("ThrowAttack", 0.25f);
@@ -1172,11 +1172,11 @@ public class AIEnemyBoss : MonoBehaviour
                 m_attackTriggers[0].SetAttackData(m_attackDataThrow);
                 m_attackTriggers[1].SetAttackData(m_attackDataThrow);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 _DisableAllAttackTriggers();
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -1220,7 +1220,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 SingletonMonoBehaviour<TemporaryData>.Instance.m_playerControl.BeginExternalThrowHold(m_throwPlayerHeadTransform, m_throwEnemyHeadTransform);
                 SingletonMonoBehaviour<TemporaryData>.Instance.m_playerControl.PlayHoldVoice();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 2.0f);
@@ -1233,10 +1233,10 @@ public class AIEnemyBoss : MonoBehaviour
                 DOTween.To(() => m_throwHoldVolume.weight, (x) => m_throwHoldVolume.weight = x, 1.0f, 3.0f).SetEase(Ease.InOutBounce);
                 m_timer = 4.0f;
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 float deltaTime = fsmEvent.GetDeltaTime;
                 _UpdateBreath(deltaTime);
                 m_throwHoldRadialBlur.radius.value = 0.85f + Mathf.Sin(Time.timeSinceLevelLoad * 8.0f) * 0.15f;
@@ -1263,7 +1263,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_animator.applyRootMotion = true;
                 m_animator.CrossFadeInFixedTime("Throw", 0.5f);
                 m_throwHoldVolume.weight = 1.0f;
@@ -1272,10 +1272,10 @@ public class AIEnemyBoss : MonoBehaviour
                     m_throwHoldVolume.gameObject.SetActive(false);
                 });
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ThrowToIdleBattle"))
                 {
                     ChangeState(m_states[(int)EState.THROW_ROAR]);
@@ -1290,7 +1290,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic);
                 // モーション変更
@@ -1298,10 +1298,10 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
                 m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
                 {
                     ChangeState(m_states[(int)EState.WALK_FRONT]);
@@ -1319,7 +1319,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_animator.applyRootMotion = true;
                 m_animator.CrossFadeInFixedTime("ThrowFinish", 0.5f);
                 m_throwHoldVolume.weight = 1.0f;
@@ -1328,11 +1328,11 @@ public class AIEnemyBoss : MonoBehaviour
                     m_throwHoldVolume.gameObject.SetActive(false);
                 });
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_controller.enabled = true;
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     Vector3 dir = m_playerTransform.position - m_transform.position;
@@ -1358,7 +1358,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
                 m_animator.applyRootMotion = true;
@@ -1366,11 +1366,11 @@ public class AIEnemyBoss : MonoBehaviour
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine);
                 m_animator.CrossFadeInFixedTime("TurnL", 0.25f);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_animator.applyRootMotion = false;
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -1396,7 +1396,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
                 m_animator.applyRootMotion = true;
@@ -1404,11 +1404,11 @@ public class AIEnemyBoss : MonoBehaviour
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine);
                 m_animator.CrossFadeInFixedTime("TurnR", 0.25f);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_animator.applyRootMotion = false;
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -1433,7 +1433,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.10f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
@@ -1461,11 +1461,11 @@ public class AIEnemyBoss : MonoBehaviour
                     m_navMeshStuckFlag = true;
                 }
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (m_navMeshStuckFlag)
                 {
                     m_navMeshStuckFlag = false;
@@ -1575,7 +1575,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 PlayVoice(4);
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
@@ -1584,12 +1584,12 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("BackStep", 0.25f);
                 m_stateId = 0;
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 m_animator.applyRootMotion = false;
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     // 対象方向へ旋回
@@ -1631,7 +1631,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic);
                 m_npcUtil.DeleteLookAtTarget(0.25f);
@@ -1640,10 +1640,10 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
                 m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
                 {
                     // 攻撃発動判定
@@ -1677,18 +1677,18 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_animator.applyRootMotion = true;
                 m_animator.CrossFadeInFixedTime("Vomit", 0.5f);
                 m_animator.Play("F_Vomit", FACIAL_LAYER_ID);
                 m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_animator.applyRootMotion = false;
                 m_vomitTimer = UnityEngine.Random.Range(m_vomitInterval.x, m_vomitInterval.y);
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("VomitToIdle"))
                 {
                     int needTurn = _IsNeedTurn(45.0f, m_playerTransform.position);
@@ -1715,7 +1715,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 // 戦闘終了処理
                 m_animator.SetBool("OnBattle", false);
                 m_npcUtil.StopNpc();
@@ -1724,9 +1724,9 @@ public class AIEnemyBoss : MonoBehaviour
                     m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                 }
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 break;
         }
 
@@ -1737,7 +1737,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
@@ -1745,14 +1745,14 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("BackStep", 0.25f);
                 m_audioPlayer.SetVolumeRate(0.0f);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 m_animator.applyRootMotion = false;
                 m_controller.enabled = true;
                 m_audioPlayer.SetVolumeRate(1.0f);
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     // 対象方向へ旋回
@@ -1786,7 +1786,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_npcUtil.StopNpc();
                 m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
                 m_npcUtil.SetLookAtWeights(0.0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
@@ -1794,13 +1794,13 @@ public class AIEnemyBoss : MonoBehaviour
                 m_animator.CrossFadeInFixedTime("BackStep", 0.25f);
                 m_audioPlayer.SetVolumeRate(0.0f);
                 break;
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 m_npcUtil.DeleteLookAtTarget(0.5f);
                 m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
                 m_animator.applyRootMotion = false;
                 m_audioPlayer.SetVolumeRate(1.0f);
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     // 対象方向へ旋回
@@ -1824,7 +1824,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 if (SingletonMonoBehaviour<PlayerData>.Instance.m_switches[PILE_COMPLETE_END_SWITCH_ID])
                 {
                     int needTurn = _IsNeedTurn(45.0f, m_playerTransform.position);
@@ -1851,7 +1851,7 @@ public class AIEnemyBoss : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 m_animator.CrossFadeInFixedTime("Idle", 0.5f);
                 break;
         }

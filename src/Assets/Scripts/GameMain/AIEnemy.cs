@@ -8,7 +8,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = false;
@@ -26,13 +26,13 @@ public partial class AIEnemy : MonoBehaviour
                     m_npcUtil.GeneratePath(pos);
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     m_animator.applyRootMotion = false;
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -271,7 +271,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = false;
@@ -304,12 +304,12 @@ public partial class AIEnemy : MonoBehaviour
                     m_attackTriggers[2].SetEnable(true);
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     //Npcが予期せず奇麗に前向きから動かなくなったらIdelBattleに戻る
                     if (_CheckStuck(fsmEvent.GetDeltaTime) == true)
@@ -362,7 +362,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     int turnDir = _IsNeedTurn(30f, m_entrancePoints[m_entranceId].m_point.position + m_entrancePoints[m_entranceId].m_point.forward);
@@ -387,12 +387,12 @@ public partial class AIEnemy : MonoBehaviour
                     }
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     m_animator.applyRootMotion = false;
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -415,7 +415,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     m_animator.CrossFadeInFixedTime("Jump", 0.1f);
                     break;
@@ -426,13 +426,13 @@ public partial class AIEnemy : MonoBehaviour
                     m_transform.DOJump(currentPos, m_jumpHeight, 1, m_jumpDuration).OnComplete(() => ChangeState(m_states[(int)EState.HIDE]));
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 break;
             case (int)EventId.THROUGH_HOLE:
                 break;
             case (int)EventId.THROUGH_GLASS:
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 break;
         }
 
@@ -443,7 +443,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     m_animator.CrossFadeInFixedTime("Jump", 0.1f);
@@ -453,12 +453,12 @@ public partial class AIEnemy : MonoBehaviour
                     m_stateId = 0;
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     switch (m_stateId)
                     {
@@ -549,7 +549,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     m_animator.CrossFadeInFixedTime("ThroughHole", 0.1f);
@@ -560,12 +560,12 @@ public partial class AIEnemy : MonoBehaviour
                     m_attackTriggers[3].SetAttackData(m_attackDataExitCharge);
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("StandupToIdleBattle") == true)
                     {
@@ -608,7 +608,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     m_animator.CrossFadeInFixedTime("ThroughGlass", 0.1f);
@@ -619,13 +619,13 @@ public partial class AIEnemy : MonoBehaviour
                     m_stateId = 0;
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     m_animator.applyRootMotion = false;
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     switch (m_stateId)
                     {
@@ -716,7 +716,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     m_transform.gameObject.layer = 26;
                     m_insightObj.SetActive(false);
@@ -731,9 +731,9 @@ public partial class AIEnemy : MonoBehaviour
                     m_animator.Play("PeekReady");
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 break;
             case (int)EventId.INSIGHT_START:
                 break;
@@ -746,7 +746,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = true;
                     m_fovCollider.Length = 100f;
@@ -758,9 +758,9 @@ public partial class AIEnemy : MonoBehaviour
                     m_breathTimer = 1f;
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 break;
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -777,14 +777,14 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 0.5f);
                     m_animator.CrossFadeInFixedTime("PeekDown", 0.25f);
                     _ResetSwitches();
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     m_npcUtil.DeleteLookAtTarget(2f);
                     m_npcUtil.SetLookAtWeights(0.2f, 1f, 1f, 0.8f, 0.8f, 0.5f, 0.5f);
@@ -792,7 +792,7 @@ public partial class AIEnemy : MonoBehaviour
                     m_insightObj.SetActive(true);
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     float deltaTime = fsmEvent.GetDeltaTime;
                     _UpdateBreath(deltaTime);
@@ -838,7 +838,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID] = false;
                     SingletonMonoBehaviour<PlayerData>.Instance.m_switches[EXIST_SWITCH_ID] = true;
@@ -855,7 +855,7 @@ public partial class AIEnemy : MonoBehaviour
                     m_timer = 2.0f;
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     m_timer -= fsmEvent.GetDeltaTime;
                     if(m_timer < 0.0f)
@@ -864,7 +864,7 @@ public partial class AIEnemy : MonoBehaviour
                     }
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 break;
         }
         return TinyFsmState.End();
@@ -879,7 +879,7 @@ public partial class AIEnemy : MonoBehaviour
     {
         switch (fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
                 {
                     m_npcUtil.StopNpc();
                     m_animator.CrossFadeInFixedTime("Jump", 0.1f);
@@ -889,12 +889,12 @@ public partial class AIEnemy : MonoBehaviour
                     m_stateId = 0;
                     break;
                 }
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
                 {
                     _DisableAllAttackTriggers();
                     break;
                 }
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
                 {
                     switch (m_stateId)
                     {

@@ -766,7 +766,7 @@ public class PlayerControl : MonoBehaviour
     {
         switch(fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
             {
                 m_gravity = m_baseGravity;
 
@@ -775,14 +775,14 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
             {
                 _SetGroundMoveState(GroundMoveState.IDLE);
 
                 break;
             }
 
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
             {
                 float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -1158,7 +1158,7 @@ public class PlayerControl : MonoBehaviour
     {
         switch(fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
             {
                 m_rotateSpeed = 0.0f;
 
@@ -1168,14 +1168,14 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
             {
                 m_airTime = 0.0f;
 
                 break;
             }
 
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
             {
                 m_gravity -= Physics.gravity.y * fsmEvent.GetDeltaTime;
                 m_airTime += fsmEvent.GetDeltaTime;
@@ -1273,20 +1273,20 @@ public class PlayerControl : MonoBehaviour
     {
         switch(fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
             {
                 m_gravity = m_baseGravity;
                 break;
             }
 
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
             {
                 ChangeState(m_states[(int)EState.GROUNDED]);
 
                 break;
             }
 
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
             {
                 break;
             }
@@ -1299,7 +1299,7 @@ public class PlayerControl : MonoBehaviour
     {
         switch(fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
             {
                 DataTable.AudioPlayData playData = m_voiceDeadPlayData.GetPlayData();
                 AudioManager.Instance.PlayVoice(playData.clip, playData.volume, playData.pitch, null, 4.0f, 32.0f, false, "Minato", AudioManager.AudioSourcePriorityType.Medium, false, false, 6);
@@ -1334,7 +1334,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
             {
                 if(m_stateId == 0)
                 {
@@ -1359,7 +1359,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
             {
                 break;
             }
@@ -1375,7 +1375,7 @@ public class PlayerControl : MonoBehaviour
     {
         switch(fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
             {
                 PlayerData.Instance.m_switches[BLOW_OFF_SWITCH_ID] = true;
 
@@ -1422,7 +1422,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
             {
                 float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -1597,7 +1597,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
             {
                 if(PlayerData.Instance)
                 {
@@ -1629,7 +1629,7 @@ public class PlayerControl : MonoBehaviour
     {
         switch(fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
             {
                 m_inputAxis = Vector2.zero;
                 m_isExternal = true;
@@ -1680,7 +1680,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
             {
                 float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -1712,7 +1712,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
             {
                 break;
             }
@@ -1728,7 +1728,7 @@ public class PlayerControl : MonoBehaviour
     {
         switch(fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
             {
                 TemporaryData.Instance.m_mainCameraControl.SetCameraRot(0.0f, m_transform.rotation.eulerAngles.y);
                 TemporaryData.Instance.m_mainCameraControl.DeleteFocusTarget(0.75f, Ease.InOutSine, -75, m_transform.rotation.eulerAngles.y);
@@ -1772,7 +1772,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
             {
                 float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -1807,7 +1807,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
             {
                 break;
             }
@@ -1823,7 +1823,7 @@ public class PlayerControl : MonoBehaviour
     {
         switch(fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.ENTER:
+            case TinyFsmSignal.ENTER:
             {
                 GetComponent<FootstepPlayer>().SetMute(true);
 
@@ -1832,7 +1832,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
             {
                 GetComponent<FootstepPlayer>().SetMute(false);
 
@@ -1849,7 +1849,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
             {
                 float deltaTime = fsmEvent.GetDeltaTime;
 
@@ -2026,7 +2026,7 @@ public class PlayerControl : MonoBehaviour
     {
         switch(fsmEvent.Signal)
         {
-            case (int)TinyFsmSignal.EXIT:
+            case TinyFsmSignal.EXIT:
             {
                 if(TemporaryData.Instance && TemporaryData.Instance.m_mainCameraControl)
                 {
@@ -2037,7 +2037,7 @@ public class PlayerControl : MonoBehaviour
                 break;
             }
 
-            case (int)TinyFsmSignal.UPDATE:
+            case TinyFsmSignal.UPDATE:
             {
                 if(NsInputManager.Instance.GetButtonDown("Run") == true)
                 {
@@ -2400,7 +2400,7 @@ public class PlayerControl : MonoBehaviour
         m_recoveryTimer = -1.0f;
 
         PlayerData.Instance.GetItem(PILLS_ITEM_ID, -1);
-        m_pillsObj = Instantiate(m_pillsPrefab, TemporaryData.Instance.m_mainCameraControl.transform) as GameObject;
+        m_pillsObj = Instantiate(m_pillsPrefab, TemporaryData.Instance.m_mainCameraControl.transform);
 
         AudioManager.Instance.PlaySe(m_pillsSounds[0], 0.75f, 1.0f, m_transform, 1.0f, 2.0f);
     }
@@ -2455,7 +2455,7 @@ public class PlayerControl : MonoBehaviour
             if(m_flashLightController == null)
             {
                 createFlag = true;
-                m_flashLightController = (Instantiate(m_flashlightPrefab) as GameObject).GetComponent<FlashLightController>();
+                m_flashLightController = Instantiate(m_flashlightPrefab).GetComponent<FlashLightController>();
             }
 
             Transform rootTransform = m_flashLightController.transform.Find("root");
