@@ -966,20 +966,17 @@ public class OptionData : SingletonMonoBehaviour<OptionData>
 		ES3.Save<string>("master_keybind_nasus", "dummy", fileName, settings);
 		if(keyboardMap != null)
 		{
-			string keyboardMapJson = keyboardMap.ToJsonString();
-			ES3.Save<string>("keyboardMap", keyboardMapJson, fileName, settings);
+			ES3.Save<string>("keyboardMap", keyboardMap.ToJsonString(), fileName, settings);
 		}
 		if(mouseMap != null)
 		{
-			string mouseMapJson = mouseMap.ToJsonString();
-			ES3.Save<string>("mouseMap", mouseMapJson, fileName, settings);
+			ES3.Save<string>("mouseMap", mouseMap.ToJsonString(), fileName, settings);
 		}
 		if(padMap != null)
 		{
 			string padGuid = padMap.hardwareGuid.ToString();
 			ES3.Save<string>("padGuid", padGuid, fileName, settings);
-			string padMapJson = padMap.ToJsonString();
-			ES3.Save<string>("padMap", padMapJson, fileName, settings);
+			ES3.Save<string>("padMap", padMap.ToJsonString(), fileName, settings);
 		}
 
 		ES3.StoreCachedFile(fileName);

@@ -155,8 +155,7 @@ public class AIChick : MonoBehaviour
 				m_sleepTimer += deltaTime;
 				if (m_sleepTimer >= m_sleepInterval)
 				{
-					TinyFsmEvent e = TinyFsmEvent.CreateUserEvent((int)UserEvent.SLEEP);
-					m_fsmBehavior.Dispatch(e);
+					m_fsmBehavior.Dispatch(TinyFsmEvent.CreateUserEvent((int)UserEvent.SLEEP));
 				}
 			}
 			else
@@ -223,8 +222,7 @@ public class AIChick : MonoBehaviour
 
 	public TinyFsmState StateInit(TinyFsmEvent fsmEvent)
 	{
-		int sig = fsmEvent.Signal;
-		switch (sig)
+		switch (fsmEvent.Signal)
 		{
 			case TinyFsmSignal.UPDATE:
 				{
@@ -287,8 +285,7 @@ public class AIChick : MonoBehaviour
 				//卵を持っていたら
 				if (SingletonMonoBehaviour<PlayerData>.Instance.HaveItem(EGG_ITEM_ID))
 				{
-					float deltaTime = fsmEvent.GetDeltaTime;
-					SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[HATCH_TIME_VARIABLE_ID] -= deltaTime;
+					SingletonMonoBehaviour<PlayerData>.Instance.m_variables_float[HATCH_TIME_VARIABLE_ID] -= fsmEvent.GetDeltaTime;
 					
 					//孵化カウントが0以下になったら孵化
 					if (!SingletonMonoBehaviour<TemporaryData>.Instance.m_isEvent &&
@@ -345,8 +342,7 @@ public class AIChick : MonoBehaviour
 
 	public TinyFsmState StateIdle(TinyFsmEvent fsmEvent)
 	{
-		int sig = fsmEvent.Signal;
-		switch (sig)
+		switch (fsmEvent.Signal)
 		{
 			case TinyFsmSignal.ENTER:
 				{
@@ -452,8 +448,7 @@ public class AIChick : MonoBehaviour
 
 	public TinyFsmState StateJump(TinyFsmEvent fsmEvent)
 	{
-		int sig = fsmEvent.Signal;
-		switch (sig)
+		switch (fsmEvent.Signal)
 		{
 			case TinyFsmSignal.ENTER:
 				{
@@ -674,8 +669,7 @@ public class AIChick : MonoBehaviour
 
 	public TinyFsmState StateSleep(TinyFsmEvent fsmEvent)
 	{
-		int sig = fsmEvent.Signal;
-		switch (sig)
+		switch (fsmEvent.Signal)
 		{
 			case TinyFsmSignal.ENTER:
 				{

@@ -21,8 +21,7 @@ public class FootstepTrigger : MonoBehaviour
         {
             if (other.CompareTag("Player") || other.CompareTag("NPC") || other.CompareTag("Enemy"))
             {
-                FootstepPlayer[] footstepPlayers = other.GetComponents<FootstepPlayer>();
-                foreach (var v in footstepPlayers)
+                foreach (var v in other.GetComponents<FootstepPlayer>())
                 {
                     v.SetFootstepId((int)m_enterId);
                 }
@@ -36,8 +35,7 @@ public class FootstepTrigger : MonoBehaviour
         {
             if (other.CompareTag("Player") || other.CompareTag("NPC") || other.CompareTag("Enemy"))
             {
-                FootstepPlayer[] footstepPlayers = other.GetComponents<FootstepPlayer>();
-                foreach (var v in footstepPlayers)
+                foreach (var v in other.GetComponents<FootstepPlayer>())
                 {
                     v.SetFootstepId((int)m_enterId);
                 }
@@ -51,8 +49,7 @@ public class FootstepTrigger : MonoBehaviour
         {
             if (other.CompareTag("Player") || other.CompareTag("NPC") || other.CompareTag("Enemy"))
             {
-                FootstepPlayer[] footstepPlayers = other.GetComponents<FootstepPlayer>();
-                foreach (var v in footstepPlayers)
+                foreach (var v in other.GetComponents<FootstepPlayer>())
                 {
                     v.SetFootstepId((int)m_exitId);
                 }

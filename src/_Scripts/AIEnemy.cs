@@ -10,8 +10,7 @@ public partial class AIEnemy : MonoBehaviour {
 	/// 接触ステート.
 	/// </summary>
 	public TinyFsmState StateContact(TinyFsmEvent fsmEvent) {
-		int signal = fsmEvent.Signal;
-		switch (signal) {
+		switch (fsmEvent.Signal) {
 			case TinyFsmSignal.ENTER: {
 					SingletonMonoBehaviour<AudioManager>.Instance.StopAllBgmSe(2.0f);
 					if (!SingletonMonoBehaviour<PlayerData>.Instance.m_switches[CHASE_SWITCH_ID]) {
@@ -123,8 +122,7 @@ public partial class AIEnemy : MonoBehaviour {
 	/// 追跡走りステート.
 	/// </summary>
 	public TinyFsmState StateChaseRun(TinyFsmEvent fsmEvent) {
-		int signal = fsmEvent.Signal;
-		switch (signal) {
+		switch (fsmEvent.Signal) {
 			case TinyFsmSignal.ENTER: {
 					//プレイヤーに注目.
 					m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
@@ -159,8 +157,7 @@ public partial class AIEnemy : MonoBehaviour {
 					} else if (_CheckStuck(fsmEvent.GetDeltaTime)) {
 						ChangeState(m_states[(int)EState.LOOK_AROUND]);
 					} else {
-						float deltaTime = fsmEvent.GetDeltaTime;
-						_UpdateBreath(deltaTime, false, 1.0f);
+						_UpdateBreath(fsmEvent.GetDeltaTime, false, 1.0f);
 						bool isHit = (CheckInsight() >= 1);
 						if (isHit && _CheckAttackHeight()) {
 							float distance;
@@ -263,8 +260,7 @@ public partial class AIEnemy : MonoBehaviour {
 	/// 追跡ジャンプステート.
 	/// </summary>
 	public TinyFsmState StateChaseJump(TinyFsmEvent fsmEvent) {
-		int signal = fsmEvent.Signal;
-		switch (signal) {
+		switch (fsmEvent.Signal) {
 			case TinyFsmSignal.ENTER: {
 					//プレイヤーに注目.
 					m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
@@ -298,8 +294,7 @@ public partial class AIEnemy : MonoBehaviour {
 					} else if (_CheckStuck(fsmEvent.GetDeltaTime)) {
 						ChangeState(m_states[(int)EState.LOOK_AROUND]);
 					} else {
-						float deltaTime = fsmEvent.GetDeltaTime;
-						_UpdateBreath(deltaTime, false, 1.0f);
+						_UpdateBreath(fsmEvent.GetDeltaTime, false, 1.0f);
 						bool isHit = (CheckInsight() >= 1);
 						if (isHit && _CheckAttackHeight()) {
 							float distance;
@@ -398,8 +393,7 @@ public partial class AIEnemy : MonoBehaviour {
 	/// ダッシュジャンプステート.
 	/// </summary>
 	public TinyFsmState StateDashJump(TinyFsmEvent fsmEvent) {
-		int signal = fsmEvent.Signal;
-		switch (signal) {
+		switch (fsmEvent.Signal) {
 			case TinyFsmSignal.ENTER: {
 					if (m_prevState != m_states[(int)EState.BACK_STEP]) {
 						PlayVoice((int)AfterSnapVoiceId.BACK_STEP);
@@ -478,8 +472,7 @@ public partial class AIEnemy : MonoBehaviour {
 	/// ひっかき攻撃ステート.
 	/// </summary>
 	public TinyFsmState StateAttack(TinyFsmEvent fsmEvent) {
-		int signal = fsmEvent.Signal;
-		switch (signal) {
+		switch (fsmEvent.Signal) {
 			case TinyFsmSignal.ENTER: {
 					m_animator.applyRootMotion = true;
 					m_npcUtil.StopNpc();
@@ -519,8 +512,7 @@ public partial class AIEnemy : MonoBehaviour {
 	/// 飛びつきひっかき攻撃ステート.
 	/// </summary>
 	public TinyFsmState StateJumpAttack(TinyFsmEvent fsmEvent) {
-		int signal = fsmEvent.Signal;
-		switch (signal) {
+		switch (fsmEvent.Signal) {
 			case TinyFsmSignal.ENTER: {
 					PlayVoice((int)AfterSnapVoiceId.ATTACK);
 					m_npcUtil.StopNpc();
@@ -567,8 +559,7 @@ public partial class AIEnemy : MonoBehaviour {
 	/// 投げ攻撃ステート.
 	/// </summary>
 	public TinyFsmState StateThrowAttack(TinyFsmEvent fsmEvent) {
-		int signal = fsmEvent.Signal;
-		switch (signal) {
+		switch (fsmEvent.Signal) {
 			case TinyFsmSignal.ENTER: {
 					m_animator.applyRootMotion = true;
 					m_npcUtil.StopNpc();
@@ -587,8 +578,7 @@ public partial class AIEnemy : MonoBehaviour {
 					break;
 				}
 			case TinyFsmSignal.UPDATE: {
-					float deltaTime = fsmEvent.GetDeltaTime;
-					_UpdateBreath(deltaTime, false, 1.0f);
+					_UpdateBreath(fsmEvent.GetDeltaTime, false, 1.0f);
 					Vector3 direction = m_playerTransform.position - m_transform.position;
 					direction.y = 0.0f;
 					Quaternion rotation = Quaternion.LookRotation(direction);

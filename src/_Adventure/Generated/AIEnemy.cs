@@ -121,8 +121,7 @@ public partial class AIEnemy : MonoBehaviour
                 }
             case TinyFsmSignal.UPDATE:
                 {
-                    float deltaTime = fsmEvent.GetDeltaTime;
-                    _UpdateBreath(deltaTime, volumeFix: 1);
+                    _UpdateBreath(fsmEvent.GetDeltaTime, volumeFix: 1);
                     break;
                 }
         }
@@ -653,8 +652,7 @@ public partial class AIEnemy : MonoBehaviour
             ChangeState(m_states[(int)EState.TURN_RIGHT]);
             return;
         }
-        int insight = CheckInsight();
-        if (insight >= 1 && _CheckAttackHeight() && Random.value < 0.75f)
+        if (CheckInsight() >= 1 && _CheckAttackHeight() && Random.value < 0.75f)
         {
             float distance = Vector3.Distance(m_playerTransform.position, m_transform.position);
             if (distance < m_attackDist)

@@ -276,8 +276,7 @@ public class UINewGame : MonoBehaviour
 		EventSystem.current.SetSelectedGameObject(null);
 
 		foreach (var item in m_items) {
-			var itemType = item.GetItemType();
-			switch (itemType) {
+			switch (item.GetItemType()) {
 			case NewGameItemType.Difficulty:
 				SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty = (PlayerData.Difficulty)item.GetValue();
 				break;

@@ -1426,8 +1426,7 @@ public class PlayerControl : MonoBehaviour
             {
                 float deltaTime = fsmEvent.GetDeltaTime;
 
-                int stateId = m_stateId;
-                switch(stateId)
+                switch(m_stateId)
                 {
                     case 0:
                     {
@@ -1855,8 +1854,7 @@ public class PlayerControl : MonoBehaviour
 
                 Vector3 moveMove = Vector3.zero;
 
-                int stateId = m_stateId;
-                switch(stateId)
+                switch(m_stateId)
                 {
                     case 0:
                     {

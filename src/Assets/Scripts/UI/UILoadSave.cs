@@ -463,8 +463,7 @@ public class UILoadSave : SingletonMonoBehaviour<UILoadSave>
     {
         for (int i = 0; i < m_buttons.Length; i++)
         {
-            int j = i - 1;
-            string saveDataName = PlayerData.Instance.GetSaveDataName(j);
+            string saveDataName = PlayerData.Instance.GetSaveDataName(i - 1);
 
             if (ES3.FileExists(saveDataName))
             {

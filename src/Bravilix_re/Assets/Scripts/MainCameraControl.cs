@@ -180,8 +180,7 @@ public class MainCameraControl : MonoBehaviour
                 }
                 else
                 {
-                    var recoveryStatus = m_playerControl.GetRecoveryStatus();
-                    switch (recoveryStatus)
+                    switch (m_playerControl.GetRecoveryStatus())
                     {
                         case 0:
                             m_rotX -= SingletonMonoBehaviour<NsInputManager>.Instance.GetAxis("CameraVertical") * speed * verFix * timeScale;

@@ -88,8 +88,7 @@ public class EventCommand_ControlVariables : EventCommand
 
         if(isSystemVariable == true)
         {
-            TemporaryData temporaryData = SingletonMonoBehaviour<TemporaryData>.Instance;
-            temporaryData.m_isUpdateSystemData = true;
+            SingletonMonoBehaviour<TemporaryData>.Instance.m_isUpdateSystemData = true;
         }
 
         yield break;

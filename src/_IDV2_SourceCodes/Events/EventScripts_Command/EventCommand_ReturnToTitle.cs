@@ -13,8 +13,7 @@ public class EventCommand_ReturnToTitle : EventCommand
     //***************************************************************************
     public override System.Collections.IEnumerator ExecuteEventCommand()
     {
-        SceneChanger sceneChanger = SingletonMonoBehaviour<SceneChanger>.Instance;
-        sceneChanger.ReturnToTitle(easeType, fadeTime, fadeColor, showIndicator);
+        SingletonMonoBehaviour<SceneChanger>.Instance.ReturnToTitle(easeType, fadeTime, fadeColor, showIndicator);
 
         yield break;
     }

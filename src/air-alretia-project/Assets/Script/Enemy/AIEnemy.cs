@@ -44,8 +44,7 @@ public partial class AIEnemy : MonoBehaviour
             m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration,
             true, 0.1f, true, false, false, 0f))
           {
-            var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-            if (!stateInfo.IsName("WalkFront"))
+            if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("WalkFront"))
               m_animator.CrossFadeInFixedTime("WalkFront", 0.5f);
           }
           else
@@ -63,8 +62,7 @@ public partial class AIEnemy : MonoBehaviour
             m_runParam.m_rotateSpeed, m_runParam.m_acceleration,
             true, 0.25f, true, false, false, 0f))
           {
-            var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-            if (!stateInfo.IsName("Run"))
+            if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("Run"))
               m_animator.CrossFadeInFixedTime("Run", 0.5f);
           }
           else
@@ -80,8 +78,7 @@ public partial class AIEnemy : MonoBehaviour
             m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration,
             true, 0.1f, true, false, false, 0f))
           {
-            var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-            if (!stateInfo.IsName("WalkFront"))
+            if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("WalkFront"))
               m_animator.CrossFadeInFixedTime("WalkFront", 0.5f);
           }
           else
@@ -111,8 +108,7 @@ public partial class AIEnemy : MonoBehaviour
           break;
         }
 
-        var deltaTime = fsmEvent.GetDeltaTime;
-        _UpdateBreath(deltaTime, false, 1f);
+        _UpdateBreath(fsmEvent.GetDeltaTime, false, 1f);
 
         var rateFix = GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyRunSpeedFix;
         var speedModify = 1f;
@@ -154,8 +150,7 @@ public partial class AIEnemy : MonoBehaviour
               m_runParam.m_rotateSpeed, m_runParam.m_acceleration,
               true, 0.25f, true, false, false, 0f))
             {
-              var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-              if (!stateInfo.IsName("Run"))
+              if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("Run"))
                 m_animator.CrossFadeInFixedTime("Run", 0.5f);
             }
             else
@@ -247,8 +242,7 @@ public partial class AIEnemy : MonoBehaviour
         m_animator.applyRootMotion = false;
         break;
       case TinyFsmSignal.UPDATE:
-        var info = m_animator.GetAnimatorTransitionInfo(0);
-        if (info.IsUserName("NoticeToWalkFront"))
+        if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("NoticeToWalkFront"))
         {
           ChangeState(m_states[(int)EState.HIDE_FOUND]);
           break;
@@ -282,8 +276,7 @@ public partial class AIEnemy : MonoBehaviour
             m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration,
             true, 0.1f, true, false, false, 0f))
           {
-            var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-            if (!stateInfo.IsName("WalkFront"))
+            if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("WalkFront"))
               m_animator.CrossFadeInFixedTime("WalkFront", 0.5f);
           }
           else
@@ -300,8 +293,7 @@ public partial class AIEnemy : MonoBehaviour
             m_runParam.m_rotateSpeed, m_runParam.m_acceleration,
             true, 0.25f, true, false, false, 0f))
           {
-            var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-            if (!stateInfo.IsName("Run"))
+            if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("Run"))
               m_animator.CrossFadeInFixedTime("Run", 0.5f);
           }
           else
@@ -317,8 +309,7 @@ public partial class AIEnemy : MonoBehaviour
               m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration,
               true, 0.1f, true, false, false, 0f))
           {
-            var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-            if (!stateInfo.IsName("WalkFront"))
+            if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("WalkFront"))
               m_animator.CrossFadeInFixedTime("WalkFront", 0.5f);
           }
           else
@@ -351,8 +342,7 @@ public partial class AIEnemy : MonoBehaviour
           break;
         }
 
-        var deltaTime = fsmEvent.GetDeltaTime;
-        _UpdateBreath(deltaTime, false, 1f);
+        _UpdateBreath(fsmEvent.GetDeltaTime, false, 1f);
 
         var rateFix = GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyRunSpeedFix;
         var speedModify = 1f;
@@ -368,8 +358,7 @@ public partial class AIEnemy : MonoBehaviour
         //隠れ場所への移動が終わる
         if (!m_npcUtil.IsMoving())
         {
-          var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-          if (!stateInfo.IsTag("Idle"))
+          if (!m_animator.GetCurrentAnimatorStateInfo(0).IsTag("Idle"))
             m_animator.CrossFadeInFixedTime("Idle", 0.5f);
 
           //イベントなら終わらない（イベント側で終了する）
@@ -421,8 +410,7 @@ public partial class AIEnemy : MonoBehaviour
               m_runParam.m_rotateSpeed, m_runParam.m_acceleration,
               true, 0.25f, true, false, false, 0f))
             {
-              var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-              if (!stateInfo.IsName("Run"))
+              if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("Run"))
                 m_animator.CrossFadeInFixedTime("Run", 0.5f);
             }
             else
@@ -601,8 +589,7 @@ public partial class AIEnemy : MonoBehaviour
             m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration,
             true, 0.1f, true, false, false, 0f))
           {
-            var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-            if (!stateInfo.IsName("WalkFront"))
+            if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("WalkFront"))
               m_animator.CrossFadeInFixedTime("WalkFront", 0.5f);
           }
           else
@@ -655,8 +642,7 @@ public partial class AIEnemy : MonoBehaviour
               m_npcUtil.TurnToPointByTime(m_transform.position + rootTr.forward, 1f, Ease.InOutSine, false);
             }
             {
-              var stateInfo = m_animator.GetCurrentAnimatorStateInfo(0);
-              if (!stateInfo.IsTag("Idle"))
+              if (!m_animator.GetCurrentAnimatorStateInfo(0).IsTag("Idle"))
                 m_animator.CrossFadeInFixedTime("Idle", 0.5f);
             }
             ++m_stateId;
@@ -753,8 +739,7 @@ public partial class AIEnemy : MonoBehaviour
         break;
       case TinyFsmSignal.UPDATE:
         {
-          var deltaTime = fsmEvent.GetDeltaTime;
-          _UpdateBreath(deltaTime, false, 1f);
+          _UpdateBreath(fsmEvent.GetDeltaTime, false, 1f);
         }
         break;
     }
@@ -807,8 +792,7 @@ public partial class AIEnemy : MonoBehaviour
         break;
       case TinyFsmSignal.UPDATE:
         {
-          var deltaTime = fsmEvent.GetDeltaTime;
-          _UpdateBreath(deltaTime, false, 1f);
+          _UpdateBreath(fsmEvent.GetDeltaTime, false, 1f);
         }
 
         if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("LandToIdleBattle"))
@@ -818,8 +802,7 @@ public partial class AIEnemy : MonoBehaviour
         break;
       case (int)EventId.INSIGHT_START:
         {
-          var info = m_animator.GetCurrentAnimatorStateInfo(0);
-          if (!info.IsName("Land"))
+          if (!m_animator.GetCurrentAnimatorStateInfo(0).IsName("Land"))
             break;
 
           //着地した直後は除外

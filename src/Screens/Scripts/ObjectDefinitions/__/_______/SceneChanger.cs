@@ -506,8 +506,7 @@ public class SceneChanger : SingletonMonoBehaviour<SceneChanger> {
 			//リトライの場合、難易度調整を行う.
 			if(retryFlag) {
 				if (TemporaryData.Instance.m_reserveChangeDifficulty) {
-					PlayerData.Difficulty difficulty = PlayerData.Instance.m_difficulty;
-					switch (difficulty) {
+					switch (PlayerData.Instance.m_difficulty) {
 						case PlayerData.Difficulty.NORMAL://ノーマル→イージー
 							PlayerData.Instance.m_difficulty = PlayerData.Difficulty.EASY;
 							PlayerData.Instance.m_variables_int[DIFFICULTY_VARIABLE_ID] = (int)PlayerData.Difficulty.EASY;
