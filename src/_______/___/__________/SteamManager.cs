@@ -1,33 +1,37 @@
 using UnityEngine;
 using Steamworks;
 
-public class SteamAchievement : MonoBehaviour
+/// <summary>
+/// SteamAPIの初期化と終了(SteamWorksオブジェクトに付ける)
+/// </summary>
+public class SteamManager : MonoBehaviour
 {
-    // アチーブメントをリセットしたい場合
-    [Header("実績をリセット (デバッグ用)")]
-    public bool m_reset = false;
+    // SteamAPIの初期化済み
+    public static bool Initialized { get; private set; }
 
-    // スタート時
-    void Start()
+    void Awake()
     {
-        // アチーブメントをリセットする場合
-        if (m_reset)
-        {
-            Debug.Log("Steamの統計と実績をリセットしました.");
+        Initialized = SteamAPI.Init();
+    }
 
-            SteamUserStats.ResetAllStats(true);
-            SteamUserStats.RequestCurrentStats();
+    void OnDestroy()
+    {
+        if (Initialized)
+        {
+            SteamAPI.Shutdown();
+            Initialized = false;
         }
     }
 
-    // 実績の解除
-    public void UnlockAchievement(string label)
+    // Steam Deckで起動しているか
+    public static bool IsSteamRunningOnSteamDeck()
     {
-        // オブジェクト有効 かつ Steamの初期化済み
-        if (gameObject.activeInHierarchy && SteamManager.Initialized)
-        {
-            SteamUserStats.SetAchievement(label);
-            SteamUserStats.StoreStats();
-        }
+        return SteamUtils.IsSteamRunningOnSteamDeck();
+    }
+
+    // Steamで設定されているゲームの言語("japanese"、"english"など)
+    public static string GetSteamLanguage()
+    {
+        return SteamApps.GetCurrentGameLanguage();
     }
 }
