@@ -1,892 +1,656 @@
-using UnityEngine;
-using UnityEngine.AI;
+using DataTable;
 using DG.Tweening;
 using IE.RichFX;
+using SensorToolkit;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Rendering;
+using UnityEngine.Rendering.HighDefinition;
+using UnityEngine.UI;
 
 public partial class AIEnemy : MonoBehaviour
 {
-    /// <summary>
-    /// 掴み演出ステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateThrowHold(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                // プレイヤー側
-                TemporaryData.Instance.m_playerControl.BeginExternalThrowHold(m_throwPlayerHeadTransform, m_throwEnemyHeadTransform, false);
-                TemporaryData.Instance.m_playerControl.PlayHoldVoice();
-                // AI側
-                m_npcUtil.SetLookAtTarget(Camera.main.transform, 2.0f);
-                if (PlayerData.Instance.m_switches[PLAYER_HIDE_SWITCH_ID] == true)
-                {
-                    m_hideThrowObj = m_hideEventObj.transform.Find("throw_dir");
-                    TemporaryData.Instance.m_playerControl.BeginExternalSetLookAtTarget();// プレイヤーも注視点処理後に行う
-                    m_npcUtil.TurnToPointByTime(m_transform.position - m_transform.forward + m_transform.right * 0.01f, 1.5f, Ease.OutSine, false);    // プレイヤー目線欲しいのでプレイヤーを見るための処理をここにおいてる
-                }
-                else
-                {
-                    m_npcUtil.TurnToPointByTime(m_playerTransform.position, 0.5f, Ease.OutSine, false);
-                }
-                m_animator.CrossFadeInFixedTime("ThrowHold", 0.5f, 0, Random.Range(0.0f, 12.0f));
-                m_animator.CrossFadeInFixedTime("Empty", 0.1f, FACIAL_LAYER_ID);
-                StartCoroutine(_PlayStrangleSound());
-                // ポストエフェクト
-                m_throwHoldVolume.weight = 0.0f;
-                m_throwHoldVolume.gameObject.SetActive(true);
-                DOTween.To(() => m_throwHoldVolume.weight, x => m_throwHoldVolume.weight = x, 1.0f, 3.0f).SetEase(Ease.InOutBounce);
-                // データ
-                m_timer = 4.0f;
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_npcUtil.DeleteLookAtTarget(0.5f);
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                float deltaTime = fsmEvent.GetDeltaTime;
-                _UpdateBreath(deltaTime, false, 1.0f);
-                m_throwHoldRadialBlur.radius.value = 0.85f + Mathf.Sin(Time.timeSinceLevelLoad * 8.0f) * 0.15f;
-                m_timer -= fsmEvent.GetDeltaTime;
-                if (m_timer < 0.0f)
-                {
-                    if (PlayerData.Instance.GetHealthRatio() <= GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyInstantDeathAttackRatio)
-                    {
-                        ChangeState(m_states[(int)EState.THROW_FINISH]);
-                    }
-                    else
-                    {
-                        // とどめ(短い)へ
-                        ChangeState(m_states[(int)EState.THROW]);
-                    }
-                }
-                break;
-
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// 投げステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateThrow(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                if (PlayerData.Instance.m_switches[PLAYER_HIDE_SWITCH_ID] == true)
-                {
-                    PlayerData.Instance.m_switches[PLAYER_HIDE_SWITCH_ID] = false;
-                    PlayerData.Instance.m_switches[PLAYER_CHASE_HIDE_SWITCH_ID] = false;
-                }
-                // 処理
-                m_animator.applyRootMotion = true;
-                m_animator.CrossFadeInFixedTime("Throw", 0.5f);
-                if (m_hideThrowObj)
-                {
-                    m_npcUtil.TurnToPointByTime(m_hideThrowObj.transform.position, 0.5f, Ease.InOutSine, false);
-                    m_hideThrowObj = null;
-                }
-                m_throwHoldVolume.weight = 1.0f;
-                DOTween.To(() => m_throwHoldVolume.weight, x => m_throwHoldVolume.weight = x, 0.0f, 0.5f).SetEase(Ease.OutQuad).OnComplete(
-                    () =>
-                    {
-                        m_throwHoldVolume.gameObject.SetActive(false);
-                    }
-                );
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_animator.applyRootMotion = false;
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("ThrowToIdleBattle"))
-                {
-                    ChangeState(m_states[(int)EState.THROW_ROAR]);
-                }
-                break;
-
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// 投げ隙ステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateThrowRoar(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                m_npcUtil.StopNpc();
-                m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic, false);
-                m_animator.CrossFadeInFixedTime("Roar", 0.25f);
-                m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
-                m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_npcUtil.DeleteLookAtTarget(0.5f);
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
-                {
-                    ChangeState(m_states[(int)EState.WALK_FRONT]);
-                }
-                break;
-
-            case (int)EventId.VOMIT_START:
-                ChangeState(m_states[(int)EState.VOMIT]);  // プレイヤー発見
-                break;
-
-            // シグナルを無視
-            case (int)EventId.COLLIDE_JOINT:
-            case (int)EventId.COLLIDE_JOINT_MOVE:
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// 投げとどめステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateThrowFinish(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                // 処理
-                m_animator.applyRootMotion = true;
-                m_animator.CrossFadeInFixedTime("ThrowFinish", 0.5f);
-                if (m_hideThrowObj)
-                {
-                    m_npcUtil.TurnToPointByTime(m_hideThrowObj.transform.position, 0.5f, Ease.InOutSine, false);
-                    m_hideThrowObj = null;
-                }
-                m_throwHoldVolume.weight = 1.0f;
-                DOTween.To(() => m_throwHoldVolume.weight, x => m_throwHoldVolume.weight = x, 0.0f, 0.5f).SetEase(Ease.OutQuad).OnComplete(
-                    () =>
-                    {
-                        m_throwHoldVolume.gameObject.SetActive(false);
-                    }
-                );
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_animator.applyRootMotion = false;
-                m_controller.enabled = true;
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                float deltaTime = fsmEvent.GetDeltaTime;
-                Vector3 toPlayerDir = m_playerTransform.position - m_transform.position;
-                toPlayerDir.y = 0.0f;
-                toPlayerDir.Normalize();
-                float speedRatio = m_animator.GetFloat("SpeedRatio");
-                Vector3 targetPos = m_playerTransform.position - toPlayerDir * m_throwFinishDistance;
-                m_transform.position = Vector3.Lerp(m_transform.position, targetPos, m_throwFinishSpeed * speedRatio * deltaTime);
-                Quaternion targetRot = Quaternion.LookRotation(toPlayerDir);
-                m_transform.rotation = Quaternion.Lerp(m_transform.rotation, targetRot, m_throwFinishRotateSpeed * speedRatio * deltaTime);
-                if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("ThrowFinishToIdleBattle"))
-                {
-                    ChangeState(m_states[(int)EState.THROW_ROAR]);
-                }
-                break;
-
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// 左を向くステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateTurnLeft(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                m_npcUtil.StopNpc();
-                m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
-                m_animator.applyRootMotion = true;
-                m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine, false);
-                if(m_prevState == m_states[(int)EState.PEEK_DOWN])
-                {
-                    m_animator.CrossFadeInFixedTime("TurnL", 0.7f);
-                }
-                else
-                {
-                    m_animator.CrossFadeInFixedTime("TurnL", 0.25f);
-                }
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_npcUtil.DeleteLookAtTarget(0.5f);
-                m_animator.applyRootMotion = false;
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                float deltaTime = fsmEvent.GetDeltaTime;
-                _UpdateBreath(deltaTime, false, 1.0f);
-                if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("TurnToIdleBattle"))
-                {
-                    if (Random.value < 0.25f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
-                    {
-                        if (Random.value < 0.5f)
-                        {
-                            ChangeState(m_states[(int)EState.CHASE_JUMP]);
-                        }
-                        else
-                        {
-                            ChangeState(m_states[(int)EState.CHASE_RUN]);
-                        }
-                    }
-                    else if (Random.value < 0.25f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
-                    {
-                        ChangeState(m_states[(int)EState.ROAR]); // 対峙(歩きF)
-                    }
-                    else if (Random.value < 0.75f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
-                    {
-                        ChangeState(m_states[(int)EState.WALK_FRONT]);
-                    }
-                    else
-                    {
-                        ChangeState(m_states[(int)EState.BACK_STEP]);
-                    }
-                }
-                break;
-
-            case (int)EventId.AVOID_LIGHT_REQUEST:
-                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // 見つかる
-                break;
-
-            // シグナルを無視
-            case (int)EventId.COLLIDE_JOINT:
-            case (int)EventId.COLLIDE_JOINT_MOVE:
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// 右を向くステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateTurnRight(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                m_npcUtil.StopNpc();
-                m_npcUtil.SetLookAtTarget(Camera.main.transform, 1.0f);
-                m_animator.applyRootMotion = true;
-                m_npcUtil.TurnToPointByTime(m_playerTransform.position, 2.0f, Ease.OutSine, false);
-                if (m_prevState == m_states[(int)EState.PEEK_DOWN])
-                {
-                    m_animator.CrossFadeInFixedTime("TurnR", 0.7f);
-                }
-                else
-                {
-                    m_animator.CrossFadeInFixedTime("TurnR", 0.25f);
-                }
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_npcUtil.DeleteLookAtTarget(0.5f);
-                m_animator.applyRootMotion = false;
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                float deltaTime = fsmEvent.GetDeltaTime;
-                _UpdateBreath(deltaTime, false, 1.0f);
-                if (m_animator.GetAnimatorTransitionInfo(0).IsUserName("TurnToIdleBattle"))
-                {
-                    if (Random.value < 0.25f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
-                    {
-                        if (Random.value < 0.5f)
-                        {
-                            ChangeState(m_states[(int)EState.CHASE_JUMP]);
-                        }
-                        else
-                        {
-                            ChangeState(m_states[(int)EState.CHASE_RUN]);
-                        }
-                    }
-                    else if (Random.value < 0.25f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
-                    {
-                        ChangeState(m_states[(int)EState.ROAR]); // 対峙(歩きF)
-                    }
-                    else if (Random.value < 0.75f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
-                    {
-                        ChangeState(m_states[(int)EState.WALK_FRONT]);
-                    }
-                    else
-                    {
-                        ChangeState(m_states[(int)EState.BACK_STEP]);
-                    }
-                }
-                break;
-
-            case (int)EventId.AVOID_LIGHT_REQUEST:
-                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // 見つかる
-                break;
-
-            // シグナルを無視
-            case (int)EventId.COLLIDE_JOINT:
-            case (int)EventId.COLLIDE_JOINT_MOVE:
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// 歩きステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateWalkFront(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                m_npcUtil.StopNpc();
-                m_npcUtil.SetLookAtTarget(Camera.main.transform, 0.5f);
-                m_npcUtil.SetLookAtWeights(0.1f, 1.0f, 1.0f, 1.0f, 0.9f, 0.5f, 0.5f);
-                bool foundSignal = CheckInsight() >= 1;
-                m_chasePos = _GetChasePosition();
-                if(m_npcUtil.MoveNpc(m_chasePos, m_walkFrontParam.m_speed, m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration, true, 0.1f, true, false, !foundSignal, 0.25f))
-                {
-                    m_recoveryPos = m_transform.position;
-                    m_timer = 0.0f;
-                    m_updateChasePosPeriod = _GetUpdateChasePositionPeriod();
-                    m_chaseTimer = Random.Range(m_walkTime.x, m_walkTime.y);
-                    if (m_animator.GetCurrentAnimatorStateInfo(0).IsName("TurnL"))
-                    {
-                        m_animator.CrossFadeInFixedTime("WalkFront", 0.5f, 0, 0.0f);
-                    }
-                    else if (m_animator.GetCurrentAnimatorStateInfo(0).IsName("TurnR"))
-                    {
-                        m_animator.CrossFadeInFixedTime("WalkFront", 0.5f, 0, 1.714f);  // WalkFrontの歩き始め足位置調整
-                    }
-                    else if(!m_animator.GetCurrentAnimatorStateInfo(0).IsName("WalkFront"))
-                    {
-                        m_animator.CrossFadeInFixedTime("WalkFront", 0.5f);
-                    }
-                }
-                else
-                {
-                    m_navMeshStuckFlag = true;
-                }
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_npcUtil.DeleteLookAtTarget(0.5f);
-                m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-
-                // NavMeshに移動先が登録されてるけど経路が障害物に阻まれてる時の対策
-                if(m_navMeshStuckFlag)
-                {
-                    m_navMeshStuckFlag = false;
-                    _StuckCommonAction();
-                }
-
-                // 内部で移動してるのに変わらない時は機能を停止してidlingに遷移
-                else if (_CheckStuck(fsmEvent.GetDeltaTime))
-                {
-                    ChangeState(m_states[(int)EState.LOOK_AROUND]);
-                }
-
-                // 内部で移動してるとき
-                else
-                {
-                    float deltaTime = fsmEvent.GetDeltaTime;
-                    _UpdateBreath(deltaTime, false, 1.0f);
-
-                    // プレイヤーを感知していてかつ攻撃高さにいるの時
-                    foundSignal = CheckInsight() >= 1;
-                    if (foundSignal && _CheckAttackHeight())
-                    {
-                        // 攻撃範囲に入った場合、攻撃
-                        float dist;
-                        if(PlayerData.Instance.m_switches[STEP_LADDER_SWITCH_ID])
-                        {
-                            dist = Vector3.Distance(new Vector3(m_playerTransform.position.x, m_transform.position.y, m_playerTransform.position.z), m_transform.position);
-                        }
-                        else
-                        {
-                            dist = Vector3.Distance(m_playerTransform.position, m_transform.position);
-                        }
-                        if (dist < m_attackDist)
-                        {
-                            if (Random.value < 0.1f + GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
-                            {
-                                ChangeState(m_states[(int)EState.THROW_ATTACK]);  // ひっかき(その場)
-                            }
-                            else
-                            {
-                                ChangeState(m_states[(int)EState.ATTACK]);  // ひっかき(追跡)
-                            }
-                            break;
-                        }
-                    }
-
-                    m_chaseTimer -= fsmEvent.GetDeltaTime;
-
-                    // 追跡待機時間経過してたら
-                    if (m_chaseTimer < 0.0f)
-                    {
-                        // 遠いひっかき攻撃
-                        if (foundSignal && _CheckAttackHeight() && Vector3.Distance(m_playerTransform.position, m_transform.position) < m_jumpAttackDist && Random.value < 0.3f && !PlayerData.Instance.m_switches[DENY_JUMP_ATTACK_SWITCH_ID])
-                        {
-                            ChangeState(m_states[(int)EState.JUMP_ATTACK]);
-                        }
-                        else
-                        {
-                            // 一定確率で対峙行動に遷移
-                            float rnd = Random.value;
-                            if(rnd < 0.2f && m_prevState != m_states[(int)EState.THROW_ROAR])
-                            {
-                                ChangeState(m_states[(int)EState.ROAR]);  // 対峙(歩き前進)ステート
-                            }
-                            else if (rnd < 0.525f)
-                            {
-                                ChangeState(m_states[(int)EState.CHASE_JUMP]);  // 対峙(立ち)ステート
-                            }
-                            else if(rnd < 0.85f)
-                            {
-                                ChangeState(m_states[(int)EState.CHASE_RUN]);  // 対峙(屈み)ステート
-                            }
-                            else
-                            {
-                                ChangeState(m_states[(int)EState.DASH_JUMP]);  // 対峙(隠れ)ステート
-                            }
-                        }
-                    }
-                    // 追跡距離に到着していなかったら
-                    else if (m_npcUtil.IsMoving())
-                    {
-                        m_timer += fsmEvent.GetDeltaTime;
-
-                        // シグナルを感知してる場合
-                        if (foundSignal)
-                        {
-                            // 追跡先の位置更新を少しずつ新しくする
-                            if (m_timer >= m_updateChasePositionInterval.x)
-                            {
-                                m_chasePos = m_playerTransform.position;
-                                m_npcUtil.MoveNpc(m_chasePos, m_walkFrontParam.m_speed, m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration, true, 0.1f, true, false, false, 0.0f);
-                                m_timer = 0.0f;
-                            }
-                        }
-
-                        // シグナルが外れた(Idlingの意味が少なくなった)場合
-                        else
-                        {
-                            // 追跡位置更新までの待機時間経過してたら
-                            if (m_timer >= m_updateChasePosPeriod)
-                            {
-                                m_chasePos = _GetChasePosition();
-                                m_npcUtil.MoveNpc(m_chasePos, m_walkFrontParam.m_speed, m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration, true, 0.1f, true, false, true, 0.25f);
-                                m_timer = 0.0f;
-                                m_updateChasePosPeriod = _GetUpdateChasePositionPeriod();
-                            }
-                        }
-                    }
-                    // 追跡距離まで到着していたら
-                    else
-                    {
-                        // シグナルを感知してる場合は更新しながら移動に戻る(Idlingするの意味ないはずだから)
-                        if(foundSignal)
-                        {
-                            m_chasePos = m_playerTransform.position;
-                            m_npcUtil.MoveNpc(m_chasePos, m_walkFrontParam.m_speed, m_walkFrontParam.m_rotateSpeed, m_walkFrontParam.m_acceleration, true, 0.1f, true, false, false, 0.0f);
-                            m_timer = 0.0f;
-                        }
-
-                        // 意味のないIdlingは停止
-                        else
-                        {
-                            ChangeState(m_states[(int)EState.LOOK_AROUND]);
-                        }
-                    }
-                }
-                break;
-
-            // シグナルに部屋を感知した場合
-            case (int)EventId.CLOSET_KNOW_REQUEST:
-                ChangeState(m_states[(int)EState.HIDE_RESEARCH]);  // ドアを開けて追跡
-                break;
-
-            // シグナルにプレイヤー隠れ作業中を感知した場合
-            case (int)EventId.BED_KNOW_REQUEST:
-                if(_CheckHideFoundSurprise())
-                {
-                    if(m_hideObjType == (int)HideType.CLOSET)
-                    {
-                        ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CLOSET]);  // 隠れ場所コロー見つける
-                    }
-                    else
-                    {
-                        ChangeState(m_states[(int)EState.HIDE_FOUND_SURPRISE_CABINET]);  // 隠れ場所カーテン見つける
-                    }
-                }
-                else
-                {
-                    ChangeState(m_states[(int)EState.HIDE_FOUND]);  // 隠れ場所ドア開いて隠れ確認
-                }
-                break;
-
-            // シグナルにプレイヤー発見を感知した場合
-            case (int)EventId.VOMIT_START:
-                ChangeState(m_states[(int)EState.VOMIT]);  // シグナルにプレイヤー発見を感知した場合
-                break;
-
-            // シグナルにプレイヤー見つかっちゃう感知した場合
-            case (int)EventId.AVOID_LIGHT_REQUEST:
-                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // 見つかっちゃう
-                break;
-
-            // 追跡(Idling)
-            case (int)EventId.PLAYER_DEAD_EVENT:
-                ChangeState(m_states[(int)EState.LOOK_AROUND]);
-                break;
-
-            // シグナルを無視
-            case (int)EventId.COLLIDE_JOINT:
-            case (int)EventId.COLLIDE_JOINT_MOVE:
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// バックステップステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateBackStep(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                PlayVoice((int)AfterSnapVoiceId.BACK_STEP);
-                m_npcUtil.StopNpc();
-                m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
-                m_npcUtil.SetLookAtWeights(0.0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
-                m_animator.applyRootMotion = true;
-                m_animator.CrossFadeInFixedTime("BackStep", 0.25f);
-                m_stateId = 0;
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_npcUtil.DeleteLookAtTarget(0.5f);
-                m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
-                m_animator.applyRootMotion = false;
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                {
-                    float deltaTime = fsmEvent.GetDeltaTime;
-
-                    // 向き(アニメーションベース)
-                    Vector3 toPlayerDir = m_playerTransform.position - m_transform.position;
-                    toPlayerDir.y = 0.0f;
-                    Quaternion targetRot = Quaternion.LookRotation(toPlayerDir);
-                    m_transform.rotation = Quaternion.Lerp(m_transform.rotation, targetRot, m_backStepRotateSpeed * m_animator.GetFloat("RotateRatio") * deltaTime);
-
-                    // 通常処理
-                    switch (m_stateId)
-                    {
-                        case 0: // バックステップ
-                            if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("BackStepToStandup"))
-                            {
-                                if (Random.value < 0.1f)
-                                {
-                                    ChangeState(m_states[(int)EState.DASH_JUMP]);  // 対峙_隠れステート
-                                }
-                                else
-                                {
-                                    m_stateId++;
-                                }
-                            }
-                            break;
-                        case 1: // 戻り
-                            if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("StandupToIdleBattle"))
-                            {
-                                if (Random.value < 0.7f - GameData.Instance.m_difficultyData[(int)PlayerData.Instance.m_difficulty].m_enemyActionProbabilityAdd)
-                                {
-                                    ChangeState(m_states[(int)EState.WALK_FRONT]);
-                                }
-                                else
-                                {
-                                    ChangeState(m_states[(int)EState.CHASE_RUN]);
-                                }
-                            }
-                            break;
-                    }
-                } // end: 更新処理
-                break;
-
-            // シグナルを無視
-            case (int)EventId.VOMIT_START:
-            case (int)EventId.COLLIDE_JOINT:
-            case (int)EventId.COLLIDE_JOINT_MOVE:
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// 怒りステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateRoar(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                m_npcUtil.StopNpc();
-                m_npcUtil.TurnToPointByTime(m_playerTransform.position, 1.2f, Ease.OutCubic, false);
-                m_npcUtil.DeleteLookAtTarget(0.25f);
-                m_animator.CrossFadeInFixedTime("Roar", 0.25f);
-                m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
-                m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_npcUtil.DeleteLookAtTarget(0.5f);
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("RoarToIdleBattle"))
-                {
-                    ChangeState(m_states[(int)EState.CHASE_JUMP]);
-                }
-                break;
-
-            case (int)EventId.VOMIT_START:
-                ChangeState(m_states[(int)EState.VOMIT]);  // プレイヤー発見
-                break;
-
-            case (int)EventId.AVOID_LIGHT_REQUEST:
-                ChangeState(m_states[(int)EState.AVOID_LIGHT_WAIT]);  // プレイヤー見つかっちゃう
-                break;
-
-            // シグナルを無視
-            case (int)EventId.COLLIDE_JOINT:
-            case (int)EventId.COLLIDE_JOINT_MOVE:
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-    
-    /// <summary>
-    /// 嘔吐ステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateVomit(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                m_npcUtil.StopNpc();
-                m_animator.applyRootMotion = true;
-                m_animator.CrossFadeInFixedTime("Vomit", 0.5f);
-                m_animator.Play("F_Vomit", FACIAL_LAYER_ID);
-                m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_animator.applyRootMotion = false;
-                m_vomitTimer = Random.Range(m_vomitInterval.x, m_vomitInterval.y);
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("VomitToIdle"))
-                {
-                    if(PlayerData.Instance.m_switches[CHASE_SWITCH_ID])
-                    {
-                        ChangeState(m_states[(int)EState.CHASE_RUN]);  // 対峙(屈み)ステート
-                    }
-                    else
-                    {
-                        ChangeState(m_states[(int)EState.IDLE]);   // 歩きステート
-                    }
-                }
-                break;
-
-            // シグナルを無視
-            case (int)EventId.VOMIT_START:
-            case (int)EventId.AVOID_LIGHT_REQUEST:
-            case (int)EventId.COLLIDE_JOINT:
-            case (int)EventId.COLLIDE_JOINT_MOVE:
-            default:
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// 遅延お札嫌がりのためのステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateAvoidLightWait(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                m_npcUtil.StopNpc();
-                m_npcUtil.TurnToPointByTime(m_avoidLightEventObj.transform.position, 1.2f, Ease.OutCubic, false);
-                m_npcUtil.DeleteLookAtTarget(0.25f);
-                m_animator.CrossFadeInFixedTime("Roar", 0.25f);
-                m_animator.CrossFadeInFixedTime("F_Roar", 0.1f, FACIAL_LAYER_ID);
-                m_animator.Play("Empty", FACIAL_BREATH_LAYER_ID);
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_npcUtil.DeleteLookAtTarget(0.5f);
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                float deltaTime = fsmEvent.GetDeltaTime;
-                _UpdateBreath(deltaTime, false, 1.0f);
-                if(!m_avoidLightReserveFlag)
-                {
-                    ChangeState(m_states[(int)EState.EXIT_RUN]);  // お札嫌がり
-                }
-                break;
-        }
-        return TinyFsmState.End();
-    }
-
-    /// <summary>
-    /// お札嫌がりステート
-    /// </summary>
-    /// <param name="fsmEvent">FSMイベント</param>
-    /// <returns>遷移先のステート</returns>
-    public TinyFsmState StateAvoidLight(TinyFsmEvent fsmEvent)
-    {
-        switch (fsmEvent.Signal)
-        {
-            // 開始処理
-            case TinyFsmSignal.ENTER:
-                PlayVoice((int)AfterSnapVoiceId.AVOID_LIGHT);
-                m_npcUtil.StopNpc();
-                m_animator.CrossFadeInFixedTime("AvoidLightBegin", 0.1f);
-                m_stateId = 0;
-                m_timer = m_avoidLightDuration;
-                break;
-
-            // 終了処理
-            case TinyFsmSignal.EXIT:
-                m_npcUtil.DeleteLookAtTarget(0.5f);
-                m_npcUtil.SetLookAtWeights(0.2f, 1.0f, 1.0f, 0.8f, 0.8f, 0.5f, 0.5f);
-                m_animator.applyRootMotion = false;
-                break;
-
-            // 更新処理
-            case TinyFsmSignal.UPDATE:
-                switch(m_stateId)
-                {
-                    case 0: // AvoidLight移動
-                        Vector3 avoidLightDir = m_avoidLightEventObj.transform.position - m_transform.position;
-                        avoidLightDir.y = 0;
-                        avoidLightDir.Normalize();
-                        float deltaTime = fsmEvent.GetDeltaTime;
-                        m_controller.Move(avoidLightDir * -m_avoidLightSpeed * deltaTime + Vector3.down * -Physics.gravity.y * deltaTime);
-                        Quaternion rotate = Quaternion.LookRotation(avoidLightDir);
-                        m_transform.rotation = Quaternion.Lerp(m_transform.rotation, rotate, m_avoidLightRotateSpeed * deltaTime);
-                        m_timer -= deltaTime;
-                        if(m_timer < 0.0f || !m_avoidLightReserveFlag)
-                        {
-                            m_stateId++;
-                        }
-                        break;
-
-                    case 1:
-                        m_npcUtil.SetLookAtTarget(m_backStepLookAtTarget, 0.5f);
-                        m_npcUtil.SetLookAtWeights(0.0f, 1.0f, 1.0f, 1.0f, 0.1f, 0.1f, 0.5f);
-                        m_animator.applyRootMotion = true;
-                        m_animator.CrossFadeInFixedTime("BackStep", 0.25f);
-                        m_stateId++;
-                        break;
-
-                    case 2:
-                        if(m_animator.GetAnimatorTransitionInfo(0).IsUserName("StandupToIdleBattle"))
-                        {
-                            if (!PlayerData.Instance.m_switches[ESCAPE_SUCCESS_ONCE_SWITCH_ID])
-                            {
-                                PlayerData.Instance.m_switches[ESCAPE_SUCCESS_ONCE_SWITCH_ID] = true;
-                            }
-                            ChangeState(m_states[(int)EState.EXIT_RUN]);
-                        }
-                        break;
-                }
-                break;
-        }
-        return TinyFsmState.End();
-    }
+	private const int FACIAL_LAYER_ID = 2;
+
+	private const int FACIAL_BREATH_LAYER_ID = 3;
+
+	private const int FACIAL_BLINK_LAYER_ID = 4;
+
+	private const int LOWER_BODY_LAYER_ID = 5;
+
+	private const int CHASE_SWITCH_ID = 1;
+
+	private const int APPEAR_PERMIT_SWITCH_ID = 9;
+
+	private const int EXIST_SWITCH_ID = 15;
+
+	private const int APPEAR_TIMER_VARIABLE_ID = 1;
+
+	private const int PLAYER_HIDE_SWITCH_ID = 17;
+
+	private const int PLAYER_CHASE_HIDE_SWITCH_ID = 18;
+
+	private const int DENY_JUMP_ATTACK_SWITCH_ID = 240;
+
+	private const int PLAYER_BLOW_OFF_SWITCH_ID = 525;
+
+	private const int EVENT_MODE_VARIABLE_ID = 21;
+
+	private const int CHICK_STATE_VARIABLE_ID = 6;
+
+	private const int SQR_DISTANCE_VARIABLE_ID = 22;
+
+	private const int HEIGHT_DIFFERENCE_VARIABLE_ID = 23;
+
+	private const int SOUND_DETECT_SWITCH_ID = 274;
+
+	private const int VOICE_SYSTEM_VARIABLE_ID = 24;
+
+	private const int HIDE_FOUND_SURPRISE_SWITCH_ID_CLOSET = 19;
+
+	private const int HIDE_FOUND_ONCE_SWITCH_ID_CLOSET = 554;
+
+	private const int HIDE_FOUND_SURPRISE_SWITCH_ID_CABINET = 561;
+
+	private const int HIDE_FOUND_ONCE_SWITCH_ID_CABINET = 562;
+
+	private const int ESCAPE_SUCCESS_ONCE_SWITCH_ID = 556;
+
+	private const int PLAYER_INSIDE_SECRET_ROOM_SWITCH_ID = 545;
+
+	private const int TENSION_BGM_COUNT_VARIABLE_ID = 38;
+
+	private const int TENSION_BGM_DENY_COUNT_VARIABLE_ID = 40;
+
+	private const float STUCK_CHECK_INTERVAL = 5f;
+
+	private const float STUCK_CHECK_DISTANCE = 0.05f;
+
+	private const float EXIT_IGNORE_INSIGHT_TIME = 0.5f;
+
+	private const float EXIT_TURN_GENERATE_PATH_WAIT_TIME = 0.5f;
+
+	private const float RECOVERY_HEIGHT = -200f;
+
+	private const float ATTACK_HEIGHT = 1f;
+
+	private const float HIDE_AFTER_ACTION_LIMIT_TIME = 20f;
+
+	private const int STEP_LADDER_SWITCH_ID = 302;
+
+	[Header("レンダラー")]
+	[SerializeField]
+	private Renderer[] m_renderers;
+
+	[Header("視界センサー")]
+	[SerializeField]
+	private TriggerSensor m_sightSensor;
+
+	[Header("視界センサー注視点")]
+	[SerializeField]
+	private Transform m_sightSensorTarget;
+
+	[Header("視界センサー注視点2")]
+	[SerializeField]
+	private Transform m_sightSensorTarget2;
+
+	[Header("範囲センサー(通常時)")]
+	[SerializeField]
+	private RangeSensor m_rangeSensor;
+
+	[Header("範囲センサー(発見時)")]
+	[SerializeField]
+	private RangeSensor m_chaseRangeSensor;
+
+	[Header("有効切り替えオブジェクト")]
+	[SerializeField]
+	private GameObject[] m_activeSwitchObjs;
+
+	[Header("遠いとみなすSqr距離")]
+	[SerializeField]
+	private float m_farSqrDist;
+
+	[Header("近くでも速歩きをする確率")]
+	[SerializeField]
+	private float m_fastWalkProbability;
+
+	[Header("徘徊設定")]
+	[SerializeField]
+	private PatrolGroup[] m_patrolGroups;
+
+	[Header("入退場ポイント")]
+	[SerializeField]
+	private EntranceParam[] m_entrancePoints;
+
+	[Header("攻撃判定")]
+	[SerializeField]
+	private AttackTrigger[] m_attackTriggers;
+
+	[Header("待機時間")]
+	[SerializeField]
+	private Vector2 m_idleTime;
+
+	[Header("待機発生間隔")]
+	[SerializeField]
+	private Vector2 m_idleInterval;
+
+	[Header("振り返り間隔")]
+	[SerializeField]
+	private Vector2 m_lookBackInterval;
+
+	[Header("嘔吐発生間隔")]
+	[SerializeField]
+	private Vector2 m_vomitInterval;
+
+	[Header("歩き移動設定")]
+	[SerializeField]
+	private MoveParam m_walkParam;
+
+	[Header("走り移動設定")]
+	[SerializeField]
+	private MoveParam m_runParam;
+
+	[Header("対峙歩き(前)移動設定")]
+	[SerializeField]
+	private MoveParam m_walkFrontParam;
+
+	[Header("対峙歩き時間")]
+	[SerializeField]
+	private Vector2 m_walkTime;
+
+	[Header("対峙走り時間")]
+	[SerializeField]
+	private Vector2 m_runTime;
+
+	[Header("退場歩き時間")]
+	[SerializeField]
+	private Vector2 m_exitWalkTime;
+
+	[Header("検知歩き時間")]
+	[SerializeField]
+	private Vector2 m_detectWalkTime;
+
+	[Header("検知走りが有効になるパスの距離")]
+	[SerializeField]
+	private float m_detectRunPathLength;
+
+	[Header("追跡精度の低下時間範囲")]
+	[SerializeField]
+	private Vector2 m_chaseAccuracyLossTimeRange;
+
+	[Header("追跡時の移動地点距離ズレ")]
+	[SerializeField]
+	private Vector2 m_chasePositionErrorDistance;
+
+	[Header("追跡時の移動地点設定間隔")]
+	[SerializeField]
+	private Vector2 m_updateChasePositionInterval;
+
+	[Header("ダッシュジャンプの移動速度")]
+	[SerializeField]
+	private float m_dashJumpSpeed;
+
+	[Header("ダッシュジャンプの旋回速度")]
+	[SerializeField]
+	private float m_dashJumpRotateSpeed;
+
+	[Header("ダッシュジャンプ派生攻撃を発動するSqr距離")]
+	[SerializeField]
+	private float m_dashJumpAttackSqrDist;
+
+	[Header("ひっかき攻撃を発動する距離")]
+	[SerializeField]
+	private float m_attackDist;
+
+	[Header("ひっかき攻撃の旋回速度")]
+	[SerializeField]
+	private float m_attackRotateSpeed;
+
+	[Header("攻撃データ(ひっかき)")]
+	[SerializeField]
+	private AttackData m_attackDataClaw;
+
+	[Header("飛びつきひっかき攻撃を発動する距離")]
+	[SerializeField]
+	private float m_jumpAttackDist;
+
+	[Header("飛びつきひっかき攻撃を発動する角度")]
+	[SerializeField]
+	private float m_jumpAttackAngle;
+
+	[Header("飛びつきひっかき攻撃の移動速度")]
+	[SerializeField]
+	private float m_jumpAttackSpeed;
+
+	[Header("飛びつきひっかき攻撃の旋回速度")]
+	[SerializeField]
+	private float m_jumpAttackRotateSpeed;
+
+	[Header("攻撃データ(飛びつきひっかき)")]
+	[SerializeField]
+	private AttackData m_attackDataJumpClaw;
+
+	[Header("投げ攻撃の旋回速度")]
+	[SerializeField]
+	private float m_throwAttackRotateSpeed;
+
+	[Header("攻撃データ(投げ)")]
+	[SerializeField]
+	private AttackData m_attackDataThrow;
+
+	[Header("投げの叩きつけダメージ")]
+	[SerializeField]
+	private float m_throwAttackDamage;
+
+	[Header("投げのとどめダメージ")]
+	[SerializeField]
+	private float m_throwFinishDamage;
+
+	[Header("投げとどめの速度")]
+	[SerializeField]
+	private float m_throwFinishSpeed;
+
+	[Header("投げとどめの旋回速度")]
+	[SerializeField]
+	private float m_throwFinishRotateSpeed;
+
+	[Header("投げとどめの距離")]
+	[SerializeField]
+	private float m_throwFinishDistance;
+
+	[Header("投げ用トランスフォーム(プレイヤー頭)")]
+	[SerializeField]
+	private Transform m_throwPlayerHeadTransform;
+
+	[Header("投げ用トランスフォーム(エネミー頭)")]
+	[SerializeField]
+	private Transform m_throwEnemyHeadTransform;
+
+	[Header("バックステップの旋回速度")]
+	[SerializeField]
+	private float m_backStepRotateSpeed;
+
+	[Header("バックステップ時の注視点")]
+	[SerializeField]
+	private Transform m_backStepLookAtTarget;
+
+	[Header("お札嫌がり後退時間")]
+	[SerializeField]
+	private float m_avoidLightDuration;
+
+	[Header("お札嫌がり速度")]
+	[SerializeField]
+	private float m_avoidLightSpeed;
+
+	[Header("お札嫌がり旋回速度")]
+	[SerializeField]
+	private float m_avoidLightRotateSpeed;
+
+	[Header("攻撃データ(退出タックル)")]
+	[SerializeField]
+	private AttackData m_attackDataExitCharge;
+
+	[Header("入退場ジャンプの距離")]
+	[SerializeField]
+	private float m_jumpDist;
+
+	[Header("入退場ジャンプの高さ")]
+	[SerializeField]
+	private float m_jumpHeight;
+
+	[Header("入退場ジャンプの滞空時間")]
+	[SerializeField]
+	private float m_jumpDuration;
+
+	[Header("入場間隔")]
+	[SerializeField]
+	private Vector2 m_enterInterval;
+
+	[Header("ドア開け用のレイヤーマスク")]
+	[SerializeField]
+	private LayerMask m_doorOpenLayerMask;
+
+	[Header("入場時にリセットするスイッチID")]
+	[SerializeField]
+	private int[] m_enterResetSwitches;
+
+	[Header("叫び演出用ボリューム")]
+	[SerializeField]
+	private Volume m_shoutVolume;
+
+	[Header("叫び草木インタラクション")]
+	[SerializeField]
+	private GameObject m_shoutGrassInteraction;
+
+	[Header("掴み演出用ボリューム")]
+	[SerializeField]
+	private Volume m_throwHoldVolume;
+
+	[Header("掴み成功SE")]
+	[SerializeField]
+	private AudioPlayData m_grabAudioPlayData;
+
+	[Header("掴み締め上げSE")]
+	[SerializeField]
+	private AudioPlayData[] m_strangleAudioPlayDatas;
+
+	[Header("掴み締め上げSEの再生間隔")]
+	[SerializeField]
+	private float m_strangleAudioInterval;
+
+	[Header("隠れ掴み締め上げSE")]
+	[SerializeField]
+	private AudioPlayData m_strangleAudioPlayDataHide;
+
+	[Header("ボイス再生トランスフォーム")]
+	[SerializeField]
+	private Transform m_voiceTransform;
+
+	[Header("見回しボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_voiceLookAroundPlayDataList;
+
+	[Header("音検知ボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_voiceDetectPlayDataList;
+
+	[Header("叫びボイス")]
+	[SerializeField]
+	private AudioPlayData[] m_contactVoiceDataList;
+
+	[Header("威嚇ボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_roarVoiceDataList;
+
+	[Header("小攻撃ボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_lowAttackVoicePlayDataList;
+
+	[Header("大攻撃ボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_highAttackVoicePlayDataList;
+
+	[Header("ステップボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_stepVoicePlayDataList;
+
+	[Header("息遣い(通常)")]
+	[SerializeField]
+	private AudioRandomPlayDataRange[] m_voiceBreathIdlePlayDataList;
+
+	[Header("息遣い(通常)の再生間隔")]
+	[SerializeField]
+	private Vector2 m_voiceBreathIdleInterval;
+
+	[Header("呼びかけボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_voiceCallPlayDataList;
+
+	[Header("呼びかけの再生間隔")]
+	[SerializeField]
+	private Vector2 m_voiceCallInterval;
+
+	[Header("吐血予兆ボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_voiceVomitReadyPlayDataList;
+
+	[Header("吐血ボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_voiceVomitPlayDataList;
+
+	[Header("ひるみボイス")]
+	[SerializeField]
+	private AudioRandomPlayData[] m_voiceDamagePlayDataList;
+
+	[Header("まばたきの間隔")]
+	[SerializeField]
+	private Vector2 m_blinkInterval;
+
+	[Header("視認判定オブジェクト")]
+	[SerializeField]
+	private GameObject m_insightObj;
+
+	[Header("肩乗りひよこオブジェクト")]
+	[SerializeField]
+	private GameObject m_chickObj;
+
+	[Header("ボーナスコンテンツ管理")]
+	[SerializeField]
+	private EnemyBonusContentsManager m_bonusContentsManager;
+
+	[Header("見失い退出確率")]
+	[SerializeField]
+	private float[] m_lostExitProbability;
+
+	[Header("隠れ成功退出確率")]
+	[SerializeField]
+	private float[] m_hideExitProbability;
+
+	[Header("オーディオプレーヤー")]
+	[SerializeField]
+	private AudioPlayer m_audioPlayer;
+
+	[Header("足音プレーヤー")]
+	[SerializeField]
+	private FootstepPlayer[] m_footstepPlayers;
+
+	[Header("音量補正高さ")]
+	[SerializeField]
+	private Vector2 m_volumeFixHeight;
+
+	[Header("音量補正値")]
+	[SerializeField]
+	private Vector2 m_volumeFixRate;
+
+	[Header("デバッグ用追跡点表示オブジェクト")]
+	[SerializeField]
+	private GameObject m_dbgChasePosObj;
+
+	private TinyFsmState m_prevState;
+
+	private Transform m_transform;
+
+	private CharacterController m_controller;
+
+	private Animator m_animator;
+
+	private NpcUtility m_npcUtil;
+
+	private Transform m_playerTransform;
+
+	private bool m_patrolReverseFlag;
+
+	private int m_entranceId;
+
+	private int m_stateId;
+
+	private int m_hideObjType;
+
+	private float m_chaseDuration;
+
+	private float m_updateChasePosPeriod;
+
+	private float m_timer;
+
+	private float m_lookBackTimer;
+
+	private float m_stuckTimer;
+
+	private float m_outSightTimer;
+
+	private float m_chaseTimer;
+
+	private float m_vomitTimer;
+
+	private float m_hideEndTimer;
+
+	private float m_detectSightTimer;
+
+	private float m_moveSpeedFix;
+
+	private Vector3 m_stuckPos;
+
+	private Vector3 m_soundDetectPos;
+
+	private Transform m_soundDetectTransform;
+
+	private Vector3 m_chasePos;
+
+	private Vector3 m_recoveryPos;
+
+	private GameObject m_avoidLightEventObj;
+
+	private GameObject m_hideEventObj;
+
+	private Transform m_hideThrowObj;
+
+	private bool m_navMeshStuckFlag;
+
+	private bool m_enterFlag;
+
+	private bool m_avoidLightReserveFlag;
+
+	private bool m_detectPathLengthFlag;
+
+	private Collider[] m_doorOpenColliders;
+
+	private Vector3 m_jumpPos;
+
+	private Transform m_throughHoleTrans;
+
+	private NavMeshHit m_hit;
+
+	private NavMeshPath m_path;
+
+	private FOVCollider m_fovCollider;
+
+	private RadialBlur m_radialBlur;
+
+	private MotionBlur m_motionBlur;
+
+	private RadialBlur m_throwHoldRadialBlur;
+
+	private bool m_isShouting;
+
+	private float m_shoutTimer;
+
+	private float m_blinkTimer;
+
+	private float m_breathTimer;
+
+	private float m_callTimer;
+
+	private bool m_isFreeze;
+
+	private bool m_isPause;
+
+	private Vector3 m_prevPosition;
+
+	private Quaternion m_prevRotation;
+
+	public TinyFsmBehavior m_fsmBehavior { get; private set; }
+
+	public TinyFsmState[] m_states { get; private set; }
+
+	private void Awake()
+	{
+		m_states = new TinyFsmState[56]
+		{
+			new TinyFsmState(StateInit),
+			new TinyFsmState(StateInactive),
+			new TinyFsmState(StateHide),
+			new TinyFsmState(StateIdle),
+			new TinyFsmState(StateLookAround),
+			new TinyFsmState(StatePatrol),
+			new TinyFsmState(StatePatrolTurnLeft),
+			new TinyFsmState(StatePatrolTurnRight),
+			new TinyFsmState(StatePatrolLookBack),
+			new TinyFsmState(StateSightDetect),
+			new TinyFsmState(StateSoundDetect),
+			new TinyFsmState(StateSoundResearchWalk),
+			new TinyFsmState(StateSoundResearchRun),
+			new TinyFsmState(StateContact),
+			new TinyFsmState(StateContactShort),
+			new TinyFsmState(StateChaseRun),
+			new TinyFsmState(StateChaseJump),
+			new TinyFsmState(StateDashJump),
+			new TinyFsmState(StateAttack),
+			new TinyFsmState(StateJumpAttack),
+			new TinyFsmState(StateThrowAttack),
+			new TinyFsmState(StateThrowHold),
+			new TinyFsmState(StateThrow),
+			new TinyFsmState(StateThrowRoar),
+			new TinyFsmState(StateThrowFinish),
+			new TinyFsmState(StateTurnLeft),
+			new TinyFsmState(StateTurnRight),
+			new TinyFsmState(StateWalkFront),
+			new TinyFsmState(StateBackStep),
+			new TinyFsmState(StateRoar),
+			new TinyFsmState(StateVomit),
+			new TinyFsmState(StateAvoidLightWait),
+			new TinyFsmState(StateAvoidLight),
+			new TinyFsmState(StateHideResearch),
+			new TinyFsmState(StateHideDetect),
+			new TinyFsmState(StateHideFound),
+			new TinyFsmState(StateHideFoundSurpriseCloset),
+			new TinyFsmState(StateHideFoundSurpriseCabinet),
+			new TinyFsmState(StateHideHold),
+			new TinyFsmState(StateEnter),
+			new TinyFsmState(StateExit),
+			new TinyFsmState(StateExitRun),
+			new TinyFsmState(StateExitTurn),
+			new TinyFsmState(StateExitJump),
+			new TinyFsmState(StateJumpToGameObject),
+			new TinyFsmState(StateThroughHole),
+			new TinyFsmState(StateThroughGlass),
+			new TinyFsmState(StatePeekReady),
+			new TinyFsmState(StatePeek),
+			new TinyFsmState(StatePeekDown),
+			new TinyFsmState(StateKuraEnterReady),
+			new TinyFsmState(StateKuraEnterJump),
+			new TinyFsmState(StateEventIdle),
+			new TinyFsmState(StateEventIdleCanNotice),
+			new TinyFsmState(StateEventIdleNoSave),
+			new TinyFsmState(StateEventIdleBattleNoSave)
+		};
+		m_fsmBehavior = base.gameObject.AddComponent(typeof(TinyFsmBehavior)) as TinyFsmBehavior;
+		if (m_fsmBehavior != null)
+		{
+			TinyFsmBehavior.Description description = new TinyFsmBehavior.Description(this);
+			description.m_initState = m_states[(int)EState.INIT];
+			m_fsmBehavior.SetUp(description);
+			m_prevState = m_states[(int)EState.INIT];
+		}
+	}
+
+	private void Start()
+	{
+		m_transform = base.transform;
+		m_controller = GetComponent<CharacterController>();
+		m_animator = GetComponent<Animator>();
+		m_npcUtil = GetComponent<NpcUtility>();
+		m_playerTransform = GameObject.FindWithTag("Player").transform;
+		m_doorOpenColliders = new Collider[10];
+		m_soundDetectTransform = new GameObject("EnemySoundDetect").transform;
+		m_path = new NavMeshPath();
+		m_fovCollider = m_sightSensor.GetComponent<FOVCollider>();
+		m_fovCollider.Length = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightLength;
+		m_fovCollider.FOVAngle = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightFov;
+		m_sightSensor.MinimumVisibility = SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_enemySightAccurate;
+		SingletonMonoBehaviour<AudioManager>.Instance.AddSoundDetectionObj(base.gameObject, SingletonMonoBehaviour<GameData>.Instance.m_difficultyData[(int)SingletonMonoBehaviour<PlayerData>.Instance.m_difficulty].m_soundDetectFix, 0.05f);
+		m_shoutVolume.profile.TryGet<RadialBlur>(out m_radialBlur);
+		m_shoutVolume.profile.TryGet<MotionBlur>(out m_motionBlur);
+		m_throwHoldVolume.profile.TryGet<RadialBlur>(out m_throwHoldRadialBlur);
+		SingletonMonoBehaviour<TemporaryData>.Instance.m_enemyTransform = m_transform;
+		SingletonMonoBehaviour<TemporaryData>.Instance.m_aiEnemy = this;
+	}
+
+	private void OnDestroy()
+	{
+		if (m_fsmBehavior != null)
+		{
+			m_fsmBehavior.ShutDown();
+			m_fsmBehavior = null;
+		}
+	}
 }
