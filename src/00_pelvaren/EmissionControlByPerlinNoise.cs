@@ -85,6 +85,15 @@ public class EmissionControlByPerlinNoise : MonoBehaviour
 
     public void StopEmissionAnimation(float transitTime)
     {
+        if (transitTime == 0.0f)
+        {
+            m_isActive = false;
+            if (m_material != null)
+            {
+                m_material.SetColor("_EmissiveColor", m_color * 0.0f);
+            }
+            return;
+        }
         m_transitTime = -transitTime;
         m_transitTimer = 0.0f;
     }

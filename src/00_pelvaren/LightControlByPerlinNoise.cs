@@ -81,6 +81,15 @@ public class LightControlByPerlinNoise : MonoBehaviour
 
     public void StopLightAnimation(float transitTime)
     {
+        if (transitTime == 0.0f)
+        {
+            m_isActive = false;
+            if (m_light != null)
+            {
+                m_light.intensity = 0.0f;
+            }
+            return;
+        }
         m_transitTime = -transitTime;
         m_transitTimer = 0.0f;
     }
