@@ -247,9 +247,9 @@ public class UICaptionAndChoices : SingletonMonoBehaviour<UICaptionAndChoices> {
         m_textBackGround.enabled = false;
 
         if (m_showIconNormal && !m_showIconObject) {
-            m_showIconNormal = false;
             m_textIcon.SetActive(false);
         }
+        m_showIconNormal = false;
 
         IsShowingCaption = false;
 
@@ -290,9 +290,9 @@ public class UICaptionAndChoices : SingletonMonoBehaviour<UICaptionAndChoices> {
         m_captionObjectTextBackGround.enabled = false;
 
         if (m_showIconObject && !m_showIconNormal) {
-            m_showIconObject = false;
             m_textIcon.SetActive(false);
         }
+        m_showIconObject = false;
 
         IsShowingObjectCaption = false;
 

@@ -95,6 +95,14 @@ public class DialogTests
         Assert.DoesNotContain("CAP_DOOR", Program.Screen());
         Assert.True(TemporaryData.Instance.IsCanPauseMenu());
 
+        GameObject icon = Prefab.Get<GameObject>(ui, "m_textIcon");
+        ui.ShowCaption("CAP_HELLO", true);                      // 両方の字幕に送りアイコン
+        ui.ShowObjectCaption("CAP_DOOR", true);
+        ui.HideCaption();
+        Assert.True(icon.activeSelf);
+        ui.HideObjectCaption();
+        Assert.False(icon.activeSelf);
+
         Run(Choices(enableCancel: false));
         string screen = Program.Screen();
         Assert.Contains("Game/CAP_WHICH", screen);
